@@ -1,0 +1,13 @@
+namespace TelneRo.WFControlModel
+{
+    /// <summary>
+    /// How a relation between controls was found: by assignment, by constructor pattern, or by an
+    /// Add method call.
+    /// </summary>
+    public enum RelationDefinedBy
+    {
+        Assignment,
+        ConstructorPattern,
+        AddMethod
+    }
+}

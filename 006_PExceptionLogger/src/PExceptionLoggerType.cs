@@ -1,0 +1,36 @@
+namespace PExceptionLogger
+{
+    /// <summary>
+    /// Order matters: the logger's SortedDictionary visits handlers in this sequence on shutdown.
+    /// </summary>
+    public enum eLogLevel
+    {
+        Critical,
+        Error,
+        Warning,
+        Info,
+        Debug,
+        All
+    }
+    public enum eLogPeriod
+    {
+        /// <summary>
+        /// None leaves the date part empty, so the name ends in "_" before the extension.
+        /// </summary>
+        None,
+        Day,
+        Week,
+        Month
+    }
+    public enum eLoggerType
+    {
+        File,
+        Event
+    }
+    public enum eQuotaFormat
+    {
+        NoRestriction,
+        KBytes,
+        Lines
+    }
+}

@@ -1,0 +1,47 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+
+namespace PeldeZo
+{
+    /// <summary>
+    /// Shared literals for the JSON resource parsers.
+    /// </summary>
+    internal static class Constants
+    {
+        internal const uint FileCheckFailed = 0x80040136;
+
+        internal const string ArbCommentProperty = "description";
+
+        internal const string JsonRoot = "Json.Root";
+        internal const string ArbDocument = "Arb.Document";
+        internal const string ResjsonDocument = "Resjson.Document";
+
+        internal const string Doc = "doc";
+        internal const string Strings = "strings";
+        
+        internal const string TextValueNotAssigned = "";
+        
+        /// <summary>
+        /// Full set of plural categories, in the order zero, one, two, few, many, other.
+        /// </summary>
+        internal static readonly ReadOnlyCollection<string> AllPluralForms = new List<string>
+        {
+            "zero",
+            "one",
+            "two",
+            "few",
+            "many",
+            "other"
+        }.AsReadOnly();
+        
+        /// <summary>
+        /// Numeric plural keys taken as aliases: a key "1" stands for "one".
+        /// </summary>
+        internal static readonly Dictionary<string, string> AcceptedPluralForms = new Dictionary<string, string>
+        {
+            ["0"] = "zero", 
+            ["1"] = "one", 
+            ["2"] = "two"
+        };
+    }
+}

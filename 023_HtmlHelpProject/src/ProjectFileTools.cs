@@ -1,0 +1,32 @@
+using System;
+using System.IO;
+
+namespace HtmlHelpProject
+{
+    internal class ProjectFileTools
+    {                  
+         internal static string ReadFromStringsFile(int offset, BinaryReader stringsfile)
+         {
+             stringsfile.BaseStream.Seek(offset, SeekOrigin.Begin);
+             System.Text.StringBuilder sb = new System.Text.StringBuilder();             
+             
+             while (true)
+             {
+                 char ch= stringsfile.ReadChar();
+                 if (ch == '\0')
+                     break;
+                 sb.Append(ch);                 
+             }
+             return sb.ToString(); 
+         }
+
+        internal static string ReadFromStringsFile(BinaryReader file, BinaryReader stringsfile)
+        {
+            Int32 offset = file.ReadInt32();
+            if (offset == 0)
+                return string.Empty;
+            return ReadFromStringsFile(offset, stringsfile); 
+        }
+
+   }
+}

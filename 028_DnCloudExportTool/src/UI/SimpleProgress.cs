@@ -1,0 +1,60 @@
+using System;
+using System.Windows.Forms;
+
+namespace DnCloudExportTool.UI
+{
+    /// <summary>
+    /// Progress fraction read by a WinForms timer; the owner's tick handler polls GetPercent every
+    /// 200 ms while work calls Step.
+    /// </summary>
+    public class SimpleProgress
+    {
+        int Count;
+        volatile int Current;
+        EventHandler Event;
+        Timer Timer = new Timer();
+
+        public SimpleProgress(EventHandler timeTick)
+        {
+            Event = timeTick;
+            Timer.Interval = 200;
+            Timer.Tick += Event;
+        }
+
+        public void Stop()
+        {
+            Timer.Stop();
+            Timer.Tick -= Event;
+        }
+
+        /// <summary>
+        /// IsDone stays false from here until Stop, because it only reports whether the timer is
+        /// still enabled.
+        /// </summary>
+        public void Start(int stepCount)
+        {
+            Count = stepCount;
+            Current = 0;
+            Timer.Start();
+        }
+
+        public void Step()
+        {
+            Current++;
+        }
+
+        /// <summary>
+        /// Integer percent, e.g. 3 of 8 steps gives 300 / 8 = 37; a Count of zero throws
+        /// DivideByZeroException.
+        /// </summary>
+        public int GetPercent()
+        {
+            return Current * 100 / Count;
+        }
+
+        public bool IsDone()
+        {
+            return !Timer.Enabled;
+        }
+    }
+}

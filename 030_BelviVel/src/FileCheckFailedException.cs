@@ -1,0 +1,8 @@
+using System;
+
+namespace BelviVel
+{
+    class FileCheckFailedException : Exception
+    {
+    }
+}

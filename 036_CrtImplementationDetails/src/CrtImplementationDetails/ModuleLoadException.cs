@@ -1,0 +1,18 @@
+using System;
+using System.Runtime.Serialization;
+using System.Security.Permissions;
+
+namespace CrtImplementationDetails
+{
+    [Serializable]
+    internal class ModuleLoadException : System.Exception
+    {
+        // Constants
+        public const string Nested = "A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n";
+
+        // Constructors
+        protected ModuleLoadException(SerializationInfo info, StreamingContext context) : base(info, context) { }
+        public ModuleLoadException(string message, System.Exception innerException) : base(message, innerException) { }
+        public ModuleLoadException(string message) : base(message) { }
+    }
+}

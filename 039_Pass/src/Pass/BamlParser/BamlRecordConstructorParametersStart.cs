@@ -1,0 +1,13 @@
+namespace Pass.BamlParser
+{
+  /// <summary>
+  /// Declares no fields and overrides neither the loading nor the writing of record data.
+  /// </summary>
+  internal class BamlRecordConstructorParametersStart : BamlRecord
+  {
+    public override BamlRecordType RecordType
+    {
+      get { return BamlRecordType.ConstructorParametersStart; }
+    }
+  }
+}

@@ -1,0 +1,11 @@
+namespace VelnoBex.Data
+{
+    /// <summary>
+    /// A memory is either a glossary file or a project.
+    /// </summary>
+    public enum TMType
+    {
+        GlossaryTM,
+        ProjectTM
+    }
+}
