@@ -2,7 +2,7 @@ using Pass.AddIn.Core;
 
 namespace DnGloExport
 {
-    public class AddInComponent: Framework.AddIn
+    public class AddInComponent: Pass.AddIn.Framework.AddIn
     {
         /// <summary>
         /// Kept static so CExportWriter.Write can convert LCIDs without holding its own tools

@@ -10,7 +10,14 @@ namespace PExceptionLogger
         Warning,
         Info,
         Debug,
-        All
+        All,
+        // Spellings the callers in other parts use.
+        eFatal = Critical,
+        eError = Error,
+        ERROR = Error,
+        error = Error,
+        eInfo = Info,
+        eDebug = Debug
     }
     public enum eLogPeriod
     {

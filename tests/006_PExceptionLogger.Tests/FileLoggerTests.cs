@@ -1,0 +1,31 @@
+using System;
+using System.IO;
+using PExceptionLogger;
+using Xunit;
+
+namespace PExceptionLogger.Tests
+{
+    public class FileLoggerTests
+    {
+        [Fact]
+        public void Log_WritesEachLevelToItsOwnFile_AndDropsDebug()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+            PFileLogger logger = new PFileLogger(dir);
+            string errorPath = logger.GetLogPath(eLogLevel.Error);
+
+            logger.log("user", new PLoggerMessage { Message = "disk full", LogLevel = eLogLevel.eError });
+            logger.log("user", new PLoggerMessage { Message = "details", LogLevel = eLogLevel.eDebug });
+            logger.Shutdown();
+
+            Assert.Equal(Path.Combine(dir, "Log Files"), Path.GetDirectoryName(errorPath));
+            Assert.Contains("_Err_", Path.GetFileName(errorPath));
+            // The writer threads flush after Shutdown returns.
+            for (int i = 0; i < 50 && !File.ReadAllText(errorPath).Contains("disk full"); i++)
+                System.Threading.Thread.Sleep(100);
+            Assert.Contains("disk full", File.ReadAllText(errorPath));
+            foreach (string file in Directory.GetFiles(Path.Combine(dir, "Log Files")))
+                Assert.DoesNotContain("details", File.ReadAllText(file));
+        }
+    }
+}
