@@ -272,26 +272,91 @@ namespace Pass.AddIn.Core
         }
     }
 
-    public class CPAIProject : CPAIWrapperBase { }
-    public class CPAITokenSelection { }
-    public class CPAICCInfo { }
-    public class CPAICEInfo { }
-    public class CPAIResourceEditor { }
-    public class CPAIResData { }
-    public class CPAIResourceDisplay { }
-    public class CPAITokenSegments { }
-    public class CPAISpellCheckResult { }
-    public class CPAISpellCheckData { }
-    public class CPAITokenCheck { }
-    public class CPAIToolInfo { }
-    public class CPAIOptimizeLayout { }
-    public class CPAITagging { }
-    public class CPAIExportTargetFile { }
-    public class CPAIExportTargetData { }
-    public class CPAITranslations { }
-    public class CPAITranslateData { }
-    public class CPAITransConnection { }
-    public class CPAIExtProject { }
-    public class CPAIImport { }
-    public class CPAIFileOptions { }
+    public class CPAIProject : CPAIWrapperBase
+    {
+    }
+
+    public class CPAITokenSelection
+    {
+    }
+
+    public class CPAICCInfo
+    {
+    }
+
+    public class CPAICEInfo
+    {
+    }
+
+    public class CPAIResourceEditor
+    {
+    }
+
+    public class CPAIResData
+    {
+    }
+
+    public class CPAIResourceDisplay
+    {
+    }
+
+    public class CPAITokenSegments
+    {
+    }
+
+    public class CPAISpellCheckResult
+    {
+    }
+
+    public class CPAISpellCheckData
+    {
+    }
+
+    public class CPAITokenCheck
+    {
+    }
+
+    public class CPAIToolInfo
+    {
+    }
+
+    public class CPAIOptimizeLayout
+    {
+    }
+
+    public class CPAITagging
+    {
+    }
+
+    public class CPAIExportTargetFile
+    {
+    }
+
+    public class CPAIExportTargetData
+    {
+    }
+
+    public class CPAITranslations
+    {
+    }
+
+    public class CPAITranslateData
+    {
+    }
+
+    public class CPAITransConnection
+    {
+    }
+
+    public class CPAIExtProject
+    {
+    }
+
+    public class CPAIImport
+    {
+    }
+
+    public class CPAIFileOptions
+    {
+    }
 }
