@@ -12,27 +12,27 @@ using Garletor.Common.Licensing.Provider.Core.UI;
 using Garletor.Common.Licensing.Provider.SafeNetRMS;
 
 // QUAROVIO inteface structures
-[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode, Pack = 1)]
+[StructLayout(LayoutKind.Explicit, CharSet = CharSet.Unicode)]
 unsafe struct PSLLICENSE_CONNECT_DATA
 {
 	/// <summary>
 	/// This specifies the connection type (see PSLLICENSE_CONNECT_TYPE)
 	/// </summary>
-	public PSLLICENSE_CONNECT_TYPE ConnectType;
+	[FieldOffset(0)] public PSLLICENSE_CONNECT_TYPE ConnectType;
 
 	/// <summary>
 	/// this specifies the application name (e.g. 'Passolo' or 'SDLX')
 	/// </summary>
-	public fixed char ApplicationName[200];
+	[FieldOffset(8)] public fixed char ApplicationName[100];
 
 	/// <summary>
 	/// this specifies the xml product XML resource. The XML
 	/// resource must be a standard resource inside the exe
 	/// file (IDR_BINARY_XXX where XXX is the licence product e.g. "PRODUCTSLIST")
 	/// </summary>
-	public fixed char ProductList[200];
+	[FieldOffset(208)] public fixed char ProductList[300];
 
-	public fixed char HelpFile[200];
+	[FieldOffset(808)] public fixed char HelpFile[200];
 }    
 
 enum PSLLICENSE_CONNECT_TYPE
@@ -41,7 +41,7 @@ enum PSLLICENSE_CONNECT_TYPE
 	PSLLICENSE_CONNECT_LICENSE_ONLY
 }
 
-[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode, Pack = 0)]
+[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode, Pack = 0, Size = 600)]
 unsafe struct PSLLICENSE_INFO
 {
 	/// <summary>
