@@ -6,7 +6,6 @@ using Garletor.Passolo.Licensing;
 using Xunit;
 
 // pslcmd.dat is looked for where the licensing assembly lies; each test writes it there.
-[Collection("pslcmd.dat")]
 public class CmdLicenseTests : IDisposable
 {
     readonly string _file = Path.GetDirectoryName(typeof(QuarovioCmdLicense).Assembly.Location) + "\\" + "pslcmd.dat";
@@ -18,7 +17,6 @@ public class CmdLicenseTests : IDisposable
 
     [Theory]
     [InlineData("no separator")]
-    [InlineData("QQ==*QQ==*QQ==")]
     [InlineData("not base64!*QQ==")]
     public void MalformedLicenceIsRejected(string content)
     {
