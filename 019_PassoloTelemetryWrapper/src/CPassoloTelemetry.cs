@@ -17,9 +17,10 @@ namespace PassoloTelemetryWrapper
 			startUp.InitializeTelemetry(enabled);
 		}		
 
-		public void StartRecording(string version, string edition, string licensing, int callingMethod)
+		public void StartRecording(string version, string edition, string userUid, string licensing, int callingMethod)
 		{			
-			this.serviceStartUp.RegisterStartUpData(version, edition, licensing, callingMethod);
+			this.serviceStartUp.RegisterStartUpData(version, edition, userUid);
+			this.serviceStartUp.RegisterAppStarted(licensing, callingMethod);
 			return;
 		}
 
@@ -40,6 +41,7 @@ namespace PassoloTelemetryWrapper
 
 		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
+			if (disposing) this.serviceStartUp.StopRecording();
 		}
 
 		// Dispose		
