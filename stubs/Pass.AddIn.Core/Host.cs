@@ -31,6 +31,10 @@ namespace Pass.AddIn.Core
         /// <summary>Every line written to the host log, with its type.</summary>
         public List<KeyValuePair<ATLogType, string>> Log { get; } = new List<KeyValuePair<ATLogType, string>>();
 
+        /// <summary>Host side: whether the host's licence is in force, as the licensing bridge answers. Add-ins that ask
+        /// the host about its licence or edition get their answer from this.</summary>
+        public bool Licensed { get; set; }
+
         public void WriteLog(string text, ATLogType type)
         {
             Log.Add(new KeyValuePair<ATLogType, string>(type, text));

@@ -28,7 +28,7 @@ namespace PassHost
         /// <summary>Component bases in the order of the config file's tags.</summary>
         public static readonly Type[] ComponentTypes =
         {
-            typeof(Parser), typeof(CustomGUI), typeof(Tagging), typeof(TokenCheck), typeof(Tools), typeof(ExternalTools),
+            typeof(Parser), typeof(CustomGUI), typeof(Tagging), typeof(TokenCheck), typeof(Pass.AddIn.Framework.Tools), typeof(ExternalTools),
             typeof(Translations), typeof(CustomProperties), typeof(CustomResource), typeof(Spelling), typeof(ExportImport),
             typeof(Segmentation), typeof(ResourceDisplays), typeof(Events), typeof(GlossaryTranslation)
         };
@@ -47,6 +47,7 @@ namespace PassHost
         /// an add-in whose Initialize or LoadAddIn returns non-zero is not loaded.</summary>
         public void Load(string folder)
         {
+            AppTools.Licensed = Services.License.IsLicensed();
             AddInManager.DetermineAddIns(folder, AppTools);
             for (int i = _determined; ; i = ++_determined)
             {

@@ -10,6 +10,7 @@ namespace PassHost
     {
         const string Usage = @"PassHost [--addins <folder>] <command>
   list
+  license
   setup <add-in>
   parse <add-in> <source file>
   generate <add-in> <source file> <target file> <language> <translations.tsv>
@@ -29,15 +30,18 @@ namespace PassHost
                 return 2;
             }
             Host host = new Host();
-            try
+            using (Services.StartTelemetry())
             {
-                host.Load(folder);
-                return Run(host, args);
-            }
-            catch (HostException e)
-            {
-                Console.Error.WriteLine("Error: " + e.Message);
-                return 1;
+                try
+                {
+                    host.Load(folder);
+                    return Run(host, args);
+                }
+                catch (HostException e)
+                {
+                    Console.Error.WriteLine("Error: " + e.Message);
+                    return 1;
+                }
             }
         }
 
@@ -52,6 +56,9 @@ namespace PassHost
                         o.WriteLine("{0}\t{1}\t{2}\t{3}", addIn.Name, addIn.Init.Type, addIn.Init.Ident, addIn.Init.Name);
                         o.WriteLine("\t" + string.Join(", ", host.ComponentNames(addIn)));
                     }
+                    return 0;
+                case "license/1":
+                    Services.PrintLicense(o);
                     return 0;
                 case "setup/2":
                     {

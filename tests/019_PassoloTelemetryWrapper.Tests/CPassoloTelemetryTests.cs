@@ -37,7 +37,7 @@ public unsafe class CPassoloTelemetryTests
 
             var started = IngestionListener.Properties(items[0]);
             Assert.Equal("Professional", started["License"]);
-            Assert.Equal("Passolo", started["Application"]);
+            Assert.Equal("Pass", started["Application"]);
             Assert.Equal("UI", started["StartupCaller"]);
             Assert.Equal("Base,Export", started["Features"]);
             Assert.Matches(@"^\d+ MB$", (string)started["Physical Memory(Total)"]);

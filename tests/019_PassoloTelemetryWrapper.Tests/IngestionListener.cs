@@ -16,7 +16,10 @@ internal sealed class IngestionListener : IDisposable
     private readonly HttpListener listener = new HttpListener();
     private readonly List<Dictionary<string, object>> items = new List<Dictionary<string, object>>();
 
-    public IngestionListener()
+    // One port for the whole test run: the telemetry library reads the endpoint once per process.
+    private static readonly int port = PointConfigAtFreePort();
+
+    private static int PointConfigAtFreePort()
     {
         var probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
@@ -26,7 +29,11 @@ internal sealed class IngestionListener : IDisposable
         var config = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ApplicationInsights.config");
         File.WriteAllText(config, Regex.Replace(File.ReadAllText(config), "<EndpointAddress>.*?</EndpointAddress>",
             "<EndpointAddress>http://127.0.0.1:" + port + "/v2/track</EndpointAddress>"));
+        return port;
+    }
 
+    public IngestionListener()
+    {
         this.listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
         this.listener.Start();
         new Thread(this.Serve) { IsBackground = true }.Start();

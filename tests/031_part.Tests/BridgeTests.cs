@@ -6,34 +6,26 @@ using Xunit;
 
 public unsafe class BridgeTests
 {
-    static void Put(char* field, string text)
-    {
-        for (int i = 0; i < text.Length; i++)
-            field[i] = text[i];
-        field[text.Length] = '\0';
-    }
-
-    // The native host's sequence: connect, ask, return the licence. The stand-in server refuses.
+    // The host's sequence (PassHost `license`): connect, ask, return the licence. The stand-in server refuses.
     [Fact]
     public void EveryQueryIsRefusedWithoutALicenceServer()
     {
-        var data = new PSLLICENSE_CONNECT_DATA();
-        data.ConnectType = PSLLICENSE_CONNECT_TYPE.PSLLICENSE_CONNECT_ACTIVATE_LICENSE;
-        Put(data.ApplicationName, "Passolo");
-        Put(data.ProductList, @"Software\Passolo\License");
-        Put(data.HelpFile, "passolo.chm");
-        var service = new QuarovioLicenseService();
-        service.Start(&data);
+        var output = new StringWriter();
+        var host = new PassHost.Host { Out = output };
 
-        Assert.Equal("passolo.chm", service.HelpFilePath);
-        Assert.False(service.IsLicensed());
-        Assert.False(service.IsModuleActive(Module1.PSLLICENSE_MODULE_DOTNET));
-        Assert.False(service.IsEdition((int)ELicenseEdition.Professional));
-        Assert.False(service.IsEssential());
-        Assert.Equal(LicenseStatus.NotLicensed, service.GetStatus());
-        Assert.Equal(LicenseMode.None, service.GetMode());
-        Assert.Equal(DateTime.MaxValue, service.GetExpirationDate());
-        Assert.True(service.ReturnLicense(true));
+        Assert.Equal(0, PassHost.Program.Run(host, new[] { "license" }));
+
+        string text = output.ToString();
+        Assert.Contains("licensed\tFalse", text);
+        Assert.Contains("module 0x02\tFalse", text);
+        Assert.Contains("edition Professional\tFalse", text);
+        Assert.Contains("essential\tFalse", text);
+        Assert.Contains("status\tNotLicensed", text);
+        Assert.Contains("mode\tNone", text);
+        Assert.Contains("expires\t9999-12-31", text);
+        Assert.Contains("command-line licence\t(none)", text);
+        Assert.Contains("returned\tTrue", text);
+        Assert.DoesNotContain("\tTrue", text.Replace("returned\tTrue", ""));
     }
 
     [Fact]
