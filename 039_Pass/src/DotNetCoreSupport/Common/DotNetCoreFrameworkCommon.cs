@@ -142,6 +142,14 @@ namespace DotNetCoreSupport.Common
 			return val;
 		}
 
+        /// <summary>
+        /// Logs an exception caught in the named method.
+        /// </summary>
+        internal static void DumpExceptionMessage(string method, Exception ex)
+        {
+            DotNetLog.Fail(ex, method);
+        }
+
         static Assembly PresentationFrameworkAssembly;
         internal static void LoadPresentationFrameworkAsm(string fullName,string altFullName)
 		{

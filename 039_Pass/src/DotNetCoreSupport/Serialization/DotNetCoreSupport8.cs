@@ -308,7 +308,8 @@ namespace DotNetCoreSupport.Common
         Dictionary,
         Complex,
         Namespace,
-        LiteralContent
+        LiteralContent,
+        Simple = Value
     }
 
     /// <summary>
@@ -359,7 +360,8 @@ namespace DotNetCoreSupport.Common
         StackPanel,
         Page,
         UserControl,
-        Visual
+        Visual,
+        None = Unknown
     }
 
     #endregion enums

@@ -53,6 +53,11 @@ namespace Pass.BamlParser
 			ParentBuilder = parentBuilder;
 		}
 
+		public ClrObjectBuilder(BamlElement element)
+			: this(element, null, null)
+		{
+		}
+
 		public ClrObjectBuilder(BamlElement element, ClrObjectBuilder parentBuilder)
 		{
 			Parent = null;

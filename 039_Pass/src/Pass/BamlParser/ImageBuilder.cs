@@ -136,8 +136,13 @@ namespace Pass.BamlParser
 
         private bool IsStreamResource(DeserializingResourceReader reader, string resourceName)
         {
-            reader.GetResourceData(resourceName, out string resourceType, out byte[] _);
-            return resourceType == "ResourceTypeCode.Stream";
+            var entries = reader.GetEnumerator();
+            while (entries.MoveNext())
+            {
+                if (entries.Key.ToString() == resourceName)
+                    return entries.Value is Stream;
+            }
+            return false;
         }
 
         /// <summary>

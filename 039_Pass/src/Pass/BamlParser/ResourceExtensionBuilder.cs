@@ -103,7 +103,7 @@ namespace Pass.BamlParser
         {
             foreach (BamlProperty property in element.Properties)
             {
-                if (property.PropertyType == PropertyType.Normal)
+                if (property.PropertyType == PropertyType.Value)
                 {
                     if (property.PropertyDeclaration.Name == "ResourceKey")
                     {

@@ -131,7 +131,7 @@ namespace DotNetCoreSupport.Common.Editor
         IDotNetObject childControl = null;
         // A failed parent lookup falls through to the not-found result, so this override never
         // returns null.
-        if (Parent.GetComponentObject(name, out childControl))
+        if (Parent.GetComponentObject(name, ref childControl))
         {
           return new StringObjectPair(key, childControl);
         }

@@ -1914,7 +1914,7 @@ namespace DotNetCoreSupport.Common.Editor
 	        int val = 1;
 	        foreach (IComponent component in selection)
 	        {
-		        if (key == (int)VirtualKey.Left)
+		        if (key == (int)Keys.Left)
 		        {
 			        if (!rootComponentBiDi)
 			        {
@@ -1923,11 +1923,11 @@ namespace DotNetCoreSupport.Common.Editor
 
 			        SetLeftPropertyValue(component, val, true);
 		        }
-		        else if (key == (int)VirtualKey.Up)
+		        else if (key == (int)Keys.Up)
 		        {
 			        SetTopPropertyValue(component, -1, true);
 		        }
-		        else if (key == (int)VirtualKey.Right)
+		        else if (key == (int)Keys.Right)
 		        {
 			        if (rootComponentBiDi)
 			        {
@@ -1936,7 +1936,7 @@ namespace DotNetCoreSupport.Common.Editor
 
 			        SetLeftPropertyValue(component, val, true);
 		        }
-		        else if (key == (int)VirtualKey.Down)
+		        else if (key == (int)Keys.Down)
 		        {
 			        SetTopPropertyValue(component, 1, true);
 		        }
@@ -1959,7 +1959,7 @@ namespace DotNetCoreSupport.Common.Editor
 	        int val = 1;
 	        foreach (IComponent component in selection)
 	        {
-		        if (key == (int)VirtualKey.Left)
+		        if (key == (int)Keys.Left)
 		        {
 			        if (!rootComponentBiDi)
 			        {
@@ -1968,11 +1968,11 @@ namespace DotNetCoreSupport.Common.Editor
 
 			        SetWidthPropertyValue(component, val, true);
 		        }
-		        else if (key == (int)VirtualKey.Up)
+		        else if (key == (int)Keys.Up)
 		        {
 			        SetHeightPropertyValue(component, -1, true);
 		        }
-		        else if (key == (int)VirtualKey.Right)
+		        else if (key == (int)Keys.Right)
 		        {
 			        if (rootComponentBiDi)
 			        {
@@ -1981,7 +1981,7 @@ namespace DotNetCoreSupport.Common.Editor
 
 			        SetWidthPropertyValue(component, val, true);
 		        }
-		        else if (key == (int)VirtualKey.Down)
+		        else if (key == (int)Keys.Down)
 		        {
 			        SetHeightPropertyValue(component, 1, true);
 		        }
