@@ -24,9 +24,11 @@ namespace Pass.Tests
             private readonly MemoryStream _stream = new MemoryStream();
             private readonly BinaryWriter _writer;
 
-            public BamlBuilder()
+            public BamlBuilder(bool header = true)
             {
                 _writer = new BinaryWriter(_stream);
+                if (!header)
+                    return;
                 _writer.Write(12);
                 _writer.Write(Encoding.Unicode.GetBytes("MSBAML"));
                 for (int i = 0; i < 3; i++)
@@ -48,6 +50,12 @@ namespace Pass.Tests
                 _writer.Write(type);
                 _writer.Write((byte)size);
                 _writer.Write(buffer.ToArray());
+                return this;
+            }
+
+            public BamlBuilder Raw(byte[] data)
+            {
+                _writer.Write(data);
                 return this;
             }
 
@@ -76,6 +84,32 @@ namespace Pass.Tests
                 .ElementStart(1).Uid("win").Property(TitleAttribute, title)
                     .ElementStart(TextBlock).Uid("txt").Property(TextBlockText, text).Property(Width, "120").ElementEnd()
                     .ElementStart(Button).Property(ContentControlContent, "Press").ElementEnd()
+                .ElementEnd()
+                .Fixed(2, w => { })
+                .ToArray();
+        }
+
+        private const short ResourceDictionary = -524;
+
+        /// <summary>
+        /// A resource dictionary whose two values are deferred: the keys hold the position of
+        /// their value relative to the end of the keys, the start record the size of all.
+        /// </summary>
+        private static byte[] Dictionary(string first, string second)
+        {
+            byte[] firstValue = new BamlBuilder(false).ElementStart(TextBlock).Uid("res1").Property(TextBlockText, first).ElementEnd().ToArray();
+            byte[] secondValue = new BamlBuilder(false).ElementStart(TextBlock).Uid("res2").Property(TextBlockText, second).ElementEnd().ToArray();
+            byte[] keys = new BamlBuilder(false)
+                .Variable(38, w => { w.Write((short)1); w.Write(0); w.Write(true); w.Write(false); })
+                .Variable(38, w => { w.Write((short)2); w.Write(firstValue.Length); w.Write(true); w.Write(false); })
+                .ToArray();
+            return new BamlBuilder()
+                .Fixed(1, w => { w.Write(false); w.Write(0); w.Write(false); })
+                .Variable(32, w => { w.Write((short)1); w.Write("greetingKey"); })
+                .Variable(32, w => { w.Write((short)2); w.Write("farewellKey"); })
+                .ElementStart(ResourceDictionary)
+                    .Fixed(37, w => w.Write(keys.Length + firstValue.Length + secondValue.Length))
+                    .Raw(keys).Raw(firstValue).Raw(secondValue)
                 .ElementEnd()
                 .Fixed(2, w => { })
                 .ToArray();
@@ -200,6 +234,18 @@ namespace Pass.Tests
             Assert.Equal("Hauptfenster der Anwendung", translated["win.Title"].TextValue);
             Assert.Equal("Hallo", translated["txt.Text"].TextValue);
             Assert.Equal("150", translated["txt.Text"].GetProperty(0).ValueToString());
+        }
+
+        [Fact]
+        public void TranslateBamlTree_LongerTextInDictionary_MovesTheDeferredValuePositions()
+        {
+            IBamlProcessing processing = CreateProcessing();
+            ParseResultInfo parsed = processing.ParseBamlTree(Stream(Dictionary("Hi", "Bye")), "resources.baml");
+            Entries(parsed.ResourceTree)["res1.Text"].SetText("Hello and welcome");
+
+            IBamlResultInfo result = processing.TranslateBamlTree(Stream(Dictionary("Hi", "Bye")), parsed.ParseTree, parsed.ResourceTree);
+
+            Assert.Equal(Dictionary("Hello and welcome", "Bye"), ReadAll(result.Stream));
         }
 
         [Fact]

@@ -5,6 +5,9 @@ using DotNetCoreSupport;
 using DotNetCoreSupport.Common;
 using Xunit;
 
+// WinForms and GDI+ under Mono are not safe to use from parallel test threads
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Pass.Tests
 {
     /// <summary>
