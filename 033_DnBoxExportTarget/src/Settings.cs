@@ -1,4 +1,4 @@
-using Pass.AddIn.Core.Utilities;
+using DnGroupShareExportTool;
 using Garletor.Lc.Connector.Common.Contract.ConnectedInfo;
 using System;
 using System.Collections.Generic;

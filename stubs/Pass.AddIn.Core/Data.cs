@@ -318,6 +318,7 @@ namespace Pass.AddIn.Core
 
     public class CPAIToolInfo
     {
+        public ToolTypes Type { get; set; }
     }
 
     public class CPAIOptimizeLayout
@@ -328,12 +329,23 @@ namespace Pass.AddIn.Core
     {
     }
 
+    /// <summary>One file the host hands to an export target.</summary>
     public class CPAIExportTargetFile
     {
+        public string Path { get; set; }
+        public SyncBundleMode Mode { get; set; }
+        /// <summary>What the export target keeps about the file (its choice of destination).</summary>
+        public string ExportInfo { get; set; }
+        public int LangID { get; set; }
     }
 
+    /// <summary>An export target's answer to the host's question which export format it takes.</summary>
     public class CPAIExportTargetData
     {
+        public ExpImpFlags Flags { get; set; }
+        public enmMultiFileMode MultiFileMode { get; set; }
+        public string TargetInfo { get; set; }
+        public string TargetName { get; set; }
     }
 
     public class CPAITranslations

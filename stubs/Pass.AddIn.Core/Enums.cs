@@ -530,6 +530,25 @@ namespace Pass.AddIn.Core
         psFlowchart = 8,
     }
 
+    /// <summary>Kinds of tool; the export target spellings share one value.</summary>
+    public enum ToolTypes
+    {
+        ttExportTarget = 1,
+        ttExportTargetFunction = 1,
+        enmToolTypeExport = 1,
+    }
+
+    [System.Flags]
+    public enum ExpImpFlags
+    {
+        ttSupportsExport = 1,
+        ttSupportsImport = 2,
+        expimpSingleArchive = 4,
+        expimpMultiLanguage = 8,
+        PA_EXPIMP_FLAG_MARK_ITEM_NOT_EXPORTED = 16,
+        PA_EXPIMP_FLAG_PROJECT_TARGET_LANGUAGES_ONLY = 32,
+    }
+
     public enum SyncBundleMode
     {
         BUNDLE_TO_CONNECTION_UPLOAD = 0,

@@ -15,7 +15,7 @@ namespace Pass.AddIn.Core
         public string Ident { get; set; }
         public string InfoText { get; set; }
         public string ReferFile { get; set; }
-        public int Style { get; set; }
+        public enmPAIStyle Style { get; set; }
         public bool IsRegistration { get; set; }
     }
 
@@ -23,6 +23,16 @@ namespace Pass.AddIn.Core
     public class CPAIAddIn
     {
         public string Name { get; set; }
+
+        /// <summary>Host side: the add-in's data folder (default: PassHost/&lt;Name&gt; under the local application data).</summary>
+        public string DataFolder { get; set; }
+
+        public string GetDataFolder()
+        {
+            string folder = DataFolder ?? System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PassHost", Name ?? string.Empty);
+            System.IO.Directory.CreateDirectory(folder);
+            return folder;
+        }
     }
 
     /// <summary>Host services: log, languages, properties.</summary>
@@ -30,6 +40,22 @@ namespace Pass.AddIn.Core
     {
         /// <summary>Every line written to the host log, with its type.</summary>
         public List<KeyValuePair<ATLogType, string>> Log { get; } = new List<KeyValuePair<ATLogType, string>>();
+
+        /// <summary>Host side: the edition the host reports.</summary>
+        public string Edition { get; set; } = string.Empty;
+
+        public string GetEditionString()
+        {
+            return Edition;
+        }
+
+        /// <summary>Host side: the projects add-ins asked the host to open.</summary>
+        public List<string> OpenedProjects { get; } = new List<string>();
+
+        public void OpenProject(string path)
+        {
+            OpenedProjects.Add(path);
+        }
 
         public void WriteLog(string text, ATLogType type)
         {

@@ -146,7 +146,7 @@ namespace DnBoxExportTarget.BoxUI
             // refreshToolButton
             // 
             this.refreshToolButton.BackColor = System.Drawing.Color.WhiteSmoke;
-            this.refreshToolButton.Image = global::DnBoxExportTarget.BoxUI.BoxResources.refresh;
+            this.refreshToolButton.Image = global::DnBoxExportTarget.BoxResources.refresh;
             resources.ApplyResources(this.refreshToolButton, "refreshToolButton");
             this.refreshToolButton.Name = "refreshToolButton";
             this.refreshToolButton.Click += new System.EventHandler(this.refreshToolButton_Click);
@@ -159,7 +159,7 @@ namespace DnBoxExportTarget.BoxUI
             // OpenButton
             // 
             resources.ApplyResources(this.OpenButton, "OpenButton");
-            this.OpenButton.Image = global::DnBoxExportTarget.BoxUI.BoxResources.package_open16;
+            this.OpenButton.Image = global::DnBoxExportTarget.BoxResources.package_open16;
             this.OpenButton.Name = "OpenButton";
             this.OpenButton.Click += new System.EventHandler(this.OpenButton_Click);
             // 
@@ -171,7 +171,7 @@ namespace DnBoxExportTarget.BoxUI
             // RemoveToolStripButton
             // 
             resources.ApplyResources(this.RemoveToolStripButton, "RemoveToolStripButton");
-            this.RemoveToolStripButton.Image = global::DnBoxExportTarget.BoxUI.BoxResources.delete;
+            this.RemoveToolStripButton.Image = global::DnBoxExportTarget.BoxResources.delete;
             this.RemoveToolStripButton.Name = "RemoveToolStripButton";
             this.RemoveToolStripButton.Click += new System.EventHandler(this.RemoveToolStripButton_Click);
             // 
@@ -182,7 +182,7 @@ namespace DnBoxExportTarget.BoxUI
             // 
             // DefaultLocationToolstripButton
             // 
-            this.DefaultLocationToolstripButton.Image = global::DnBoxExportTarget.BoxUI.BoxResources.folder_open16;
+            this.DefaultLocationToolstripButton.Image = global::DnBoxExportTarget.BoxResources.folder_open16;
             resources.ApplyResources(this.DefaultLocationToolstripButton, "DefaultLocationToolstripButton");
             this.DefaultLocationToolstripButton.Name = "DefaultLocationToolstripButton";
             this.DefaultLocationToolstripButton.Click += new System.EventHandler(this.DefaultLocationToolstripButton_Click);
@@ -194,7 +194,7 @@ namespace DnBoxExportTarget.BoxUI
             // 
             // UsersToolstripButton
             // 
-            this.UsersToolstripButton.Image = global::DnBoxExportTarget.BoxUI.BoxResources.user;
+            this.UsersToolstripButton.Image = global::DnBoxExportTarget.BoxResources.user;
             resources.ApplyResources(this.UsersToolstripButton, "UsersToolstripButton");
             this.UsersToolstripButton.Name = "UsersToolstripButton";
             this.UsersToolstripButton.Click += new System.EventHandler(this.UsersToolstripButton_Click);

@@ -1,6 +1,7 @@
 using DnBoxExportTarget.BoxUI;
 using Garletor.Lc.Connector.Common;
 using Garletor.Lc.Connector.Common.Contract.Authorization;
+using DnGroupShareExportTool;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,3 +1,4 @@
+using DnGroupShareExportTool;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
