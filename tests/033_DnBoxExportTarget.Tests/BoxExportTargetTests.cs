@@ -84,7 +84,7 @@ namespace DnBoxExportTarget.Tests
             form.Show();
             page.GetType().GetMethod("loadData").Invoke(page, null);
             DateTime end = DateTime.Now.AddSeconds(20);
-            while (!done() && DateTime.Now < end)
+            while ((!done() || Field<bool>(page, "loading")) && DateTime.Now < end)
             {
                 Application.DoEvents();
             }
@@ -92,10 +92,12 @@ namespace DnBoxExportTarget.Tests
             return page;
         }
 
-        static ToolStripItem Item(Control page, string name)
+        static T Field<T>(Control page, string name)
         {
-            return (ToolStripItem)page.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+            return (T)page.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
         }
+
+        static ToolStripItem Item(Control page, string name) => Field<ToolStripItem>(page, name);
 
         [Fact]
         public void BundleIsSharedReceivedTranslatedAndTranslationsComeBack()
@@ -144,6 +146,24 @@ namespace DnBoxExportTarget.Tests
             string update = Win(Path.Combine(Folder("bob@example.com"), "App.tbupd"));
             Assert.Equal(0, Sync(update, SyncBundleMode.DownloadUpdates));
             Assert.Equal("v2", File.ReadAllText(update));
+        }
+
+        [Fact]
+        public void OwnerRemovesASharedBundle()
+        {
+            SignIn("ann@example.com");
+            Tool.ToolHandleExport("Translation bundle", new CPAIProject(), new List<CPAIExportTargetFile> { new CPAIExportTargetFile { Path = Write("ann@example.com", "Doc.tbu", "v1"), ExportInfo = "bob@example.com" } });
+            Control page = ShowAccountPage(() => true);
+            DataGridView grid = Field<DataGridView>(page, "ProjectsGridView");
+            Assert.Equal("Doc", grid.Rows[0].Cells[0].Value);
+            grid.Rows[0].Selected = true;
+            page.GetType().GetMethod("RemoveToolStripButton_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { null, EventArgs.Empty });
+
+            Assert.Equal(0, (int)Settings.Projects.Count);
+            Assert.Empty(Directory.GetFiles(Path.Combine(dir, "store", "content")));
+            SignIn("bob@example.com");
+            ShowAccountPage(() => true);
+            Assert.Equal(0, (int)Settings.Projects.Count);
         }
 
         [Fact]
