@@ -32,6 +32,13 @@ namespace DnBoxExportTarget
             }
         }
         
+        /// <summary>
+        ///   The images are PNG files embedded beside the resources (src/Resources).
+        /// </summary>
+        private static System.Drawing.Bitmap Image(string name) {
+            return new System.Drawing.Bitmap(typeof(BoxResources).Assembly.GetManifestResourceStream("DnBoxExportTarget.Resources." + name + ".png"));
+        }
+        
         internal static string NoValue => ResourceManager.GetString("NoValue", resourceCulture);
         internal static string ProjectRemovedFromBoxWarning => ResourceManager.GetString("ProjectRemovedFromBoxWarning", resourceCulture);
         internal static string NotLoggedInError => ResourceManager.GetString("NotLoggedInError", resourceCulture);
@@ -39,13 +46,13 @@ namespace DnBoxExportTarget
         internal static string EmptyUserOrEmailError => ResourceManager.GetString("EmptyUserOrEmailError", resourceCulture);
         internal static string DuplicateEmailError => ResourceManager.GetString("DuplicateEmailError", resourceCulture);
         internal static string EmailEqualsCurrentUserEmail => ResourceManager.GetString("EmailEqualsCurrentUserEmail", resourceCulture);
-        internal static System.Drawing.Bitmap WelcomeImage => (System.Drawing.Bitmap)ResourceManager.GetObject("WelcomeImage", resourceCulture);
-        internal static System.Drawing.Bitmap refresh => (System.Drawing.Bitmap)ResourceManager.GetObject("refresh", resourceCulture);
-        internal static System.Drawing.Bitmap package_open16 => (System.Drawing.Bitmap)ResourceManager.GetObject("package_open16", resourceCulture);
-        internal static System.Drawing.Bitmap delete => (System.Drawing.Bitmap)ResourceManager.GetObject("delete", resourceCulture);
-        internal static System.Drawing.Bitmap folder_open16 => (System.Drawing.Bitmap)ResourceManager.GetObject("folder_open16", resourceCulture);
-        internal static System.Drawing.Bitmap user => (System.Drawing.Bitmap)ResourceManager.GetObject("user", resourceCulture);
-        internal static System.Drawing.Bitmap pencil16 => (System.Drawing.Bitmap)ResourceManager.GetObject("pencil16", resourceCulture);
-        internal static System.Drawing.Bitmap document_delete => (System.Drawing.Bitmap)ResourceManager.GetObject("document_delete", resourceCulture);
+        internal static System.Drawing.Bitmap WelcomeImage => Image("WelcomeImage");
+        internal static System.Drawing.Bitmap refresh => Image("refresh");
+        internal static System.Drawing.Bitmap package_open16 => Image("package_open16");
+        internal static System.Drawing.Bitmap delete => Image("delete");
+        internal static System.Drawing.Bitmap folder_open16 => Image("folder_open16");
+        internal static System.Drawing.Bitmap user => Image("user");
+        internal static System.Drawing.Bitmap pencil16 => Image("pencil16");
+        internal static System.Drawing.Bitmap document_delete => Image("document_delete");
     }
 }
