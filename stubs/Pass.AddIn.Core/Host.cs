@@ -15,7 +15,7 @@ namespace Pass.AddIn.Core
         public string Ident { get; set; }
         public string InfoText { get; set; }
         public string ReferFile { get; set; }
-        public int Style { get; set; }
+        public enmPAIStyle Style { get; set; }
         public bool IsRegistration { get; set; }
     }
 
@@ -23,6 +23,16 @@ namespace Pass.AddIn.Core
     public class CPAIAddIn
     {
         public string Name { get; set; }
+
+        /// <summary>Host side: the add-in's data folder (default: PassHost/&lt;Name&gt; under the local application data).</summary>
+        public string DataFolder { get; set; }
+
+        public string GetDataFolder()
+        {
+            string folder = DataFolder ?? System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PassHost", Name ?? string.Empty);
+            System.IO.Directory.CreateDirectory(folder);
+            return folder;
+        }
     }
 
     /// <summary>Host services: log, languages, properties.</summary>
@@ -34,6 +44,21 @@ namespace Pass.AddIn.Core
         /// <summary>Host side: whether the host's licence is in force, as the licensing bridge answers. Add-ins that ask
         /// the host about its licence or edition get their answer from this.</summary>
         public bool Licensed { get; set; }
+        /// <summary>Host side: the edition the host reports.</summary>
+        public string Edition { get; set; } = string.Empty;
+
+        public string GetEditionString()
+        {
+            return Edition;
+        }
+
+        /// <summary>Host side: the projects add-ins asked the host to open.</summary>
+        public List<string> OpenedProjects { get; } = new List<string>();
+
+        public void OpenProject(string path)
+        {
+            OpenedProjects.Add(path);
+        }
 
         public void WriteLog(string text, ATLogType type)
         {
