@@ -272,7 +272,7 @@ namespace Pass.AddIn.Core
         }
     }
 
-    public class CPAIProject : CPAIWrapperBase { }
+    public partial class CPAIProject : CPAIWrapperBase { }
     public class CPAITokenSelection { }
     public class CPAICCInfo { }
     public class CPAICEInfo { }
@@ -283,11 +283,8 @@ namespace Pass.AddIn.Core
     public class CPAISpellCheckResult { }
     public class CPAISpellCheckData { }
     public class CPAITokenCheck { }
-    public class CPAIToolInfo { }
     public class CPAIOptimizeLayout { }
     public class CPAITagging { }
-    public class CPAIExportTargetFile { }
-    public class CPAIExportTargetData { }
     public class CPAITranslations { }
     public class CPAITranslateData { }
     public class CPAITransConnection { }

@@ -15,18 +15,18 @@ namespace Pass.AddIn.Core
         public string Ident { get; set; }
         public string InfoText { get; set; }
         public string ReferFile { get; set; }
-        public int Style { get; set; }
+        public enmPAIStyle Style { get; set; }
         public bool IsRegistration { get; set; }
     }
 
     /// <summary>The host's side of one loaded add-in.</summary>
-    public class CPAIAddIn
+    public partial class CPAIAddIn
     {
         public string Name { get; set; }
     }
 
     /// <summary>Host services: log, languages, properties.</summary>
-    public class CPAIApplicationTools
+    public partial class CPAIApplicationTools
     {
         /// <summary>Every line written to the host log, with its type.</summary>
         public List<KeyValuePair<ATLogType, string>> Log { get; } = new List<KeyValuePair<ATLogType, string>>();

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Text;
 using System.Windows.Forms;
-using AddInComponent;
+using static DnCloudExportTool.AddInComponent;
 
 namespace DnCloudExportTool.Api
 {
