@@ -277,7 +277,7 @@ namespace DnCloudExportTool
 			}
 
 			if(exportedProject.IsCompleted) {
-				AddInComponent.AppTools.WriteLog(Resources.ProjectIsCompleted, ATLogType.enmATLogInformation);
+				AddInComponent.AppTools.WriteLog(string.Format(Resources.ProjectIsCompleted, exportedProject.ProjectName), ATLogType.enmATLogInformation);
 			}
 
 			return exportedProject;

@@ -41,6 +41,8 @@ namespace PassHost
 
         public CPAIApplicationTools AppTools { get; } = new CPAIApplicationTools();
         public List<LoadedAddIn> AddIns { get; } = new List<LoadedAddIn>();
+        /// <summary>Add-ins whose Initialize refused to load (e.g. an edition check): kept for their components.</summary>
+        public List<LoadedAddIn> Refused { get; } = new List<LoadedAddIn>();
         public TextWriter Out { get; set; } = Console.Out;
 
         /// <summary>Finds the add-ins below the folder and loads each as the host does: Initialize, then LoadAddIn;
@@ -62,6 +64,7 @@ namespace PassHost
                 if (rc != 0)
                 {
                     AppTools.WriteLog(string.Format("Add-in {0} not loaded (Initialize returned 0x{1:X8})", paiAddIn.Name, rc), ATLogType.Information);
+                    Refused.Add(new LoadedAddIn { Index = i, AssemblyPath = token.Path, Init = init, Component = addIn, PAIAddIn = paiAddIn });
                     continue;
                 }
                 rc = addIn.LoadAddIn();
