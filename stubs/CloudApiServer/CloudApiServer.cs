@@ -250,6 +250,10 @@ namespace CloudApiServer
                 ["status"] = "created",
                 ["location"] = location == null ? null : new JObject { ["id"] = location["id"], ["name"] = location["name"] },
                 ["projectTemplate"] = body["projectTemplate"],
+                ["fileProcessingConfiguration"] = body["fileProcessingConfiguration"],
+                ["translationEngine"] = body["translationEngine"],
+                ["pricingModel"] = body["pricingModel"],
+                ["workflow"] = body["workflow"],
                 ["languageDirections"] = new JArray(directions.Select(d => new JObject
                 {
                     ["id"] = NewId(),

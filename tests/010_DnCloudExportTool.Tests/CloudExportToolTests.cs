@@ -8,11 +8,40 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
 using Xunit;
 
 namespace DnCloudExportTool.Tests
 {
+    // One UI thread for every window, as in the host: Mono's WinForms keeps its synchronization
+    // context on the first thread that used it.
+    static class UiThread
+    {
+        static Control Invoker;
+
+        public static void Run(Action action)
+        {
+            lock (typeof(UiThread))
+                if (Invoker == null)
+                {
+                    var ready = new ManualResetEvent(false);
+                    var t = new Thread(() =>
+                    {
+                        Invoker = new Control();
+                        Invoker.CreateControl();
+                        ready.Set();
+                        Application.Run();
+                    }) { IsBackground = true };
+                    t.SetApartmentState(ApartmentState.STA);
+                    t.Start();
+                    ready.WaitOne();
+                }
+            Invoker.Invoke(action);
+        }
+    }
+
     public class CloudExportToolTests : IDisposable
     {
         const string Format = "SDLXLIFF Export/Import";
@@ -196,6 +225,82 @@ namespace DnCloudExportTool.Tests
             Assert.Equal("<xliff><target>Öffnen</target></xliff>", import.Content);
             Assert.Equal("1", ((string)project.GetProperty("LanguageCloudExported")).Split('\t')[4]);
             Assert.Contains(Host.AppTools.Log, e => e.Value == "Project Demo is completed in Language Cloud and all translated files are downloaded.");
+        }
+
+        [Fact]
+        public void SetupShowsTheSignInDialogWithTheAccounts()
+        {
+            SignedIn("acc2");
+            int rc = -1;
+            var shown = new List<string>();
+            UiThread.Run(() =>
+            {
+                var timer = new System.Windows.Forms.Timer { Interval = 100 };
+                int ticks = 0;
+                timer.Tick += (s, e) =>
+                {
+                    Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Name == "LanguageCloudSetupForm");
+                    var accounts = (ComboBox)dialog?.GetType().GetField("cbAccounts", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
+                    if (accounts?.Items.Count > 0 || ++ticks > 100)
+                    {
+                        timer.Stop();
+                        shown.AddRange(accounts.Items.Cast<object>().Select(a => accounts.GetItemText(a)));
+                        shown.Add(accounts.Text);
+                        dialog.Close();
+                    }
+                };
+                timer.Start();
+                rc = Host.Setup(AddIn);
+            });
+
+            Assert.Equal(0, rc);
+            Assert.Equal(new[] { "Alpha", "Beta", "Beta" }, shown);
+        }
+
+        [Fact]
+        public void PublishDialogCreatesTheProjectWithTheTemplateDefaults()
+        {
+            SignedIn("acc1");
+            Assembly tool = Tool.GetType().Assembly;
+            object lc = Activator.CreateInstance(tool.GetType("DnCloudExportTool.Api.LanguageCloudMain"), AddInData);
+            ((dynamic)lc).LoadConfig();
+            object files = tool.GetType("DnCloudExportTool.ExportHelper").GetMethod("GetExportedFiles").Invoke(null, new object[] { ExportedFiles() });
+            object exported = null;
+            DialogResult result = DialogResult.None;
+            UiThread.Run(() =>
+            {
+                var form = (Form)Activator.CreateInstance(tool.GetType("DnCloudExportTool.UI.PublishToLanguageCloudForm"), lc, files);
+                Func<string, Control> control = name => (Control)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                var workflow = (ComboBox)control("cbWorkflow");
+                var timer = new System.Windows.Forms.Timer { Interval = 100 };
+                int ticks = 0;
+                timer.Tick += (s, e) =>
+                {
+                    if (workflow.SelectedItem != null)
+                    {
+                        timer.Stop();
+                        control("tbName").Text = "From dialog";
+                        ((Button)control("publishButton")).PerformClick();
+                    }
+                    else if (++ticks > 100)
+                    {
+                        timer.Stop();
+                        form.Close();
+                    }
+                };
+                timer.Start();
+                result = form.ShowDialog();
+                exported = ((dynamic)form).ExportedProject;
+            });
+
+            Assert.Equal(DialogResult.OK, result);
+            JObject created = JObject.Parse(File.ReadAllText(Path.Combine(ProjectFolder(), "project.json")));
+            Assert.Equal("From dialog", (string)created["name"]);
+            Assert.Equal("f-root", (string)created["location"]["id"]);
+            Assert.Equal("t-root", (string)created["projectTemplate"]["id"]);
+            Assert.Equal("wf-review", (string)created["workflow"]["id"]);
+            Assert.Equal("inProgress", (string)created["status"]);
+            Assert.Equal((string)created["id"], ((dynamic)exported).id);
         }
 
         [Fact]
