@@ -272,26 +272,7 @@ namespace Pass.AddIn.Core
         }
     }
 
-    public partial class CPAIProject : CPAIWrapperBase { }
-    public class CPAITokenSelection { }
-    public class CPAICCInfo { }
-    public class CPAICEInfo { }
-    public class CPAIResourceEditor { }
-    public class CPAIResData { }
-    public class CPAIResourceDisplay { }
-    public class CPAITokenSegments { }
-    public class CPAISpellCheckResult { }
-    public class CPAISpellCheckData { }
-    public class CPAITokenCheck { }
-    public class CPAIOptimizeLayout { }
-    public class CPAITagging { }
-    public class CPAITranslations { }
-    public class CPAITranslateData { }
-    public class CPAITransConnection { }
-    public class CPAIExtProject { }
-    public class CPAIImport { }
-    public class CPAIFileOptions { }
-    public class CPAIProject : CPAIWrapperBase
+    public partial class CPAIProject : CPAIWrapperBase
     {
     }
 
@@ -335,23 +316,11 @@ namespace Pass.AddIn.Core
     {
     }
 
-    public class CPAIToolInfo
-    {
-    }
-
     public class CPAIOptimizeLayout
     {
     }
 
     public class CPAITagging
-    {
-    }
-
-    public class CPAIExportTargetFile
-    {
-    }
-
-    public class CPAIExportTargetData
     {
     }
 
