@@ -272,7 +272,7 @@ namespace Pass.AddIn.Core
         }
     }
 
-    public class CPAIProject : CPAIWrapperBase
+    public partial class CPAIProject : CPAIWrapperBase
     {
     }
 

@@ -20,7 +20,7 @@ namespace Pass.AddIn.Core
     }
 
     /// <summary>The host's side of one loaded add-in.</summary>
-    public class CPAIAddIn
+    public partial class CPAIAddIn
     {
         public string Name { get; set; }
 
@@ -36,7 +36,7 @@ namespace Pass.AddIn.Core
     }
 
     /// <summary>Host services: log, languages, properties.</summary>
-    public class CPAIApplicationTools
+    public partial class CPAIApplicationTools
     {
         /// <summary>Every line written to the host log, with its type.</summary>
         public List<KeyValuePair<ATLogType, string>> Log { get; } = new List<KeyValuePair<ATLogType, string>>();
