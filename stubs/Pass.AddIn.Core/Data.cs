@@ -337,6 +337,7 @@ namespace Pass.AddIn.Core
         /// <summary>What the export target keeps about the file (its choice of destination).</summary>
         public string ExportInfo { get; set; }
         public int LangID { get; set; }
+        public string StringListIDs { get; set; }
     }
 
     /// <summary>An export target's answer to the host's question which export format it takes.</summary>

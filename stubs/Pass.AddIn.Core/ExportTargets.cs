@@ -19,43 +19,10 @@ namespace Pass.AddIn.Core
         PA_PROPERTY_APP_FULL_VERSION = 1,
     }
 
-    public enum ToolTypes
-    {
-        enmToolTypeExport = 1,
-    }
-
-    [Flags]
-    public enum ExpImpFlags
-    {
-        PA_EXPIMP_FLAG_MARK_ITEM_NOT_EXPORTED = 0x1,
-        PA_EXPIMP_FLAG_PROJECT_TARGET_LANGUAGES_ONLY = 0x2,
-    }
-
     [Flags]
     public enum ImportFlags
     {
         PA_IMPORT_FLAG_USE_PROVIDED_FILE = 0x1,
-    }
-
-    public class CPAIToolInfo
-    {
-        public ToolTypes Type { get; set; }
-    }
-
-    /// <summary>Filled by a tool that takes an export format: how the host offers the export target.</summary>
-    public class CPAIExportTargetData
-    {
-        public ExpImpFlags Flags { get; set; }
-        public enmMultiFileMode MultiFileMode { get; set; }
-        public string TargetInfo { get; set; }
-        public string TargetName { get; set; }
-    }
-
-    /// <summary>One file the host exported for an export target, with the string lists it holds.</summary>
-    public class CPAIExportTargetFile
-    {
-        public string Path { get; set; }
-        public string StringListIDs { get; set; }
     }
 
     /// <summary>One import the host was asked to make.</summary>
@@ -82,25 +49,12 @@ namespace Pass.AddIn.Core
         }
     }
 
-    public partial class CPAIAddIn
-    {
-        /// <summary>Folder of the add-in's own data; by default PassHost/AddIns/&lt;name&gt; in the user's application data.</summary>
-        public string DataFolder { get; set; }
-
-        public string GetDataFolder()
-        {
-            string folder = DataFolder ?? System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "PassHost", "AddIns", Name);
-            Directory.CreateDirectory(folder);
-            return folder;
-        }
-    }
-
     public partial class CPAIApplicationTools
     {
-        /// <summary>The host's edition: the licensing stand-in refuses every licence, so this is never the full version.</summary>
+        /// <summary>The host's properties; the full version is what the licensing bridge answers (see Licensed).</summary>
         public object GetProperty(ATProperties property)
         {
-            return 0;
+            return property == ATProperties.PA_PROPERTY_APP_FULL_VERSION && Licensed ? 1 : 0;
         }
 
         public string GetTempProjectFolder()
