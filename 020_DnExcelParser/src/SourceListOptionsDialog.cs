@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 
 using Pass.AddIn.Core;
-using AddInComponent;
+using static DnExcelParser.AddInComponent;
 using PassLib;
 using DnExcelParser.Properties;
 

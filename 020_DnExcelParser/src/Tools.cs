@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 
 using Pass.AddIn.Core;
-using AddInComponent;
+using static DnExcelParser.AddInComponent;
 using DnExcelParser.Properties;
 
 namespace DnExcelParser

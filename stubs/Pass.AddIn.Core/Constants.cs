@@ -6,4 +6,12 @@ namespace Pass.AddIn.Core
         public const int PAI_OK = 0;
         public const uint S_OK = 0;
     }
+
+    public static class CPAIReturnValues
+    {
+        public const int RV_OK = 0;
+        public const int RV_CANT_PARSE_FILE = unchecked((int)0x800400AC);
+        public const int RV_NOT_INSTALLED = unchecked((int)0x80040072);
+        public const int RV_NO_DATA = unchecked((int)0x80040073);
+    }
 }

@@ -84,6 +84,17 @@ namespace Pass.AddIn.Core
         {
             Properties[name] = value;
         }
+
+        /// <summary>A property by its numeric id (for ids the enumeration does not name).</summary>
+        public object GetProperty(int property)
+        {
+            return Get(property, PropSelectionType.PS_PROP_NONE);
+        }
+
+        public void SetProperty(int property, object value)
+        {
+            (CurrentIsTarget ? _target : Properties)[property] = value;
+        }
     }
 
     /// <summary>One resource of a source file, with its strings.</summary>
@@ -116,12 +127,20 @@ namespace Pass.AddIn.Core
         /// <summary>Index -1 with create set starts a new string that HandleToken hands to the host.</summary>
         public CPAIToken GetToken(int index, bool create)
         {
+            // A parser filling a resource of its custom file asks for the next string with GetToken(0, true).
+            if (create && _file != null && index == 0)
+                index = -1;
             if (index < 0)
             {
                 _pending = create ? new CPAIToken() : null;
                 return _pending;
             }
             return index < Tokens.Count ? Tokens[index] : null;
+        }
+
+        public void SetProperty(enmResourceProperties property, object value)
+        {
+            Properties[property] = value;
         }
 
         /// <summary>Hands the string started by GetToken(-1, true) to the host. While a target file is written the
@@ -177,6 +196,22 @@ namespace Pass.AddIn.Core
         public void SuggestTargetPathRule(int rule)
         {
             SuggestedTargetPathRule = rule;
+        }
+
+        /// <summary>Host side: the file's options, as the parser's source and target option dialogs set them.</summary>
+        public CPAIFileOptions SourceOptions { get; set; }
+        public CPAIFileOptions TargetOptions { get; set; }
+
+        /// <summary>A file option: PST_TARGET reads the target options, any other selection the source options.</summary>
+        public object GetProperty(string property, PropSelectionType selection)
+        {
+            CPAIFileOptions options = selection == PropSelectionType.PST_TARGET ? TargetOptions : SourceOptions;
+            return options == null ? null : options.GetProperty(property);
+        }
+
+        public void Log(ATLogType type, string text)
+        {
+            Console.Error.WriteLine("[" + type + "] " + text);
         }
 
         internal void OnTokenHandled(CPAIResource resource, CPAIToken token)
@@ -247,6 +282,7 @@ namespace Pass.AddIn.Core
     {
         public string FileExt { get; set; }
         public string FileDesc { get; set; }
+        public int Flags { get; set; }
     }
 
     public class CPAIPropertyDefinitions
@@ -356,7 +392,17 @@ namespace Pass.AddIn.Core
     {
     }
 
-    public class CPAIFileOptions
+    /// <summary>The options of one project file, by name; the host keeps them with the file.</summary>
+    public class CPAIFileOptions : CPAIWrapperBase
     {
+        /// <summary>Host side: the options held, by name.</summary>
+        public IEnumerable<KeyValuePair<string, object>> Values
+        {
+            get
+            {
+                foreach (KeyValuePair<object, object> pair in Properties)
+                    yield return new KeyValuePair<string, object>((string)pair.Key, pair.Value);
+            }
+        }
     }
 }

@@ -176,9 +176,9 @@ namespace Pass.AddIn.Core
         ATTRPROP_TOKEN_MAXLINES = 6,
         ATTRPROP_TOKEN_SEGMENTATION = 7,
         ATTRPROP_TOKEN_SEGMENT_DNT = 8,
-        ATTRPROP_TOKEN_SOURCETEXT = 9,
-        ATTRPROP_TOKEN_STATUS = 10,
-        ATTRPROP_TOKEN_TRANSOR_TEXT = 11,
+        ATTRPROP_TOKEN_SOURCETEXT = 0,
+        ATTRPROP_TOKEN_STATUS = 67,
+        ATTRPROP_TOKEN_TRANSOR_TEXT = 1,
         Disabled = 12,
         DisplayText = 13,
         ExStyleV3 = 14,
@@ -640,4 +640,8 @@ namespace Pass.AddIn.Core
         EnmFalse = 0,
     }
 
+    public enum ATProperties
+    {
+        ATP_ASSEMBLIES_FOUND = 2,
+    }
 }

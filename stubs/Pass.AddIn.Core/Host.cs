@@ -23,6 +23,16 @@ namespace Pass.AddIn.Core
     public class CPAIAddIn
     {
         public string Name { get; set; }
+
+        /// <summary>Folder of the add-in's own data; by default PassHost/AddIns/&lt;name&gt; in the user's application data.</summary>
+        public string DataFolder { get; set; }
+
+        public string GetDataFolder()
+        {
+            string folder = DataFolder ?? System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "PassHost", "AddIns", Name);
+            System.IO.Directory.CreateDirectory(folder);
+            return folder;
+        }
     }
 
     /// <summary>Host services: log, languages, properties.</summary>
@@ -30,6 +40,22 @@ namespace Pass.AddIn.Core
     {
         /// <summary>Every line written to the host log, with its type.</summary>
         public List<KeyValuePair<ATLogType, string>> Log { get; } = new List<KeyValuePair<ATLogType, string>>();
+
+        /// <summary>ATP_ASSEMBLIES_FOUND: 1 when the spreadsheet automation assemblies load here, else 0.</summary>
+        public object GetProperty(ATProperties property)
+        {
+            if (property != ATProperties.ATP_ASSEMBLIES_FOUND)
+                return 0;
+            try
+            {
+                System.Reflection.Assembly.Load("Microsoft.Office.Interop.Excel");
+                return 1;
+            }
+            catch (System.IO.IOException)
+            {
+                return 0;
+            }
+        }
 
         public void WriteLog(string text, ATLogType type)
         {

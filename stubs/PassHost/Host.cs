@@ -192,9 +192,69 @@ namespace PassHost
             return result;
         }
 
+        /// <summary>Has the parser import the translations the source file already holds (its import action).</summary>
+        public CPAICustomFile Convert(LoadedAddIn addIn, string source)
+        {
+            Parser parser = Component<Parser>(addIn);
+            CPAICustomFile file = NewFile(source, 0, null);
+            long rc = parser.ParseFile(source, enmParsingTypes.FPAR_ACTION_CONVERT, file);
+            if (rc != 0)
+                throw new HostException(string.Format("Error 0x{0:X8} importing {1}: {2}", rc, source, ErrorText(addIn, rc)));
+            return file;
+        }
+
+        /// <summary>Opens the parser's file options dialogs for the source file (select 1 = source options,
+        /// 2 = target options, 0 = all) and keeps what they return with the file.</summary>
+        public int EditFileOptions(LoadedAddIn addIn, string source, int select)
+        {
+            Parser parser = Component<Parser>(addIn);
+            CPAIFileOptions[] options = ReadFileOptions(source);
+            int rc = parser.EditCustomFileOptions(new[] { options[select == 2 ? 1 : 0] }, select);
+            WriteFileOptions(source, options);
+            return rc;
+        }
+
+        /// <summary>The host keeps a file's options in "&lt;file&gt;.options": one "source|target TAB name TAB
+        /// s|i|n (string, number, none) TAB value" a line. Returns the source and the target options.</summary>
+        public static CPAIFileOptions[] ReadFileOptions(string source)
+        {
+            CPAIFileOptions[] options = { new CPAIFileOptions(), new CPAIFileOptions() };
+            if (!File.Exists(source + ".options"))
+                return options;
+            foreach (string line in File.ReadAllLines(source + ".options", Encoding.UTF8))
+            {
+                string[] f = line.Split('\t');
+                if (f.Length < 4)
+                    continue;
+                CPAIFileOptions o = options[f[0] == "target" ? 1 : 0];
+                if (f[2] == "i")
+                    o.SetProperty(f[1], int.Parse(f[3], CultureInfo.InvariantCulture));
+                else
+                    o.SetProperty(f[1], f[2] == "n" ? null : f[3]);
+            }
+            return options;
+        }
+
+        public static void WriteFileOptions(string source, CPAIFileOptions[] options)
+        {
+            List<string> lines = new List<string>();
+            for (int i = 0; i < 2; i++)
+            {
+                foreach (KeyValuePair<string, object> value in options[i].Values)
+                {
+                    lines.Add(string.Join("\t", i == 0 ? "source" : "target", value.Key, value.Value == null ? "n" : value.Value is int ? "i" : "s",
+                        System.Convert.ToString(value.Value, CultureInfo.InvariantCulture)));
+                }
+            }
+            File.WriteAllLines(source + ".options", lines, new UTF8Encoding(false));
+        }
+
         CPAICustomFile NewFile(string source, int language, string target)
         {
             CPAICustomFile file = new CPAICustomFile();
+            CPAIFileOptions[] options = ReadFileOptions(source);
+            file.SourceOptions = options[0];
+            file.TargetOptions = options[1];
             file.SetFileProperty(CustFileProperty.FileName, source);
             file.SetFileProperty(CustFileProperty.SourceLanguage, SourceLanguage);
             if (target != null)

@@ -13,7 +13,9 @@ namespace PassHost
   setup <add-in>
   parse <add-in> <source file>
   generate <add-in> <source file> <target file> <language> <translations.tsv>
-  export <add-in> <out file> <parser add-in> <source file> <language> <translations.tsv>";
+  export <add-in> <out file> <parser add-in> <source file> <language> <translations.tsv>
+  options <add-in> <source file> source|target|all
+  convert <add-in> <source file>";
 
         public static int Main(string[] args)
         {
@@ -77,6 +79,26 @@ namespace PassHost
                     {
                         CPAICustomFile file = host.Generate(host.Find(args[1]), args[2], args[3], Host.Language(args[4]), Host.ReadTranslations(args[5]));
                         o.WriteLine("generated {0} ({1} strings)", args[3], file.Resources.Sum(r => r.Tokens.Count));
+                        return 0;
+                    }
+                case "options/4":
+                    {
+                        int rc = host.EditFileOptions(host.Find(args[1]), args[2], args[3] == "target" ? 2 : args[3] == "source" ? 1 : 0);
+                        o.WriteLine("options: 0x{0:X8} {1}.options", rc, args[2]);
+                        return rc == 0 ? 0 : 1;
+                    }
+                case "convert/3":
+                    {
+                        CPAICustomFile file = host.Convert(host.Find(args[1]), args[2]);
+                        foreach (CPAIResource resource in file.Resources)
+                        {
+                            o.WriteLine("resource\t{0}\t{1}", resource.Type, resource.ID);
+                            foreach (CPAIToken token in resource.Tokens)
+                            {
+                                o.WriteLine("\t{0}\t{1}", token.GetProperty(enmTokenProperties.tkpTokenStringRef),
+                                    token.GetProperty(enmTokenProperties.tkpDefaultString));
+                            }
+                        }
                         return 0;
                     }
                 case "export/7":
