@@ -10,7 +10,7 @@ namespace Pass.AddIn.Core
     public static class CPAIReturnValues
     {
         public const int RV_OK = 0;
-        public const int RV_CANT_PARSE_FILE = unchecked((int)0x800400AC);
+        public const long RV_CANT_PARSE_FILE = 0x800400AC;
         public const int RV_NOT_INSTALLED = unchecked((int)0x80040072);
         public const int RV_NO_DATA = unchecked((int)0x80040073);
     }
