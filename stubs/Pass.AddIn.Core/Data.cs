@@ -127,8 +127,8 @@ namespace Pass.AddIn.Core
         /// <summary>Index -1 with create set starts a new string that HandleToken hands to the host.</summary>
         public CPAIToken GetToken(int index, bool create)
         {
-            // A parser filling a resource of its custom file asks for the next string with GetToken(0, true).
-            if (create && _file != null && index == 0)
+            // While a parser fills a resource of its custom file, GetToken(i, true) starts its next string, whatever i.
+            if (create && _file != null)
                 index = -1;
             if (index < 0)
             {
