@@ -278,5 +278,32 @@ namespace DnExcelParser.Tests
             Assert.Equal("", options[1].GetProperty("PropCol"));
             Assert.Single(Tokens(Host.Parse(Parser, source)));
         }
+
+        [Fact]
+        public void SourceOptionsDialog_RefusesASourceColumnListAndKeepsTheOptions()
+        {
+            string source = Workbook("ui.xlsx", new object[] { "ID", "Text" }, new object[] { "a", "A" });
+            Options(source, new Dictionary<string, object>());
+            string message = null;
+            bool stayedOpen = false;
+            OnDialog("SourceListOptionsDialog", form =>
+            {
+                Field(form, "SrcCol").Text = "B;C";
+                OnDialog("MessageBoxForm", box =>
+                {
+                    message = box.Text;
+                    box.Close();
+                });
+                ((Button)Field(form, "ID_OK")).PerformClick();
+                stayedOpen = form.Visible;
+                ((Button)Field(form, "ID_CANCEL")).PerformClick();
+            });
+
+            Host.EditFileOptions(Parser, source, 1);
+
+            Assert.Equal("Error", message);
+            Assert.True(stayedOpen);
+            Assert.Equal("B", PassHost.Host.ReadFileOptions(source)[0].GetProperty("SrcCol"));
+        }
     }
 }
