@@ -25,11 +25,13 @@ namespace Pass.AddIn.Core
         public string Name { get; set; }
 
         /// <summary>Host side: the add-in's data folder (default: PassHost/&lt;Name&gt; under the local application data).</summary>
+        /// <summary>Folder of the add-in's own data; by default PassHost/AddIns/&lt;name&gt; in the user's application data.</summary>
         public string DataFolder { get; set; }
 
         public string GetDataFolder()
         {
             string folder = DataFolder ?? System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PassHost", Name ?? string.Empty);
+            string folder = DataFolder ?? System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "PassHost", "AddIns", Name);
             System.IO.Directory.CreateDirectory(folder);
             return folder;
         }
@@ -58,6 +60,20 @@ namespace Pass.AddIn.Core
         public void OpenProject(string path)
         {
             OpenedProjects.Add(path);
+        /// <summary>ATP_ASSEMBLIES_FOUND: 1 when the spreadsheet automation assemblies load here, else 0.</summary>
+        public object GetProperty(ATProperties property)
+        {
+            if (property != ATProperties.ATP_ASSEMBLIES_FOUND)
+                return 0;
+            try
+            {
+                System.Reflection.Assembly.Load("Microsoft.Office.Interop.Excel");
+                return 1;
+            }
+            catch (System.IO.IOException)
+            {
+                return 0;
+            }
         }
 
         public void WriteLog(string text, ATLogType type)
