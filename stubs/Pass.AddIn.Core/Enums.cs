@@ -661,6 +661,7 @@ namespace Pass.AddIn.Core
 
     public enum ATProperties
     {
+        PA_PROPERTY_APP_FULL_VERSION = 1,
         ATP_ASSEMBLIES_FOUND = 2,
     }
 }

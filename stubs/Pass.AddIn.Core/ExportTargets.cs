@@ -14,11 +14,6 @@ namespace Pass.AddIn.Core
         public const uint PAI_ERROR_ADDIN_NO_TOOLS = 0x80040071;
     }
 
-    public enum ATProperties
-    {
-        PA_PROPERTY_APP_FULL_VERSION = 1,
-    }
-
     [Flags]
     public enum ImportFlags
     {
@@ -51,12 +46,6 @@ namespace Pass.AddIn.Core
 
     public partial class CPAIApplicationTools
     {
-        /// <summary>The host's properties; the full version is what the licensing bridge answers (see Licensed).</summary>
-        public object GetProperty(ATProperties property)
-        {
-            return property == ATProperties.PA_PROPERTY_APP_FULL_VERSION && Licensed ? 1 : 0;
-        }
-
         public string GetTempProjectFolder()
         {
             string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "PassHost", "project");

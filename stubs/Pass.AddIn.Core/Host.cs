@@ -25,13 +25,11 @@ namespace Pass.AddIn.Core
         public string Name { get; set; }
 
         /// <summary>Host side: the add-in's data folder (default: PassHost/&lt;Name&gt; under the local application data).</summary>
-        /// <summary>Folder of the add-in's own data; by default PassHost/AddIns/&lt;name&gt; in the user's application data.</summary>
         public string DataFolder { get; set; }
 
         public string GetDataFolder()
         {
             string folder = DataFolder ?? System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PassHost", Name ?? string.Empty);
-            string folder = DataFolder ?? System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "PassHost", "AddIns", Name);
             System.IO.Directory.CreateDirectory(folder);
             return folder;
         }
@@ -46,6 +44,7 @@ namespace Pass.AddIn.Core
         /// <summary>Host side: whether the host's licence is in force, as the licensing bridge answers. Add-ins that ask
         /// the host about its licence or edition get their answer from this.</summary>
         public bool Licensed { get; set; }
+
         /// <summary>Host side: the edition the host reports.</summary>
         public string Edition { get; set; } = string.Empty;
 
@@ -60,9 +59,14 @@ namespace Pass.AddIn.Core
         public void OpenProject(string path)
         {
             OpenedProjects.Add(path);
-        /// <summary>ATP_ASSEMBLIES_FOUND: 1 when the spreadsheet automation assemblies load here, else 0.</summary>
+        }
+
+        /// <summary>The host's properties: the full version is what the licensing bridge answers (see Licensed);
+        /// ATP_ASSEMBLIES_FOUND is 1 when the spreadsheet automation assemblies load here.</summary>
         public object GetProperty(ATProperties property)
         {
+            if (property == ATProperties.PA_PROPERTY_APP_FULL_VERSION)
+                return Licensed ? 1 : 0;
             if (property != ATProperties.ATP_ASSEMBLIES_FOUND)
                 return 0;
             try
