@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace PeldeZo
 {
-    static class Constants
+    static partial class Constants
     {
         /// <summary>
         /// Appended directly to the data folder path, so it starts with a separator.
@@ -23,11 +23,14 @@ namespace PeldeZo
         internal const string ResJsonCommentTag = ".comment";
 
         /// <summary>
-        /// The capacity of 2 is only an initial size, and the table grows to hold all eight
+        /// The capacity of 2 is only an initial size, and the table grows to hold all the
         /// entries. Several alternative keys map onto "many".
         /// </summary>
         internal static readonly Dictionary<string, string> AcceptedPluralForms = new Dictionary<string, string>(2)
         {
+            { "0", "zero" },
+            { "1", "one" },
+            { "2", "two" },
             { "= 0", "zero" },
             { "= 1", "one" },
             { "= 2", "two" },
@@ -36,18 +39,6 @@ namespace PeldeZo
             { "= 4", "many" },
             { "[6]", "many" },
             { "other", "other" }
-        };
-
-        /// <summary>
-        /// The order here sets the order in which plural tokens are created.
-        /// </summary>
-        internal static readonly string[] AllPluralForms = {
-            "zero",
-            "one",
-            "two",
-            "few",
-            "many",
-            "other"
         };
     }
 

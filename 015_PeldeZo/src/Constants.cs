@@ -6,7 +6,7 @@ namespace PeldeZo
     /// <summary>
     /// Shared literals for the JSON resource parsers.
     /// </summary>
-    internal static class Constants
+    internal static partial class Constants
     {
         internal const uint FileCheckFailed = 0x80040136;
 
@@ -33,15 +33,5 @@ namespace PeldeZo
             "many",
             "other"
         }.AsReadOnly();
-        
-        /// <summary>
-        /// Numeric plural keys taken as aliases: a key "1" stands for "one".
-        /// </summary>
-        internal static readonly Dictionary<string, string> AcceptedPluralForms = new Dictionary<string, string>
-        {
-            ["0"] = "zero", 
-            ["1"] = "one", 
-            ["2"] = "two"
-        };
     }
 }

@@ -1,4 +1,4 @@
-using PeldeZo.Components.AddInComponent;
+using static PeldeZo.Components.AddInComponent;
 using PeldeZo.Parsers;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -236,7 +236,7 @@ namespace PeldeZo
         /// Copies the JSON token's position into pl as its end point, shifted by the given offsets.
         /// Null jdom, unmatched key or missing line info leaves pl as it is.
         /// </summary>
-        internal static void SetLineInfo(this PrimitiveLocator pl, JObject jdom, int offsetLine, int offsetColumn)
+        internal static void SetLineInfo(this PrimitiveLocator pl, JObject jdom, int offsetLine = 0, int offsetColumn = 0)
         {
             if (jdom == null)
             {

@@ -1,4 +1,4 @@
-using PeldeZo.Components.AddInComponent;
+using static PeldeZo.Components.AddInComponent;
 using Pass.AddIn.Core;
 using System;
 

@@ -7,6 +7,7 @@ namespace PeldeZo
     enum UncommentType
     {
         Remove,
-        Replace
+        Replace,
+        CommentToWhitespace = Remove
     }
 }

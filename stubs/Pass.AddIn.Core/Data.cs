@@ -84,6 +84,11 @@ namespace Pass.AddIn.Core
         {
             Properties[name] = value;
         }
+
+        public void DefineProperty(string name, object value, PropertyFlags flags)
+        {
+            Properties[name] = value;
+        }
     }
 
     /// <summary>One resource of a source file, with its strings.</summary>
@@ -113,9 +118,24 @@ namespace Pass.AddIn.Core
             return Tokens.Count;
         }
 
+        public void SetProperty(enmResourceProperties property, object value)
+        {
+            Properties[property] = value;
+        }
+
+        /// <summary>Host side: the string list the resource is shown in.</summary>
+        public CPAIStringList StringList { get; set; }
+
+        public CPAIStringList GetStringList()
+        {
+            return StringList;
+        }
+
         /// <summary>Index -1 with create set starts a new string that HandleToken hands to the host.</summary>
         public CPAIToken GetToken(int index, bool create)
         {
+            // Create set always starts a new string, whatever the index (parts call GetToken(0, true) for each string).
+            if (create) index = -1;
             if (index < 0)
             {
                 _pending = create ? new CPAIToken() : null;
@@ -150,6 +170,39 @@ namespace Pass.AddIn.Core
 
         /// <summary>Host side: while a target file is written, gives the translation of a string (null = none).</summary>
         public Func<CPAIResource, CPAIToken, string> Translate { get; set; }
+
+        /// <summary>Host side: the project the file belongs to.</summary>
+        public CPAIProject Project { get; set; }
+
+        public CPAIProject GetProject()
+        {
+            return Project;
+        }
+
+        public string GetTargetFile()
+        {
+            return GetProperty(CustFileProperty.TargetFileName) as string;
+        }
+
+        public object GetProperty(CustFileProperty property)
+        {
+            return GetProperty(property, PropSelectionType.PS_PROP_NONE);
+        }
+
+        public object GetProperty(string property, PropSelectionType selection)
+        {
+            return GetProperty(property);
+        }
+
+        public CPAIResource HandleResource(string type, string id)
+        {
+            return HandleResource(type, id, 0, 0);
+        }
+
+        public void SuggestTargetPathRule(enmTargetPathRules rule)
+        {
+            SuggestTargetPathRule((int)rule);
+        }
 
         public object GetProperty(CustFileProperty property, PropSelectionType selection)
         {
@@ -224,6 +277,14 @@ namespace Pass.AddIn.Core
         {
             return _tokens[index];
         }
+
+        /// <summary>Host side: the options of the list's source file.</summary>
+        public CPAIFileOptions FileOptions { get; set; }
+
+        public CPAIFileOptions GetFileOptions()
+        {
+            return FileOptions;
+        }
     }
 
     public class CPAIExportOptions
@@ -245,6 +306,7 @@ namespace Pass.AddIn.Core
 
     public class CPAICustomParserData
     {
+        public uint Flags { get; set; }
         public string FileExt { get; set; }
         public string FileDesc { get; set; }
     }
@@ -270,10 +332,37 @@ namespace Pass.AddIn.Core
         {
             Flags[index] = flags;
         }
+
+        public void SetFlags(int index, uint flags)
+        {
+            Flags[index] = (int)flags;
+        }
     }
 
     public class CPAIProject : CPAIWrapperBase
     {
+        /// <summary>Host side: the project's name, and the folder holding the files add-ins store in it.</summary>
+        public string Name { get; set; }
+        public string Folder { get; set; }
+
+        public object GetProperty(ProjectProperties property)
+        {
+            return property == ProjectProperties.PR_PRJNAME ? Name : null;
+        }
+
+        /// <summary>Where the project keeps the add-in's file of that name (it may not exist yet).</summary>
+        public string GetResFile(CPAIAddIn addin, string name)
+        {
+            return System.IO.Path.Combine(Folder, addin.Name, name);
+        }
+
+        /// <summary>Copies the file into the project under the add-in's file name.</summary>
+        public void StoreResFile(CPAIAddIn addin, string name, string path)
+        {
+            string target = GetResFile(addin, name);
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(target));
+            System.IO.File.Copy(path, target, true);
+        }
     }
 
     public class CPAITokenSelection
@@ -298,6 +387,11 @@ namespace Pass.AddIn.Core
 
     public class CPAIResourceDisplay
     {
+        public string Name { get; set; }
+        public string Ident { get; set; }
+        public int ID { get; set; }
+        public ResourceDisplayType Type { get; set; }
+        public ResourceDisplayFlags Flags { get; set; }
     }
 
     public class CPAITokenSegments
@@ -356,7 +450,18 @@ namespace Pass.AddIn.Core
     {
     }
 
-    public class CPAIFileOptions
+    public class CPAIFileOptions : CPAIWrapperBase
     {
+        public object GetProperty(CustFileProperty property)
+        {
+            object value;
+            return Properties.TryGetValue(property, out value) ? value : null;
+        }
+
+        /// <summary>Host side.</summary>
+        public void SetFileProperty(CustFileProperty property, object value)
+        {
+            Properties[property] = value;
+        }
     }
 }

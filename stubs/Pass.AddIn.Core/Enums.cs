@@ -34,6 +34,7 @@ namespace Pass.AddIn.Core
         parImportNormal = 1,
         FPAR_ACTION_PARSE = 1,
         Pts_Parse = 1,
+        pptUpdTarget = 1,
         PARSING_TYPE_MERGE = 2,
         enCalcStatistics = 2,
         eptTranslateResource = 2,
@@ -76,7 +77,6 @@ namespace Pass.AddIn.Core
         enGetStatistics = 20,
         eptCheckResource = 21,
         pptSegment = 22,
-        pptUpdTarget = 23,
         ptReader = 24,
     }
 
@@ -155,6 +155,9 @@ namespace Pass.AddIn.Core
         PAI_TP_TextData = 0,
         Pe_tknCompleteString = 0,
         token_chText = 0,
+        prpResourceText = 0,
+        pplOriginalData = 0,
+        DisplayText = 0,
         tkpTokenStringRef = 1,
         PAIToken_ID = 1,
         TokenID = 1,
@@ -164,12 +167,16 @@ namespace Pass.AddIn.Core
         pplTokenID = 1,
         TP_KEY = 1,
         tpItemID = 1,
+        prpUniqueResourceIdentifier = 1,
+        KeyForThisValue = 1,
         Comment = 2,
         TokenComment = 2,
         UserComment = 2,
         eptComment = 2,
         tpCommentText = 2,
         TokenTokenComment = 2,
+        prpResourceDescription = 2,
+        pplToolTip = 2,
         TPROP_CHECKED = 3,
         ATTRPROP_TOKEN_EXTERNAL_COMMENT = 4,
         ATTRPROP_TOKEN_MAXLENGTH = 5,
@@ -180,11 +187,9 @@ namespace Pass.AddIn.Core
         ATTRPROP_TOKEN_STATUS = 10,
         ATTRPROP_TOKEN_TRANSOR_TEXT = 11,
         Disabled = 12,
-        DisplayText = 13,
         ExStyleV3 = 14,
         Flags = 15,
         Height = 16,
-        KeyForThisValue = 17,
         Layer = 18,
         Original = 19,
         PAITokenAttr = 20,
@@ -225,13 +230,8 @@ namespace Pass.AddIn.Core
         eptSegmented = 55,
         eptSourceValue = 56,
         name = 57,
-        pplOriginalData = 58,
-        pplToolTip = 59,
         prpIsHelpKeyword = 60,
         prpIsReadOnly = 61,
-        prpResourceDescription = 62,
-        prpResourceText = 63,
-        prpUniqueResourceIdentifier = 64,
         state = 65,
         tkpETMDevelopmenStatus = 66,
         tkpETMTranslationStatus = 67,
@@ -295,6 +295,9 @@ namespace Pass.AddIn.Core
         PROPERTY_TARGET = 2,
         Pe_selTargetLanguage = 2,
         NewText = 2,
+        updated = 2,
+        pstSelectForce = 2,
+        PropProposed = 2,
         cpaiTypeNumber = 3,
         cpaiTypeLocalized = 4,
         AttributeValues = 5,
@@ -311,17 +314,14 @@ namespace Pass.AddIn.Core
         PROP_CATEGORY_TOKEN = 16,
         PST_CUSTOMUI = 17,
         Pe_selNone = 18,
-        PropProposed = 19,
         Quarovio = 20,
         SEL_VALUE = 21,
         psFirstInstance = 22,
         pstEdited = 23,
         pstGlobal = 24,
-        pstSelectForce = 25,
         ptEdit = 26,
         ptForeTrans = 27,
         ptsFilePropertyFirst = 28,
-        updated = 29,
     }
 
     public enum CustFileProperty
@@ -640,4 +640,45 @@ namespace Pass.AddIn.Core
         EnmFalse = 0,
     }
 
+    public enum ProjectProperties
+    {
+        PR_PRJNAME = 0,
+    }
+
+    [System.Flags]
+    public enum ResourceDisplayType
+    {
+        dtSubWindow = 1,
+    }
+
+    public enum ResourceDisplayTypeExt
+    {
+        dteDisplayXliffInXliff = 0x100,
+    }
+
+    [System.Flags]
+    public enum ResourceDisplayFlags
+    {
+        dfReadOnly = 1,
+        dfRTFControl = 2,
+    }
+
+    [System.Flags]
+    public enum PropertyDisplayFlags : uint
+    {
+        pdfHide = 1,
+        pdfPreLocalize = 2,
+    }
+
+    [System.Flags]
+    public enum EnmParserDataFlags : uint
+    {
+        pfEmbedded = 1,
+    }
+
+    [System.Flags]
+    public enum PropertyFlags
+    {
+        WriteBack = 1,
+    }
 }

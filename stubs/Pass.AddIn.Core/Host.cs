@@ -15,7 +15,7 @@ namespace Pass.AddIn.Core
         public string Ident { get; set; }
         public string InfoText { get; set; }
         public string ReferFile { get; set; }
-        public int Style { get; set; }
+        public enmPAIStyle Style { get; set; }
         public bool IsRegistration { get; set; }
     }
 
@@ -23,6 +23,14 @@ namespace Pass.AddIn.Core
     public class CPAIAddIn
     {
         public string Name { get; set; }
+
+        /// <summary>Host side: the add-in's data folder.</summary>
+        public string DataFolder { get; set; }
+
+        public string GetDataFolder()
+        {
+            return DataFolder;
+        }
     }
 
     /// <summary>Host services: log, languages, properties.</summary>
@@ -30,6 +38,14 @@ namespace Pass.AddIn.Core
     {
         /// <summary>Every line written to the host log, with its type.</summary>
         public List<KeyValuePair<ATLogType, string>> Log { get; } = new List<KeyValuePair<ATLogType, string>>();
+
+        /// <summary>The open projects.</summary>
+        public List<CPAIProject> Projects { get; } = new List<CPAIProject>();
+
+        public CPAIProject EnumProjects(int index)
+        {
+            return index >= 0 && index < Projects.Count ? Projects[index] : null;
+        }
 
         public void WriteLog(string text, ATLogType type)
         {

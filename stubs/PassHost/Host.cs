@@ -43,10 +43,16 @@ namespace PassHost
         public List<LoadedAddIn> AddIns { get; } = new List<LoadedAddIn>();
         public TextWriter Out { get; set; } = Console.Out;
 
+        /// <summary>The open project, and the folder below which each add-in gets its data folder.</summary>
+        public CPAIProject Project { get; } = new CPAIProject { Name = "PassHost", Folder = Path.Combine(Path.GetTempPath(), "PassHost", "project") };
+        public string DataFolder { get; set; } = Path.Combine(Path.GetTempPath(), "PassHost", "data");
+
         /// <summary>Finds the add-ins below the folder and loads each as the host does: Initialize, then LoadAddIn;
         /// an add-in whose Initialize or LoadAddIn returns non-zero is not loaded.</summary>
         public void Load(string folder)
         {
+            if (!AppTools.Projects.Contains(Project))
+                AppTools.Projects.Add(Project);
             AddInManager.DetermineAddIns(folder, AppTools);
             for (int i = _determined; ; i = ++_determined)
             {
@@ -54,6 +60,7 @@ namespace PassHost
                 if (token == null)
                     break;
                 CPAIAddIn paiAddIn = new CPAIAddIn { Name = Path.GetFileNameWithoutExtension(token.Path) };
+                paiAddIn.DataFolder = Directory.CreateDirectory(Path.Combine(DataFolder, paiAddIn.Name)).FullName;
                 AddInManager.InitializeAddIn(i, AppTools, paiAddIn);
                 AddIn addIn = AddInManager.RequestAddInComponent<AddIn>(i);
                 if (addIn == null) continue;
@@ -144,6 +151,7 @@ namespace PassHost
             Parser parser = Component<Parser>(addIn);
             CPAICustomFile file = NewFile(source, language, target);
             file.Translate = (resource, token) => Translation(translations, token);
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(target)));
             long rc = parser.ParseFile(source, enmParsingTypes.PARSING_TYPE_WRITE, file);
             if (rc != 0)
                 throw new HostException(string.Format("Error 0x{0:X8} writing {1}: {2}", rc, target, ErrorText(addIn, rc)));
@@ -195,8 +203,10 @@ namespace PassHost
         CPAICustomFile NewFile(string source, int language, string target)
         {
             CPAICustomFile file = new CPAICustomFile();
+            file.Project = Project;
             file.SetFileProperty(CustFileProperty.FileName, source);
             file.SetFileProperty(CustFileProperty.SourceLanguage, SourceLanguage);
+            file.SetFileProperty(CustFileProperty.TargetLanguage, language);
             if (target != null)
             {
                 file.SetFileProperty(CustFileProperty.TargetLanguage, language);

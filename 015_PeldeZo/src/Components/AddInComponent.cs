@@ -102,7 +102,7 @@ namespace PeldeZo.Components
 
 
 
-            return S_OK;
+            return PAIExitCode.PAI_OK;
         }
     }
 }

@@ -29,7 +29,7 @@ namespace PeldeZo.Components
                 }
             }
 
-            return S_OK;
+            return PAIExitCode.PAI_OK;
         }
 
         private static void HideCustomProperty(CPAIPropertyDefinitions propdefs, int inx, string propertyName)

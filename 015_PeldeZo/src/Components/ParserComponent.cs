@@ -19,7 +19,7 @@ namespace PeldeZo.Components
                         + Constants.ArbFileExt;
             parserData.FileDesc = Resources.Strings.strFileTypeDescription;
             parserData.Flags = (uint)EnmParserDataFlags.pfEmbedded;
-            return S_OK;
+            return PAIExitCode.PAI_OK;
         }
 
         public override long ParseFile(string filename, enmParsingTypes action, CPAICustomFile customFile)
@@ -34,7 +34,7 @@ namespace PeldeZo.Components
                 {
                     return Constants.NoParserFoundForFileError; ;
                 }
-                return S_OK;
+                return PAIExitCode.S_OK;
             }
 
             parser.InitializeParser(filename, action, customFile);
@@ -60,7 +60,7 @@ namespace PeldeZo.Components
                     break;
             }
 
-            return S_OK;
+            return PAIExitCode.S_OK;
         }
 
         public override int QueryTargetPath(string par, string projectpath, string srcpath, int langid, ref string result)
@@ -116,7 +116,7 @@ namespace PeldeZo.Components
                     }
                 }
             }
-            return S_OK;
+            return PAIExitCode.PAI_OK;
         }
     }
 }

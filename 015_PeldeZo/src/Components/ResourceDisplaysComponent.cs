@@ -22,7 +22,7 @@ namespace PeldeZo.Components
                 Flags = ResourceDisplayFlags.dfReadOnly | ResourceDisplayFlags.dfRTFControl
             };
             displays.Add(commentDisplay);
-            return S_OK;
+            return PAIExitCode.S_OK;
         }
 
         public override IPAINetStandardResourceInfo GetStandardResourceInfo(CPAIResource resoure, int displayId)

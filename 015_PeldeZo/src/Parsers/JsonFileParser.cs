@@ -278,7 +278,7 @@ namespace PeldeZo.Parsers
 
         internal override void ParseFile()
         {
-            var opts = new SourceFileOptions.SourceOptions(this.CustomFile);
+            var opts = new Setup.SourceFileOptions.SourceOptions(this.CustomFile);
             // Only an explicit false turns the flag off. Null or true gives 1, and that value is
             // stored as each token's Disabled property.
             int segmentationFlag = (opts.ActivateSegmentation != false) ? 1 : 0;

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using PeldeZo.Components.AddInComponent;
+using static PeldeZo.Components.AddInComponent;
 using Pass.AddIn.Core;
 
 namespace PeldeZo.Setup
