@@ -174,6 +174,14 @@ namespace Pass.AddIn.Core
         /// <summary>Host side: the project the file belongs to.</summary>
         public CPAIProject Project { get; set; }
 
+        /// <summary>Host side: the options of the source file, which the parser reads as named file properties.</summary>
+        public CPAIFileOptions Options { get; set; }
+
+        public new object GetProperty(string property)
+        {
+            return base.GetProperty(property) ?? Options?.GetProperty(property);
+        }
+
         public CPAIProject GetProject()
         {
             return Project;
@@ -452,6 +460,9 @@ namespace Pass.AddIn.Core
 
     public class CPAIFileOptions : CPAIWrapperBase
     {
+        /// <summary>Host side: the options set.</summary>
+        public IEnumerable<KeyValuePair<object, object>> Values => Properties;
+
         public object GetProperty(CustFileProperty property)
         {
             object value;

@@ -47,6 +47,9 @@ namespace PassHost
         public CPAIProject Project { get; } = new CPAIProject { Name = "PassHost", Folder = Path.Combine(Path.GetTempPath(), "PassHost", "project") };
         public string DataFolder { get; set; } = Path.Combine(Path.GetTempPath(), "PassHost", "data");
 
+        /// <summary>The options of the source files, as the parser's options dialog left them.</summary>
+        public CPAIFileOptions FileOptions { get; } = new CPAIFileOptions();
+
         /// <summary>Finds the add-ins below the folder and loads each as the host does: Initialize, then LoadAddIn;
         /// an add-in whose Initialize or LoadAddIn returns non-zero is not loaded.</summary>
         public void Load(string folder)
@@ -200,10 +203,30 @@ namespace PassHost
             return result;
         }
 
+        /// <summary>Has the parser edit the options of the source files (one file selected).</summary>
+        public int EditFileOptions(LoadedAddIn addIn)
+        {
+            return Component<Parser>(addIn).EditCustomFileOptions(new[] { FileOptions }, 1);
+        }
+
+        /// <summary>The parser's file types and its target path rules (name, description, path), by index until it returns non-zero.</summary>
+        public List<string[]> TargetPathRules(LoadedAddIn addIn, out CPAICustomParserData data)
+        {
+            Parser parser = Component<Parser>(addIn);
+            data = new CPAICustomParserData();
+            parser.GetCustomParserData(ref data);
+            List<string[]> rules = new List<string[]>();
+            string name = null, desc = null, path = null;
+            for (int i = 0; parser.GetTargetPathRule(i, ref name, ref desc, ref path) == 0; i++)
+                rules.Add(new[] { name, desc, path });
+            return rules;
+        }
+
         CPAICustomFile NewFile(string source, int language, string target)
         {
             CPAICustomFile file = new CPAICustomFile();
             file.Project = Project;
+            file.Options = FileOptions;
             file.SetFileProperty(CustFileProperty.FileName, source);
             file.SetFileProperty(CustFileProperty.SourceLanguage, SourceLanguage);
             file.SetFileProperty(CustFileProperty.TargetLanguage, language);

@@ -13,6 +13,8 @@ namespace PassHost
   setup <add-in>
   parse <add-in> <source file>
   generate <add-in> <source file> <target file> <language> <translations.tsv>
+  options <add-in>
+  rules <add-in>
   export <add-in> <out file> <parser add-in> <source file> <language> <translations.tsv>";
 
         public static int Main(string[] args)
@@ -77,6 +79,22 @@ namespace PassHost
                     {
                         CPAICustomFile file = host.Generate(host.Find(args[1]), args[2], args[3], Host.Language(args[4]), Host.ReadTranslations(args[5]));
                         o.WriteLine("generated {0} ({1} strings)", args[3], file.Resources.Sum(r => r.Tokens.Count));
+                        return 0;
+                    }
+                case "options/2":
+                    {
+                        int rc = host.EditFileOptions(host.Find(args[1]));
+                        foreach (var option in host.FileOptions.Values)
+                            o.WriteLine("{0}\t{1}", option.Key, option.Value);
+                        o.WriteLine("options: 0x{0:X8}", rc);
+                        return rc == 0 ? 0 : 1;
+                    }
+                case "rules/2":
+                    {
+                        CPAICustomParserData data;
+                        foreach (string[] rule in host.TargetPathRules(host.Find(args[1]), out data))
+                            o.WriteLine("rule\t{0}\t{1}\t{2}", rule[0], rule[2], rule[1]);
+                        o.WriteLine("files\t{0}\t{1}\t0x{2:X}", data.FileExt, data.FileDesc, data.Flags);
                         return 0;
                     }
                 case "export/7":

@@ -1,0 +1,231 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using Pass.AddIn.Core;
+using Pass.AddIn.Framework;
+using PassHost;
+using Xunit;
+
+namespace PeldeZo.Tests
+{
+    public class PeldeZoTests
+    {
+        static readonly Host Host = LoadHost();
+        readonly string _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+
+        static Host LoadHost()
+        {
+            Host host = new Host { DataFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()) };
+            host.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "bin"));
+            return host;
+        }
+
+        public PeldeZoTests()
+        {
+            // A fresh project for each test: no stored settings.
+            Host.Project.Folder = _dir;
+        }
+
+        LoadedAddIn AddIn => Host.Find("PeldeZo");
+
+        string Write(string name, string text, Encoding encoding = null)
+        {
+            string path = Path.Combine(_dir, name);
+            File.WriteAllText(path, text, encoding ?? new UTF8Encoding(false));
+            return path;
+        }
+
+        static string Id(CPAIToken token) => (string)token.GetProperty(enmTokenProperties.tkpTokenStringRef);
+        static string Text(CPAIToken token) => (string)token.GetProperty(enmTokenProperties.tkpDefaultString);
+
+        static Dictionary<string, CPAIToken> Tokens(CPAICustomFile file) =>
+            file.Resources.SelectMany(r => r.Tokens).ToDictionary(Id);
+
+        /// <summary>Acts on the next modal dialog once it shows.</summary>
+        static void OnDialog(Action<Form> act)
+        {
+            EventHandler idle = null;
+            idle = (s, e) =>
+            {
+                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.Visible);
+                if (form == null) return;
+                Application.Idle -= idle;
+                act(form);
+            };
+            Application.Idle += idle;
+        }
+
+        const string Json = "{\n  // greeting\n  \"hello\": \"Hello\",\n  \"menu\": {\n    \"open\": \"Open file\",\n    \"items\": [\"One\", \"Two\"]\n  }\n}\n";
+
+        [Fact]
+        public void Parse_Json_EachValueIsAStringUnderItsKeyPath()
+        {
+            CPAICustomFile file = Host.Parse(AddIn, Write("app.json", Json));
+
+            Assert.Equal(new[] { "strings", "menu\\strings", "menu\\items\\strings" }, file.Resources.Select(r => r.ID));
+            Assert.Equal(new[] { "hello", "open", "items.1", "items.2" }, file.Resources.SelectMany(r => r.Tokens).Select(Id));
+            CPAIToken hello = Tokens(file)["hello"];
+            Assert.Equal("Hello", Text(hello));
+            Assert.Equal(" greeting", hello.GetProperty(enmTokenProperties.Comment));
+        }
+
+        [Fact]
+        public void Generate_Json_WritesTranslationsInTheSourceEncoding()
+        {
+            string source = Write("app.json", Json, Encoding.Unicode);
+            string target = Path.Combine(_dir, "de-DE", "app.json");
+
+            Host.Generate(AddIn, source, target, 1031, new Dictionary<string, string> { { "hello", "Hallo" }, { "Open file", "Datei öffnen" } });
+
+            byte[] bytes = File.ReadAllBytes(target);
+            Assert.Equal(new byte[] { 0xFF, 0xFE }, bytes.Take(2));
+            string text = Encoding.Unicode.GetString(bytes, 2, bytes.Length - 2);
+            Assert.Contains("\"hello\": \"Hallo\"", text);
+            Assert.Contains("\"open\": \"Datei öffnen\"", text);
+            Assert.Contains("\"Two\"", text);
+        }
+
+        const string Resjson = "{\n    // window strings\n    \"greeting\" : \"Hello \\\"you\\\"\",\n    \"_greeting.comment\" : \"Shown at start\",\n"
+            + "    \"files\" : \"{'one': '{0} file', 'other': '{0} files'}\",\n    \"path\": \"a/b\"\n}\n";
+
+        [Fact]
+        public void Parse_Resjson_CommentsBecomeNotesAndPluralsOneStringPerForm()
+        {
+            Dictionary<string, CPAIToken> tokens = Tokens(Host.Parse(AddIn, Write("app.resjson", Resjson)));
+
+            Assert.Equal(new[] { "greeting", "files.zero", "files.one", "files.two", "files.few", "files.many", "files.other", "path" }, tokens.Keys);
+            Assert.Equal("Hello \"you\"", Text(tokens["greeting"]));
+            Assert.Equal("Shown at start", tokens["greeting"].GetProperty(enmTokenProperties.Comment));
+            Assert.Equal("{0} files", Text(tokens["files.other"]));
+            Assert.Equal("", Text(tokens["files.few"]));
+        }
+
+        [Fact]
+        public void Generate_Resjson_SplicesTranslationsIntoTheSourceLayout()
+        {
+            string target = Path.Combine(_dir, "de", "app.resjson");
+
+            Host.Generate(AddIn, Write("app.resjson", Resjson), target, 1031, new Dictionary<string, string>
+                { { "greeting", "Hallo \"du\"" }, { "files.one", "{0} Datei" }, { "files.other", "{0} Dateien" } });
+
+            Assert.Equal(Resjson.Replace("Hello \\\"you\\\"", "Hallo \\\"du\\\"")
+                .Replace("{'one': '{0} file', 'other': '{0} files'}", "{'one': '{0} Datei','other': '{0} Dateien'}"),
+                File.ReadAllText(target).Replace("\r\n", "\n"));
+        }
+
+        const string Arb = "{\n  \"@@locale\": \"en\",\n  \"title\": \"My app\",\n  \"@title\": {\n    \"description\": \"The title\"\n  },\n"
+            + "  \"count\": \"{'= 1': 'One item', 'other': '{n} items'}\"\n}\n";
+
+        [Fact]
+        public void Generate_Arb_WritesTheTargetLanguagesPluralFormsAndLocale()
+        {
+            string source = Write("app.arb", Arb);
+            Dictionary<string, CPAIToken> tokens = Tokens(Host.Parse(AddIn, source));
+            Assert.Equal("One item", Text(tokens["count.one"]));
+            Assert.Equal("The title", tokens["title"].GetProperty(enmTokenProperties.Comment));
+            string target = Path.Combine(_dir, "ru", "app.arb");
+
+            Host.Generate(AddIn, source, target, 1049, new Dictionary<string, string>
+                { { "title", "Приложение" }, { "count.one", "{n} элемент" }, { "count.few", "{n} элемента" }, { "count.many", "{n} элементов" }, { "count.other", "{n} элемента" } });
+
+            Assert.Equal(Arb.Replace("\"en\"", "\"ru_RU\"").Replace("My app", "Приложение").Replace("{'= 1': 'One item', 'other': '{n} items'}",
+                "{'one': '{n} элемент','few': '{n} элемента','many': '{n} элементов','other': '{n} элемента'}"),
+                File.ReadAllText(target).Replace("\r\n", "\n"));
+        }
+
+        [Fact]
+        public void Parse_InvalidOrUnknownFiles_AreReported()
+        {
+            HostException e = Assert.Throws<HostException>(() => Host.Parse(AddIn, Write("bad.json", "{ \"a\": \"x\" \"b\": }")));
+            Assert.Contains("0x80040136", e.Message);
+            Assert.Contains("has not been parsed because of errors", e.Message);
+            Assert.Contains(Host.AppTools.Log, l => l.Key == ATLogType.Error && l.Value.Contains("The JSON file is invalid"));
+
+            e = Assert.Throws<HostException>(() => Host.Parse(AddIn, Write("bad.resjson", "{ \"a\": \"x\" ")));
+            Assert.Contains("0x80040136", e.Message);
+            Assert.Throws<HostException>(() => Host.Parse(AddIn, Write("empty.arb", "  \n")));
+
+            e = Assert.Throws<HostException>(() => Host.Parse(AddIn, Write("app.txt", Json)));
+            Assert.Contains("0x800400AC", e.Message);
+        }
+
+        [Fact]
+        public void Setup_SavesTheProjectSettingsThatParsingReads()
+        {
+            OnDialog(form =>
+            {
+                Assert.Equal("Settings of project PassHost", form.Controls["lblSelectedProject"].Text);
+                ((CheckBox)form.Controls["cbResjsonComments"]).Checked = true;
+                ((Button)form.Controls["btnOk"]).PerformClick();
+            });
+
+            Assert.Equal(0, Host.Setup(AddIn));
+
+            string settings = File.ReadAllText(Path.Combine(_dir, "PeldeZo", "ProjectSettings.xml"));
+            Assert.Contains("<RESJSONComments>true</RESJSONComments>", settings);
+            Assert.Contains("<DiscardComments>false</DiscardComments>", settings);
+            Dictionary<string, CPAIToken> tokens = Tokens(Host.Parse(AddIn, Write("c.json", "{ \"hello\": \"Hello\", \"_hello.comment\": \"Greeting\" }")));
+            Assert.Equal(new[] { "hello" }, tokens.Keys);
+            Assert.Equal("Greeting", tokens["hello"].GetProperty(enmTokenProperties.Comment));
+        }
+
+        [Fact]
+        public void FileOptions_WriteOnlyTranslated_DropsUntranslatedEntries()
+        {
+            OnDialog(form =>
+            {
+                ((CheckBox)form.Controls["cbWriteOnlyTranslated"]).Checked = true;
+                ((Button)form.Controls["btnOk"]).PerformClick();
+            });
+            try
+            {
+                Assert.Equal(0, Host.EditFileOptions(AddIn));
+                Assert.Equal(1, Host.FileOptions.GetProperty("WriteOnlyTranslated"));
+                Assert.Equal(0, Host.FileOptions.GetProperty("ActivateSegmentation"));
+                string target = Path.Combine(_dir, "de", "app.json");
+
+                Host.Generate(AddIn, Write("app.json", Json), target, 1031, new Dictionary<string, string> { { "hello", "Hallo" } });
+
+                Assert.Equal("{\n  \"hello\": \"Hallo\"\n}\n", File.ReadAllText(target).Replace("\r\n", "\n"));
+            }
+            finally
+            {
+                Host.FileOptions.SetProperty("WriteOnlyTranslated", 0);
+            }
+        }
+
+        [Fact]
+        public void TargetPathRules_OnePerFileTypeInALanguageFolder()
+        {
+            CPAICustomParserData data;
+            List<string[]> rules = Host.TargetPathRules(AddIn, out data);
+
+            Assert.Equal("json;resjson;arb", data.FileExt);
+            Assert.Equal(new[] { "<SrcDir>\\|\\<LangRgnCode>|\\<SrcTitle>.json", "<SrcDir>\\|\\<LangRgnCode>|\\<SrcTitle>.resjson",
+                "<SrcDir>\\|\\<LangRgnCode>|\\<SrcTitle>.arb" }, rules.Select(r => r[2]));
+            Assert.All(rules, r => Assert.False(string.IsNullOrEmpty(r[0])));
+        }
+
+        [Fact]
+        public void CustomPropertiesAndResourceDisplay_HidePositionsAndGiveThemToTheSourceView()
+        {
+            CPAIPropertyDefinitions definitions = new CPAIPropertyDefinitions();
+            Host.Component<CustomProperties>(AddIn).GetPropertyDefinitions(new object[] { "Line", "description" }, definitions);
+            Assert.Equal((int)PropertyDisplayFlags.pdfHide, definitions.Flags[0]);
+            Assert.Equal((int)PropertyDisplayFlags.pdfPreLocalize, definitions.Flags[1]);
+
+            CPAIResource resource = Host.Parse(AddIn, Write("app.json", Json)).Resources[0];
+            ResourceDisplays displays = Host.Component<ResourceDisplays>(AddIn);
+            List<CPAIResourceDisplay> list = new List<CPAIResourceDisplay>();
+            displays.GetResourceDisplays(resource, ref list);
+            IPAINetStandardResourceInfo info = displays.GetStandardResourceInfo(resource, list.Single().ID);
+            int line = 0, col = 0, len = 0;
+            info.GetTokenTextPosition(resource.Tokens[0], ref line, ref col, ref len);
+            Assert.Equal(2, line);
+            Assert.Equal("\"Hello\"", Json.Split('\n')[line].Substring(col, len + 2));
+        }
+    }
+}
