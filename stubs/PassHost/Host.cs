@@ -144,6 +144,11 @@ namespace PassHost
             rc = parser.ParseFile(source, enmParsingTypes.PARSING_TYPE_SCAN_FILE, file);
             if (rc != 0)
                 throw new HostException(string.Format("Error 0x{0:X8} parsing {1}: {2}", rc, source, ErrorText(addIn, rc)));
+            // Each resource is shown in the source string list of the file.
+            CPAIFileOptions options = new CPAIFileOptions();
+            options.SetFileProperty(CustFileProperty.FileName, source);
+            foreach (CPAIResource resource in file.Resources)
+                resource.StringList = new CPAIStringList(SourceLanguage, SourceLanguage, resource.Tokens) { FileOptions = options };
             return file;
         }
 

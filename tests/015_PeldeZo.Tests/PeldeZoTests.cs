@@ -226,6 +226,11 @@ namespace PeldeZo.Tests
             info.GetTokenTextPosition(resource.Tokens[0], ref line, ref col, ref len);
             Assert.Equal(2, line);
             Assert.Equal("\"Hello\"", Json.Split('\n')[line].Substring(col, len + 2));
+            string path = null;
+            bool temporary = false;
+            Assert.Equal(0, info.GetData(ref path, ref temporary));
+            Assert.True(temporary);
+            Assert.Equal(Json, File.ReadAllText(path));
         }
     }
 }
