@@ -159,6 +159,7 @@ namespace PeldeZo.Tests
             {
                 Assert.Equal("Settings of project PassHost", form.Controls["lblSelectedProject"].Text);
                 ((CheckBox)form.Controls["cbResjsonComments"]).Checked = true;
+                ((CheckBox)form.Controls["cbDiscardComments"]).Checked = true;
                 ((Button)form.Controls["btnOk"]).PerformClick();
             });
 
@@ -166,18 +167,25 @@ namespace PeldeZo.Tests
 
             string settings = File.ReadAllText(Path.Combine(_dir, "PeldeZo", "ProjectSettings.xml"));
             Assert.Contains("<RESJSONComments>true</RESJSONComments>", settings);
-            Assert.Contains("<DiscardComments>false</DiscardComments>", settings);
+            Assert.Contains("<DiscardComments>true</DiscardComments>", settings);
             Dictionary<string, CPAIToken> tokens = Tokens(Host.Parse(AddIn, Write("c.json", "{ \"hello\": \"Hello\", \"_hello.comment\": \"Greeting\" }")));
             Assert.Equal(new[] { "hello" }, tokens.Keys);
             Assert.Equal("Greeting", tokens["hello"].GetProperty(enmTokenProperties.Comment));
+            string target = Path.Combine(_dir, "de", "app.resjson");
+            Host.Generate(AddIn, Write("app.resjson", Resjson), target, 1031, new Dictionary<string, string> { { "greeting", "Hallo" } });
+            string text = File.ReadAllText(target);
+            Assert.DoesNotContain("window strings", text);
+            Assert.DoesNotContain("_greeting.comment", text);
+            Assert.Contains("\"greeting\": \"Hallo\"", text);
         }
 
         [Fact]
-        public void FileOptions_WriteOnlyTranslated_DropsUntranslatedEntries()
+        public void FileOptions_DropUntranslatedEntriesAndMetadata()
         {
             OnDialog(form =>
             {
                 ((CheckBox)form.Controls["cbWriteOnlyTranslated"]).Checked = true;
+                ((CheckBox)form.Controls["cbDiscardMetadata"]).Checked = true;
                 ((Button)form.Controls["btnOk"]).PerformClick();
             });
             try
@@ -190,10 +198,16 @@ namespace PeldeZo.Tests
                 Host.Generate(AddIn, Write("app.json", Json), target, 1031, new Dictionary<string, string> { { "hello", "Hallo" } });
 
                 Assert.Equal("{\n  \"hello\": \"Hallo\"\n}\n", File.ReadAllText(target).Replace("\r\n", "\n"));
+                target = Path.Combine(_dir, "de", "app.arb");
+                Host.Generate(AddIn, Write("app.arb", Arb), target, 1031, new Dictionary<string, string> { { "title", "Titel" } });
+                string arb = File.ReadAllText(target);
+                Assert.DoesNotContain("@title", arb);
+                Assert.Contains("\"title\": \"Titel\"", arb);
             }
             finally
             {
                 Host.FileOptions.SetProperty("WriteOnlyTranslated", 0);
+                Host.FileOptions.SetProperty("DoNotWriteMetadataToTarget", 0);
             }
         }
 
