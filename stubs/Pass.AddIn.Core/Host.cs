@@ -80,6 +80,14 @@ namespace Pass.AddIn.Core
             }
         }
 
+        /// <summary>The open projects.</summary>
+        public List<CPAIProject> Projects { get; } = new List<CPAIProject>();
+
+        public CPAIProject EnumProjects(int index)
+        {
+            return index >= 0 && index < Projects.Count ? Projects[index] : null;
+        }
+
         public void WriteLog(string text, ATLogType type)
         {
             Log.Add(new KeyValuePair<ATLogType, string>(type, text));

@@ -45,11 +45,17 @@ namespace PassHost
         public List<LoadedAddIn> Refused { get; } = new List<LoadedAddIn>();
         public TextWriter Out { get; set; } = Console.Out;
 
+        /// <summary>The open project, and the folder below which each add-in gets its data folder.</summary>
+        public CPAIProject Project { get; } = new CPAIProject { Name = "PassHost", Folder = Path.Combine(Path.GetTempPath(), "PassHost", "project") };
+        public string DataFolder { get; set; } = Path.Combine(Path.GetTempPath(), "PassHost", "data");
+
         /// <summary>Finds the add-ins below the folder and loads each as the host does: Initialize, then LoadAddIn;
         /// an add-in whose Initialize or LoadAddIn returns non-zero is not loaded.</summary>
         public void Load(string folder)
         {
             AppTools.Licensed = Services.License.IsLicensed();
+            if (!AppTools.Projects.Contains(Project))
+                AppTools.Projects.Add(Project);
             AddInManager.DetermineAddIns(folder, AppTools);
             for (int i = _determined; ; i = ++_determined)
             {
@@ -57,6 +63,7 @@ namespace PassHost
                 if (token == null)
                     break;
                 CPAIAddIn paiAddIn = new CPAIAddIn { Name = Path.GetFileNameWithoutExtension(token.Path) };
+                paiAddIn.DataFolder = Directory.CreateDirectory(Path.Combine(DataFolder, paiAddIn.Name)).FullName;
                 AddInManager.InitializeAddIn(i, AppTools, paiAddIn);
                 AddIn addIn = AddInManager.RequestAddInComponent<AddIn>(i);
                 if (addIn == null) continue;
@@ -138,6 +145,11 @@ namespace PassHost
             rc = parser.ParseFile(source, enmParsingTypes.PARSING_TYPE_SCAN_FILE, file);
             if (rc != 0)
                 throw new HostException(string.Format("Error 0x{0:X8} parsing {1}: {2}", rc, source, ErrorText(addIn, rc)));
+            // Each resource is shown in the source string list of the file.
+            CPAIFileOptions options = new CPAIFileOptions();
+            options.SetFileProperty(CustFileProperty.FileName, source);
+            foreach (CPAIResource resource in file.Resources)
+                resource.StringList = new CPAIStringList(SourceLanguage, SourceLanguage, resource.Tokens) { FileOptions = options };
             return file;
         }
 
@@ -148,6 +160,7 @@ namespace PassHost
             Parser parser = Component<Parser>(addIn);
             CPAICustomFile file = NewFile(source, language, target);
             file.Translate = (resource, token) => Translation(translations, token);
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(target)));
             long rc = parser.ParseFile(source, enmParsingTypes.PARSING_TYPE_WRITE, file);
             if (rc != 0)
                 throw new HostException(string.Format("Error 0x{0:X8} writing {1}: {2}", rc, target, ErrorText(addIn, rc)));
@@ -253,14 +266,29 @@ namespace PassHost
             File.WriteAllLines(source + ".options", lines, new UTF8Encoding(false));
         }
 
+        /// <summary>The parser's file types and its target path rules (name, description, path), by index until it returns non-zero.</summary>
+        public List<string[]> TargetPathRules(LoadedAddIn addIn, out CPAICustomParserData data)
+        {
+            Parser parser = Component<Parser>(addIn);
+            data = new CPAICustomParserData();
+            parser.GetCustomParserData(ref data);
+            List<string[]> rules = new List<string[]>();
+            string name = null, desc = null, path = null;
+            for (int i = 0; parser.GetTargetPathRule(i, ref name, ref desc, ref path) == 0; i++)
+                rules.Add(new[] { name, desc, path });
+            return rules;
+        }
+
         CPAICustomFile NewFile(string source, int language, string target)
         {
             CPAICustomFile file = new CPAICustomFile();
             CPAIFileOptions[] options = ReadFileOptions(source);
             file.SourceOptions = options[0];
             file.TargetOptions = options[1];
+            file.Project = Project;
             file.SetFileProperty(CustFileProperty.FileName, source);
             file.SetFileProperty(CustFileProperty.SourceLanguage, SourceLanguage);
+            file.SetFileProperty(CustFileProperty.TargetLanguage, language);
             if (target != null)
             {
                 file.SetFileProperty(CustFileProperty.TargetLanguage, language);

@@ -16,7 +16,8 @@ namespace PassHost
   generate <add-in> <source file> <target file> <language> <translations.tsv>
   export <add-in> <out file> <parser add-in> <source file> <language> <translations.tsv>
   options <add-in> <source file> source|target|all
-  convert <add-in> <source file>";
+  convert <add-in> <source file>
+  rules <add-in>";
 
         public static int Main(string[] args)
         {
@@ -106,6 +107,14 @@ namespace PassHost
                                     token.GetProperty(enmTokenProperties.tkpDefaultString));
                             }
                         }
+                        return 0;
+                    }
+                case "rules/2":
+                    {
+                        CPAICustomParserData data;
+                        foreach (string[] rule in host.TargetPathRules(host.Find(args[1]), out data))
+                            o.WriteLine("rule\t{0}\t{1}\t{2}", rule[0], rule[2], rule[1]);
+                        o.WriteLine("files\t{0}\t{1}\t0x{2:X}", data.FileExt, data.FileDesc, data.Flags);
                         return 0;
                     }
                 case "export/7":

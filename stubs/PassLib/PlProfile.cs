@@ -6,6 +6,7 @@ namespace PassLib
         public enum ProfileType
         {
             PLP_REGISTRY_FILE = 1,
+            eSystemProfile = 2,
         }
 
         /// <summary>The settings file the profile reads and writes, and its kind.</summary>
