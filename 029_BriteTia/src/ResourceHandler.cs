@@ -223,7 +223,7 @@ namespace BriteTia
 
                             try
                             {
-                                c = CultureInfoLcidConversion.ConvertLcidToCultureInfo(AddInComponent.StaticAppTools, lcid, null);
+                                c = CultureInfoLcidConversion.ConvertLcidToCultureInfo(Components.AddInComponent.StaticAppTools, lcid, null);
                             }
                             catch
                             {
@@ -232,7 +232,7 @@ namespace BriteTia
                                 try
                                 {
                                     // fall back to the primary language
-                                    c = CultureInfoLcidConversion.ConvertLcidToCultureInfo(AddInComponent.StaticAppTools, lcid & 0x3ff, null);
+                                    c = CultureInfoLcidConversion.ConvertLcidToCultureInfo(Components.AddInComponent.StaticAppTools, lcid & 0x3ff, null);
                                 }
                                 catch
                                 {
@@ -293,14 +293,14 @@ namespace BriteTia
             for(i = 0; i < _parser.MetaTags.Count; i++)
             {
                 string nameType = null;
-                if (_parser.MetaTags[i].HasNameAttribute(ref nameType))
+                if (_parser.MetaTags[i].HasNameAttribute(out nameType))
                 {
                     for (int j = 0; j < _parser.MetaTags.Count; j++)
                     {
                         if (i != j)
                         {
                             string nameTypeSecondMeta = null;
-                            if (_parser.MetaTags[j].HasNameAttribute(ref nameTypeSecondMeta))
+                            if (_parser.MetaTags[j].HasNameAttribute(out nameTypeSecondMeta))
                             {
                                 if (nameTypeSecondMeta == nameType)
                                 {

@@ -301,7 +301,7 @@ namespace BriteTia
             {
                 if (CHMOptions != null)
                 {
-                    if (CHMOptions.ProjectFileMode == ProjectFileLocation.SpecifyProjFile)
+                    if (CHMOptions.ProjectFileMode == CHMProjectFileMode.UseProjectFile)
                     {
                         fileName = CHMOptions.GetFullProjectFile(Project);
                     }

@@ -6,4 +6,13 @@ namespace Pass.AddIn.Core
         public const int PAI_OK = 0;
         public const uint S_OK = 0;
     }
+
+    /// <summary>Return codes of a custom parser's ParseFile.</summary>
+    public static class CPAIExitCodeCustomParser
+    {
+        public const long cpaiFinishedSuccessfully = 0;
+        public const long cpaiFinishedWithErrors = 1;
+        public const long cpaiFinishedWithoutInput = 2;
+        public const long cpaiNoTranslation = 3;
+    }
 }

@@ -84,6 +84,21 @@ namespace Pass.AddIn.Core
         {
             Properties[name] = value;
         }
+
+        public void DefineProperty(string name, object value, PropertyFlags flags)
+        {
+            Properties[name] = value;
+        }
+
+        public void SetText(string text)
+        {
+            SetProperty(enmTokenProperties.tkpDefaultString, text);
+        }
+
+        public string GetText()
+        {
+            return GetProperty(enmTokenProperties.tkpDefaultString) as string;
+        }
     }
 
     /// <summary>One resource of a source file, with its strings.</summary>
@@ -116,6 +131,12 @@ namespace Pass.AddIn.Core
         /// <summary>Index -1 with create set starts a new string that HandleToken hands to the host.</summary>
         public CPAIToken GetToken(int index, bool create)
         {
+            // While the file is being parsed, each call starts the next string, whatever its index.
+            if (_file != null && !_file.Parsed)
+            {
+                _pending = new CPAIToken();
+                return _pending;
+            }
             if (index < 0)
             {
                 _pending = create ? new CPAIToken() : null;
@@ -134,6 +155,70 @@ namespace Pass.AddIn.Core
             _pending = null;
             Tokens.Add(token);
             _file?.OnTokenHandled(this, token);
+        }
+
+        /// <summary>Host side: the data of an internal resource.</summary>
+        public CPAIResData Data { get; set; }
+
+        public object GetProperty(string property, PropSelectionType selection)
+        {
+            return GetProperty(property);
+        }
+
+        public void SetProperty(string property, object value)
+        {
+            Properties[property] = value;
+        }
+
+        public object GetProperty(enmDefaultResourceProperties property)
+        {
+            object value;
+            return Properties.TryGetValue(property, out value) ? value : null;
+        }
+
+        public void SetProperty(enmResourceProperties property, object value)
+        {
+            Properties[property] = value;
+        }
+
+        /// <summary>The list info of the file; first asks for the one of the main target file.</summary>
+        public void GetListInfo(ref bool first, ref CPAIListInfo info)
+        {
+            bool aborted = false;
+            info = _file != null ? _file.GetListInfo(ref aborted) : new CPAIListInfo();
+        }
+
+        public void Log(ATLogType type, string text)
+        {
+            if (_file != null)
+                _file.Log(type, text);
+        }
+
+        public CPAIProject GetProject()
+        {
+            return _file?.GetProject();
+        }
+
+        public CPAIResData CreateResData(byte[] data, int length, bool copy)
+        {
+            return new CPAIResData(data, length);
+        }
+
+        public void DestroyResData(CPAIResData data)
+        {
+        }
+
+        /// <summary>An internal resource of this resource, kept with the file's resources.</summary>
+        public CPAIResource HandleInternalSubResource(string type, string id, CPAIResData data)
+        {
+            return _file?.HandleInternalResource(type, ID + "/" + id, data);
+        }
+
+        public CPAIStringList GetStringList()
+        {
+            bool aborted = false;
+            CPAIListInfo info = _file != null ? _file.GetListInfo(ref aborted) : new CPAIListInfo();
+            return new CPAIStringList(info.Lang1, info.Lang2, Tokens) { CustomFile = _file };
         }
     }
 
@@ -179,6 +264,96 @@ namespace Pass.AddIn.Core
             SuggestedTargetPathRule = rule;
         }
 
+        /// <summary>Host side: set once the parser has read the file; until then GetToken starts new strings.</summary>
+        public bool Parsed { get; set; }
+
+        /// <summary>Host side: the files the parser stored, by name.</summary>
+        public Dictionary<string, string> ResFiles { get; } = new Dictionary<string, string>();
+
+        /// <summary>Host side: the lines the parser logged.</summary>
+        public List<KeyValuePair<ATLogType, string>> Messages { get; } = new List<KeyValuePair<ATLogType, string>>();
+
+        readonly CPAIProject _project = new CPAIProject();
+
+        public object GetProperty(CustFileProperty property)
+        {
+            return GetProperty(property, PropSelectionType.PS_PROP_NONE);
+        }
+
+        public object GetProperty(string property, PropSelectionType selection)
+        {
+            return GetProperty(property);
+        }
+
+        public CPAIResource HandleResource(string type, string id)
+        {
+            return HandleResource(type, id, 0, 0);
+        }
+
+        public CPAIResource HandleResource(string type, string id, int lang)
+        {
+            return HandleResource(type, id, lang, 0);
+        }
+
+        /// <summary>Languages and code pages of the file (code pages from the file properties).</summary>
+        public CPAIListInfo GetListInfo(ref bool aborted)
+        {
+            aborted = false;
+            object lang1 = GetProperty(CustFileProperty.SourceLanguage), lang2 = GetProperty(CustFileProperty.TargetLanguage);
+            object cp1 = GetProperty(CustFileProperty.SRCENCODING), cp2 = GetProperty(CustFileProperty.TARGETENCODING);
+            return new CPAIListInfo
+            {
+                Lang1 = lang1 is int ? (int)lang1 : 0,
+                Lang2 = lang2 is int ? (int)lang2 : 0,
+                CodePage1 = cp1 is int ? (int)cp1 : 0,
+                CodePage2 = cp2 is int ? (int)cp2 : (cp1 is int ? (int)cp1 : 0)
+            };
+        }
+
+        public void StoreResFile(string name, string path)
+        {
+            ResFiles[name] = path;
+        }
+
+        public void Log(ATLogType type, string text)
+        {
+            Messages.Add(new KeyValuePair<ATLogType, string>(type, text));
+            Console.Error.WriteLine("[" + type + "] " + text);
+        }
+
+        public CPAIProject GetProject()
+        {
+            return _project;
+        }
+
+        public bool IsAborted()
+        {
+            return false;
+        }
+
+        public CPAIResData CreateResData(byte[] data, int length, bool copy)
+        {
+            return new CPAIResData(data, length);
+        }
+
+        public void DestroyResData(CPAIResData data)
+        {
+        }
+
+        /// <summary>A resource whose data the host keeps (handed on to the parser of its type).</summary>
+        public CPAIResource HandleInternalResource(string type, string id, CPAIResData data)
+        {
+            CPAIResource resource = HandleResource(type, id, 0, 0);
+            resource.Data = data;
+            return resource;
+        }
+
+        /// <summary>Same, with the type given by name (string) or number (int).</summary>
+        public CPAIResource HandleInternalResourceG(object type, string id, CPAIResData data)
+        {
+            return HandleInternalResource(Convert.ToString(type), id, data);
+        }
+
         internal void OnTokenHandled(CPAIResource resource, CPAIToken token)
         {
             if (Translate == null)
@@ -196,6 +371,8 @@ namespace Pass.AddIn.Core
     {
         public int Lang1 { get; set; }
         public int Lang2 { get; set; }
+        public int CodePage1 { get; set; }
+        public int CodePage2 { get; set; }
     }
 
     /// <summary>The strings of one source file in one target language, as the host hands them to export writers.</summary>
@@ -224,6 +401,21 @@ namespace Pass.AddIn.Core
         {
             return _tokens[index];
         }
+
+        /// <summary>Host side: the file of the strings.</summary>
+        public CPAICustomFile CustomFile { get; set; }
+
+        /// <summary>The file the parser stored under the name (null = none).</summary>
+        public string GetResFile(CPAIAddIn addin, enmResFileStoreType type, string name)
+        {
+            string path = null;
+            return CustomFile != null && CustomFile.ResFiles.TryGetValue(name, out path) ? path : null;
+        }
+
+        public CPAIFileOptions GetFileOptions()
+        {
+            return new CPAIFileOptions { CustomFile = CustomFile };
+        }
     }
 
     public class CPAIExportOptions
@@ -247,6 +439,7 @@ namespace Pass.AddIn.Core
     {
         public string FileExt { get; set; }
         public string FileDesc { get; set; }
+        public int Flags { get; set; }
     }
 
     public class CPAIPropertyDefinitions
@@ -274,10 +467,33 @@ namespace Pass.AddIn.Core
 
     public class CPAIProject : CPAIWrapperBase
     {
+        public object GetProperty(ProjectProperties property)
+        {
+            object value;
+            return Properties.TryGetValue(property, out value) ? value : null;
+        }
+
+        public void SetProperty(ProjectProperties property, object value)
+        {
+            Properties[property] = value;
+        }
     }
 
     public class CPAITokenSelection
     {
+        /// <summary>Host side: the selected strings with their indexes.</summary>
+        public List<KeyValuePair<int, CPAIToken>> Selected { get; } = new List<KeyValuePair<int, CPAIToken>>();
+
+        public int GetCount()
+        {
+            return Selected.Count;
+        }
+
+        public CPAIToken GetToken(int index, ref int tokenIndex, bool readOnly)
+        {
+            tokenIndex = Selected[index].Key;
+            return Selected[index].Value;
+        }
     }
 
     public class CPAICCInfo
@@ -286,18 +502,75 @@ namespace Pass.AddIn.Core
 
     public class CPAICEInfo
     {
+        public enmCustomEditorSizeMode SizeMode { get; set; }
+        public enmCustomControlFlags Flags { get; set; }
     }
 
     public class CPAIResourceEditor
     {
+        /// <summary>Host side: the display shown, the strings, the editor's child window and the selected string.</summary>
+        public PropSelectionType Display { get; set; }
+        public CPAIStringList StringList { get; set; }
+        public System.Windows.Forms.Control Child { get; private set; }
+        public int SelectedIndex { get; private set; } = -1;
+
+        public PropSelectionType GetCurrentDisplay()
+        {
+            return Display;
+        }
+
+        public void SetChild(System.Windows.Forms.Control child, bool fill)
+        {
+            Child = child;
+        }
+
+        public CPAIStringList GetStringList()
+        {
+            return StringList;
+        }
+
+        public void Select(int index, bool select, bool scroll)
+        {
+            SelectedIndex = index;
+        }
     }
 
     public class CPAIResData
     {
+        byte[] _data;
+
+        public CPAIResData(byte[] data, int length)
+        {
+            _data = new byte[length];
+            Array.Copy(data, _data, length);
+        }
+
+        public byte[] GetMem()
+        {
+            return _data;
+        }
+
+        /// <summary>Writes the data to the file; a null path gets a new temporary file.</summary>
+        public void WriteToFile(ref string path)
+        {
+            if (path == null)
+                path = System.IO.Path.GetTempFileName();
+            System.IO.File.WriteAllBytes(path, _data);
+        }
+
+        public void ReadFromFile(string path)
+        {
+            _data = System.IO.File.ReadAllBytes(path);
+        }
     }
 
     public class CPAIResourceDisplay
     {
+        public string Name { get; set; }
+        public string Ident { get; set; }
+        public int ID { get; set; }
+        public ResourceDisplayType Type { get; set; }
+        public ResourceDisplayFlags Flags { get; set; }
     }
 
     public class CPAITokenSegments
@@ -358,5 +631,53 @@ namespace Pass.AddIn.Core
 
     public class CPAIFileOptions
     {
+        readonly Dictionary<string, object> _properties = new Dictionary<string, object>();
+
+        /// <summary>Host side: the file the options belong to.</summary>
+        public CPAICustomFile CustomFile { get; set; }
+
+        /// <summary>Host side: the options of the source file (null = these are they).</summary>
+        public CPAIFileOptions SourceFileOptions { get; set; }
+
+        public object GetProperty(string property)
+        {
+            object value;
+            return _properties.TryGetValue(property, out value) ? value : null;
+        }
+
+        public object GetProperty(CustFileProperty property)
+        {
+            return CustomFile?.GetProperty(property);
+        }
+
+        public void SetProperty(string property, int value)
+        {
+            _properties[property] = value;
+        }
+
+        public void SetProperty(string property, string value)
+        {
+            _properties[property] = value;
+        }
+
+        public void RemoveProperty(string property)
+        {
+            _properties.Remove(property);
+        }
+
+        public CPAIProject GetProject()
+        {
+            return CustomFile?.GetProject();
+        }
+
+        public CPAIFileOptions GetSourceFileOptions()
+        {
+            return SourceFileOptions ?? this;
+        }
+
+        public CPAIFileOptions GetCustomProperties()
+        {
+            return this;
+        }
     }
 }

@@ -28,7 +28,7 @@ namespace Pass.AddIn.Core
         FPAR_ACTION_CHECKSUPPORT = 0,
         Pts_Validate = 0,
         PARSING_TYPE_SCAN_FILE = 1,
-        PARSING_TYPE_SCAN_BUFFER = 1,
+        PARSING_TYPE_SCAN_BUFFER = 25,
         enParseAndTranslate = 1,
         enParseAndTranslateAndUpdateAll = 1,
         parImportNormal = 1,
@@ -315,7 +315,7 @@ namespace Pass.AddIn.Core
         Quarovio = 20,
         SEL_VALUE = 21,
         psFirstInstance = 22,
-        pstEdited = 23,
+        pstEdited = 2,
         pstGlobal = 24,
         pstSelectForce = 25,
         ptEdit = 26,
@@ -341,7 +341,7 @@ namespace Pass.AddIn.Core
         TargetFilePath = 2,
         cfpTarget = 2,
         FileName = 3,
-        FILE_PROP_FILENAME = 3,
+        FILE_PROP_FILENAME = 2,
         PROPERTY_FILENAME = 3,
         SourceFile = 3,
         eFP_SourceFile = 3,
@@ -545,14 +545,6 @@ namespace Pass.AddIn.Core
         UploadUpdates = 10,
     }
 
-    public enum CPAIExitCodeCustomParser
-    {
-        cpaiFinishedSuccessfully = 0,
-        cpaiFinishedWithErrors = 1,
-        cpaiFinishedWithoutInput = 2,
-        cpaiNoTranslation = 3,
-    }
-
     public enum enmCheckOptions
     {
         CKOP_CHECK_CONTROL_OUTSIDE = 0,
@@ -640,4 +632,57 @@ namespace Pass.AddIn.Core
         EnmFalse = 0,
     }
 
+    public enum ResourceDisplayType
+    {
+        RDT_TEXTDISPLAY = 0,
+        RDT_MARKUPDISPLAY = 1,
+        dtSubWindow = 2,
+        enmTypeIsFile = 3,
+        enmTypeUnicode = 4,
+    }
+
+    [System.Flags]
+    public enum ResourceDisplayFlags
+    {
+        RDF_EDITABLE = 0x1,
+        RDF_VISIBLE = 0x2,
+        RDF_MERGE = 0x4,
+        RDF_ISORIGINAL = 0x8,
+        RDF_FILEDISPLAY = 0x10,
+        PAIResourceDisplayDisableLockButton = 0x20,
+        PAIResourceDisplayFrameOnly = 0x40,
+        PAIResourceDisplayStoredInMemory = 0x80,
+        dfRTFControl = 0x100,
+        dfReadOnly = 0x200,
+    }
+
+    public enum PropertyFlags
+    {
+        pfReadWrite = 0,
+        PAIValTrueVarType = 1,
+        ReadOnly = 2,
+        WriteBack = 3,
+    }
+
+    public enum ProjectProperties
+    {
+        PROJECT_DIRECTORY = 0,
+        ProjectDir = 0,
+        Name = 1,
+        PP_NAME = 1,
+        PR_PRJNAME = 1,
+        ProjectName = 1,
+        eProjectName = 1,
+        Id = 2,
+        PP_PROJECT_ID = 2,
+        ProjectId = 2,
+        PRI_FILENAME = 3,
+        ProjectFileName = 3,
+        InternalID = 4,
+        LogFilePath = 5,
+        Path = 6,
+        PROJECT_ORIGINALFILENAME = 7,
+        eLPUName = 8,
+        prpStrFilesWorkingFolder = 9,
+    }
 }

@@ -23,6 +23,14 @@ namespace Pass.AddIn.Core
     public class CPAIAddIn
     {
         public string Name { get; set; }
+
+        /// <summary>Host side: the add-in's data folder (default: below the temporary folder).</summary>
+        public string DataFolder { get; set; }
+
+        public string GetDataFolder()
+        {
+            return DataFolder ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "PassHost", Name ?? string.Empty);
+        }
     }
 
     /// <summary>Host services: log, languages, properties.</summary>

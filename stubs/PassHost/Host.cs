@@ -134,6 +134,7 @@ namespace PassHost
             rc = parser.ParseFile(source, enmParsingTypes.PARSING_TYPE_SCAN_FILE, file);
             if (rc != 0)
                 throw new HostException(string.Format("Error 0x{0:X8} parsing {1}: {2}", rc, source, ErrorText(addIn, rc)));
+            file.Parsed = true;
             return file;
         }
 
@@ -147,6 +148,7 @@ namespace PassHost
             long rc = parser.ParseFile(source, enmParsingTypes.PARSING_TYPE_WRITE, file);
             if (rc != 0)
                 throw new HostException(string.Format("Error 0x{0:X8} writing {1}: {2}", rc, target, ErrorText(addIn, rc)));
+            file.Parsed = true;
             return file;
         }
 
@@ -197,10 +199,15 @@ namespace PassHost
             CPAICustomFile file = new CPAICustomFile();
             file.SetFileProperty(CustFileProperty.FileName, source);
             file.SetFileProperty(CustFileProperty.SourceLanguage, SourceLanguage);
+            // The code pages of the languages: source file, source and target encodings.
+            file.SetFileProperty(CustFileProperty.FILE_PROP_CODEPAGE, CodePage(SourceLanguage));
+            file.SetFileProperty(CustFileProperty.FILE_PROP_UICODEPAGE, CodePage(SourceLanguage));
+            file.SetFileProperty(CustFileProperty.SRCENCODING, CodePage(SourceLanguage));
             if (target != null)
             {
                 file.SetFileProperty(CustFileProperty.TargetLanguage, language);
                 file.SetFileProperty(CustFileProperty.TargetFileName, target);
+                file.SetFileProperty(CustFileProperty.TARGETENCODING, CodePage(language));
             }
             return file;
         }
@@ -226,6 +233,12 @@ namespace PassHost
                     translations[line.Substring(0, tab)] = line.Substring(tab + 1);
             }
             return translations;
+        }
+
+        /// <summary>The Windows (ANSI) code page of a language.</summary>
+        public static int CodePage(int language)
+        {
+            return new CultureInfo(language).TextInfo.ANSICodePage;
         }
 
         /// <summary>An LCID from a language code such as de-DE.</summary>

@@ -249,7 +249,7 @@ namespace BriteTia.Help
 				return;
 			}
 
-			if (filehandling.Mode == FileHandlingMode.ParseAsText)
+			if (filehandling.Mode == FileHandlingMode.Embed)
 			{
 				string extension = Path.GetExtension(relpath);
 				if (extension != null)
