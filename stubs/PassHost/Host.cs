@@ -138,6 +138,24 @@ namespace PassHost
             return file;
         }
 
+        /// <summary>Has the parser read a file of a type it lists in its custom parser data (GetCustomParserData),
+        /// without the detect step, as the host does for the file types a parser names.</summary>
+        public CPAICustomFile Scan(LoadedAddIn addIn, string source)
+        {
+            Parser parser = Component<Parser>(addIn);
+            CPAICustomParserData data = new CPAICustomParserData();
+            parser.GetCustomParserData(ref data);
+            string extension = Path.GetExtension(source).TrimStart('.');
+            if (data.FileExt == null || !data.FileExt.Split(';').Any(e => string.Equals(e.Trim().TrimStart('*', '.'), extension, StringComparison.OrdinalIgnoreCase)))
+                throw new HostException(string.Format("{0} is not a file type of {1} ({2})", source, addIn.Name, data.FileExt));
+            CPAICustomFile file = NewFile(source, 0, null);
+            long rc = parser.ParseFile(source, enmParsingTypes.PARSING_TYPE_SCAN_FILE, file);
+            if (rc != 0)
+                throw new HostException(string.Format("Error 0x{0:X8} parsing {1}: {2}", rc, source, ErrorText(addIn, rc)));
+            file.Parsed = true;
+            return file;
+        }
+
         /// <summary>Has the parser write the target file of the source file, each string translated from the
         /// translations (by string id, else by source text).</summary>
         public CPAICustomFile Generate(LoadedAddIn addIn, string source, string target, int language, Dictionary<string, string> translations)

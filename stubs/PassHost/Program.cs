@@ -12,6 +12,7 @@ namespace PassHost
   list
   setup <add-in>
   parse <add-in> <source file>
+  scan <add-in> <source file of a type the parser lists>
   generate <add-in> <source file> <target file> <language> <translations.tsv>
   export <add-in> <out file> <parser add-in> <source file> <language> <translations.tsv>";
 
@@ -70,6 +71,17 @@ namespace PassHost
                                 o.WriteLine("\t{0}\t{1}", token.GetProperty(enmTokenProperties.tkpTokenStringRef),
                                     token.GetProperty(enmTokenProperties.tkpDefaultString));
                             }
+                        }
+                        return 0;
+                    }
+                case "scan/3":
+                    {
+                        CPAICustomFile file = host.Scan(host.Find(args[1]), args[2]);
+                        foreach (CPAIResource resource in file.Resources)
+                        {
+                            o.WriteLine("resource\t{0}\t{1}", resource.Type, resource.ID);
+                            foreach (CPAIToken token in resource.Tokens)
+                                o.WriteLine("\t{0}", token.GetProperty(enmTokenProperties.tkpDefaultString));
                         }
                         return 0;
                     }

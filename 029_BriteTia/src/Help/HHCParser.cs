@@ -59,6 +59,7 @@ namespace BriteTia.Help
 				{
 					string part1 = m_param.Groups[1].Value;
 					string part2 = m_param.Groups[2].Value;
+					part2 = TagHelper.SimpleUntagString(part2);
 					if (part1.ToLower() == "name")
 					{
 						CPAIToken token = res.GetToken(tokenindex++, true);
