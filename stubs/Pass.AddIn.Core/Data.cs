@@ -326,6 +326,19 @@ namespace Pass.AddIn.Core
             return _project;
         }
 
+        public void RemoveProperty(string property)
+        {
+            Properties.Remove(property);
+        }
+
+        /// <summary>Host side: the properties set by name.</summary>
+        public IEnumerable<KeyValuePair<string, object>> GetNamedProperties()
+        {
+            foreach (KeyValuePair<object, object> property in Properties)
+                if (property.Key is string)
+                    yield return new KeyValuePair<string, object>((string)property.Key, property.Value);
+        }
+
         public bool IsAborted()
         {
             return false;
@@ -631,9 +644,7 @@ namespace Pass.AddIn.Core
 
     public class CPAIFileOptions
     {
-        readonly Dictionary<string, object> _properties = new Dictionary<string, object>();
-
-        /// <summary>Host side: the file the options belong to.</summary>
+        /// <summary>Host side: the file the options belong to; the options are its properties.</summary>
         public CPAICustomFile CustomFile { get; set; }
 
         /// <summary>Host side: the options of the source file (null = these are they).</summary>
@@ -641,28 +652,27 @@ namespace Pass.AddIn.Core
 
         public object GetProperty(string property)
         {
-            object value;
-            return _properties.TryGetValue(property, out value) ? value : null;
+            return CustomFile.GetProperty(property);
         }
 
         public object GetProperty(CustFileProperty property)
         {
-            return CustomFile?.GetProperty(property);
+            return CustomFile.GetProperty(property);
         }
 
         public void SetProperty(string property, int value)
         {
-            _properties[property] = value;
+            CustomFile.SetProperty(property, value);
         }
 
         public void SetProperty(string property, string value)
         {
-            _properties[property] = value;
+            CustomFile.SetProperty(property, value);
         }
 
         public void RemoveProperty(string property)
         {
-            _properties.Remove(property);
+            CustomFile.RemoveProperty(property);
         }
 
         public CPAIProject GetProject()

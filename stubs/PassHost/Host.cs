@@ -156,6 +156,29 @@ namespace PassHost
             return file;
         }
 
+        /// <summary>Opens the parser's dialog for the options of a source file (select 1: source options, 2: target
+        /// options); the settings it keeps are properties of the file, which is returned.</summary>
+        public CPAICustomFile EditFileOptions(LoadedAddIn addIn, string source, int select)
+        {
+            CPAICustomFile file = NewFile(source, 0, null);
+            int rc = Component<Parser>(addIn).EditCustomFileOptions(new[] { new CPAIFileOptions { CustomFile = file } }, select);
+            if (rc != 0)
+                throw new HostException(string.Format("Error 0x{0:X8} editing the options of {1}", rc, source));
+            return file;
+        }
+
+        /// <summary>Has the tagging component turn a string into the host's tagged form.</summary>
+        public string Tag(LoadedAddIn addIn, string text, enmTagReasons reason, enmTagMode mode)
+        {
+            return Component<Tagging>(addIn).TagString(text, reason, mode, 0);
+        }
+
+        /// <summary>Has the tagging component turn a tagged string back into the string.</summary>
+        public string Untag(LoadedAddIn addIn, string tagged, enmTagReasons reason, enmTagMode mode)
+        {
+            return Component<Tagging>(addIn).UntagString(tagged, reason, mode, 0);
+        }
+
         /// <summary>Has the parser write the target file of the source file, each string translated from the
         /// translations (by string id, else by source text).</summary>
         public CPAICustomFile Generate(LoadedAddIn addIn, string source, string target, int language, Dictionary<string, string> translations)
@@ -257,6 +280,17 @@ namespace PassHost
         public static int CodePage(int language)
         {
             return new CultureInfo(language).TextInfo.ANSICodePage;
+        }
+
+        /// <summary>Control characters (tag delimiters) written as \xNN.</summary>
+        public static string Escape(string text)
+        {
+            return text == null ? null : System.Text.RegularExpressions.Regex.Replace(text, "[\\x00-\\x1f\\\\]", m => string.Format("\\x{0:x2}", (int)m.Value[0]));
+        }
+
+        public static string Unescape(string text)
+        {
+            return System.Text.RegularExpressions.Regex.Replace(text, "\\\\x([0-9a-fA-F]{2})", m => ((char)Convert.ToInt32(m.Groups[1].Value, 16)).ToString());
         }
 
         /// <summary>An LCID from a language code such as de-DE.</summary>

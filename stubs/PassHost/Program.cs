@@ -13,6 +13,9 @@ namespace PassHost
   setup <add-in>
   parse <add-in> <source file>
   scan <add-in> <source file of a type the parser lists>
+  options <add-in> <source file> <1 (source) | 2 (target)>
+  tag <add-in> <reason> <mode> <string>          (enmTagReasons, enmTagMode names; control characters shown as \xNN)
+  untag <add-in> <reason> <mode> <tagged string>
   generate <add-in> <source file> <target file> <language> <translations.tsv>
   export <add-in> <out file> <parser add-in> <source file> <language> <translations.tsv>";
 
@@ -85,6 +88,21 @@ namespace PassHost
                         }
                         return 0;
                     }
+                case "options/4":
+                    {
+                        CPAICustomFile file = host.EditFileOptions(host.Find(args[1]), args[2], int.Parse(args[3]));
+                        foreach (var property in file.GetNamedProperties())
+                            o.WriteLine("{0}={1}", property.Key, Host.Escape(Convert.ToString(property.Value)));
+                        return 0;
+                    }
+                case "tag/5":
+                    o.WriteLine(Host.Escape(host.Tag(host.Find(args[1]), args[4], (enmTagReasons)Enum.Parse(typeof(enmTagReasons), args[2]),
+                        (enmTagMode)Enum.Parse(typeof(enmTagMode), args[3]))));
+                    return 0;
+                case "untag/5":
+                    o.WriteLine(Host.Escape(host.Untag(host.Find(args[1]), Host.Unescape(args[4]), (enmTagReasons)Enum.Parse(typeof(enmTagReasons), args[2]),
+                        (enmTagMode)Enum.Parse(typeof(enmTagMode), args[3]))));
+                    return 0;
                 case "generate/6":
                     {
                         CPAICustomFile file = host.Generate(host.Find(args[1]), args[2], args[3], Host.Language(args[4]), Host.ReadTranslations(args[5]));

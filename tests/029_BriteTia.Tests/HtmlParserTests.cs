@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Pass.AddIn.Core;
+using PassHost;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace BriteTia.Tests
+{
+    public class HtmlParserTests
+    {
+        internal static readonly Host Host = LoadHost();
+        readonly string _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+
+        static Host LoadHost()
+        {
+            Host host = new Host();
+            host.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "bin"));
+            return host;
+        }
+
+        internal static LoadedAddIn AddIn => Host.Find("BriteTia");
+
+        static readonly Encoding Cp1252 = Encoding.GetEncoding(1252), Cp1251 = Encoding.GetEncoding(1251);
+
+        const string Page = "<html lang=\"en-US\">\n<head>\n<meta http-equiv=\"Content-Type\" content=\"text/html; charset=windows-1252\">\n"
+            + "<title>Hello page</title>\n</head>\n<body>\n<p>Click <a href=\"next.htm\" title=\"Next page\">here</a> to go on &amp; on.</p>\n"
+            + "<?php if ($a->b > 1) echo \"<p>no</p>\"; ?>\n<% Response.Write(\"x\") %>\n<script>var s = \"Hi\";</script>\n</body>\n</html>\n";
+
+        string Write(string name, string text, Encoding encoding)
+        {
+            string path = Path.Combine(_dir, name);
+            File.WriteAllText(path, text, encoding);
+            return path;
+        }
+
+        static List<string> Strings(CPAICustomFile file, string type)
+        {
+            return file.Resources.Where(r => r.Type == type).SelectMany(r => r.Tokens)
+                .Select(t => (string)t.GetProperty(enmTokenProperties.tkpDefaultString)).ToList();
+        }
+
+        [Fact]
+        public void Parse_Html_ImportsTextWithInlineTags_AndScriptAsSubResource()
+        {
+            CPAICustomFile file = Host.Parse(AddIn, Write("page.htm", Page, Cp1252));
+
+            Assert.Equal(new[] { "Hello page", "Click <a href=\"next.htm\" title=\"Next page\">here</a> to go on &amp; on." }, Strings(file, "Html.Document"));
+            CPAIResource script = file.Resources.Single(r => r.Type == "JavaScript");
+            Assert.Equal("var s = \"Hi\";</script>", Encoding.UTF8.GetString(script.Data.GetMem().Skip(3).ToArray()));
+        }
+
+        [Fact]
+        public void Generate_Html_WritesTranslationsAndKeepsPhpAndAspBlocks()
+        {
+            string source = Write("page.htm", Page, Cp1252);
+            string target = Path.Combine(_dir, "de", "page.htm");
+            Host.Generate(AddIn, source, target, 1031, new Dictionary<string, string>
+            {
+                { "Hello page", "Hallo Seite" },
+                { "Click <a href=\"next.htm\" title=\"Next page\">here</a> to go on &amp; on.", "Klicke <a href=\"next.htm\" title=\"Nächste\">hier</a> &amp; weiter." }
+            });
+
+            string html = File.ReadAllText(target, Cp1252);
+            Assert.Contains("<html lang=\"de-DE\">", html);
+            Assert.Contains("<title>Hallo Seite</title>", html);
+            Assert.Contains("<p>Klicke <a href=\"next.htm\" title=\"Nächste\">hier</a> &amp; weiter.</p>", html);
+            Assert.Contains("<?php if ($a->b > 1) echo \"<p>no</p>\"; ?>\n<% Response.Write(\"x\") %>\n<script>var s = \"Hi\";</script>", html);
+        }
+
+        [Fact]
+        public void Generate_MetaCharsetSource_ReadInItsCodePage_TargetInTargetCodePageWithEntitiesForTheRest()
+        {
+            string source = Write("ru.htm", "<html><head><meta http-equiv=\"Content-Type\" content=\"text/html; charset=windows-1251\"></head>"
+                + "<body><p>Привет</p></body></html>", Cp1251);
+            Assert.Equal(new[] { "Привет" }, Strings(Host.Parse(AddIn, source), "Html.Document"));
+
+            string target = Path.Combine(_dir, "de", "ru.htm");
+            Host.Generate(AddIn, source, target, 1031, new Dictionary<string, string> { { "Привет", "Grüße П" } });
+
+            string html = File.ReadAllText(target, Cp1252);
+            Assert.Contains("charset=windows-1252", html.ToLowerInvariant());
+            Assert.Contains("<p>Grüße &#1055;</p>", html);
+        }
+
+        [Fact]
+        public void Generate_Utf8BomSource_StaysUtf8()
+        {
+            string source = Write("utf.htm", "<html><body><p>Café</p></body></html>", new UTF8Encoding(true));
+            string target = Path.Combine(_dir, "ru", "utf.htm");
+            Host.Generate(AddIn, source, target, 1049, new Dictionary<string, string> { { "Café", "Кафе" } });
+
+            byte[] bytes = File.ReadAllBytes(target);
+            Assert.Equal(new byte[] { 0xEF, 0xBB, 0xBF }, bytes.Take(3));
+            Assert.Contains("<p>Кафе</p>", Encoding.UTF8.GetString(bytes));
+        }
+
+        [Fact]
+        public void Generate_TargetIsSource_IsRefused()
+        {
+            string source = Write("page.htm", Page, Cp1252);
+
+            HostException e = Assert.Throws<HostException>(() => Host.Generate(AddIn, source, source, 1031, new Dictionary<string, string>()));
+            Assert.Contains("target files are not unique", e.Message);
+        }
+
+        [Fact]
+        public void Parse_HtmExtensionWithoutHtml_IsNotDetected()
+        {
+            HostException e = Assert.Throws<HostException>(() => Host.Parse(AddIn, Write("plain.htm", "just text", Cp1252)));
+            Assert.Contains("0x800400AC", e.Message);
+        }
+    }
+}
