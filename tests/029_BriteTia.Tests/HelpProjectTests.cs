@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Pass.AddIn.Core;
+using Pass.AddIn.Framework;
+using PassHost;
+using Xunit;
+
+namespace BriteTia.Tests
+{
+    public class HelpProjectTests
+    {
+        readonly string _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+        static Host Host => HtmlParserTests.Host;
+        static LoadedAddIn AddIn => HtmlParserTests.AddIn;
+
+        const string Toc = "<HTML><BODY><UL><LI> <OBJECT type=\"text/sitemap\">\n<param name=\"Name\" value=\"Getting &amp; started\">\n"
+            + "<param name=\"Local\" value=\"page.htm\">\n</OBJECT></UL></BODY></HTML>\n";
+
+        string Project(string files)
+        {
+            File.WriteAllText(Path.Combine(_dir, "help.hhp"), "[OPTIONS]\r\nCompiled file=help.chm\r\nContents file=toc.hhc\r\nIndex file=index.hhk\r\n"
+                + "Title=My Help\r\n\r\n[WINDOWS]\r\nmain=\"Main Window\",\"toc.hhc\",\"index.hhk\",\"page.htm\",\"page.htm\",,,,,0x2520,,0x387e,,,,,,,0\r\n\r\n"
+                + "[FILES]\r\npage.htm\r\n" + files);
+            File.WriteAllText(Path.Combine(_dir, "toc.hhc"), Toc);
+            File.WriteAllText(Path.Combine(_dir, "index.hhk"), Toc.Replace("\"Name\" value=\"Getting &amp; started\"", "\"Keyword\" value=\"start\""));
+            File.WriteAllText(Path.Combine(_dir, "page.htm"), "<html><head><title>Start</title></head><body><p>Welcome to <b>help</b>.</p></body></html>");
+            File.WriteAllText(Path.Combine(_dir, "terms.glo"), "NAME=Glossary\nterm one\n");
+            File.WriteAllText(Path.Combine(_dir, "ui.lng"), "[Buttons]\nOK=Okay\n");
+            File.WriteAllText(Path.Combine(_dir, "words.phr"), "a phrase\n");
+            File.WriteAllText(Path.Combine(_dir, "words.ign"), "<?xml version=\"1.0\"?><ignorewordlist><word>ignored</word></ignorewordlist>");
+            File.WriteAllText(Path.Combine(_dir, "words.stp"), "the\n");
+            return Path.Combine(_dir, "help.hhp");
+        }
+
+        static readonly Dictionary<string, string> German = new Dictionary<string, string>
+        {
+            { "My Help", "Meine Hilfe" }, { "Main Window", "Hauptfenster" }, { "Getting & started", "Erste Schritte & mehr" },
+            { "start", "Beginn" }, { "Start", "Anfang" }, { "Welcome to <b>help</b>.", "Willkommen in der <b>Hilfe</b>." },
+            { "Glossary", "Glossar" }, { "term one", "Begriff eins" }, { "Okay", "OK" },
+            { "a phrase", "eine Phrase" }, { "ignored", "ignoriert" }, { "the", "der" }
+        };
+
+        static string[] Strings(CPAICustomFile file, string id)
+        {
+            return file.Resources.Single(r => r.ID == id).Tokens.Select(t => (string)t.GetProperty(enmTokenProperties.tkpDefaultString)).ToArray();
+        }
+
+        [Fact]
+        public void Scan_Hhp_ImportsProjectContentsIndexPagesAndWordLists()
+        {
+            CPAICustomFile file = Host.Scan(AddIn, Project("terms.glo\r\nui.lng\r\n"));
+
+            Assert.Equal(new[] { "help.hhp", "toc.hhc", "index.hhk", "page.htm", "terms.glo", "ui.lng" }, file.Resources.Select(r => r.ID));
+            Assert.Equal(new[] { "My Help", "Main Window" }, Strings(file, "help.hhp"));
+            Assert.Equal(new[] { "Getting & started" }, Strings(file, "toc.hhc"));
+            Assert.Equal(new[] { "start" }, Strings(file, "index.hhk"));
+            Assert.Equal(new[] { "Start", "Welcome to <b>help</b>." }, Strings(file, "page.htm"));
+            Assert.Equal(new[] { "Glossary", "term one" }, Strings(file, "terms.glo"));
+            Assert.Equal(new[] { "Okay" }, Strings(file, "ui.lng"));
+        }
+
+        [Fact]
+        public void Generate_Hhp_WritesTranslatedProjectAndItsFiles()
+        {
+            string target = Path.Combine(_dir, "de", "help.hhp");
+            Host.Generate(AddIn, Project("terms.glo\r\nui.lng\r\n"), target, 1031, German);
+
+            string de = Path.Combine(_dir, "de");
+            string hhp = File.ReadAllText(target);
+            Assert.Contains("Title=Meine Hilfe", hhp);
+            Assert.Contains("main=\"Hauptfenster\",\"toc.hhc\"", hhp);
+            Assert.Contains("value=\"Erste Schritte &amp; mehr\"", File.ReadAllText(Path.Combine(de, "toc.hhc")));
+            Assert.Contains("value=\"Beginn\"", File.ReadAllText(Path.Combine(de, "index.hhk")));
+            Assert.Contains("<title>Anfang</title></head><body><p>Willkommen in der <b>Hilfe</b>.</p>", File.ReadAllText(Path.Combine(de, "page.htm")));
+            Assert.Equal(new[] { "NAME=Glossar", "Begriff eins" }, File.ReadAllLines(Path.Combine(de, "terms.glo")));
+            Assert.Equal(new[] { "[Buttons]", "OK=OK" }, File.ReadAllLines(Path.Combine(de, "ui.lng")));
+        }
+
+        [Fact]
+        public void Generate_Hhp_WordListsEmbeddedByFileHandlingOption_AreTranslated()
+        {
+            string source = Project("words.phr\r\nwords.ign\r\nwords.stp\r\n");
+            string target = Path.Combine(_dir, "de", "help.hhp");
+            // The host's file with the options the source options dialog stores: word lists embedded (mode 0).
+            CPAICustomFile file = new CPAICustomFile();
+            file.SetFileProperty(CustFileProperty.FileName, source);
+            file.SetFileProperty(CustFileProperty.SourceLanguage, 1033);
+            file.SetFileProperty(CustFileProperty.TargetLanguage, 1031);
+            file.SetFileProperty(CustFileProperty.TargetFileName, target);
+            file.SetFileProperty(CustFileProperty.SRCENCODING, 1252);
+            file.SetFileProperty(CustFileProperty.TARGETENCODING, 1252);
+            file.SetProperty("FileHandling", "*.phr;*.ign;*.stp=0\n");
+            file.Translate = (resource, token) => German.TryGetValue((string)token.GetProperty(enmTokenProperties.tkpDefaultString), out string t) ? t : null;
+
+            Assert.Equal(0, Host.Component<Parser>(AddIn).ParseFile(source, enmParsingTypes.PARSING_TYPE_WRITE, file));
+
+            string de = Path.Combine(_dir, "de");
+            Assert.Equal(new[] { "eine Phrase" }, File.ReadAllLines(Path.Combine(de, "words.phr")));
+            Assert.Contains("<word>ignoriert</word>", File.ReadAllText(Path.Combine(de, "words.ign")));
+            Assert.Equal(new[] { "der" }, File.ReadAllLines(Path.Combine(de, "words.stp")));
+        }
+
+        [Fact]
+        public void Generate_Hhp_TargetInSourceFolder_IsRefused()
+        {
+            string source = Project("");
+
+            HostException e = Assert.Throws<HostException>(() => Host.Generate(AddIn, source, Path.Combine(_dir, "copy.hhp"), 1031, German));
+            Assert.Contains("not unique", e.Message);
+        }
+    }
+}
