@@ -88,7 +88,7 @@ namespace Pass.HtmlTagging
         /// <summary>
         /// Expects the whole tag including '&lt;' and '&gt;'. Parsing is a small state machine:
         /// state 0 reads the tag name up to the first space, state 1 reads an attribute name up to
-        /// '=', and state 2 reads its value. An attribute with no '=' is never added.
+        /// '=', and state 2 reads its value. A name that no '=' follows is an attribute without value.
         /// </summary>
         public static HtmlTag FromHtmlString(string str)
         {
@@ -137,6 +137,17 @@ namespace Pass.HtmlTagging
                                 iCursor = 0;
                                 MIN_PARSE_STATE = 2;
                             }
+                            else if ((char.IsWhiteSpace(ch, 0) || j == str.Length - 1)
+                                && str.Substring(iCursor, j - iCursor + 1).Trim().TrimEnd('/').Length > 0
+                                && str.Substring(j + 1).TrimStart().StartsWith("=") == false)
+                            {
+                                // A name followed by whitespace or the end, and not by '=', as in
+                                // "<td nowrap>"; a self-closing '/' is not part of it.
+                                attrName = str.Substring(iCursor, j - iCursor + 1).Trim().TrimEnd('/');
+                                cloneableHtmlTag.AddHtmlAttribute(attrName, null, false, AttributeQuotation.None);
+                                iCursor = 0;
+                                attrName = null;
+                            }
                         }
                         else if (MIN_PARSE_STATE == 2)
                         {
@@ -153,8 +164,10 @@ namespace Pass.HtmlTagging
                                         tagQuotation = " ";
                                 }
                             }
-                            else if (ch == tagQuotation ||
-                                (tagQuotation == " " && char.IsWhiteSpace(ch, 0)) || j == str.Length - 1)
+                            // A value may end on its first character when that is the last one,
+                            // as in "<font size=2>"; a quote ends it only after the opening one.
+                            if (iCursor != 0 && ((j > iCursor && ch == tagQuotation) ||
+                                (tagQuotation == " " && char.IsWhiteSpace(ch, 0)) || j == str.Length - 1))
                             {
                                 AttributeQuotation quotationMark = AttributeQuotation.None;
 
@@ -165,10 +178,10 @@ namespace Pass.HtmlTagging
 
                                 // The length includes the character at j, so the closing quote is
                                 // taken and then trimmed. For iCursor 5 and j 10 this takes six
-                                // characters. An unquoted value ended by whitespace keeps that
-                                // whitespace, and the renderer trims it later.
+                                // characters. The whitespace that ends an unquoted value is trimmed
+                                // too.
                                 attrValue = str.Substring(iCursor, j - (iCursor - 1));
-                                attrValue = attrValue.Trim(new char[] { '"', '\'' });
+                                attrValue = attrValue.Trim().Trim(new char[] { '"', '\'' });
 
                                 bool editable = TagHelper.IsEditable(cloneableHtmlTag.TagName, attrName);
                                 cloneableHtmlTag.AddHtmlAttribute(attrName, attrValue, editable, quotationMark);

@@ -32,6 +32,16 @@ namespace BriteTia.Tests
             Assert.Equal(text, Untag(tagged));
         }
 
+        [Theory]
+        [InlineData("<font size=2>x</font>", "<font size=\"2\">x</font>")]
+        [InlineData("<a href=x.htm title=Hi>x</a>", "<a href=\"x.htm\" title=\"Hi\">x</a>")]
+        [InlineData("<td nowrap>x</td>", "<td nowrap>x</td>")]
+        [InlineData("<input type='checkbox' checked/>", "<input type='checkbox' checked/>")]
+        public void TagString_UnquotedAndValuelessAttributes_SurviveTheRoundTrip(string text, string expected)
+        {
+            Assert.Equal(expected, Untag(Tag(text)));
+        }
+
         [Fact]
         public void TagString_ForReview_MakesTheOneTranslatableAttributeEditable()
         {
