@@ -359,7 +359,7 @@ namespace BriteTia
 
                     if (action == enmParsingTypes.ptExport)
                     {
-                        metacontent.Value = mTk.GetProperty(enmTokenProperties.tpText, PropSelectionType.pstSource).ToString();
+                        metacontent.Value = mTk.GetProperty(enmTokenProperties.tpText, PropSelectionType.pstEdited).ToString();
                     }
 
                     i++;

@@ -84,16 +84,9 @@ namespace BriteTia.Tests
         {
             string source = Project("words.phr\r\nwords.ign\r\nwords.stp\r\n");
             string target = Path.Combine(_dir, "de", "help.hhp");
-            // The host's file with the options the source options dialog stores: word lists embedded (mode 0).
-            CPAICustomFile file = new CPAICustomFile();
-            file.SetFileProperty(CustFileProperty.FileName, source);
-            file.SetFileProperty(CustFileProperty.SourceLanguage, 1033);
-            file.SetFileProperty(CustFileProperty.TargetLanguage, 1031);
-            file.SetFileProperty(CustFileProperty.TargetFileName, target);
-            file.SetFileProperty(CustFileProperty.SRCENCODING, 1252);
-            file.SetFileProperty(CustFileProperty.TARGETENCODING, 1252);
+            // The host's file with the option the source options store: word lists embedded (mode 0).
+            CPAICustomFile file = HtmlParserTests.TargetFile(source, target, German);
             file.SetProperty("FileHandling", "*.phr;*.ign;*.stp=0\n");
-            file.Translate = (resource, token) => German.TryGetValue((string)token.GetProperty(enmTokenProperties.tkpDefaultString), out string t) ? t : null;
 
             Assert.Equal(0, Host.Component<Parser>(AddIn).ParseFile(source, enmParsingTypes.PARSING_TYPE_WRITE, file));
 

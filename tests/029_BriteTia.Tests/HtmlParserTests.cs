@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Pass.AddIn.Core;
+using Pass.AddIn.Framework;
 using PassHost;
 using Xunit;
 
@@ -36,6 +37,22 @@ namespace BriteTia.Tests
             string path = Path.Combine(_dir, name);
             File.WriteAllText(path, text, encoding);
             return path;
+        }
+
+        /// <summary>The file the host hands the parser to write a German target (for options the host commands don't set).</summary>
+        internal static CPAICustomFile TargetFile(string source, string target, Dictionary<string, string> translations)
+        {
+            CPAICustomFile file = new CPAICustomFile();
+            file.SetFileProperty(CustFileProperty.FileName, source);
+            file.SetFileProperty(CustFileProperty.SourceLanguage, 1033);
+            file.SetFileProperty(CustFileProperty.TargetLanguage, 1031);
+            file.SetFileProperty(CustFileProperty.TargetFileName, target);
+            file.SetFileProperty(CustFileProperty.FILE_PROP_CODEPAGE, 1252);
+            file.SetFileProperty(CustFileProperty.FILE_PROP_UICODEPAGE, 1252);
+            file.SetFileProperty(CustFileProperty.SRCENCODING, 1252);
+            file.SetFileProperty(CustFileProperty.TARGETENCODING, 1252);
+            file.Translate = (resource, token) => translations.TryGetValue((string)token.GetProperty(enmTokenProperties.tkpDefaultString), out string t) ? t : null;
+            return file;
         }
 
         static List<string> Strings(CPAICustomFile file, string type)
@@ -97,6 +114,23 @@ namespace BriteTia.Tests
             byte[] bytes = File.ReadAllBytes(target);
             Assert.Equal(new byte[] { 0xEF, 0xBB, 0xBF }, bytes.Take(3));
             Assert.Contains("<p>Кафе</p>", Encoding.UTF8.GetString(bytes));
+        }
+
+        [Fact]
+        public void Generate_WithMetaDataOption_TranslatesNamedMetaContent()
+        {
+            string source = Write("meta.htm", "<html><head><meta name=\"description\" content=\"A page\" />\n"
+                + "<meta http-equiv=\"Content-Type\" content=\"text/html\" /></head><body><p>Text</p></body></html>", Cp1252);
+            string target = Path.Combine(_dir, "de", "meta.htm");
+            CPAICustomFile file = TargetFile(source, target, new Dictionary<string, string> { { "A page", "Eine Seite" }, { "Text", "Text" } });
+            file.SetProperty("ExtractMetaData", 1);
+
+            Assert.Equal(0, Host.Component<Parser>(AddIn).ParseFile(source, enmParsingTypes.PARSING_TYPE_WRITE, file));
+
+            Assert.Equal(new[] { "A page" }, file.Resources.Single(r => r.Type == "Html.MetaData").Tokens.Select(t => t.GetProperty(enmTokenProperties.tkpDefaultString, PropSelectionType.PROP_ORIGINAL)));
+            string html = File.ReadAllText(target, Cp1252);
+            Assert.Contains("<meta name=\"description\" content=\"Eine Seite\" />", html);
+            Assert.Contains("<meta http-equiv=\"Content-Type\" content=\"text/html\" />", html);
         }
 
         [Fact]

@@ -23,7 +23,7 @@ namespace Pass.HtmlEditor
 		/// Groups 1 and 3 capture the two attribute names and groups 2 and 4 their values. The
 		/// value groups may still carry quotes, which callers trim.
 		/// </summary>
-		static string regexp = "< meta\\s([^>]+)=[\"']?([^>]+)[\"']?\\s([^>]+)=[\"']?([^>]+)[\"']\\s?\\/>";
+		static string regexp = "<meta\\s([^>]+)=[\"']?([^>]+)[\"']?\\s([^>]+)=[\"']?([^>]+)[\"']\\s?\\/>";
 		static Regex RegExMatchMetaData = new Regex(regexp, RegexOptions.Singleline | RegexOptions.Compiled | RegexOptions.IgnoreCase);
 		/// <summary>
 		/// Searched by binary search in isInlineTag, so entries must stay in the order
