@@ -189,7 +189,9 @@ namespace Pass.HtmlTagging
                 HtmlTag tag = tags[i];
                 if (tag.Type == TagType.EndTag && tag.Xid != 0)
                     continue;
-                tag.Xid = ++id;
+                // Ids run from 1 to 255 and wrap, so that each keeps its two hex digits.
+                id = id % 0xFF + 1;
+                tag.Xid = id;
                 if (tag.Type != TagType.StartTag)
                     continue;
                 int depth = 0;
