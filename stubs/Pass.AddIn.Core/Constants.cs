@@ -14,4 +14,13 @@ namespace Pass.AddIn.Core
         public const int RV_NOT_INSTALLED = unchecked((int)0x80040072);
         public const int RV_NO_DATA = unchecked((int)0x80040073);
     }
+
+    /// <summary>Return codes of a custom parser's ParseFile.</summary>
+    public static class CPAIExitCodeCustomParser
+    {
+        public const long cpaiFinishedSuccessfully = 0;
+        public const long cpaiFinishedWithErrors = 1;
+        public const long cpaiFinishedWithoutInput = 2;
+        public const long cpaiNoTranslation = 3;
+    }
 }

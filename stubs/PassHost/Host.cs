@@ -145,12 +145,38 @@ namespace PassHost
             rc = parser.ParseFile(source, enmParsingTypes.PARSING_TYPE_SCAN_FILE, file);
             if (rc != 0)
                 throw new HostException(string.Format("Error 0x{0:X8} parsing {1}: {2}", rc, source, ErrorText(addIn, rc)));
-            // Each resource is shown in the source string list of the file.
-            CPAIFileOptions options = new CPAIFileOptions();
-            options.SetFileProperty(CustFileProperty.FileName, source);
-            foreach (CPAIResource resource in file.Resources)
-                resource.StringList = new CPAIStringList(SourceLanguage, SourceLanguage, resource.Tokens) { FileOptions = options };
+            file.Parsed = true;
             return file;
+        }
+
+        /// <summary>Has the parser read a file of a type it lists in its custom parser data (GetCustomParserData),
+        /// without the detect step, as the host does for the file types a parser names.</summary>
+        public CPAICustomFile Scan(LoadedAddIn addIn, string source)
+        {
+            Parser parser = Component<Parser>(addIn);
+            CPAICustomParserData data = new CPAICustomParserData();
+            parser.GetCustomParserData(ref data);
+            string extension = Path.GetExtension(source).TrimStart('.');
+            if (data.FileExt == null || !data.FileExt.Split(';').Any(e => string.Equals(e.Trim().TrimStart('*', '.'), extension, StringComparison.OrdinalIgnoreCase)))
+                throw new HostException(string.Format("{0} is not a file type of {1} ({2})", source, addIn.Name, data.FileExt));
+            CPAICustomFile file = NewFile(source, 0, null);
+            long rc = parser.ParseFile(source, enmParsingTypes.PARSING_TYPE_SCAN_FILE, file);
+            if (rc != 0)
+                throw new HostException(string.Format("Error 0x{0:X8} parsing {1}: {2}", rc, source, ErrorText(addIn, rc)));
+            file.Parsed = true;
+            return file;
+        }
+
+        /// <summary>Has the tagging component turn a string into the host's tagged form.</summary>
+        public string Tag(LoadedAddIn addIn, string text, enmTagReasons reason, enmTagMode mode)
+        {
+            return Component<Tagging>(addIn).TagString(text, reason, mode, 0);
+        }
+
+        /// <summary>Has the tagging component turn a tagged string back into the string.</summary>
+        public string Untag(LoadedAddIn addIn, string tagged, enmTagReasons reason, enmTagMode mode)
+        {
+            return Component<Tagging>(addIn).UntagString(tagged, reason, mode, 0);
         }
 
         /// <summary>Has the parser write the target file of the source file, each string translated from the
@@ -164,6 +190,7 @@ namespace PassHost
             long rc = parser.ParseFile(source, enmParsingTypes.PARSING_TYPE_WRITE, file);
             if (rc != 0)
                 throw new HostException(string.Format("Error 0x{0:X8} writing {1}: {2}", rc, target, ErrorText(addIn, rc)));
+            file.Parsed = true;
             return file;
         }
 
@@ -226,16 +253,20 @@ namespace PassHost
         {
             Parser parser = Component<Parser>(addIn);
             CPAIFileOptions[] options = ReadFileOptions(source);
+            options[0].Project = options[1].Project = Project;
             int rc = parser.EditCustomFileOptions(new[] { options[select == 2 ? 1 : 0] }, select);
             WriteFileOptions(source, options);
             return rc;
         }
 
         /// <summary>The host keeps a file's options in "&lt;file&gt;.options": one "source|target TAB name TAB
-        /// s|i|n (string, number, none) TAB value" a line. Returns the source and the target options.</summary>
+        /// s|i|n (string, number, none) TAB value" a line (control characters as \xNN). Returns the source and the target options.</summary>
         public static CPAIFileOptions[] ReadFileOptions(string source)
         {
             CPAIFileOptions[] options = { new CPAIFileOptions(), new CPAIFileOptions() };
+            options[1].SourceFileOptions = options[0];
+            foreach (CPAIFileOptions o in options)
+                o.SetFileProperty(CustFileProperty.FileName, source);
             if (!File.Exists(source + ".options"))
                 return options;
             foreach (string line in File.ReadAllLines(source + ".options", Encoding.UTF8))
@@ -247,7 +278,7 @@ namespace PassHost
                 if (f[2] == "i")
                     o.SetProperty(f[1], int.Parse(f[3], CultureInfo.InvariantCulture));
                 else
-                    o.SetProperty(f[1], f[2] == "n" ? null : f[3]);
+                    o.SetProperty(f[1], f[2] == "n" ? null : Unescape(f[3]));
             }
             return options;
         }
@@ -260,7 +291,7 @@ namespace PassHost
                 foreach (KeyValuePair<string, object> value in options[i].Values)
                 {
                     lines.Add(string.Join("\t", i == 0 ? "source" : "target", value.Key, value.Value == null ? "n" : value.Value is int ? "i" : "s",
-                        System.Convert.ToString(value.Value, CultureInfo.InvariantCulture)));
+                        Escape(System.Convert.ToString(value.Value, CultureInfo.InvariantCulture))));
                 }
             }
             File.WriteAllLines(source + ".options", lines, new UTF8Encoding(false));
@@ -289,10 +320,15 @@ namespace PassHost
             file.SetFileProperty(CustFileProperty.FileName, source);
             file.SetFileProperty(CustFileProperty.SourceLanguage, SourceLanguage);
             file.SetFileProperty(CustFileProperty.TargetLanguage, language);
+            // The code pages of the languages: source file, source and target encodings.
+            file.SetFileProperty(CustFileProperty.FILE_PROP_CODEPAGE, CodePage(SourceLanguage));
+            file.SetFileProperty(CustFileProperty.FILE_PROP_UICODEPAGE, CodePage(SourceLanguage));
+            file.SetFileProperty(CustFileProperty.SRCENCODING, CodePage(SourceLanguage));
             if (target != null)
             {
                 file.SetFileProperty(CustFileProperty.TargetLanguage, language);
                 file.SetFileProperty(CustFileProperty.TargetFileName, target);
+                file.SetFileProperty(CustFileProperty.TARGETENCODING, CodePage(language));
             }
             return file;
         }
@@ -318,6 +354,23 @@ namespace PassHost
                     translations[line.Substring(0, tab)] = line.Substring(tab + 1);
             }
             return translations;
+        }
+
+        /// <summary>The Windows (ANSI) code page of a language.</summary>
+        public static int CodePage(int language)
+        {
+            return new CultureInfo(language).TextInfo.ANSICodePage;
+        }
+
+        /// <summary>Control characters (tag delimiters) written as \xNN.</summary>
+        public static string Escape(string text)
+        {
+            return text == null ? null : System.Text.RegularExpressions.Regex.Replace(text, "[\\x00-\\x1f\\\\]", m => string.Format("\\x{0:x2}", (int)m.Value[0]));
+        }
+
+        public static string Unescape(string text)
+        {
+            return System.Text.RegularExpressions.Regex.Replace(text, "\\\\x([0-9a-fA-F]{2})", m => ((char)System.Convert.ToInt32(m.Groups[1].Value, 16)).ToString());
         }
 
         /// <summary>An LCID from a language code such as de-DE.</summary>

@@ -13,6 +13,10 @@ namespace PassHost
   license
   setup <add-in>
   parse <add-in> <source file>
+  scan <add-in> <source file of a type the parser lists>
+  options <add-in> <source file> <1 (source) | 2 (target)>
+  tag <add-in> <reason> <mode> <string>          (enmTagReasons, enmTagMode names; control characters shown as \xNN)
+  untag <add-in> <reason> <mode> <tagged string>
   generate <add-in> <source file> <target file> <language> <translations.tsv>
   export <add-in> <out file> <parser add-in> <source file> <language> <translations.tsv>
   options <add-in> <source file> source|target|all
@@ -83,6 +87,25 @@ namespace PassHost
                         }
                         return 0;
                     }
+                case "scan/3":
+                    {
+                        CPAICustomFile file = host.Scan(host.Find(args[1]), args[2]);
+                        foreach (CPAIResource resource in file.Resources)
+                        {
+                            o.WriteLine("resource\t{0}\t{1}", resource.Type, resource.ID);
+                            foreach (CPAIToken token in resource.Tokens)
+                                o.WriteLine("\t{0}", token.GetProperty(enmTokenProperties.tkpDefaultString));
+                        }
+                        return 0;
+                    }
+                case "tag/5":
+                    o.WriteLine(Host.Escape(host.Tag(host.Find(args[1]), args[4], (enmTagReasons)Enum.Parse(typeof(enmTagReasons), args[2]),
+                        (enmTagMode)Enum.Parse(typeof(enmTagMode), args[3]))));
+                    return 0;
+                case "untag/5":
+                    o.WriteLine(Host.Escape(host.Untag(host.Find(args[1]), Host.Unescape(args[4]), (enmTagReasons)Enum.Parse(typeof(enmTagReasons), args[2]),
+                        (enmTagMode)Enum.Parse(typeof(enmTagMode), args[3]))));
+                    return 0;
                 case "generate/6":
                     {
                         CPAICustomFile file = host.Generate(host.Find(args[1]), args[2], args[3], Host.Language(args[4]), Host.ReadTranslations(args[5]));

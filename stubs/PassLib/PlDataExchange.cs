@@ -40,6 +40,12 @@ namespace PassLib
             item.Targets.Add(new KeyValuePair<object, PropertyDescriptor>(data, descriptor));
         }
 
+        /// <summary>Binds the control to the object's property.</summary>
+        public void AddItem(Control control, object data, string property)
+        {
+            AddMultiItem(control, data, property);
+        }
+
         /// <summary>Shows the bound values in the controls.</summary>
         public void SetData()
         {

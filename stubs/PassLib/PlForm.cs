@@ -1,9 +1,7 @@
-// Stand-in for the host automation library's dialog base (PassLib.PlForm): a plain Windows Forms form.
-using System.Windows.Forms;
-
+// Stand-in for the host automation library's dialog base class (PassLib.PlForm): a plain form.
 namespace PassLib
 {
-    public class PlForm : Form
+    public partial class PlForm : System.Windows.Forms.Form
     {
     }
 }

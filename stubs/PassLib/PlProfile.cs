@@ -1,15 +1,24 @@
-// Stand-in for the host automation library's profile (PassLib.PlProfile): where add-ins keep their settings.
+// Stand-in for the host automation library's settings profile (PassLib.PlProfile): the profile file that
+// the add-in's settings go to, as set by its callers.
 namespace PassLib
 {
-    public static class PlProfile
+    public static partial class PlProfile
     {
+        /// <summary>Every kind of profile a caller names (one style per part; no mapping known).</summary>
         public enum ProfileType
         {
-            PLP_REGISTRY_FILE = 1,
-            eSystemProfile = 2,
+            AppData,
+            INI,
+            Key,
+            Machine,
+            PLP_REGISTRY_FILE,
+            PtBinary,
+            User,
+            eSystemProfile,
+            ptGlobalWorkgroup,
+            ptPassolo,
         }
 
-        /// <summary>The settings file the profile reads and writes, and its kind.</summary>
         public static string ProfileName { get; private set; }
         public static ProfileType Type { get; private set; }
 
