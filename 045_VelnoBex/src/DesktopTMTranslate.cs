@@ -6,9 +6,7 @@ namespace VelnoBex
     using System.IO;
     using System.Reflection;
     using Pass.AddIn.Core;
-    using VelnoBex.Translators;
     using VelnoBex.Interfaces;
-    using VelnoBex.Providers;
     using Pass.AddIn.Framework;
     using VelnoBex.TranslationManagers;
     using PExceptionLogger;
@@ -59,7 +57,7 @@ namespace VelnoBex
             init.InfoText = "Enhances project and glossary translation with QuickIndex.";
             init.Name = "Passolo QuickIndex"; // description
             init.Type = AddinType.ADIPlainAddIn; // it is a plain AddIn
-            init.Style = enmPAIStyle.STYLE_NOCONFIG; // no configuration dialog
+            init.Style = (int)enmPAIStyle.STYLE_NOCONFIG; // no configuration dialog
             // Only these two project events are subscribed, so OnProjectEvent receives no other
             // event types.
             init.Events = PassoloEvent.PEVT_OPENPROJECT | PassoloEvent.PEVT_CLOSEPROJECT; // supported events 
@@ -340,7 +338,7 @@ namespace VelnoBex
             // ignored.
             lock (m_Lock)
             {
-                if (type == TMType.CommonGlossary)
+                if (type == TMType.GlossaryTM)
                 {
                     if (connection.GlossaryContext == GlossaryContext.CommonGlossaryContext)
                     {

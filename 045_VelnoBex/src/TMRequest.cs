@@ -172,3 +172,39 @@ namespace VelnoBex
     }
 
 }
+
+namespace VelnoBex
+{
+    public class TMTranslationJob : ITMSearchJob
+    {
+        private ITMReqData m_ReqData;
+        private ITranslationProviders m_Providers;
+
+        public TMTranslationJob(ITMReqData reqData)
+        {
+            m_ReqData = reqData;
+        }
+
+        public TMJobType Type
+        {
+            get { return TMJobType.FuzzyMatch; }
+        }
+
+        public void Failed(string message)
+        {
+            System.Exception e = new System.Exception(message);
+            AddinLogger.Singleton().LogMessage("Fuzzy Search", e, PExceptionLogger.eLogLevel.eInfo);
+        }
+
+        public ITMReqData ReqData
+        {
+            get { return m_ReqData; }
+        }
+
+        public ITranslationProviders Providers
+        {
+            get { return m_Providers; }
+            set { m_Providers = value; }
+        }
+    }
+}

@@ -2,7 +2,6 @@ using System;
 using Pass.AddIn.Core;
 using Pass.AddIn.Framework;
 using VelnoBex.Data;
-using VelnoBex.Data.SQLite;
 using VelnoBex.Interfaces;
 using VelnoBex.Properties;
 

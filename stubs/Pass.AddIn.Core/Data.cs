@@ -114,6 +114,22 @@ namespace Pass.AddIn.Core
         }
 
         /// <summary>Index -1 with create set starts a new string that HandleToken hands to the host.</summary>
+        /// <summary>Host side: the project, and the string list (source and target language) of the resource.</summary>
+        public CPAIProject Project { get; set; }
+        public CPAIListInfo ListInfo { get; set; }
+        public bool IsTargetList { get; set; }
+
+        public CPAIProject GetProject()
+        {
+            return Project;
+        }
+
+        public void GetListInfo(ref bool isTarget, ref CPAIListInfo info)
+        {
+            isTarget = IsTargetList;
+            info = ListInfo;
+        }
+
         public CPAIToken GetToken(int index, bool create)
         {
             if (index < 0)
@@ -274,6 +290,20 @@ namespace Pass.AddIn.Core
 
     public class CPAIProject : CPAIWrapperBase
     {
+        /// <summary>Host side: true while the project is open in the host (false for the common-glossary side).</summary>
+        public bool Attached { get; set; }
+
+        public object GetProperty(ProjectProperties property)
+        {
+            object value;
+            return Properties.TryGetValue(property, out value) ? value : null;
+        }
+
+        /// <summary>Host side.</summary>
+        public void SetProperty(ProjectProperties property, object value)
+        {
+            Properties[property] = value;
+        }
     }
 
     public class CPAITokenSelection
@@ -314,6 +344,21 @@ namespace Pass.AddIn.Core
 
     public class CPAITokenCheck
     {
+        /// <summary>Host side: the check options switched on.</summary>
+        public HashSet<int> Options { get; } = new HashSet<int>();
+
+        /// <summary>Host side: the errors the check reported.</summary>
+        public List<KeyValuePair<CPAIToken, string>> Errors { get; } = new List<KeyValuePair<CPAIToken, string>>();
+
+        public void GetOption(int option, ref bool value)
+        {
+            value = Options.Contains(option);
+        }
+
+        public void ErrorOutput(CPAIToken token, string message)
+        {
+            Errors.Add(new KeyValuePair<CPAIToken, string>(token, message));
+        }
     }
 
     public class CPAIToolInfo
@@ -338,6 +383,58 @@ namespace Pass.AddIn.Core
 
     public class CPAITranslations
     {
+        readonly int _lang1, _lang2;
+
+        public CPAITranslations()
+        {
+        }
+
+        public CPAITranslations(int lang1, int lang2)
+        {
+            _lang1 = lang1;
+            _lang2 = lang2;
+        }
+
+        /// <summary>Host side: the translations, terms and project translations handed in.</summary>
+        public List<CPAITranslation> Translations { get; } = new List<CPAITranslation>();
+
+        /// <summary>Host side: most results the host takes (Continue turns false once reached).</summary>
+        public int MaxCount { get; set; } = int.MaxValue;
+
+        public void GetLanguages(ref int lang1, ref int lang2)
+        {
+            lang1 = _lang1;
+            lang2 = _lang2;
+        }
+
+        public uint AddTranslation(string trnstr, string srcstr, int match, string origin)
+        {
+            Translations.Add(new CPAITranslation { Translation = trnstr, Source = srcstr, Match = match, Origin = origin });
+            return 0;
+        }
+
+        public uint AddTerminology(int from, int len, string srcstr, string trnstr, string origin, string definition)
+        {
+            Translations.Add(new CPAITranslation { Translation = trnstr, Source = srcstr, From = from, Length = len, Origin = origin, Definition = definition });
+            return 0;
+        }
+
+        public uint AddProjectTranslation(int projectId, string stringId, int match)
+        {
+            Translations.Add(new CPAITranslation { ProjectId = projectId, StringId = stringId, Match = match });
+            return 0;
+        }
+
+        public uint AddProjectTerminology(int projectId, string stringId, string srcstr, int from, int len, string definition, int match)
+        {
+            Translations.Add(new CPAITranslation { ProjectId = projectId, StringId = stringId, Source = srcstr, From = from, Length = len, Definition = definition, Match = match });
+            return 0;
+        }
+
+        public bool Continue()
+        {
+            return Translations.Count < MaxCount;
+        }
     }
 
     public class CPAITranslateData
@@ -358,5 +455,32 @@ namespace Pass.AddIn.Core
 
     public class CPAIFileOptions
     {
+    }
+
+    /// <summary>Host side: one result handed to CPAITranslations.</summary>
+    public class CPAITranslation
+    {
+        public string Translation { get; set; }
+        public string Source { get; set; }
+        public int Match { get; set; }
+        public string Origin { get; set; }
+        public int From { get; set; }
+        public int Length { get; set; }
+        public string Definition { get; set; }
+        public int ProjectId { get; set; }
+        public string StringId { get; set; }
+    }
+
+    /// <summary>A glossary (or, with an empty path, the project's own translations) as the host hands it to a
+    /// glossary translator; the translator reports the index state back through State and StateMessage.</summary>
+    public class CPAIGlossary
+    {
+        public string Path { get; set; }
+        public bool Enabled { get; set; }
+        /// <summary>What the glossary is used for (flags: auto translation 1, fuzzy 2, concordance 4, terminology 8, blocked words 16).</summary>
+        public int TransType { get; set; }
+        public GlossaryContext Context { get; set; }
+        public GlossaryState State { get; set; }
+        public string StateMessage { get; set; }
     }
 }

@@ -640,4 +640,32 @@ namespace Pass.AddIn.Core
         EnmFalse = 0,
     }
 
+    public enum ProjectProperties
+    {
+        Name = 0,
+        Path = 1,
+        Id = -10,
+    }
+
+    public enum GlossaryContext
+    {
+        CommonGlossaryContext = 0,
+        CommonGlossary = 0,
+        ProjectGlossaryContext = 1,
+        ProjectGlossary = 1,
+        Project = 1,
+        ProjectLocalGlossaryContext = 2,
+        BilingualGlossary = 3,
+    }
+
+    public enum GlossaryState
+    {
+        Created = 0,
+        Indexing = 1,
+        Fetching = 2,
+        Indexed = 3,
+        Complete = 3,
+        Invalid = 4,
+        Error = 5,
+    }
 }

@@ -17,12 +17,23 @@ namespace Pass.AddIn.Core
         public string ReferFile { get; set; }
         public int Style { get; set; }
         public bool IsRegistration { get; set; }
+        public PassoloEvent Events { get; set; }
     }
 
     /// <summary>The host's side of one loaded add-in.</summary>
     public class CPAIAddIn
     {
         public string Name { get; set; }
+
+        /// <summary>Host side: the add-in's data folder (default: PassHost/&lt;name&gt; in the user's local application data).</summary>
+        public string DataFolder { get; set; }
+
+        public string GetDataFolder()
+        {
+            string folder = DataFolder ?? System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PassHost", Name ?? "AddIn");
+            System.IO.Directory.CreateDirectory(folder);
+            return folder;
+        }
     }
 
     /// <summary>Host services: log, languages, properties.</summary>
@@ -35,6 +46,52 @@ namespace Pass.AddIn.Core
         {
             Log.Add(new KeyValuePair<ATLogType, string>(type, text));
             Console.Error.WriteLine("[" + type + "] " + text);
+        }
+
+        /// <summary>Host side: the common glossaries, and the results sent back by translators (with their cookies).</summary>
+        public List<CPAIGlossary> Glossaries { get; } = new List<CPAIGlossary>();
+        public List<KeyValuePair<int, CPAITranslation>> Sent { get; } = new List<KeyValuePair<int, CPAITranslation>>();
+
+        public CPAIGlossary GetGlossary(int index)
+        {
+            return index >= 0 && index < Glossaries.Count ? Glossaries[index] : null;
+        }
+
+        void Send(int cookie, CPAITranslation translation)
+        {
+            lock (Sent)
+                Sent.Add(new KeyValuePair<int, CPAITranslation>(cookie, translation));
+        }
+
+        public void SendTranslation(CPAIAddIn addin, int cookie, string trnstr, string srcstr, int match, string origin)
+        {
+            Send(cookie, new CPAITranslation { Translation = trnstr, Source = srcstr, Match = match, Origin = origin });
+        }
+
+        public uint SendProjectTranslation(int cookie, int projectid, string tmid, string source, int match)
+        {
+            Send(cookie, new CPAITranslation { ProjectId = projectid, StringId = tmid, Source = source, Match = match });
+            return 0;
+        }
+
+        public void SendConcordance(CPAIAddIn addin, int cookie, string srcstr, int from, int len, string trnstr, int match, string origin)
+        {
+            Send(cookie, new CPAITranslation { Translation = trnstr, Source = srcstr, From = from, Length = len, Match = match, Origin = origin });
+        }
+
+        public void SendProjectConcordance(int cookie, int projectid, string tmid, string source, int from, int len, int match)
+        {
+            Send(cookie, new CPAITranslation { ProjectId = projectid, StringId = tmid, Source = source, From = from, Length = len, Match = match });
+        }
+
+        public void SendTerminology(CPAIAddIn addin, int cookie, int from, int len, string source, string trans, string origin, string definition)
+        {
+            Send(cookie, new CPAITranslation { Translation = trans, Source = source, From = from, Length = len, Origin = origin, Definition = definition });
+        }
+
+        public void SendProjectTerminology(int cookie, int projectid, string tmid, string source, int from, int len, string definition)
+        {
+            Send(cookie, new CPAITranslation { ProjectId = projectid, StringId = tmid, Source = source, From = from, Length = len, Definition = definition });
         }
 
         static int[] _languages;

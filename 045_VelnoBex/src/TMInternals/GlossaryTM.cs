@@ -481,6 +481,10 @@ namespace VelnoBex.TMInternals
 
 		public void CheckTerminology(ITerminologyCheckData checkData)
 		{
+			if (!checkData.TermCheck || (m_Connection.GlossaryType & TMGlossaryType.Terminology) == 0)
+			{
+				return;
+			}
 			if (!OpenTM())
 			{
 				return;
@@ -511,6 +515,10 @@ namespace VelnoBex.TMInternals
 
 		public void CheckBlockWord(ITerminologyCheckData checkData)
 		{
+			if (!checkData.BlockCheck || (m_Connection.GlossaryType & TMGlossaryType.BlockedWords) == 0)
+			{
+				return;
+			}
 			if (!OpenTM())
 			{
 				return;

@@ -5,7 +5,6 @@ using TMFramework;
 using TMFramework.Contracts;
 using TMFramework.Data;
 using TMFramework.Tools;
-using VelnoBex.AddInTools;
 
 namespace VelnoBex.TMInternals
 {

@@ -1,5 +1,4 @@
 using System;
-using DrameLio;
 
 namespace VelnoBex.Tools
 {
