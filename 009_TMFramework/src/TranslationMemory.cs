@@ -147,6 +147,8 @@ namespace TMFramework
 			{
 				using (StreamWriter writer = new StreamWriter(fs, Encoding.Unicode))
 				{
+					// Source storage splits the file at "\r\n", whatever the platform's line end.
+					writer.NewLine = "\r\n";
 					while (parser.MoveNext())
 					{
 						string source = parser.Current.Strings[0];
@@ -233,6 +235,8 @@ namespace TMFramework
 			{
 				using (StreamWriter writer = new StreamWriter(fs, Encoding.Unicode))
 				{
+					// Source storage splits the file at "\r\n", whatever the platform's line end.
+					writer.NewLine = "\r\n";
 					while (parser.MoveNext())
 					{
 						string source = parser.Current.Strings[0];

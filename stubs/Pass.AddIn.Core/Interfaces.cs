@@ -120,6 +120,13 @@ namespace Pass.AddIn.Core
 
     public interface IPAINetGlossaryTranslator
     {
+        int Initialize();
+        int Destroy();
+        int GetIndexState(DateTime timestamp, CPAIGlossary glossary, CPAIProject project);
+        int CreateGlossaryIndex(CPAIGlossary glossary, CPAIProject project);
+        int CreateProjectIndex(string csvpath, CPAIProject project);
+        int TranslateFromGlossary(CPAIGlossary glossary, CPAIProject project, string srcstr, int minmatch, CPAITranslations trans);
+        int TranslateFromProject(CPAIProject project, string srcstr, int minmatch, CPAITranslations trans);
     }
 
     public interface IPAINetGlossaryTranslations

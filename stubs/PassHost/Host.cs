@@ -6,6 +6,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using Pass.AddIn.Core;
 using Pass.AddIn.Framework;
 
@@ -226,6 +227,134 @@ namespace PassHost
                     translations[line.Substring(0, tab)] = line.Substring(tab + 1);
             }
             return translations;
+        }
+
+        /// <summary>Ends every loaded add-in as the host does when it closes (Exit).</summary>
+        public void Exit()
+        {
+            foreach (LoadedAddIn addIn in AddIns)
+                addIn.Component.Exit();
+        }
+
+        /// <summary>The add-in's glossary translator, started as the host starts it (Initialize); the caller ends it
+        /// with Destroy.</summary>
+        public IPAINetGlossaryTranslator GlossaryTranslator(LoadedAddIn addIn)
+        {
+            IPAINetGlossaryTranslator translator = Component<GlossaryTranslation>(addIn).GetGlossaryTranslator();
+            int rc = translator.Initialize();
+            if (rc != 0)
+                throw new HostException(string.Format("Glossary translator of {0} not started (0x{1:X8})", addIn.Name, rc));
+            return translator;
+        }
+
+        /// <summary>Adds a common glossary to the host's list; transType: what it is used for (flags).</summary>
+        public CPAIGlossary AddGlossary(string path, int transType)
+        {
+            CPAIGlossary glossary = new CPAIGlossary { Path = Path.GetFullPath(path), Enabled = true, TransType = transType,
+                Context = GlossaryContext.CommonGlossaryContext };
+            AppTools.Glossaries.Add(glossary);
+            return glossary;
+        }
+
+        /// <summary>The host's project (id 1) in a folder; attached = open in the host.</summary>
+        public static CPAIProject Project(string folder, string name, bool attached)
+        {
+            CPAIProject project = new CPAIProject { Attached = attached };
+            project.SetProperty(ProjectProperties.Path, Path.GetFullPath(folder));
+            project.SetProperty(ProjectProperties.Name, name);
+            project.SetProperty(ProjectProperties.Id, 1);
+            return project;
+        }
+
+        public uint ProjectEvent(LoadedAddIn addIn, PassoloEvent ev, CPAIProject project)
+        {
+            return Component<Events>(addIn).OnProjectEvent(ev, project);
+        }
+
+        /// <summary>Has the translator index a glossary (project null: a common glossary) unless its index is valid,
+        /// and waits for the background indexing to end. Returns the index state.</summary>
+        public GlossaryState IndexGlossary(IPAINetGlossaryTranslator translator, CPAIGlossary glossary, CPAIProject project)
+        {
+            project = project ?? new CPAIProject();
+            translator.GetIndexState(DateTime.Now, glossary, project);
+            if (glossary.State == GlossaryState.Indexed)
+                return glossary.State;
+            return WaitForIndex(translator, glossary, project, () => translator.CreateGlossaryIndex(glossary, project));
+        }
+
+        /// <summary>Exports the project's strings (id, source, translation) to a CSV file and has the translator
+        /// index them; waits for the background indexing to end. Returns the index state.</summary>
+        public GlossaryState IndexProject(IPAINetGlossaryTranslator translator, CPAIProject project, int language, List<string[]> strings)
+        {
+            string csv = Path.GetTempFileName();
+            using (StreamWriter writer = new StreamWriter(csv, false, Encoding.Unicode))
+            {
+                writer.WriteLine("ID\t{0}\t{1}", SourceLanguage, language);
+                foreach (string[] item in strings)
+                    writer.WriteLine(string.Join("\t", item.Select(Escape)));
+            }
+            CPAIGlossary glossary = new CPAIGlossary { Path = string.Empty };
+            return WaitForIndex(translator, glossary, project, () => translator.CreateProjectIndex(csv, project));
+        }
+
+        static string Escape(string text)
+        {
+            return text.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r");
+        }
+
+        /// <summary>Starts the indexing with the host's (ordered) UI context, then asks for the state until it is no
+        /// longer Indexing (one minute at most).</summary>
+        static GlossaryState WaitForIndex(IPAINetGlossaryTranslator translator, CPAIGlossary glossary, CPAIProject project, Func<int> create)
+        {
+            SynchronizationContext previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(new OrderedSynchronizationContext());
+            int rc;
+            try
+            {
+                rc = create();
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+            }
+            if (rc != 0)
+                throw new HostException(string.Format("Index not created (0x{0:X8})", rc));
+            DateTime end = DateTime.Now.AddMinutes(1);
+            do
+            {
+                Thread.Sleep(100);
+                translator.GetIndexState(DateTime.Now, glossary, project);
+            }
+            while (glossary.State == GlossaryState.Indexing && DateTime.Now < end);
+            return glossary.State;
+        }
+
+        /// <summary>Has the token check component check one translated string; both custom checks (terminology
+        /// 16779264, blocked words 16781312) are on. Returns the errors reported.</summary>
+        public List<string> CheckToken(LoadedAddIn addIn, CPAIProject project, int language, string source, string translation)
+        {
+            CPAIToken token = new CPAIToken();
+            token.SetProperty(enmTokenProperties.tkpDefaultString, source);
+            token.SetProperty(enmTokenProperties.Pe_intNumCharacters, source.Length);
+            token.SetTargetProperty(enmTokenProperties.tkpDefaultString, translation);
+            CPAIResource resource = new CPAIResource(null, "String", "1", language)
+            {
+                Project = project,
+                ListInfo = new CPAIListInfo { Lang1 = SourceLanguage, Lang2 = language },
+                IsTargetList = true
+            };
+            CPAITokenCheck checker = new CPAITokenCheck();
+            checker.Options.Add(16779264);
+            checker.Options.Add(16781312);
+            TokenCheck check = Component<TokenCheck>(addIn);
+            check.CheckToken(token, resource, checker);
+            return checker.Errors.Select(e => e.Value).ToList();
+        }
+
+        /// <summary>Reads a UTF-8 file of project strings: one "string id TAB source TAB translation" a line.</summary>
+        public static List<string[]> ReadProjectStrings(string path)
+        {
+            return File.ReadAllLines(path, Encoding.UTF8).Select(l => l.Split('\t')).Where(f => f.Length >= 3).ToList();
         }
 
         /// <summary>An LCID from a language code such as de-DE.</summary>

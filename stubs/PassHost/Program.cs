@@ -13,7 +13,12 @@ namespace PassHost
   setup <add-in>
   parse <add-in> <source file>
   generate <add-in> <source file> <target file> <language> <translations.tsv>
-  export <add-in> <out file> <parser add-in> <source file> <language> <translations.tsv>";
+  export <add-in> <out file> <parser add-in> <source file> <language> <translations.tsv>
+  glossary-index <add-in> <glossary file>
+  glossary-translate <add-in> <glossary file> <language> <min match> <text>
+  project-index <add-in> <project folder> <project name> <language> <strings.tsv>
+  project-translate <add-in> <project folder> <project name> <min match> <strings.tsv> <text>
+  check <add-in> <glossary file> <terminology|blocked> <language> <source text> <translation>";
 
         public static int Main(string[] args)
         {
@@ -38,6 +43,10 @@ namespace PassHost
             {
                 Console.Error.WriteLine("Error: " + e.Message);
                 return 1;
+            }
+            finally
+            {
+                host.Exit();
             }
         }
 
@@ -85,9 +94,84 @@ namespace PassHost
                         o.WriteLine("export: {0} {1}", rc == 0 ? "OK" : "failed", args[2]);
                         return rc == 0 ? 0 : 1;
                     }
+                case "glossary-index/3":
+                case "glossary-translate/6":
+                case "project-index/6":
+                case "project-translate/7":
+                case "check/7":
+                    return RunGlossaryTranslator(host, args);
             }
             Console.Error.WriteLine(Usage);
             return 2;
+        }
+    
+        /// <summary>The glossary translation commands: the translator is started first and ended last, as the host does.</summary>
+        static int RunGlossaryTranslator(Host host, string[] args)
+        {
+            TextWriter o = host.Out;
+            LoadedAddIn addIn = host.Find(args[1]);
+            CPAIGlossary glossary = args[0].StartsWith("project") ? null
+                : host.AddGlossary(args[2], args[0] != "check" ? 31 : args[3] == "blocked" ? 16 : 8);
+            IPAINetGlossaryTranslator translator = host.GlossaryTranslator(addIn);
+            try
+            {
+                switch (args[0])
+                {
+                    case "glossary-index":
+                        {
+                            GlossaryState state = host.IndexGlossary(translator, glossary, null);
+                            o.WriteLine("index: {0} {1}", state, args[2]);
+                            return state == GlossaryState.Indexed ? 0 : 1;
+                        }
+                    case "glossary-translate":
+                        {
+                            CPAIProject project = new CPAIProject();
+                            translator.GetIndexState(DateTime.Now, glossary, project);
+                            CPAITranslations trans = new CPAITranslations(Host.SourceLanguage, Host.Language(args[3]));
+                            int rc = translator.TranslateFromGlossary(glossary, project, args[5], int.Parse(args[4]), trans);
+                            foreach (CPAITranslation t in trans.Translations)
+                                o.WriteLine("{0}\t{1}\t{2}", t.Match, t.Source, t.Translation);
+                            return rc == 0 ? 0 : 1;
+                        }
+                    case "project-index":
+                        {
+                            CPAIProject project = Host.Project(args[2], args[3], true);
+                            host.ProjectEvent(addIn, PassoloEvent.PEVT_OPENPROJECT, project);
+                            GlossaryState state = host.IndexProject(translator, project, Host.Language(args[4]), Host.ReadProjectStrings(args[5]));
+                            host.ProjectEvent(addIn, PassoloEvent.PEVT_CLOSEPROJECT, project);
+                            o.WriteLine("index: {0} {1}", state, args[3]);
+                            return state == GlossaryState.Indexed ? 0 : 1;
+                        }
+                    case "project-translate":
+                        {
+                            CPAIProject project = Host.Project(args[2], args[3], true);
+                            var strings = Host.ReadProjectStrings(args[5]).ToDictionary(f => f[0]);
+                            host.ProjectEvent(addIn, PassoloEvent.PEVT_OPENPROJECT, project);
+                            CPAITranslations trans = new CPAITranslations();
+                            int rc = translator.TranslateFromProject(project, args[6], int.Parse(args[4]), trans);
+                            host.ProjectEvent(addIn, PassoloEvent.PEVT_CLOSEPROJECT, project);
+                            foreach (CPAITranslation t in trans.Translations)
+                            {
+                                string[] item;
+                                strings.TryGetValue(t.StringId, out item);
+                                o.WriteLine("{0}\t{1}\t{2}\t{3}", t.Match, t.StringId, item?[1], item?[2]);
+                            }
+                            return rc == 0 ? 0 : 1;
+                        }
+                    default:
+                        {
+                            var errors = host.CheckToken(addIn, Host.Project(".", "check", false), Host.Language(args[4]), args[5], args[6]);
+                            foreach (string error in errors)
+                                o.WriteLine("error: " + error);
+                            o.WriteLine("check: {0} error(s)", errors.Count);
+                            return 0;
+                        }
+                }
+            }
+            finally
+            {
+                translator.Destroy();
+            }
         }
     }
 }
