@@ -286,7 +286,7 @@ namespace PassHost
         /// index them; waits for the background indexing to end. Returns the index state.</summary>
         public GlossaryState IndexProject(IPAINetGlossaryTranslator translator, CPAIProject project, int language, List<string[]> strings)
         {
-            string csv = Path.GetTempFileName();
+            string csv = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".csv");
             using (StreamWriter writer = new StreamWriter(csv, false, Encoding.Unicode))
             {
                 writer.WriteLine("ID\t{0}\t{1}", SourceLanguage, language);
