@@ -122,6 +122,13 @@ namespace TMFramework.Parser
 								sb.Append(c2);
 								break;
 						}
+						// An escape pair that ends the line never reaches the end-of-line branch.
+						if (pos == line.Length - 1)
+						{
+							_current.AddString(sb.ToString());
+							fieldIndex++;
+							break;
+						}
 					}
 					else
 						sb.Append(c);

@@ -59,7 +59,8 @@ namespace TMFramework.Parser
 		}
 
 		/// <summary>
-		/// The encoding given by the file's byte order mark (the ANSI code page without one); the stream is rewound.
+		/// The encoding given by the file's byte order mark (the ANSI code page of the current culture without one);
+		/// the stream is rewound.
 		/// </summary>
 		protected static Encoding GetFileEncoding(FileStream fs)
 		{
@@ -72,7 +73,7 @@ namespace TMFramework.Parser
 				return Encoding.BigEndianUnicode;
 			if (read >= 3 && bom[0] == 0xEF && bom[1] == 0xBB && bom[2] == 0xBF)
 				return Encoding.UTF8;
-			return Encoding.Default;
+			return Encoding.GetEncoding(CultureInfo.CurrentCulture.TextInfo.ANSICodePage);
 		}
 
 		/// <summary>
