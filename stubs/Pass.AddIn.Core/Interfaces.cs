@@ -127,6 +127,7 @@ namespace Pass.AddIn.Core
         int CreateProjectIndex(string csvpath, CPAIProject project);
         int TranslateFromGlossary(CPAIGlossary glossary, CPAIProject project, string srcstr, int minmatch, CPAITranslations trans);
         int TranslateFromProject(CPAIProject project, string srcstr, int minmatch, CPAITranslations trans);
+        int StoreTranslation(CPAIGlossary glossary, CPAIProject project, string srcstr, string trnstr, int lang1, int lang2, int cat);
     }
 
     public interface IPAINetGlossaryTranslations

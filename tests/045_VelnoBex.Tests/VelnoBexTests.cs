@@ -119,6 +119,26 @@ namespace VelnoBex.Tests
         }
 
         [Fact]
+        public void StoreTranslation_IsFoundByLaterAutoTranslationsOfTheSession()
+        {
+            CPAIGlossary glossary = _host.AddGlossary(Glossary("store.glo", Terms), AllUses);
+            WithTranslator(translator =>
+            {
+                _host.IndexGlossary(translator, glossary, null);
+                Assert.Equal(0, translator.StoreTranslation(glossary, new CPAIProject(), "Close window", "Fenster schließen", Host.SourceLanguage, German, 0));
+
+                List<CPAITranslation> found = null;
+                for (int i = 0; i < 50 && (found == null || found.Count == 0); i++)
+                {
+                    System.Threading.Thread.Sleep(100);
+                    found = FromGlossary(translator, glossary, "Close window.", 100);
+                }
+                Assert.Equal(new object[] { 100, "Fenster schließen" }, new object[] { found.Single().Match, found.Single().Translation });
+            });
+            Assert.True(File.Exists(Path.Combine(_dir, "store.glo.qindex", "GlossaryStorage.bin")));
+        }
+
+        [Fact]
         public void ProjectIndex_FollowsTheProjectEvents()
         {
             CPAIProject project = Host.Project(_dir, "Demo", true);
@@ -182,11 +202,17 @@ namespace VelnoBex.Tests
         }
 
         [Fact]
-        public void Setup_NeedsNoDialogAndInitializeWroteTheConfiguration()
+        public void Setup_NeedsNoDialog_InitializeWritesTheDefaultConfiguration()
         {
             Assert.Equal(0, _host.Setup(AddIn));
-            Assert.Equal("Passolo Translation", AddIn.Init.Ident);
-            Assert.True(File.Exists(Path.Combine(AddIn.PAIAddIn.GetDataFolder(), "DesktopTMConfig.xfg")));
+            string config = Path.Combine(AddIn.PAIAddIn.GetDataFolder(), "DesktopTMConfig.xfg");
+            File.Delete(config);
+
+            CPAIInit init = new CPAIInit();
+            Assert.Equal(0, AddIn.Component.Initialize(init, _host.AppTools, AddIn.PAIAddIn));
+
+            Assert.Equal("Passolo Translation", init.Ident);
+            Assert.Contains("<MinimumMatch>80</MinimumMatch>", File.ReadAllText(config));
         }
     }
 }
