@@ -334,7 +334,7 @@ namespace VelnoBex
         public static void SetIndexState(TMType type, ITMConnection connection)
         {
             // Common-glossary connections go to the glossary manager; any other glossary context
-            // goes to the project manager. Types other than CommonGlossary and ProjectTM are
+            // goes to the project manager. Types other than GlossaryTM and ProjectTM are
             // ignored.
             lock (m_Lock)
             {
