@@ -716,9 +716,9 @@ namespace Pass.AddIn.Core
         PR_PRJNAME = 1,
         ProjectName = 1,
         eProjectName = 1,
-        Id = 2,
-        PP_PROJECT_ID = 2,
-        ProjectId = 2,
+        Id = -10,
+        PP_PROJECT_ID = -10,
+        ProjectId = -10,
         PRI_FILENAME = 3,
         ProjectFileName = 3,
         InternalID = 4,
@@ -727,5 +727,27 @@ namespace Pass.AddIn.Core
         PROJECT_ORIGINALFILENAME = 7,
         eLPUName = 8,
         prpStrFilesWorkingFolder = 9,
+    }
+
+    public enum GlossaryContext
+    {
+        CommonGlossaryContext = 0,
+        CommonGlossary = 0,
+        ProjectGlossaryContext = 1,
+        ProjectGlossary = 1,
+        Project = 1,
+        ProjectLocalGlossaryContext = 2,
+        BilingualGlossary = 3,
+    }
+
+    public enum GlossaryState
+    {
+        Created = 0,
+        Indexing = 1,
+        Fetching = 2,
+        Indexed = 3,
+        Complete = 3,
+        Invalid = 4,
+        Error = 5,
     }
 }
