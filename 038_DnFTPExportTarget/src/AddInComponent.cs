@@ -106,7 +106,7 @@ namespace DnFTPExportTarget
                     SetAppCulture(out currentCulture, out currentUICulture);
                     if (MessageBox.Show(Resources.strLoadFTPSettingsQuestion, "", MessageBoxButtons.YesNo) == DialogResult.Yes)
                     {
-                        using (FormImportSettings form = new FormImportSettings(Resources.strFTPSettings, 1))
+                        using (FormImportSettings form = new FormImportSettings(Resources.strFTPSettings, ImportOptions.ImportFile))
                         {
                             if (form.ShowDialog() == DialogResult.OK)
                             {

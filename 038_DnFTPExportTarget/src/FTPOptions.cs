@@ -21,7 +21,7 @@ namespace DnFTPExportTarget
 
         public string SMTPPassword
         {
-            get { return Encryption.DecryptString(this.SMTPEncryptedPassword, ""); }
+            get { return Encryption.DecryptString(this.SMTPEncryptedPassword, "quarovio11"); }
             set { this.SMTPEncryptedPassword = Encryption.EncryptString(value, "quarovio11"); }
         }
 

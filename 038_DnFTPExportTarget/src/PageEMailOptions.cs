@@ -3,7 +3,7 @@ namespace DnFTPExportTarget
     using System;
     using System.Windows.Forms;
     using System.Net.Mail;
-    using AddInComponent;
+    using static AddInComponent;
     using PassLib;
 
     public partial class PageEMailOptions : UserControl

@@ -9,7 +9,7 @@ namespace DnFTPExportTarget
 
     using Pass.AddIn.Core;
 
-    using AddInComponent;
+    using static AddInComponent;
     using Win32Mapi;
 
     /// <summary>
@@ -221,7 +221,7 @@ namespace DnFTPExportTarget
 
          foreach (UserScriptArray array in this._Scripts)
          {
-            if (array.User.StartupScriptMode == StartupScriptMode.Disabled)
+            if (array.User.StartupScriptMode == StartupScriptMode.None)
             {
                continue;
             }

@@ -274,6 +274,18 @@ namespace Pass.AddIn.Core
 
     public class CPAIProject : CPAIWrapperBase
     {
+        /// <summary>Project properties by name (ProjectProperties), set by the host.</summary>
+        public object GetProperty(ProjectProperties property)
+        {
+            object value;
+            return Properties.TryGetValue(property, out value) ? value : null;
+        }
+
+        /// <summary>Host side.</summary>
+        public void SetProperty(ProjectProperties property, object value)
+        {
+            Properties[property] = value;
+        }
     }
 
     public class CPAITokenSelection
@@ -318,6 +330,7 @@ namespace Pass.AddIn.Core
 
     public class CPAIToolInfo
     {
+        public ToolTypes Type { get; set; }
     }
 
     public class CPAIOptimizeLayout
@@ -330,10 +343,21 @@ namespace Pass.AddIn.Core
 
     public class CPAIExportTargetFile
     {
+        /// <summary>The bundle or target file on this machine.</summary>
+        public string Path { get; set; }
+        public SyncBundleMode Mode { get; set; }
+        /// <summary>What the export target remembered for the file (a user or connection name).</summary>
+        public string ExportInfo { get; set; }
+        public int ExportID { get; set; }
+        public int LangID { get; set; }
     }
 
     public class CPAIExportTargetData
     {
+        public ExpImpFlags Flags { get; set; }
+        public enmMultiFileMode MultiFileMode { get; set; }
+        public string TargetInfo { get; set; }
+        public string TargetName { get; set; }
     }
 
     public class CPAITranslations

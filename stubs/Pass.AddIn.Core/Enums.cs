@@ -641,3 +641,37 @@ namespace Pass.AddIn.Core
     }
 
 }
+
+namespace Pass.AddIn.Core
+{
+    public enum ToolTypes
+    {
+        ttExportTargetFunction = 0,
+    }
+
+    [System.Flags]
+    public enum ExpImpFlags
+    {
+        ttSupportsExport = 1,
+        ttSupportsImport = 2,
+    }
+
+    public enum ATProperties
+    {
+        ImportFilesPath = 0,
+    }
+
+    public enum ProjectProperties
+    {
+        /// <summary>The project's folder; 038 reads it as (ProjectProperties)(-1).</summary>
+        ProjectFolder = -1,
+    }
+}
+
+namespace Pass
+{
+    public enum PlcProperties
+    {
+        atProjectState = 0,
+    }
+}

@@ -15,7 +15,7 @@ namespace Pass.AddIn.Core
         public string Ident { get; set; }
         public string InfoText { get; set; }
         public string ReferFile { get; set; }
-        public int Style { get; set; }
+        public enmPAIStyle Style { get; set; }
         public bool IsRegistration { get; set; }
     }
 
@@ -23,6 +23,17 @@ namespace Pass.AddIn.Core
     public class CPAIAddIn
     {
         public string Name { get; set; }
+
+        /// <summary>Host side: the add-in's own data folder (made when first asked for).</summary>
+        public string DataFolder { get; set; }
+
+        public string GetDataFolder()
+        {
+            if (DataFolder == null)
+                DataFolder = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PassHost", Name);
+            System.IO.Directory.CreateDirectory(DataFolder);
+            return DataFolder;
+        }
     }
 
     /// <summary>Host services: log, languages, properties.</summary>
@@ -30,6 +41,61 @@ namespace Pass.AddIn.Core
     {
         /// <summary>Every line written to the host log, with its type.</summary>
         public List<KeyValuePair<ATLogType, string>> Log { get; } = new List<KeyValuePair<ATLogType, string>>();
+
+        /// <summary>Host side: application properties (ATProperties, PlcProperties) by name.</summary>
+        public Dictionary<object, object> Properties { get; } = new Dictionary<object, object>();
+
+        /// <summary>Host side: the data folder of the open project (null = no project), and of a project opened
+        /// as a temporary project by OpenTempProject (its file's folder).</summary>
+        public string ProjectFolder { get; set; }
+        public string TempProjectFolder { get; set; }
+
+        /// <summary>Host side: the internal messages an add-in sent (message, number, text).</summary>
+        public List<Tuple<string, int, string>> InternalMessages { get; } = new List<Tuple<string, int, string>>();
+
+        public object GetProperty(ATProperties property)
+        {
+            object value;
+            return Properties.TryGetValue(property, out value) ? value : null;
+        }
+
+        public object GetProperty(Pass.PlcProperties property)
+        {
+            object value;
+            return Properties.TryGetValue(property, out value) ? value : null;
+        }
+
+        public string GetTempProjectFolder()
+        {
+            return TempProjectFolder ?? ProjectFolder;
+        }
+
+        public string OpenTempProject(string projectFile)
+        {
+            if (!System.IO.File.Exists(projectFile))
+                return null;
+            TempProjectFolder = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(projectFile));
+            return TempProjectFolder;
+        }
+
+        public void CloseTempProject()
+        {
+            TempProjectFolder = null;
+        }
+
+        public int _InternalMessage(string message, int number, string text)
+        {
+            InternalMessages.Add(Tuple.Create(message, number, text));
+            return 0;
+        }
+
+        /// <summary>Draws the language's name (the host draws its flag and name).</summary>
+        public bool DrawLanguageFlag(IntPtr hdc, System.Drawing.Rectangle bounds, int langId, bool withName)
+        {
+            using (System.Drawing.Graphics g = System.Drawing.Graphics.FromHdc(hdc))
+                g.DrawString(GetLangCode(langId, LanguageCodeTypes.lctEnglish), System.Drawing.SystemFonts.DefaultFont, System.Drawing.Brushes.Black, bounds.Location);
+            return true;
+        }
 
         public void WriteLog(string text, ATLogType type)
         {

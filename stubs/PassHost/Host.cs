@@ -192,6 +192,55 @@ namespace PassHost
             return result;
         }
 
+        /// <summary>Opens the project whose data folder is the folder (the add-ins keep their project settings there).</summary>
+        public CPAIProject OpenProject(string folder)
+        {
+            folder = Path.GetFullPath(folder);
+            Directory.CreateDirectory(folder);
+            AppTools.ProjectFolder = folder;
+            AppTools.Properties[Pass.PlcProperties.atProjectState] = 1;
+            AppTools.Properties[ATProperties.ImportFilesPath] = folder;
+            CPAIProject project = new CPAIProject();
+            project.SetProperty(ProjectProperties.ProjectFolder, folder);
+            return project;
+        }
+
+        /// <summary>The project's target file of the source file in the language (folder/language/file name), written
+        /// through the parser when the mode sends it; a file to fetch is only named.</summary>
+        public CPAIExportTargetFile TargetFile(CPAIProject project, SyncBundleMode mode, LoadedAddIn parser, string source, int language,
+            Dictionary<string, string> translations)
+        {
+            string folder = Path.Combine((string)project.GetProperty(ProjectProperties.ProjectFolder), new CultureInfo(language).Name);
+            string target = Path.Combine(folder, Path.GetFileName(source));
+            if (mode == SyncBundleMode.BUNDLE_TO_FTP_UPLOAD || mode == SyncBundleMode.BUNDLE_TO_CONNECTION_UPLOAD || mode == SyncBundleMode.BUNDLE_TO_PROJECT_UPLOAD)
+            {
+                Directory.CreateDirectory(folder);
+                Generate(parser, source, target, language, translations);
+            }
+            return new CPAIExportTargetFile { Path = target, Mode = mode, LangID = language, ExportInfo = string.Empty };
+        }
+
+        /// <summary>Asks the tool for its export target for the format, then hands it the files to export.</summary>
+        public uint ToolHandleExport(LoadedAddIn addIn, string format, CPAIProject project, List<CPAIExportTargetFile> files)
+        {
+            Tools tools = Component<Tools>(addIn);
+            CPAIExportTargetData data = new CPAIExportTargetData();
+            if (!tools.ToolGetExportTargetData(format, data))
+                throw new HostException(string.Format("{0} has no export target for {1}", addIn.Name, format));
+            Out.WriteLine("export target: {0}", data.TargetName);
+            return tools.ToolHandleExport(format, project, files);
+        }
+
+        public int ToolSynchronizeBundle(LoadedAddIn addIn, CPAIProject project, List<CPAIExportTargetFile> files, bool silent)
+        {
+            return Component<Tools>(addIn).ToolSynchronizeBundle(project, files, silent);
+        }
+
+        public int MacroMessage(LoadedAddIn addIn, string command, int lPar, string strPar)
+        {
+            return addIn.Component.OnMacroMessage(command, lPar, strPar);
+        }
+
         CPAICustomFile NewFile(string source, int language, string target)
         {
             CPAICustomFile file = new CPAICustomFile();

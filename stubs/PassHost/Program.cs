@@ -1,5 +1,6 @@
 // Stand-in for the host application: the command line that starts the add-ins (see README.md).
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Pass.AddIn.Core;
@@ -13,7 +14,10 @@ namespace PassHost
   setup <add-in>
   parse <add-in> <source file>
   generate <add-in> <source file> <target file> <language> <translations.tsv>
-  export <add-in> <out file> <parser add-in> <source file> <language> <translations.tsv>";
+  export <add-in> <out file> <parser add-in> <source file> <language> <translations.tsv>
+  tool-export <add-in> <format> <project folder> <parser add-in> <source file> <language> <translations.tsv>
+  tool-sync <add-in> <mode> <silent|interactive> <project folder> <parser add-in> <source file> <language> <translations.tsv>
+  macro <add-in> <command> <text>";
 
         public static int Main(string[] args)
         {
@@ -83,6 +87,33 @@ namespace PassHost
                     {
                         int rc = host.Export(host.Find(args[1]), args[2], host.Find(args[3]), args[4], Host.Language(args[5]), Host.ReadTranslations(args[6]));
                         o.WriteLine("export: {0} {1}", rc == 0 ? "OK" : "failed", args[2]);
+                        return rc == 0 ? 0 : 1;
+                    }
+                case "tool-export/8":
+                    {
+                        CPAIProject project = host.OpenProject(args[3]);
+                        List<CPAIExportTargetFile> files = new List<CPAIExportTargetFile> { host.TargetFile(project, SyncBundleMode.BUNDLE_TO_FTP_UPLOAD,
+                            host.Find(args[4]), args[5], Host.Language(args[6]), Host.ReadTranslations(args[7])) };
+                        uint rc = host.ToolHandleExport(host.Find(args[1]), args[2], project, files);
+                        o.WriteLine("tool-export: 0x{0:X8} {1}", rc, files[0].Path);
+                        return rc == 0 ? 0 : 1;
+                    }
+                case "tool-sync/9":
+                    {
+                        CPAIProject project = host.OpenProject(args[4]);
+                        SyncBundleMode mode = (SyncBundleMode)Enum.Parse(typeof(SyncBundleMode), args[2]);
+                        List<CPAIExportTargetFile> files = new List<CPAIExportTargetFile> { host.TargetFile(project, mode,
+                            host.Find(args[5]), args[6], Host.Language(args[7]), Host.ReadTranslations(args[8])) };
+                        int rc = host.ToolSynchronizeBundle(host.Find(args[1]), project, files, args[3] == "silent");
+                        o.WriteLine("tool-sync: 0x{0:X8} {1}", rc, files[0].Path);
+                        return rc == 0 ? 0 : 1;
+                    }
+                case "macro/4":
+                    {
+                        int rc = host.MacroMessage(host.Find(args[1]), args[2], 0, args[3]);
+                        o.WriteLine("macro {0}: {1}", args[2], rc);
+                        foreach (var message in host.AppTools.InternalMessages)
+                            o.WriteLine("internal message {0}: {1}", message.Item1, message.Item3.Replace("\n", " | "));
                         return rc == 0 ? 0 : 1;
                     }
             }
