@@ -204,7 +204,6 @@ namespace DnFTPExportTarget
                 _task.Status = FTPStatus.Error;
             _task.ErrorMessage = message;
             _current.UpdateProgress(_task);
-            _current.SubItems[(int)UploadListView.ColumnIndex.Error].Text = message;
             AddInComponent.AppTools.WriteLog(Path.GetFileName(_task.LocalPath) + ": " + message, ATLogType.Error);
             _errors = true;
             BeginInvoke(new Action(StartNext));

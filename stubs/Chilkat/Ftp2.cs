@@ -66,7 +66,7 @@ namespace Chilkat
                     _client.Config.ValidateAnyCertificate = true;
                 }
                 _client.Config.DataConnectionType = AutoSetUseEpsv ? FtpDataConnectionType.AutoPassive : FtpDataConnectionType.PASV;
-                _client.Connect().GetAwaiter().GetResult();
+                Wait(() => _client.Connect());
                 return _client.IsConnected;
             });
         }
@@ -77,31 +77,31 @@ namespace Chilkat
             {
                 if (_client == null)
                     return false;
-                _client.Disconnect().GetAwaiter().GetResult();
+                Wait(() => _client.Disconnect());
                 return true;
             });
         }
 
         public bool DeleteRemoteFile(string remotePath)
         {
-            return Call(() => { _client.DeleteFile(remotePath).GetAwaiter().GetResult(); return true; });
+            return Call(() => { Wait(() => _client.DeleteFile(remotePath)); return true; });
         }
 
         public bool RenameRemoteFile(string existingPath, string newPath)
         {
-            return Call(() => { _client.Rename(existingPath, newPath).GetAwaiter().GetResult(); return true; });
+            return Call(() => { Wait(() => _client.Rename(existingPath, newPath)); return true; });
         }
 
         public Task PutFileAsync(string localPath, string remotePath)
         {
-            return Transfer(task => _client.UploadFile(localPath, remotePath, FtpRemoteExists.Overwrite, true, FtpVerify.None,
-                new Progress(task), _abort.Token).GetAwaiter().GetResult() == FtpStatus.Success);
+            return Transfer(task => Wait(() => _client.UploadFile(localPath, remotePath, FtpRemoteExists.Overwrite, true, FtpVerify.None,
+                new Progress(task), _abort.Token)) == FtpStatus.Success);
         }
 
         public Task GetFileAsync(string remotePath, string localPath)
         {
-            return Transfer(task => _client.DownloadFile(localPath, remotePath, FtpLocalExists.Overwrite, FtpVerify.None,
-                new Progress(task), _abort.Token).GetAwaiter().GetResult() == FtpStatus.Success);
+            return Transfer(task => Wait(() => _client.DownloadFile(localPath, remotePath, FtpLocalExists.Overwrite, FtpVerify.None,
+                new Progress(task), _abort.Token)) == FtpStatus.Success);
         }
 
         Task Transfer(Func<Task, bool> work)
@@ -126,6 +126,17 @@ namespace Chilkat
                     return false;
                 }
             }, () => abort.Cancel());
+        }
+
+        /// <summary>Waits for FluentFTP's call on the thread pool, away from the caller's synchronization context.</summary>
+        static void Wait(Func<System.Threading.Tasks.Task> call)
+        {
+            System.Threading.Tasks.Task.Run(call).GetAwaiter().GetResult();
+        }
+
+        static T Wait<T>(Func<System.Threading.Tasks.Task<T>> call)
+        {
+            return System.Threading.Tasks.Task.Run(call).GetAwaiter().GetResult();
         }
 
         bool Call(Func<bool> method)

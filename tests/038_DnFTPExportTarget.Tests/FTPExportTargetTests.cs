@@ -16,7 +16,7 @@ namespace DnFTPExportTarget.Tests
     /// Runs against the servers servers.sh starts on 127.0.0.1: FTP on 21, SFTP on 2222, SMTP on 2525 (maildir
     /// /tmp/pass038-mail), user pass038. Dialogs are driven from Application.Idle, as a user would.
     /// </summary>
-    public class FTPExportTargetTests
+    public class FTPExportTargetTests : IDisposable
     {
         const string User = "pass038", Password = "pass038pw", ServerFolder = "/home/pass038/upload";
         const string Format = "PASSOLO translation bundle";
@@ -42,8 +42,16 @@ namespace DnFTPExportTarget.Tests
 
         // ---- helpers
 
+        readonly List<EventHandler> _drivers = new List<EventHandler>();
+
+        public void Dispose()
+        {
+            foreach (EventHandler handler in _drivers)
+                Application.Idle -= handler;
+        }
+
         /// <summary>Runs the action on the first shown form of the type (by name: the add-in is loaded from bin/).</summary>
-        static void When(string formType, Action<Form> action)
+        void When(string formType, Action<Form> action)
         {
             EventHandler handler = null;
             handler = (s, e) =>
@@ -55,6 +63,7 @@ namespace DnFTPExportTarget.Tests
                 action(form);
             };
             Application.Idle += handler;
+            _drivers.Add(handler);
         }
 
         static T Field<T>(object o, string name)
@@ -103,7 +112,7 @@ namespace DnFTPExportTarget.Tests
             string path = Path.Combine(_dir, _name);
             File.WriteAllText(path, "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<xliff version=\"1.2\" xmlns=\"urn:oasis:names:tc:xliff:document:1.2\">"
                 + "<file datatype=\"xml\" source-language=\"en-US\" target-language=\"de-DE\" original=\"App.resw\" tool-id=\"MAT\">"
-                + "<body><group id=\"App\"><trans-unit id=\"Hello\" translate=\"yes\"><source>Hello</source></trans-unit></group></body></file></xliff>");
+                + "<header><tool tool-id=\"MAT\" tool-company=\"Microsoft\" tool-name=\"Toolkit\" /></header><body><group id=\"App\"><trans-unit id=\"Hello\" translate=\"yes\"><source>Hello</source></trans-unit></group></body></file></xliff>");
             return path;
         }
 
@@ -140,6 +149,7 @@ namespace DnFTPExportTarget.Tests
                 Field<TextBox>(connections, "txtPassword").Text = Password;
                 object users = Field<object>(form, "pageUsers");
                 Call(users, "btnNew_Click");
+                users.GetType().GetMethod("FillConnectionCombo", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(users, null);
                 Field<ComboBox>(users, "cmbConnections").SelectedIndex = 1;
                 object options = Field<object>(form, "pageEMailOptions");
                 Field<TextBox>(options, "txtFrom").Text = "pm@example.org";

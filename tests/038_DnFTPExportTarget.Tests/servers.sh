@@ -45,8 +45,8 @@ if ! listening 2222; then
     /usr/sbin/sshd -p 2222 -o ListenAddress=127.0.0.1 -o PasswordAuthentication=yes -o UsePAM=yes
 fi
 
+mkdir -p /tmp/pass038-mail/tmp /tmp/pass038-mail/new /tmp/pass038-mail/cur
 if ! listening 2525; then
-    mkdir -p /tmp/pass038-mail
     setsid nohup /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:2525 -c aiosmtpd.handlers.Mailbox /tmp/pass038-mail \
         >/tmp/pass038-smtp.log 2>&1 < /dev/null &
 fi
