@@ -53,10 +53,15 @@ namespace DnFTPExportTarget.Tests
         /// <summary>Runs the action on the first shown form of the type (by name: the add-in is loaded from bin/).</summary>
         void When(string formType, Action<Form> action)
         {
+            When(f => f.GetType().Name == formType, action);
+        }
+
+        void When(Func<Form, bool> match, Action<Form> action)
+        {
             EventHandler handler = null;
             handler = (s, e) =>
             {
-                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == formType && f.Visible);
+                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => match(f) && f.Visible);
                 if (form == null)
                     return;
                 Application.Idle -= handler;
@@ -64,6 +69,26 @@ namespace DnFTPExportTarget.Tests
             };
             Application.Idle += handler;
             _drivers.Add(handler);
+        }
+
+        static IEnumerable<Control> Controls(Control parent)
+        {
+            foreach (Control control in parent.Controls)
+            {
+                yield return control;
+                foreach (Control child in Controls(control))
+                    yield return child;
+            }
+        }
+
+        /// <summary>Picks the file in the open-file dialog: its file name box and its Open button.</summary>
+        void WhenFileDialog(string path)
+        {
+            When(f => Controls(f).Any(c => c is Button && c.Text.Replace("&", "") == "Open"), f =>
+            {
+                Controls(f).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+                ((Button)Controls(f).First(c => c is Button && c.Text.Replace("&", "") == "Open")).PerformClick();
+            });
         }
 
         static T Field<T>(object o, string name)
@@ -175,6 +200,32 @@ namespace DnFTPExportTarget.Tests
             Assert.Equal(0, Host.Setup(AddIn));
             Assert.Equal("smtp secret", password);
             Assert.Equal(Password, connection);
+        }
+
+        [Fact]
+        public void ImportSettings_FromAFile_AddsItsUsers()
+        {
+            string file = Path.Combine(_dir, "exported.dat");
+            File.WriteAllText(file, "<quarovio_ftp_users><user><name>bert</name><e-mail>bert@example.org</e-mail><connection>c</connection>"
+                + "<startupscriptmode>2</startupscriptmode></user></quarovio_ftp_users>");
+            When("FormImportSettings", form =>
+            {
+                Field<RadioButton[]>(form, "_options")[1].Checked = true;
+                form.AcceptButton.PerformClick();
+            });
+            WhenFileDialog(file);
+            When("FormSetup", form =>
+            {
+                Call(Field<object>(form, "pageUsers"), "btnImport_Click");
+                Field<TextBox>(Field<object>(form, "pageEMailOptions"), "txtFrom").Text = "pm@example.org";
+                form.AcceptButton.PerformClick();
+            });
+
+            Assert.Equal(0, Host.Setup(AddIn));
+
+            string users = File.ReadAllText(Path.Combine(AddIn.PAIAddIn.DataFolder, "users.dat"));
+            Assert.Contains("<name>bert</name>", users);
+            Assert.Contains("<startupscriptmode>2</startupscriptmode>", users);
         }
 
         [Fact]
