@@ -91,6 +91,14 @@ namespace DnFTPExportTarget.Tests
             });
         }
 
+        /// <summary>Starts the transfer form's run; a run that ends with errors leaves the form open, and is closed.</summary>
+        void WhenTransferStart()
+        {
+            When("FileTransferForm", f => f.AcceptButton.PerformClick());
+            When(f => f.GetType().Name == "FileTransferForm" && Field<Button>(f, "_btnClose").Text == "Close",
+                f => Field<Button>(f, "_btnClose").PerformClick());
+        }
+
         static T Field<T>(object o, string name)
         {
             return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
@@ -103,7 +111,7 @@ namespace DnFTPExportTarget.Tests
 
         static FTPConnection Connection(string name, FTPType type, string password = Password)
         {
-            FTPConnection connection = new FTPConnection { Name = name, Type = type };
+            FTPConnection connection = new FTPConnection { Name = name, Type = type, ExplicitFTPS = type == FTPType.FTPS };
             connection.Login.Address = "127.0.0.1";
             connection.Login.Port = type == FTPType.SFTP ? 2222 : 21;
             connection.Login.User = User;
@@ -148,7 +156,7 @@ namespace DnFTPExportTarget.Tests
             CPAIProject p = Host.OpenProject(project);
             List<CPAIExportTargetFile> files = new List<CPAIExportTargetFile>
                 { Host.TargetFile(p, SyncBundleMode.BUNDLE_TO_FTP_UPLOAD, Parser, Source(), 1031, German) };
-            When("FileTransferForm", f => ((Form)f).AcceptButton.PerformClick());
+            WhenTransferStart();
             return Host.ToolHandleExport(AddIn, Format, p, files);
         }
 
@@ -244,6 +252,7 @@ namespace DnFTPExportTarget.Tests
             };
             Assert.True(run(Connection("ftp", FTPType.FTP)));
             Assert.True(run(Connection("sftp", FTPType.SFTP)));
+            Assert.True(run(Connection("ftps", FTPType.FTPS)));
             Assert.False(run(Connection("ftp", FTPType.FTP, "wrong")));
             Assert.False(run(Connection("sftp", FTPType.SFTP, "wrong")));
         }
@@ -265,11 +274,11 @@ namespace DnFTPExportTarget.Tests
         }
 
         [Fact]
-        public void Export_WithSendEMail_MailsTheScriptOverSmtp()
+        public void Export_OverFtpsWithSendEMail_MailsTheScriptOverSmtp()
         {
             File.WriteAllText(Path.Combine(AddIn.PAIAddIn.DataFolder, "options.dat"), "<quarovio_ftp_options><EMailFrom>pm@example.org</EMailFrom>"
                 + "<EMailMode>0</EMailMode><SMTPHost>127.0.0.1</SMTPHost><SMTPPort>2525</SMTPPort></quarovio_ftp_options>");
-            string project = Project(Connection("local-ftp", FTPType.FTP), 2);
+            string project = Project(Connection("local-ftps", FTPType.FTPS), 2);
 
             Assert.Equal(0u, Export(project));
 
@@ -279,6 +288,7 @@ namespace DnFTPExportTarget.Tests
             Assert.Contains("To: anna@example.org", mail);
             Assert.Contains("Hello anna", mail);
             Assert.False(File.Exists(Path.Combine(project, script)));
+            Assert.Equal(File.ReadAllText(Path.Combine(project, "de-DE", _name)), File.ReadAllText(Path.Combine(ServerFolder, _name)));
         }
 
         [Fact]
@@ -314,7 +324,7 @@ namespace DnFTPExportTarget.Tests
             File.WriteAllText(Path.Combine(ServerFolder, _name), "bundle");
             string target = Path.Combine(_dir, "fetched", _name);
             Assert.Equal(0, Host.MacroMessage(AddIn, "Connection", 0, Xml(Connection("mailed", FTPType.FTP).WriteData)));
-            When("FileTransferForm", f => f.AcceptButton.PerformClick());
+            WhenTransferStart();
 
             Assert.Equal(0, Host.MacroMessage(AddIn, "Download", 0, "anna:" + target));
 

@@ -1,5 +1,6 @@
 #!/bin/bash
-# Test servers for 038_DnFTPExportTarget on 127.0.0.1: FTP (vsftpd, port 21), SFTP (sshd, port 2222) and
+# Test servers for 038_DnFTPExportTarget on 127.0.0.1: FTP and explicit FTPS (vsftpd, port 21, self-signed
+# certificate), SFTP (sshd, port 2222) and
 # SMTP (aiosmtpd, port 2525, mails kept in the maildir /tmp/pass038-mail), with the test user pass038.
 # Installs the Debian packages when missing; starting again is harmless (a server already listening is kept).
 set -e
@@ -21,6 +22,8 @@ mkdir -p /home/$user/upload && chown $user:$user /home/$user/upload
 
 if ! listening 21; then
     mkdir -p /var/run/vsftpd/empty
+    [ -f /etc/ssl/private/vsftpd-038.pem ] || openssl req -x509 -nodes -newkey rsa:2048 -days 3650 -subj /CN=127.0.0.1 \
+        -keyout /etc/ssl/private/vsftpd-038.pem -out /etc/ssl/private/vsftpd-038.pem 2>/dev/null
     cat > /etc/vsftpd-038.conf <<CONF
 listen=YES
 listen_address=127.0.0.1
@@ -35,6 +38,12 @@ pasv_max_port=40100
 seccomp_sandbox=NO
 pam_service_name=vsftpd
 secure_chroot_dir=/var/run/vsftpd/empty
+ssl_enable=YES
+rsa_cert_file=/etc/ssl/private/vsftpd-038.pem
+force_local_logins_ssl=NO
+force_local_data_ssl=NO
+require_ssl_reuse=NO
+strict_ssl_read_eof=NO
 CONF
     vsftpd /etc/vsftpd-038.conf
 fi
