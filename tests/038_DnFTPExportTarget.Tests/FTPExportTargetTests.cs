@@ -237,24 +237,72 @@ namespace DnFTPExportTarget.Tests
         }
 
         [Fact]
-        public void ConnectionTest_LogsInToFtpAndSftp_AndFailsOnAWrongPassword()
+        public void Setup_InAProjectWithoutSettings_ImportsTheLocalOnesIntoTheProject()
         {
-            MethodInfo test = AddIn.Component.GetType().Assembly.GetType("DnFTPExportTarget.PageConnections")
-                .GetMethod("TestConnection", BindingFlags.Static | BindingFlags.NonPublic);
-            Type connectionType = AddIn.Component.GetType().Assembly.GetType("DnFTPExportTarget.FTPConnection");
-            Func<FTPConnection, bool> run = c =>
+            string data = AddIn.PAIAddIn.DataFolder;
+            File.WriteAllText(Path.Combine(data, "connections.dat"),
+                "<quarovio_ftp_connections>" + Xml(Connection("local-ftp", FTPType.FTP).WriteData) + "</quarovio_ftp_connections>");
+            string project = Directory.CreateDirectory(Path.Combine(_dir, "project")).FullName;
+            Host.OpenProject(project);
+            When(f => Controls(f).Any(c => c is Button && c.Text.Replace("&", "") == "Yes"),
+                f => ((Button)Controls(f).First(c => c is Button && c.Text.Replace("&", "") == "Yes")).PerformClick());
+            When("FormImportSettings", form =>
             {
-                object copy = Activator.CreateInstance(connectionType);
-                string xml = Xml(c.WriteData);
-                using (XmlReader reader = XmlReader.Create(new StringReader(xml)))
-                    connectionType.GetMethod("ReadData").Invoke(copy, new object[] { reader });
-                return (bool)test.Invoke(null, new[] { copy });
-            };
-            Assert.True(run(Connection("ftp", FTPType.FTP)));
-            Assert.True(run(Connection("sftp", FTPType.SFTP)));
-            Assert.True(run(Connection("ftps", FTPType.FTPS)));
-            Assert.False(run(Connection("ftp", FTPType.FTP, "wrong")));
-            Assert.False(run(Connection("sftp", FTPType.SFTP, "wrong")));
+                Field<RadioButton[]>(form, "_options")[0].Checked = true;
+                form.AcceptButton.PerformClick();
+            });
+            string connection = null;
+            When("FormSetup", form =>
+            {
+                connection = Field<ListBox>(Field<object>(form, "pageConnections"), "lstConnections").Items.Cast<object>().Single().ToString();
+                Field<TextBox>(Field<object>(form, "pageEMailOptions"), "txtFrom").Text = "pm@example.org";
+                form.AcceptButton.PerformClick();
+            });
+
+            Assert.Equal(0, Host.Setup(AddIn));
+
+            Assert.Equal("local-ftp", connection);
+            Assert.Contains("<name>local-ftp</name>", File.ReadAllText(Path.Combine(project, "connections.dat")));
+            Assert.True(File.Exists(Path.Combine(project, "users.dat")));
+        }
+
+        /// <summary>Logs in with a copy of the connection made in the add-in from the connection's saved data.</summary>
+        bool TestConnection(FTPConnection c)
+        {
+            Assembly assembly = AddIn.Component.GetType().Assembly;
+            Type connectionType = assembly.GetType("DnFTPExportTarget.FTPConnection");
+            object copy = Activator.CreateInstance(connectionType);
+            using (XmlReader reader = XmlReader.Create(new StringReader(Xml(c.WriteData))))
+                connectionType.GetMethod("ReadData").Invoke(copy, new object[] { reader });
+            return (bool)assembly.GetType("DnFTPExportTarget.PageConnections")
+                .GetMethod("TestConnection", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new[] { copy });
+        }
+
+        [Fact]
+        public void ConnectionTest_LogsInToFtpFtpsAndSftp_AndFailsOnAWrongPassword()
+        {
+            Assert.True(TestConnection(Connection("ftp", FTPType.FTP)));
+            Assert.True(TestConnection(Connection("ftps", FTPType.FTPS)));
+            Assert.True(TestConnection(Connection("sftp", FTPType.SFTP)));
+            Assert.False(TestConnection(Connection("ftp", FTPType.FTP, "wrong")));
+            Assert.False(TestConnection(Connection("sftp", FTPType.SFTP, "wrong")));
+        }
+
+        [Fact]
+        public void ConnectionTest_LogsInToSftpWithAPrivateKey()
+        {
+            string key = Path.Combine(_dir, "key");
+            System.Diagnostics.Process.Start("ssh-keygen", "-q -t ed25519 -N \"\" -f " + key).WaitForExit();
+            Directory.CreateDirectory("/home/pass038/.ssh");
+            File.AppendAllText("/home/pass038/.ssh/authorized_keys", File.ReadAllText(key + ".pub"));
+            FTPConnection connection = Connection("sftp-key", FTPType.SFTP, "");
+            connection.Login.enPassword = false;
+            connection.Login.enPrivateKey = true;
+            connection.Login.PrivateKey = File.ReadAllText(key);
+
+            Assert.True(TestConnection(connection));
+            connection.Login.PrivateKey = "not a key";
+            Assert.False(TestConnection(connection));
         }
 
         [Fact]
