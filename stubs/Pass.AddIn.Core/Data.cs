@@ -708,10 +708,12 @@ namespace Pass.AddIn.Core
     /// <summary>One file the host hands to an export target.</summary>
     public class CPAIExportTargetFile
     {
+        /// <summary>The bundle or target file on this machine.</summary>
         public string Path { get; set; }
         public SyncBundleMode Mode { get; set; }
-        /// <summary>What the export target keeps about the file (its choice of destination).</summary>
+        /// <summary>What the export target keeps about the file (its choice of destination: a user or connection name).</summary>
         public string ExportInfo { get; set; }
+        public int ExportID { get; set; }
         public int LangID { get; set; }
         public string StringListIDs { get; set; }
     }

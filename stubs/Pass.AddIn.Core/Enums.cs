@@ -653,6 +653,7 @@ namespace Pass.AddIn.Core
 
     public enum ATProperties
     {
+        ImportFilesPath = 0,
         PA_PROPERTY_APP_FULL_VERSION = 1,
         ATP_ASSEMBLIES_FOUND = 2,
     }
@@ -709,6 +710,8 @@ namespace Pass.AddIn.Core
 
     public enum ProjectProperties
     {
+        /// <summary>The project's folder; 038 reads it as (ProjectProperties)(-1).</summary>
+        ProjectFolder = -1,
         PROJECT_DIRECTORY = 0,
         ProjectDir = 0,
         Name = 1,
@@ -749,5 +752,13 @@ namespace Pass.AddIn.Core
         Complete = 3,
         Invalid = 4,
         Error = 5,
+    }
+}
+
+namespace Pass
+{
+    public enum PlcProperties
+    {
+        atProjectState = 0,
     }
 }

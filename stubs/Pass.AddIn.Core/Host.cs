@@ -63,13 +63,14 @@ namespace Pass.AddIn.Core
         }
 
         /// <summary>The host's properties: the full version is what the licensing bridge answers (see Licensed);
-        /// ATP_ASSEMBLIES_FOUND is 1 when the spreadsheet automation assemblies load here.</summary>
+        /// ATP_ASSEMBLIES_FOUND is 1 when the spreadsheet automation assemblies load here; others as the host set them.</summary>
         public object GetProperty(ATProperties property)
         {
+            object value;
             if (property == ATProperties.PA_PROPERTY_APP_FULL_VERSION)
                 return Licensed ? 1 : 0;
             if (property != ATProperties.ATP_ASSEMBLIES_FOUND)
-                return 0;
+                return Properties.TryGetValue(property, out value) ? value : null;
             try
             {
                 System.Reflection.Assembly.Load("Microsoft.Office.Interop.Excel");
@@ -87,6 +88,55 @@ namespace Pass.AddIn.Core
         public CPAIProject EnumProjects(int index)
         {
             return index >= 0 && index < Projects.Count ? Projects[index] : null;
+        }
+
+        /// <summary>Host side: application properties (ATProperties, PlcProperties) by name.</summary>
+        public Dictionary<object, object> Properties { get; } = new Dictionary<object, object>();
+
+        /// <summary>Host side: the data folder of the open project (null = no project), and of a project opened
+        /// as a temporary project by OpenTempProject (its file's folder).</summary>
+        public string ProjectFolder { get; set; }
+        public string TempProjectFolder { get; set; }
+
+        /// <summary>Host side: the internal messages an add-in sent (message, number, text).</summary>
+        public List<Tuple<string, int, string>> InternalMessages { get; } = new List<Tuple<string, int, string>>();
+
+        public object GetProperty(Pass.PlcProperties property)
+        {
+            object value;
+            return Properties.TryGetValue(property, out value) ? value : null;
+        }
+
+        public string GetTempProjectFolder()
+        {
+            return TempProjectFolder ?? ProjectFolder;
+        }
+
+        public string OpenTempProject(string projectFile)
+        {
+            if (!System.IO.File.Exists(projectFile))
+                return null;
+            TempProjectFolder = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(projectFile));
+            return TempProjectFolder;
+        }
+
+        public void CloseTempProject()
+        {
+            TempProjectFolder = null;
+        }
+
+        public int _InternalMessage(string message, int number, string text)
+        {
+            InternalMessages.Add(Tuple.Create(message, number, text));
+            return 0;
+        }
+
+        /// <summary>Draws the language's name (the host draws its flag and name).</summary>
+        public bool DrawLanguageFlag(IntPtr hdc, System.Drawing.Rectangle bounds, int langId, bool withName)
+        {
+            using (System.Drawing.Graphics g = System.Drawing.Graphics.FromHdc(hdc))
+                g.DrawString(GetLangCode(langId, LanguageCodeTypes.lctEnglish), System.Drawing.SystemFonts.DefaultFont, System.Drawing.Brushes.Black, bounds.Location);
+            return true;
         }
 
         public void WriteLog(string text, ATLogType type)

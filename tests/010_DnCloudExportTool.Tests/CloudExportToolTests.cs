@@ -205,6 +205,8 @@ namespace DnCloudExportTool.Tests
         {
             SignedIn("acc1");
             CPAIProject project = Export("project_name=Demo\nlocation=Root/Sales\ntemplate=Standard");
+            // The project is open in the host, which gives its folder for temporary files.
+            Host.AppTools.ProjectFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
             string dir = ProjectFolder();
             JObject target = (JObject)JArray.Parse(File.ReadAllText(Path.Combine(dir, "target-files.json")))[0];
             File.WriteAllText(Path.Combine(dir, "target", (string)target["id"]), "<xliff><target>Öffnen</target></xliff>");
