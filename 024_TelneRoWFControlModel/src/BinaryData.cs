@@ -1,6 +1,6 @@
-using TelneRo.ReflectionHelper;
+using DnDotNet.ReflectionHelper;
 
-namespace TelneRo.WFControlModel
+namespace DnDotNet.WFControlModel
 {
     /// <summary>
     /// Raw bytes of a binary resource along with the kind of data they hold; Data may be null when

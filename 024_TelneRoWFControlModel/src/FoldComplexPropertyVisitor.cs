@@ -1,8 +1,8 @@
 using DotNetCoreSupport.Common;
-using TelneRo.ReflectionHelper;
+using DnDotNet.ReflectionHelper;
 using ReflectionHelper;
 
-namespace TelneRo.WFControlModel
+namespace DnDotNet.WFControlModel
 {
     /// <summary>
     /// Visitor that walks a control's complex properties so each nested property object gets

@@ -1,7 +1,7 @@
 using DotNetCoreSupport.Common;
 using System;
 
-namespace TelneRo.WFControlModel
+namespace DnDotNet.WFControlModel
 {
     public static class ObjectCopier
     {

@@ -4,7 +4,7 @@ using System.Security.Permissions;
 using System.Collections;
 using System.Collections.Generic;
 
-namespace TelneRo.WFControlModel {
+namespace DnDotNet.WFControlModel {
 
 	/// <summary>
 	/// Writes entries as "ItemCount" plus "Item0".."ItemN-1" pairs so the dictionary can go through

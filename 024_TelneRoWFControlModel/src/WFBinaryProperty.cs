@@ -1,12 +1,12 @@
 using DotNetCoreSupport.Common;
-using TelneRo.ReflectionHelper;
+using DnDotNet.ReflectionHelper;
 using ReflectionHelper;
 using System;
 using System.ComponentModel;
 using System.IO;
 using System.Text;
 
-namespace TelneRo.WFControlModel
+namespace DnDotNet.WFControlModel
 {
     #region __WFBinaryReference
     /// <summary>
@@ -148,7 +148,7 @@ namespace TelneRo.WFControlModel
                 // For streams the type comes from the file extension in the property id, not from
                 // the content.
                 enmBinaryType bdt = BinaryResourceHelper.FilenameExtensionToBinaryType(_ID);
-                if (bdt == enmBinaryType.unknown || bdt == enmBinaryType.binary)
+                if (bdt == enmBinaryType.Other || bdt == enmBinaryType.Binary)
                     return null;
                 DotNetLog.Check("TODO# ExtractBinaryData System.IO.MemoryStream");
                 Stream stream = _Obj as Stream;
@@ -167,31 +167,31 @@ namespace TelneRo.WFControlModel
             string typeName = DotNetHelper.GetObjectTypeFullName(_Obj);
             if (typeName.EndsWith("System.Byte[]"))
             {
-                res.DataType = enmBinaryType.binary;
+                res.DataType = enmBinaryType.Binary;
                 res.Data = DotNetHelper.GetObjectToByteArray(_Obj);
                 return res;
             }
 
             if (typeName.EndsWith("System.Windows.Forms.ImageListStreamer"))
             {
-                res.DataType = enmBinaryType.imagelist;
+                res.DataType = enmBinaryType.ImageStream;
 
                 res.Data = DotNetHelper.SerializeImageListStreamer(_Obj);
                 return res;
             }
 
             if (typeName.EndsWith(".Icon"))
-                res.DataType = enmBinaryType.icon;
+                res.DataType = enmBinaryType.Icon;
             else if (typeName.EndsWith(".Cursor"))
-                res.DataType = enmBinaryType.cursor;
+                res.DataType = enmBinaryType.Cursor;
             else if (typeName.EndsWith(".Bitmap"))
-                res.DataType = enmBinaryType.bitmap;
+                res.DataType = enmBinaryType.Bitmap;
             else
-                res.DataType = enmBinaryType.unknown;
+                res.DataType = enmBinaryType.Other;
 
             res.Data = ConvertImageToBytes(_Obj, typeName);
             // The generic bitmap type is refined to the actual image format of the object.
-            if (res.DataType == enmBinaryType.bitmap)
+            if (res.DataType == enmBinaryType.Bitmap)
                 res.DataType = DotNetHelper.GetImageBinaryType(_Obj);
             return res;
         }

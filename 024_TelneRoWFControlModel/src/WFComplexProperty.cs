@@ -1,9 +1,9 @@
 using DotNetCoreSupport.Common;
-using TelneRo.ReflectionHelper;
+using DnDotNet.ReflectionHelper;
 using ReflectionHelper;
 using System;
 
-namespace TelneRo.WFControlModel
+namespace DnDotNet.WFControlModel
 {
     /// <summary>
     /// Property whose value is broken down into simple, translatable-string and nested complex

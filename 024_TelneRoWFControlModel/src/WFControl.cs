@@ -1,5 +1,5 @@
 using DotNetCoreSupport.Common;
-using TelneRo.ReflectionHelper;
+using DnDotNet.ReflectionHelper;
 using Mono.Cecil;
 using ReflectionHelper;
 using ReflectionHelper.Assembly;
@@ -7,7 +7,7 @@ using System;
 using System.Collections.Generic;
 
 
-namespace TelneRo.WFControlModel
+namespace DnDotNet.WFControlModel
 {
     /// <summary>
     /// A form control resource: a complex property with child controls, a display name and default
@@ -83,7 +83,7 @@ namespace TelneRo.WFControlModel
             if (checkformenuresource)
             {
                 // The control type is only resolved when the caller asks for it; otherwise it
-                // stays Unknown.
+                // stays Normal.
                 IDotNetType type = DotNetHelper.GetDotNetTypeFullyQualified(typestring);
                 ControlType = DotNetHelper.InheritedFrom(type);
             }
@@ -91,7 +91,7 @@ namespace TelneRo.WFControlModel
 
         private void Init()
         {
-            ControlType = ControlType.Unknown;
+            ControlType = ControlType.Normal;
             Children = new List<WFControl>();
             Order = 0;
             Issue = null;
@@ -292,7 +292,7 @@ namespace TelneRo.WFControlModel
                     {
                         string tf = ResNameMapper.SafeTypeReferenceToFullQualfiedAssemblyName(pd.DeclaringType);
                         
-                        TelneRo.ReflectionHelper.GlobalParseData.Singleton().ParseInfos.AddMissingReference(tf, ResolvingFlags.MISSINGREF);
+                        DnDotNet.ReflectionHelper.GlobalParseData.Singleton().ParseInfos.AddMissingReference(tf, ResolvingFlags.UnresovledDependecy);
                     }
                     continue;
                 }
@@ -340,8 +340,8 @@ namespace TelneRo.WFControlModel
         public void AddDefaultValues(bool isAutoScaleModeEqualsFontFound)
         {
             // Defaults cannot be resolved while the control's type or a reference is missing.
-            if(this.ResolveState == ResolvingFlags.MISSINGREF 
-                || this.ResolveState == ResolvingFlags.CNT_NOT_FOUND)
+            if(this.ResolveState == ResolvingFlags.UnresovledDependecy 
+                || this.ResolveState == ResolvingFlags.Unresolved)
                 return;
 
             bool typeEqualsThis = ID.Equals("$this");
@@ -369,7 +369,7 @@ namespace TelneRo.WFControlModel
             {
                 // Marks added defaults as invariant, so they can be told apart from values read
                 // from the resource.
-                prop.ResolveState |=  ResolvingFlags.INVARIANT;
+                prop.ResolveState |=  ResolvingFlags.DefaultValue;
 
                 AddToSimpleProps(prop);
             }

@@ -1,4 +1,4 @@
-using TelneRo.ReflectionHelper;
+using DnDotNet.ReflectionHelper;
 using ReflectionHelper;
 using ReflectionHelper.Assembly;
 using System;
@@ -8,7 +8,7 @@ using System.Runtime.CompilerServices;
 using System.Runtime.Versioning;
 using System.Security.Permissions;
 
-namespace TelneRo.WFControlModel
+namespace DnDotNet.WFControlModel
 {
     /// <summary>
     /// a list of wf controls, a central part of 
@@ -215,8 +215,8 @@ namespace TelneRo.WFControlModel
             // failure is recorded in ResolveState and in the global missing references.
             if (rt == null)
             {
-                control.ResolveState = ResolvingFlags.AssemblyMissing;
-                GlobalParseData.Singleton().ParseInfos.AddMissingReference(control.Type, ResolvingFlags.AssemblyMissing);
+                control.ResolveState = ResolvingFlags.UnresovledDependecy;
+                GlobalParseData.Singleton().ParseInfos.AddMissingReference(control.Type, ResolvingFlags.UnresovledDependecy);
                 exists = false;
             }
             else
@@ -227,8 +227,8 @@ namespace TelneRo.WFControlModel
                 // was found but failed to load.
                 if (ret == null)
                 {
-                    control.ResolveState = ResolvingFlags.TypeMissing;
-                    GlobalParseData.Singleton().ParseInfos.AddMissingReference(control.Type, ResolvingFlags.TypeMissing);
+                    control.ResolveState = ResolvingFlags.Unresolved;
+                    GlobalParseData.Singleton().ParseInfos.AddMissingReference(control.Type, ResolvingFlags.Unresolved);
                     exists = false;
                 }
                 else
@@ -239,8 +239,8 @@ namespace TelneRo.WFControlModel
                     }
                     else
                     {
-                        control.ResolveState = ResolvingFlags.LoadFailed;
-                        GlobalParseData.Singleton().ParseInfos.AddMissingReference(control.Type, ResolvingFlags.LoadFailed);
+                        control.ResolveState = ResolvingFlags.InstantiationError;
+                        GlobalParseData.Singleton().ParseInfos.AddMissingReference(control.Type, ResolvingFlags.InstantiationError);
                         exists = false;
                     }
                 }

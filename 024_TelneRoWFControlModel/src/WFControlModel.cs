@@ -1,7 +1,7 @@
-using TelneRo.ReflectionHelper;
+using DnDotNet.ReflectionHelper;
 using System;
 
-namespace TelneRo.WFControlModel
+namespace DnDotNet.WFControlModel
 {
     /// <summary>
     /// interface visitor in visitor pattern for reducing wf controls

@@ -1,10 +1,10 @@
-using TelneRo.ReflectionHelper;
+using DnDotNet.ReflectionHelper;
 using ReflectionHelper;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 
-namespace TelneRo.WFControlModel
+namespace DnDotNet.WFControlModel
 {
     /// <summary>
     /// a list of wf properties, a central part of 

@@ -1,9 +1,9 @@
-using TelneRo.ReflectionHelper;
+using DnDotNet.ReflectionHelper;
 using DotNetCoreSupport.Common;
 using ReflectionHelper;
 using System;
 
-namespace TelneRo.WFControlModel
+namespace DnDotNet.WFControlModel
 {
     /// <summary>
     /// property with simple value
@@ -53,7 +53,7 @@ namespace TelneRo.WFControlModel
             this.ResolveState = ResolvingFlags.Resolved;
             // NotWanted is OR-ed onto Resolved, so a property added through AddRange carries both
             // flags.
-            if (addedByAddRange) this.ResolveState |= ResolvingFlags.NotWanted;
+            if (addedByAddRange) this.ResolveState |= ResolvingFlags.AddedByAddRage;
             changedFlag = false;
             IsInfragisticsSharedProps = false;
         }
@@ -71,7 +71,7 @@ namespace TelneRo.WFControlModel
             this._Obj = obj;
             this.Base = null;
             this.ResolveState = ResolvingFlags.Resolved;
-            if (addedByAddRange) this.ResolveState |= ResolvingFlags.NotWanted;
+            if (addedByAddRange) this.ResolveState |= ResolvingFlags.AddedByAddRage;
             changedFlag = false;
             IsInfragisticsSharedProps = false;
         }
@@ -182,10 +182,10 @@ namespace TelneRo.WFControlModel
         /// <param name="obj">data</param>
         public virtual void SetData(object obj)
         {
-            bool flag;
+            bool flag = false;
             // DotNetHelper decides whether the value changed; changedFlag is overwritten each
             // call, not accumulated.
-            _Obj = DotNetHelper.SetObjectData(_Obj, obj, out flag);
+            _Obj = DotNetHelper.SetObjectData(_Obj, obj, ref flag);
             changedFlag = flag;
         }
         /// <summary>

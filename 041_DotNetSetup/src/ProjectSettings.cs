@@ -64,7 +64,12 @@ namespace DotNetSetup
             Ignore,
             DisableVisualEditing,
             AbortParsingAssembly,
-            Unknown
+            Unknown,
+            /// <summary>
+            /// The parser's name for AbortParsingAssembly: a missing item is an error that stops
+            /// parsing (and visual editing).
+            /// </summary>
+            Error = AbortParsingAssembly
         }
 
         public IssueAction IssueMissingBaseForm;

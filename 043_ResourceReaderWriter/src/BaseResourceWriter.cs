@@ -1,5 +1,6 @@
 using System.Collections;
 using DnDotNet.ReflectionHelper;
+using ReflectionHelper;
 
 namespace ResourceReaderWriter
 {

@@ -7,6 +7,7 @@ using System.Resources;
 using System.Resources.Extensions;
 using System.Runtime.Serialization;
 using DnDotNet.ReflectionHelper;
+using ReflectionHelper;
 using DotNetCoreSupport.Common;
 
 namespace ResourceReaderWriter;
@@ -345,7 +346,7 @@ internal class QUAROVIOResourceReader
         var mscorlibpos = headerstr.ToLower().IndexOf(mscorlibstr);
         if (mscorlibpos < 0)
         {
-            return DotNetVersion.Unknown;
+            return DotNetVersion.UnknownFramework;
         }
 
         var versionstr = headerstr.Substring(mscorlibpos + mscorlibstr.Length);
@@ -355,7 +356,7 @@ internal class QUAROVIOResourceReader
             return DotNetVersionInfo.GetFrameworkType(versionstr.Substring(0, firstcomapos));
         }
 
-        return DotNetVersion.Unknown;
+        return DotNetVersion.UnknownFramework;
     }
 
     private void Init(Stream stream, ref Hashtable readingissues, ref Hashtable blobdata, DotNetVersion dotNetVersion)

@@ -1,6 +1,7 @@
 using System;
 using System.Reflection;
 using DnDotNet.ReflectionHelper;
+using ReflectionHelper;
 
 namespace ResourceReaderWriter;
 
@@ -71,4 +72,10 @@ internal class QUAROVIOTypeResolver : System.ComponentModel.Design.ITypeResoluti
     }
 
     private string _ReadingIssue;
+
+    /// <summary>
+    /// The type name the last lookup could not resolve (null: it was resolved). The constructor's
+    /// ref parameter is only copied, so the reader asks here.
+    /// </summary>
+    public string ReadingIssue => _ReadingIssue;
 }

@@ -27,6 +27,11 @@ public class ResXReader : BaseResourceReader
 
     public override bool IsResX => true;
 
+    public ResXReader(string sourcefile, Stream sourcestream)
+        : this(sourcefile, sourcestream, null, false)
+    {
+    }
+
     public ResXReader(string sourcefile, Stream sourcestream, string basepath, bool skipReferencedResources)
         : base(1)
     {
@@ -276,6 +281,7 @@ public class ResXReader : BaseResourceReader
                 {
                     data = d.Value;
                 }
+                lastResourceTypeIssue = typeresolver.ReadingIssue;
 
                 if (data == null && lastResourceTypeIssue != null)
                 {

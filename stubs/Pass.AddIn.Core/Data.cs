@@ -298,6 +298,14 @@ namespace Pass.AddIn.Core
             _fileProperties[property] = value;
         }
 
+        /// <summary>The file's custom properties: kept with the source file options (created on first use).</summary>
+        public CPAIFileOptions GetCustomProperties(PropSelectionType selection)
+        {
+            if (SourceOptions == null)
+                SourceOptions = new CPAIFileOptions();
+            return SourceOptions;
+        }
+
         public CPAIResource HandleResource(string type, string id, int lang, int flags)
         {
             CPAIResource resource = Resources.Find(r => r.Type == type && r.ID == id);

@@ -88,6 +88,14 @@ namespace Pass.AddIn.Core
             return index >= 0 && index < Projects.Count ? Projects[index] : null;
         }
 
+        /// <summary>Host side: the active project (null: none).</summary>
+        public CPAIProject CurProject { get; set; }
+
+        public CPAIProject GetCurProject()
+        {
+            return CurProject;
+        }
+
         public void WriteLog(string text, ATLogType type)
         {
             Log.Add(new KeyValuePair<ATLogType, string>(type, text));

@@ -53,6 +53,7 @@ namespace ExtensionMethods
     }
 }
 
+#if REFLECTIONHELPER_OWN_EXTENSIONATTRIBUTE // would hide the framework's ExtensionAttribute
 namespace System.Runtime.CompilerServices
 {
     // Note:
@@ -64,3 +65,4 @@ namespace System.Runtime.CompilerServices
     {
     }
 }
+#endif

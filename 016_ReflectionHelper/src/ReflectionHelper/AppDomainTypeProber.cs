@@ -26,7 +26,7 @@ namespace ReflectionHelper
             MakeCheck = proj.IsenableDReport && proj.IslogComponentTypeProbing;
         }
 
-         public static bool TypeProbe(IDotNetType t, object[] args)
+         public static bool TypeProbe(IDotNetType t, object[] args = null)
          {
              bool ret = true;
 

@@ -1,5 +1,4 @@
 using System;
-using DNMessages;
 using DnDotNet.ReflectionHelper;
 using DotNetSetup;
 using DotNetCoreSupport.Common;
@@ -12,7 +11,7 @@ namespace ReflectionHelper
     /// </summary>
     public class DotNetCoreManager
     {
-         private static DotNetVersion CurrentVersion = DotNetVersion.NETUnknown;
+         private static DotNetVersion CurrentVersion = DotNetVersion.UnknownFramework;
          private static IDotNetCoreSupportServerX ServerInstance;
 
         internal static IDotNetCoreSupportServerX Server
@@ -42,7 +41,7 @@ namespace ReflectionHelper
             }
 
             // avoid restart to different DotNetCore Version
-            if (CurrentVersion != DotNetVersion.NETUnknown)
+            if (CurrentVersion != DotNetVersion.UnknownFramework)
             {
                 throw new Exception("Passolo restart is required");
             }

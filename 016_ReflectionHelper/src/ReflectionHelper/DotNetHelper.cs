@@ -16,17 +16,13 @@ using System.ComponentModel.Design;
 using System.Drawing;
 using ReflectionHelper.Assembly;
 using DotNetCoreSupport.Common;
-using ReflectionHelper.Editor;
 using System.Drawing.Imaging;
 using ReflectionHelper;
-using WPFLocalizationInterfaces;
 using System.IO;
 using ReflectionHelper;
 using ReflectionHelper;
-using Security;
 using System.ComponentModel.Design.Serialization;
 using DotNetCoreSupport.Common.Editor;
-using DotNetCoreSupport.Common.Application;
 using ReflectionHelper;
 
 namespace ReflectionHelper

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Diagnostics;
-using DNMessages;
 using System.Resources;
 using Pass.AddIn.Core;
 using DotNetCoreSupport.Common;

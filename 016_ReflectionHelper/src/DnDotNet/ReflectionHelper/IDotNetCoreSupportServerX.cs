@@ -60,6 +60,7 @@ namespace DnDotNet.ReflectionHelper
 	[Flags]
 	public enum AssemblyResolvingFlags
 	{
+		None = 0,
 		Unresolved = 1,
 		Retargetable = 2
 	}
@@ -104,6 +105,7 @@ namespace DnDotNet.ReflectionHelper
 		TabPage = 0x10,
 	}
 }
+#if DOTNETCORESUPPORT_OWN_CONTRACT // the contract is built from 039 (DotNetCoreSupport)
 namespace DotNetCoreSupport.Common
 {
 	public enum DefaultAssemblyID
@@ -934,3 +936,4 @@ namespace DotNetCoreSupport.Common
 		void OnBeforeElementSelect(string uid);
 	}
 }
+#endif

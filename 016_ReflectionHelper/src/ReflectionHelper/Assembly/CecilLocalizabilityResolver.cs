@@ -136,7 +136,7 @@ namespace ReflectionHelper.Assembly
             // enabled in the project settings.
             if (propertyType == "System.Uri")
             {
-               bool isTextual = (propertyName == "NavigateUri" && TelneRo.ReflectionHelper.GlobalParseData.Singleton().ProjectSettings.IsExtractBAMLHyperlinks);
+               bool isTextual = (propertyName == "NavigateUri" && DnDotNet.ReflectionHelper.GlobalParseData.Singleton().ProjectSettings.IsExtractBAMLHyperlinks);
                _isLocalizable = _isTextual = isTextual;
             }
          }
