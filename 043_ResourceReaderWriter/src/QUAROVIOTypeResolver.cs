@@ -37,7 +37,10 @@ internal class QUAROVIOTypeResolver : System.ComponentModel.Design.ITypeResoluti
     {
         _ReadingIssue = null;
         var type = DotNetHelper.GetDotNetTypeFullyQualified(name) as DotNetCoreSupport.Common.DotNetType;
-        return type?.GetTypeValue() ?? null;
+        var ret = type?.GetTypeValue() ?? null;
+        if (ret == null)
+            _ReadingIssue = name;
+        return ret;
     }
 
     public Type GetType(string name, bool throwOnError)
@@ -51,6 +54,7 @@ internal class QUAROVIOTypeResolver : System.ComponentModel.Design.ITypeResoluti
 
         if (name != null && name.Split(',').Length == 2)
         {
+            _ReadingIssue = name;
             throw new Exception(string.Format("Unresolved Type: \"{0}\".\n", name) +
                                 "Please provide the reference files required for this Resx file.\n" +
                                 "Please make sure that required DotNet framework version is available on your machine.\n");

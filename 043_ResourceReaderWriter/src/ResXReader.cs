@@ -283,7 +283,8 @@ public class ResXReader : BaseResourceReader
                 }
                 lastResourceTypeIssue = typeresolver.ReadingIssue;
 
-                if (data == null && lastResourceTypeIssue != null)
+                // A value whose type could not be resolved stays the unconverted node.
+                if ((data == null || data == d.Value) && lastResourceTypeIssue != null)
                 {
                     AddReadingIssue(d.Key as string,
                         new ReadingIssue(ReadingIssueType.MissingType, lastResourceTypeIssue));
