@@ -116,7 +116,7 @@ namespace DraviRia
         {
             if (expression.Value == null)
             {
-                _buffer.Append(ReflectionHelper.HTMLHelper.TagPair(ReflectionHelper.HTMLHelper.HTMLTag.Literal, "null"));
+                _buffer.Append(ReflectionHelper.HTMLHelper.TagPair(ReflectionHelper.HTMLHelper.HTMLTag.Constant, "null"));
                 return;
             }
 
@@ -125,15 +125,15 @@ namespace DraviRia
             switch (Type.GetTypeCode(expression.Value.GetType()))
             {
                 case TypeCode.Char:
-                    _buffer.Append(ReflectionHelper.HTMLHelper.TagPair(ReflectionHelper.HTMLHelper.HTMLTag.Literal, "'" + expression.Value?.ToString() + "'"));
+                    _buffer.Append(ReflectionHelper.HTMLHelper.TagPair(ReflectionHelper.HTMLHelper.HTMLTag.Constant, "'" + expression.Value?.ToString() + "'"));
                     break;
 
                 case TypeCode.String:
-                    _buffer.Append(ReflectionHelper.HTMLHelper.TagPair(ReflectionHelper.HTMLHelper.HTMLTag.Literal, "\"" + expression.Value.ToString() + "\""));
+                    _buffer.Append(ReflectionHelper.HTMLHelper.TagPair(ReflectionHelper.HTMLHelper.HTMLTag.Constant, "\"" + expression.Value.ToString() + "\""));
                     break;
 
                 default:
-                    _buffer.Append(ReflectionHelper.HTMLHelper.TagPair(ReflectionHelper.HTMLHelper.HTMLTag.Literal, expression.Value.ToString()));
+                    _buffer.Append(ReflectionHelper.HTMLHelper.TagPair(ReflectionHelper.HTMLHelper.HTMLTag.Constant, expression.Value.ToString()));
                     break;
             }
         }
@@ -146,20 +146,20 @@ namespace DraviRia
                     // An issue is split at its first tab into a comment line and tooltip text,
                     // e.g. "msg\tdetail" gives "// msg" with tooltip "detail".
                     var text = e.Issue.Split('\t');
-                    _buffer.AppendLine(ReflectionHelper.HTMLHelper.TagPair(ReflectionHelper.HTMLHelper.HTMLTag.Warning
+                    _buffer.AppendLine(ReflectionHelper.HTMLHelper.TagPair(ReflectionHelper.HTMLHelper.HTMLTag.Comment
                         , ReflectionHelper.HTMLHelper.TagPair(ReflectionHelper.HTMLHelper.HTMLTag.Tooltip, text.Length > 1 ? text[1] : null, "// " + text[0])));
                     _buffer.Append(_Spaces);
                 }
 
                 if (e.Issue != null)
                 {
-                    _buffer.Append(ReflectionHelper.HTMLHelper.StartTag(ReflectionHelper.HTMLHelper.HTMLTag.Issue));
+                    _buffer.Append(ReflectionHelper.HTMLHelper.StartTag(ReflectionHelper.HTMLHelper.HTMLTag.HightLight));
                 }
                 Visit( e );
                 _buffer.Append( ";" );
                 if (e.Issue != null)
                 {
-                    _buffer.Append(ReflectionHelper.HTMLHelper.EndTag(ReflectionHelper.HTMLHelper.HTMLTag.Issue));
+                    _buffer.Append(ReflectionHelper.HTMLHelper.EndTag(ReflectionHelper.HTMLHelper.HTMLTag.HightLight));
                 }
                 _buffer.AppendLine();
                 _buffer.Append( _Spaces );
@@ -236,7 +236,7 @@ namespace DraviRia
                 name = name.Substring( 4 );
                 isSet = true;
             }
-            _buffer.Append(ReflectionHelper.HTMLHelper.TagPair(ReflectionHelper.HTMLHelper.HTMLTag.Method, name));
+            _buffer.Append(ReflectionHelper.HTMLHelper.TagPair(ReflectionHelper.HTMLHelper.HTMLTag.Function, name));
 
             if( isSet )
             {

@@ -175,7 +175,7 @@ namespace DraviRia
                 }
             }
 
-            IDotNetType typeofobj = DotNetHelper.GetDotNetType(DotNetCoreSupportSpecialType.UnresolvedBase);
+            IDotNetType typeofobj = DotNetHelper.GetDotNetType(DotNetCoreSupportSpecialType.QUAROVIOPanel);
             Push(typeofobj);
         }
 
@@ -231,7 +231,7 @@ namespace DraviRia
                 if (!_CurTypeMetaData.IsControlType) {
                     throw new NonEvaluatableExpressionException( "Could not resolve property type " + _CurTypeMetaData.DeclaringType + ", " + _CurTypeMetaData.AssemblyFullName, true );
                 } else {
-                    type = DotNetHelper.GetDotNetType(DotNetCoreSupportSpecialType.SystemForms);
+                    type = DotNetHelper.GetDotNetType(DotNetCoreSupportSpecialType.Panel);
                     arr = new object[0];
                 }
             }
@@ -649,7 +649,7 @@ namespace DraviRia
                 }
                 else
                 {
-                    type = DotNetHelper.GetDotNetType(DotNetCoreSupportSpecialType.UnresolvedBase);
+                    type = DotNetHelper.GetDotNetType(DotNetCoreSupportSpecialType.QUAROVIOPanel);
                     args = new object[0];
                 }
             }

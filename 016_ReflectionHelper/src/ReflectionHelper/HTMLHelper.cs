@@ -30,7 +30,8 @@ namespace ReflectionHelper
       new HTMLTagPair("<font color=\"#006600\">", "</font>"),
       new HTMLTagPair("<font color=\"#663300\">", "</font>"),
       new HTMLTagPair("<font color=\"#CC0099\">", "</font>"),
-      new HTMLTagPair("<a href=\"{0}\" target=\"_blank\">", "</a>")
+      new HTMLTagPair("<a href=\"{0}\" target=\"_blank\">", "</a>"),
+      new HTMLTagPair("<span title=\"{0}\">", "</span>")
       };
 
     /// <summary>
@@ -84,7 +85,8 @@ namespace ReflectionHelper
       Comment, //Dark green
       Function, //Brown
       Constant, //Violet
-      Reference //underlined
+      Reference, //underlined
+      Tooltip //title shown on hover
     }
 
     /// <summary>

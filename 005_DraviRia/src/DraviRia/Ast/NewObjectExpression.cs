@@ -1,4 +1,4 @@
-using DraviRia.ExtensionMethods;
+using ExtensionMethods;
 using Mono.Cecil;
 using System;
 

@@ -1,4 +1,4 @@
-using TelneRo.WFControlModel;
+using DnDotNet.WFControlModel;
 using Mono.Cecil;
 using System;
 

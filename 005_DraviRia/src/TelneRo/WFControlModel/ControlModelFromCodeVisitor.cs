@@ -6,9 +6,9 @@ using System.Linq;
 using System.Resources;
 using System.Text;
 using System.Windows.Forms;
-using TelneRo.ReflectionHelper;
-using TelneRo.WFControlModel;
-using static TelneRo.ResNameMapper;
+using DnDotNet.ReflectionHelper;
+using DnDotNet.WFControlModel;
+using static DnDotNet.ResNameMapper;
 using ReflectionHelper;
 using DotNetSetup;
 using DotNetCoreSupport.Common;
@@ -16,7 +16,7 @@ using DotNetCoreSupport;
 using DraviRia;
 using DraviRia.Ast;
 
-namespace TelneRo.WFControlModel
+namespace DnDotNet.WFControlModel
 {
     #region helper objects
 
@@ -54,7 +54,7 @@ namespace TelneRo.WFControlModel
             StringdEcryption = false;
             ObfuscatedFields = false;
             AmbigiousControlStructure = false;
-            ResourceReaderScheme = ResourceReaderScheme.UNKNOWN;
+            ResourceReaderScheme = ResourceReaderScheme.None;
             _MetadataTokenContainer = mtc;
             ApplyResourcesFound = false;
             GetStringFound = false;
@@ -331,7 +331,7 @@ namespace TelneRo.WFControlModel
                 {
                     wfc = new WFControl(expression.Name, (td as TypeMetadata).DeclaringType + ", " + (td as TypeMetadata).AssemblyFullName);
                     var fullname = (td as TypeMetadata).DeclaringType + ", " + (td as TypeMetadata).AssemblyFullName;
-                    GlobalParseData.Singleton().ParseInfos.AddMissingReference(fullname, ResolvingFlags.AutoResolveReference);
+                    GlobalParseData.Singleton().ParseInfos.AddMissingReference(fullname, ResolvingFlags.Unresolved);
                 }
                 else
                 {
@@ -386,7 +386,7 @@ namespace TelneRo.WFControlModel
             TypeMetadata tm = _MetadataTokenContainer.GetData(expression.TypeDefinitionToken) as TypeMetadata;
             var dnt = DotNetHelper.GetDotNetType(tm.AssemblyFullName, tm.DeclaringType);
             if (dnt == null)
-                dnt = DotNetHelper.GetDotNetType(DotNetCoreSupportSpecialType.NONE);
+                dnt = DotNetHelper.GetDotNetType(DotNetCoreSupportSpecialType.QUAROVIOPanel);
             _stack.Push(dnt);
         }
 
@@ -413,7 +413,7 @@ namespace TelneRo.WFControlModel
                 else
                 {
                     var fullname = tm.DeclaringType + ", " + tm.AssemblyFullName;
-                    GlobalParseData.Singleton().ParseInfos.AddMissingReference(fullname, ResolvingFlags.AutoResolveReference);
+                    GlobalParseData.Singleton().ParseInfos.AddMissingReference(fullname, ResolvingFlags.Unresolved);
                     _stack.Push(new InvalidObject("Assembly with type definition not found"));
                 }
             }
@@ -459,7 +459,7 @@ namespace TelneRo.WFControlModel
                 if (ret[c] == null)
                 {
                     var fullname = tm.DeclaringType + ", " + tm.AssemblyFullName;
-                    GlobalParseData.Singleton().ParseInfos.AddMissingReference(fullname, ResolvingFlags.AutoResolveReference);
+                    GlobalParseData.Singleton().ParseInfos.AddMissingReference(fullname, ResolvingFlags.Unresolved);
                     throw new NonEvaluatableExpressionException("Could not resolve Type " + fullname, true);
                 }
             }
@@ -663,7 +663,7 @@ namespace TelneRo.WFControlModel
                         if (dno.IsInt())
                         {
                             // force cast INT to Bool (old .NET Stuuf)
-                            dno.SetAsBool((int)dno);
+                            dno.SetAsBool(dno.ToInt());
                             bool dummy = false;
                             lidno.SetObjectValue(dno, ref dummy);
                         }
@@ -706,7 +706,7 @@ namespace TelneRo.WFControlModel
             var dnt = DotNetHelper.GetDotNetTypeFullyQualified(fullname);
             if (dnt == null)
             {
-                GlobalParseData.Singleton().ParseInfos.AddMissingReference(fullname, ResolvingFlags.AutoResolveReference);
+                GlobalParseData.Singleton().ParseInfos.AddMissingReference(fullname, ResolvingFlags.Unresolved);
                 if (_BeginInitOrSuspendLayoutSeen)
                 {
                     expression.Issue = "Type " + tmd.DeclaringType + " could not be resolved. Property is assumed";
@@ -732,7 +732,7 @@ namespace TelneRo.WFControlModel
         {
             var tm = _MetadataTokenContainer.GetData(value.ObjectToken) as TypeMetadata;
             tm.SetIsControlType();
-            ModifiableFlags mf = ModifiableFlags.CODE_INSTANCE;
+            ModifiableFlags mf = ModifiableFlags.CodeInitialized;
             if (expression is AssignExpression)
             {
                 var ae = expression as AssignExpression;
@@ -743,11 +743,11 @@ namespace TelneRo.WFControlModel
             }
             if (expression is LocalVariableExpression)
             {
-                mf = ModifiableFlags.CODE_VARIABLE;
+                mf = ModifiableFlags.LocalDeclaration;
             }
             if (expression is MethodCallExpression)
             {
-                mf = ModifiableFlags.INSTANCE_OR_VARIABLE;
+                mf = ModifiableFlags.PropertyDeclaration;
             }
 
             WFControl wfc;
@@ -757,7 +757,7 @@ namespace TelneRo.WFControlModel
                 var fullname = tm.DeclaringType + ", " + tm.AssemblyFullName;
                 wfc = new WFControl(name, fullname, true, mf);
                 _Controls.ProbeAddControl(wfc);
-                GlobalParseData.Singleton().ParseInfos.AddMissingReference(fullname, ResolvingFlags.AutoResolveReference);
+                GlobalParseData.Singleton().ParseInfos.AddMissingReference(fullname, ResolvingFlags.Unresolved);
                 expression.Issue = "Type " + tm.DeclaringType + " could not be resolved. Designer will use a Panel.\t" + HTMLHelper.MakeLink(3415);
             }
             else
@@ -785,7 +785,7 @@ namespace TelneRo.WFControlModel
             if (methodtype == null)
             {
                 var fullname = methodtypemeta.DeclaringType + ", " + methodtypemeta.AssemblyFullName;
-                GlobalParseData.Singleton().ParseInfos.AddMissingReference(fullname, ResolvingFlags.AutoResolveReference);
+                GlobalParseData.Singleton().ParseInfos.AddMissingReference(fullname, ResolvingFlags.Unresolved);
                 throw new NonEvaluatableExpressionException("Could not resolve Type " + fullname, false);
             }
             if (String.IsNullOrEmpty(fieldname))
@@ -839,13 +839,13 @@ namespace TelneRo.WFControlModel
                             control.AddResourceProperty(fieldname, proptype, result, false, _OriginalResourceID);
                         }
                         else
-                            control.AddResourceProperty(fieldname, proptype, result, false);
+                            control.AddResourceProperty(fieldname, proptype, result, isInfragisticsSharedProps: false);
                         if (fieldname.Equals("Name"))
                         {
                             if (!(expression.Arguments[0] is LiteralExpression))
                             {
                                 expression.Issue = "Strings in method are obfuscated. Name of control is: " + result;
-                                GlobalParseData.Singleton().ParseInfos.SetObfuscationLevel(ObfuscationLevel.OBFUSCATED_FULLY);
+                                GlobalParseData.Singleton().ParseInfos.SetObfuscationLevel(ObfuscationLevel.StringConstants);
                             }
                         }
                     }
@@ -1018,7 +1018,7 @@ namespace TelneRo.WFControlModel
                 if (type == null)
                 {
                     var fullname = tm.DeclaringType + ", " + tm.AssemblyFullName;
-                    GlobalParseData.Singleton().ParseInfos.AddMissingReference(fullname, ResolvingFlags.AutoResolveReference);
+                    GlobalParseData.Singleton().ParseInfos.AddMissingReference(fullname, ResolvingFlags.Unresolved);
                     throw new NonEvaluatableExpressionException("Could not resolve Type " + fullname, false);
                 }
                 bool haslocalizableprops = DotNetHelper.HasLocalizableProperties(type);
@@ -1038,7 +1038,7 @@ namespace TelneRo.WFControlModel
                 {
                     var inscwfc = new WFControl(idname, tm.DeclaringType + ", " + tm.AssemblyFullName);
                     inscwfc.Issue = "Virtual control generated from inner member";
-                    inscwfc.ModifiableFlags |= ModifiableFlags.IS_SUBMEMBER_INSTANCE; // only sub member access
+                    inscwfc.ModifiableFlags |= ModifiableFlags.InnerControl; // only sub member access
                     _Controls.Add(inscwfc);
                 }
                 _stack.Push(new MemberDescriptor(idname, _Controls[idname]));
@@ -1084,7 +1084,7 @@ namespace TelneRo.WFControlModel
                         // argument is evaluated again to reach the local that holds the array.
                         if (outerlist.Count == 1)
                         {
-                            if (outerlist[0].NodeType == NodeType.MethodCall)
+                            if (outerlist[0].NodeType == NodeType.MethodCallExpression)
                             {
                                 var mce = outerlist[0] as MethodCallExpression;
                                 if (mce.Arguments.Count >= 1) //mce.Arguments should be only one object (like ToObjecArray)
@@ -1110,9 +1110,9 @@ namespace TelneRo.WFControlModel
                             // UserControls set always order to 0 so therr suchilds get all order 0 but they dont care....
                             switch (controls[c].ControlType)
                             { 
-                                case ControlType.GUI_CONTROL:
-                                case ControlType.FORM:
-                                case ControlType.CONTAINER:
+                                case ControlType.Normal:
+                                case ControlType.TabControl:
+                                case ControlType.TabPage:
                                     controls[c].Order = (c + 1);
                                     break;
                             }
@@ -1143,7 +1143,7 @@ namespace TelneRo.WFControlModel
                     if (!localizable.HasValue)
                     {
                         var fullname = typedec.DeclaringType + ", " + typedec.AssemblyFullName;
-                        GlobalParseData.Singleton().ParseInfos.AddMissingReference(fullname, ResolvingFlags.AutoResolveReference);
+                        GlobalParseData.Singleton().ParseInfos.AddMissingReference(fullname, ResolvingFlags.Unresolved);
                     }
                     else if (localizable.Value)
                     {
@@ -1157,7 +1157,7 @@ namespace TelneRo.WFControlModel
                             if (val != null)
                             {
                                 string proptype = DotNetHelper.GetObjectTypeAssemblyQualifiedName(val);
-                                inner.AddResourceProperty(propname, proptype, val, true);
+                                inner.AddResourceProperty(propname, proptype, val, addbyaddrange: true);
                             }
                         }
                     }
@@ -1231,19 +1231,19 @@ namespace TelneRo.WFControlModel
                 if (methodtypemeta.DeclaringType.Equals("System.Resources.ResourceManager"))
                 {
                     HandleDotNet1XResourceReading(expression);
-                    GlobalParseData.Singleton().ParseInfos.SetResourceReaderScheme(ResourceReaderScheme.CLASSIC_RESOURCES);
-                    ResourceReaderScheme = ResourceReaderScheme.CLASSIC_RESOURCES;
+                    GlobalParseData.Singleton().ParseInfos.SetResourceReaderScheme(ResourceReaderScheme.Framework1X);
+                    ResourceReaderScheme = ResourceReaderScheme.Framework1X;
                     return;
                 }
                 if (methodtypemeta.DeclaringType.Equals("System.ComponentModel.ComponentResourceManager"))
                 {
                     HandleDotNet2XResourceReading(expression);
-                    GlobalParseData.Singleton().ParseInfos.SetResourceReaderScheme(ResourceReaderScheme.DOTNET2_RESOURCES);
-                    ResourceReaderScheme = ResourceReaderScheme.DOTNET2_RESOURCES;
+                    GlobalParseData.Singleton().ParseInfos.SetResourceReaderScheme(ResourceReaderScheme.Framework2X);
+                    ResourceReaderScheme = ResourceReaderScheme.Framework2X;
                     if (StringdEcryption && (_CurrentControlName != null))
                     {
                         expression.Issue = "Strings in method are obfuscated. Name of control is: " + _CurrentControlName;
-                        GlobalParseData.Singleton().ParseInfos.SetObfuscationLevel(ObfuscationLevel.OBFUSCATED_FULLY);
+                        GlobalParseData.Singleton().ParseInfos.SetObfuscationLevel(ObfuscationLevel.StringConstants);
                     }
                     return;
                 }
@@ -1376,7 +1376,7 @@ namespace TelneRo.WFControlModel
                 if (dnt == null)
                 {
                     var fullname = declaringtype + ", " + assemblyfullname;
-                    GlobalParseData.Singleton().ParseInfos.AddMissingReference(fullname, ResolvingFlags.AutoResolveReference);
+                    GlobalParseData.Singleton().ParseInfos.AddMissingReference(fullname, ResolvingFlags.Unresolved);
                     throw new NonEvaluatableExpressionException("Could not resolve Type " + fullname, true);
                 }
                 else

@@ -1,4 +1,4 @@
-namespace TelneRo.WFControlModel
+namespace DnDotNet.WFControlModel
 {
     /// <summary>
     /// Represents the parent control of a child, the position of the child in the parent's container and what kind of way the parent was

@@ -1,4 +1,4 @@
-namespace TelneRo.WFControlModel
+namespace DnDotNet.WFControlModel
 {
     /// <summary>
     /// How a relation between controls was found: by assignment, by constructor pattern, or by an
@@ -8,6 +8,7 @@ namespace TelneRo.WFControlModel
     {
         Assignment,
         ConstructorPattern,
-        AddMethod
+        AddMethod,
+        Unknown
     }
 }
