@@ -60,12 +60,44 @@ namespace Demo
             DotNetHelper.PrepareFrameworkForResource(resources);
         }
 
-        MethodDefinition CompileForm()
+        const string LocalizedFormCode = @"
+using System.Windows.Forms;
+namespace Demo
+{
+    public class MainForm : Form
+    {
+        private Panel panel;
+        private Button okButton;
+        private Label greeting;
+        private void InitializeComponent()
+        {
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(MainForm));
+            this.panel = new Panel();
+            this.okButton = new Button();
+            this.greeting = new Label();
+            this.panel.SuspendLayout();
+            this.SuspendLayout();
+            this.panel.Controls.AddRange(new Control[] { this.greeting, this.okButton });
+            resources.ApplyResources(this.panel, ""panel"");
+            this.panel.Name = ""panel"";
+            resources.ApplyResources(this.okButton, ""okButton"");
+            this.okButton.Name = ""okButton"";
+            resources.ApplyResources(this.greeting, ""greeting"");
+            this.greeting.Name = ""greeting"";
+            resources.ApplyResources(this, ""$this"");
+            this.Controls.Add(this.panel);
+            this.Name = ""MainForm"";
+            this.ResumeLayout(false);
+        }
+    }
+}";
+
+        MethodDefinition CompileForm(string code = FormCode)
         {
             CompilerParameters options = new CompilerParameters(new[] { "System.dll", "System.Drawing.dll", "System.Windows.Forms.dll" }, Path.Combine(_dir, "Demo.dll"));
             using (CodeDomProvider provider = CodeDomProvider.CreateProvider("CSharp"))
             {
-                CompilerResults results = provider.CompileAssemblyFromSource(options, FormCode);
+                CompilerResults results = provider.CompileAssemblyFromSource(options, code);
                 Assert.False(results.Errors.HasErrors, string.Join("\n", results.Errors.Cast<CompilerError>().Select(e => e.ToString())));
             }
             ModuleDefinition module = ModuleDefinition.ReadModule(options.OutputAssembly);
@@ -98,6 +130,53 @@ namespace Demo
 
             string code = new CSharpWriterVisitor(decompiler.MetadataTokenContainer).ToCSharp(block, "");
             Assert.Contains("okButton", code);
+        }
+    
+        [Fact]
+        public void LocalizedForm_TextsComeFromItsResources()
+        {
+            string path = Path.Combine(_dir, "MainForm.resources");
+            IBaseResourceWriter writer = DotNetHelper.GetResourcesWriter(path, false);
+            writer.AddResource("okButton.Text", "OK");
+            writer.AddResource("greeting.Text", "Hello");
+            writer.AddResource("$this.Text", "Main window");
+            writer.AddResource("unused.Text", "Left over");
+            writer.Close();
+
+            Decompiler decompiler = new Decompiler(CompileForm(LocalizedFormCode));
+            BlockStatement block = decompiler.Decompile();
+            // The array built for AddRange is one value: its element stores are folded into it.
+            NewArrayExpression array = block.Expressions.OfType<MethodCallExpression>().SelectMany(c => c.Arguments).OfType<NewArrayExpression>().Single();
+            Assert.Equal(2, array.Initializer.Count);
+
+            WFControlList controls = new WFControlList();
+            controls.Add(new WFControl("$this", typeof(System.Windows.Forms.Form).AssemblyQualifiedName));
+            ControlModelFromCodeVisitor visitor;
+            using (FileStream fs = File.OpenRead(path))
+                visitor = new ControlModelFromCodeVisitor(controls, decompiler.MetadataTokenContainer, new ResourceReaderWriter.ResourcesReader(fs, DotNetCoreSupport.Common.DotNetVersion.Framework40), GlobalParseData.Singleton().CommonSettings);
+            visitor.Execute(new StringCollection(), block);
+
+            Assert.Empty(visitor.Errors);
+            Assert.True(visitor.ApplyResourcesFound);
+            Assert.Equal(DnDotNet.ReflectionHelper.ResourceReaderScheme.Framework2X, visitor.ResourceReaderScheme);
+            Assert.Equal("OK", Text(controls.Lookup("okButton")));
+            Assert.Equal("Hello", Text(controls.Lookup("greeting")));
+            Assert.Equal("Main window", Text(controls.Lookup("$this")));
+            Assert.Equal("panel", controls.Lookup("greeting").Parent);
+            Assert.Equal((1, 2), (controls.Lookup("greeting").Order, controls.Lookup("okButton").Order));
+            Assert.Equal("$this", controls.Lookup("panel").Parent);
+            Assert.Equal("unused.Text", visitor.GetUnlinkedStrings().Single().ID);
+        }
+
+        [Fact]
+        public void CodeDataContainer_KeepsTreeAndTokensThroughSerialization()
+        {
+            Decompiler decompiler = new Decompiler(CompileForm());
+            BlockStatement block = decompiler.Decompile();
+            string code = new CSharpWriterVisitor(decompiler.MetadataTokenContainer).ToCSharp(block, "");
+
+            CodeDataContainer back = new CodeDataContainer(new CodeDataContainer(block, decompiler.MetadataTokenContainer).Serialize());
+            Assert.Equal(code, new CSharpWriterVisitor(back.MetadataTokenContainer).ToCSharp(back.Block, ""));
         }
     }
 }

@@ -12,7 +12,17 @@ namespace DraviRia.Ast
     [Serializable]
     public class MetadataTokenContainer
     {
-        private Dictionary<uint, object> _Data = new Dictionary<uint, object>();
+        /// <summary>
+        /// Holds one piece of data, so the dictionary's value type is one of this assembly (the
+        /// reader of a serialized tree accepts only those and plain values).
+        /// </summary>
+        [Serializable]
+        private class Entry
+        {
+            public object Data;
+        }
+
+        private Dictionary<uint, Entry> _Data = new Dictionary<uint, Entry>();
         private Dictionary<string, uint> _Tokens = new Dictionary<string, uint>();
         private uint _Next = 1;
 
@@ -26,7 +36,7 @@ namespace DraviRia.Ast
             if (_Tokens.TryGetValue(key, out token))
                 return token;
             token = _Next++;
-            _Data[token] = data;
+            _Data[token] = new Entry { Data = data };
             _Tokens[key] = token;
             return token;
         }
@@ -38,7 +48,7 @@ namespace DraviRia.Ast
         public uint Add(object data, string name, uint tokenKind)
         {
             uint token = tokenKind | _Next++;
-            _Data[token] = data;
+            _Data[token] = new Entry { Data = data };
             return token;
         }
 
@@ -47,8 +57,8 @@ namespace DraviRia.Ast
         /// </summary>
         public object GetData(uint token)
         {
-            object data;
-            return _Data.TryGetValue(token, out data) ? data : null;
+            Entry entry;
+            return _Data.TryGetValue(token, out entry) ? entry.Data : null;
         }
     }
 }
