@@ -124,5 +124,30 @@ namespace ReflectionHelper.Tests
             Assert.True(gp.ParseExclusionProps.Contains("Text", "MyLib.Gauge, MyLib, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null"));
             Assert.False(gp.ParseExclusionProps.Contains("Text", "System.Windows.Forms.Button, System.Windows.Forms"));
         }
+
+        [Fact]
+        public void ParseInfos_ReportListsMissingReferencesPerResource()
+        {
+            DnDotNet.ProblemReport.ParseInfoCollector infos = new DnDotNet.ProblemReport.ParseInfoCollector();
+            infos.NewResource("MainForm");
+            infos.SetResourceReaderScheme(ResourceReaderScheme.Framework2X);
+            infos.AddMissingReference("Nowhere.Gauge, Nowhere.Controls, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null", ResolvingFlags.Unresolved);
+            infos.AddExceptionLogEntry("Type not found", "gauge1", "TypeProbe");
+
+            Assert.Equal(new[] { "Nowhere.Gauge, Nowhere.Controls, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null" }, infos.GetMissingTypes());
+            Assert.Equal(new[] { "Nowhere.Controls, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null" }, infos.GetMissingAssemblies());
+
+            string path = Path.Combine(_dir, "report.html");
+            DnDotNet.ReportStreamWriter report = new DnDotNet.ReportStreamWriter(path, false);
+            infos.GenerateReport("MainForm", report);
+            infos.GenerateReport("OtherForm", report);
+            report.Close();
+
+            string html = File.ReadAllText(path);
+            Assert.StartsWith("<html>", html);
+            Assert.Contains("Resource Reader Scheme: Framework2X", html);
+            Assert.Contains("Nowhere.Gauge (Unresolved)", html);
+            Assert.Contains("gauge1", html);
+        }
     }
 }
