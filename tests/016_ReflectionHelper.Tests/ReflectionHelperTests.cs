@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Linq;
 using System.Resources;
 using DnDotNet.ReflectionHelper;
 using DotNetCoreSupport.Common;
@@ -148,6 +149,28 @@ namespace ReflectionHelper.Tests
             Assert.Contains("Resource Reader Scheme: Framework2X", html);
             Assert.Contains("Nowhere.Gauge (Unresolved)", html);
             Assert.Contains("gauge1", html);
+        }
+
+        [Fact]
+        public void BinaryResources_HandedToTheHostAsTheSettingsAllow()
+        {
+            GlobalParseData gp = GlobalParseData.Singleton();
+            CPAICustomFile file = new CPAICustomFile { Project = new CPAIProject() };
+            gp.CustomFile = file;
+            byte[] png = { 0x89, 0x50, 0x4E, 0x47 };
+
+            gp.ProjectSettings.IsExtractBitmaps = false;
+            gp.ProjectSettings.IsExtractBinaries = true;
+            Assert.Same(png, BinaryResourceHelper.BinaryResourceToFromPassolo("logo.png", png, enmParsingTypes.PARSING_TYPE_SCAN_FILE));
+            Assert.Empty(file.Resources);
+
+            BinaryResourceHelper.BinaryResourceToFromPassolo("data.bin", new byte[] { 1, 2 }, enmParsingTypes.PARSING_TYPE_SCAN_FILE);
+            gp.ProjectSettings.IsExtractBitmaps = true;
+            BinaryResourceHelper.BinaryResourceToFromPassolo("logo.png", png, enmParsingTypes.PARSING_TYPE_SCAN_FILE);
+
+            Assert.Equal(new[] { "data.bin", "logo.png" }, file.Resources.Select(r => r.ID));
+            Assert.Equal("Png", file.Resources[1].Type);
+            Assert.Equal(png, file.Resources[1].Data.GetMem());
         }
     }
 }
