@@ -1,6 +1,7 @@
 using System;
 using System.Reflection;
 using DnDotNet.ReflectionHelper;
+using ReflectionHelper;
 
 namespace ResourceReaderWriter;
 
@@ -36,7 +37,10 @@ internal class QUAROVIOTypeResolver : System.ComponentModel.Design.ITypeResoluti
     {
         _ReadingIssue = null;
         var type = DotNetHelper.GetDotNetTypeFullyQualified(name) as DotNetCoreSupport.Common.DotNetType;
-        return type?.GetTypeValue() ?? null;
+        var ret = type?.GetTypeValue() ?? null;
+        if (ret == null)
+            _ReadingIssue = name;
+        return ret;
     }
 
     public Type GetType(string name, bool throwOnError)
@@ -50,6 +54,7 @@ internal class QUAROVIOTypeResolver : System.ComponentModel.Design.ITypeResoluti
 
         if (name != null && name.Split(',').Length == 2)
         {
+            _ReadingIssue = name;
             throw new Exception(string.Format("Unresolved Type: \"{0}\".\n", name) +
                                 "Please provide the reference files required for this Resx file.\n" +
                                 "Please make sure that required DotNet framework version is available on your machine.\n");
@@ -71,4 +76,10 @@ internal class QUAROVIOTypeResolver : System.ComponentModel.Design.ITypeResoluti
     }
 
     private string _ReadingIssue;
+
+    /// <summary>
+    /// The type name the last lookup could not resolve (null: it was resolved). The constructor's
+    /// ref parameter is only copied, so the reader asks here.
+    /// </summary>
+    public string ReadingIssue => _ReadingIssue;
 }
