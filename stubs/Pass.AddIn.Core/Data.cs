@@ -703,6 +703,50 @@ namespace Pass.AddIn.Core
 
     public class CPAITranslations
     {
+        /// <summary>Host side: the request's languages, its async cookie (0 = none), its kind, whether the host
+        /// still wants results, and the translations the add-in added.</summary>
+        public int Lang1 { get; set; }
+        public int Lang2 { get; set; }
+        public int Cookie { get; set; }
+        public TranslationType Type { get; set; }
+        public bool Cancelled { get; set; }
+        public List<CPAITranslationResult> Results { get; } = new List<CPAITranslationResult>();
+
+        public void GetLanguages(ref int lang1, ref int lang2)
+        {
+            lang1 = Lang1;
+            lang2 = Lang2;
+        }
+
+        public void GetAsyncCookie(ref int cookie)
+        {
+            cookie = Cookie;
+        }
+
+        public new TranslationType GetType()
+        {
+            return Type;
+        }
+
+        public bool Continue()
+        {
+            return !Cancelled;
+        }
+
+        public void AddTranslation(string translation, string source, int score, string origin)
+        {
+            Results.Add(new CPAITranslationResult { Cookie = Cookie, Translation = translation, Source = source, Score = score, Origin = origin });
+        }
+    }
+
+    /// <summary>Host side: one translation an add-in handed back (AddTranslation or SendTranslation).</summary>
+    public class CPAITranslationResult
+    {
+        public int Cookie { get; set; }
+        public string Translation { get; set; }
+        public string Source { get; set; }
+        public int Score { get; set; }
+        public string Origin { get; set; }
     }
 
     public class CPAITranslateData

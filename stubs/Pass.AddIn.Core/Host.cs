@@ -151,3 +151,21 @@ namespace Pass.AddIn.Core
         }
     }
 }
+
+namespace Pass.AddIn.Core
+{
+    public partial class CPAIApplicationTools
+    {
+        /// <summary>Host side: translations add-ins sent for asynchronous requests, in arrival order.</summary>
+        public List<CPAITranslationResult> SentTranslations { get; } = new List<CPAITranslationResult>();
+
+        public void SendTranslation(CPAIAddIn addin, int cookie, string translation, string source, int score, string origin)
+        {
+            lock (SentTranslations)
+            {
+                SentTranslations.Add(new CPAITranslationResult { Cookie = cookie, Translation = translation, Source = source, Score = score, Origin = origin });
+                System.Threading.Monitor.PulseAll(SentTranslations);
+            }
+        }
+    }
+}

@@ -127,7 +127,14 @@ namespace WelroVex
             // Every provider shares one settings.ini in the add-in data folder and is kept apart
             // by its own section, named after ProviderName.
             string ini = Path.Combine(AddIn.GetDataFolder(), "settings.ini");
-            WritePrivateProfileString(ProviderName, key, value, ini);
+            try
+            {
+                WritePrivateProfileString(ProviderName, key, value, ini);
+            }
+            catch (DllNotFoundException)
+            {   // no kernel32 on this machine
+                Kernel32Ini.PrivateProfile.WritePrivateProfileString(ProviderName, key, value, ini);
+            }
         }
 
         protected string GetProfileString(string key)
@@ -137,7 +144,14 @@ namespace WelroVex
             StringBuilder sb = new StringBuilder(20000);
             // The buffer holds 20000 characters and longer values come back truncated; a missing
             // key or section returns an empty string.
-            GetPrivateProfileString(ProviderName, key, "", sb, 20000, ini);
+            try
+            {
+                GetPrivateProfileString(ProviderName, key, "", sb, 20000, ini);
+            }
+            catch (DllNotFoundException)
+            {   // no kernel32 on this machine
+                Kernel32Ini.PrivateProfile.GetPrivateProfileString(ProviderName, key, "", sb, 20000, ini);
+            }
             return sb.ToString();
         }
 

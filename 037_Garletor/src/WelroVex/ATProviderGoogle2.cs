@@ -22,6 +22,8 @@ namespace WelroVex
 
         private bool _NoThirdPartyPrompt;
         internal string APIKey { get; set; }
+        // Address of the service (empty: Google's own); set in the settings to reach another server.
+        internal string ServiceUrl { get; set; }
 
         internal bool UseLimit { get; set; }
         internal int LimitChars { get; set; }
@@ -63,6 +65,7 @@ namespace WelroVex
         {
             _NoThirdPartyPrompt = GetProfileString("NoThirdPartyPrompt") == "Yes";
             APIKey = GetProfileString("APIKey");
+            ServiceUrl = GetProfileString("ServiceUrl");
             UseLimit = GetProfileString("UseLimit") == "Yes";
             LimitChars = GetProfileInt("LimitChars", 1000000);
         }
@@ -123,7 +126,8 @@ namespace WelroVex
                 // A new service object is built for every request.
                 var service = new Google.Apis.Translate.v2.TranslateService(new Google.Apis.Services.BaseClientService.Initializer
                 {
-                    ApiKey = APIKey
+                    ApiKey = APIKey,
+                    BaseUri = string.IsNullOrEmpty(ServiceUrl) ? null : ServiceUrl
                 });
 
                 string trg = GetGoogleLanguage(task.SrcLang);

@@ -92,7 +92,7 @@ namespace WelroVex.LC
             Accounts = null;
         }
 
-        internal string GetApiUrl()
+        public string GetApiUrl()
         {
             var config = LCSupport.GetConfig();
 
@@ -102,7 +102,7 @@ namespace WelroVex.LC
         /// <summary>
         /// Read from the stored config on every call, so a refreshed token is picked up.
         /// </summary>
-        internal string GetAccessToken()
+        public string GetAccessToken()
         {
             var config = LCSupport.GetConfig();
             return config.Token.Token;

@@ -3,9 +3,29 @@ using System.Security.Authentication;
 namespace Garletor.BestMatchService.Common
 {
     /// <summary>
-    /// Declares no members, so it carries no behaviour of its own.
+    /// Runs a service call again when it fails with the given exception type.
     /// </summary>
     public class TaskHelper
     {
+        /// <summary>
+        /// Makes up to <paramref name="retries"/> attempts in all; the last failure is thrown to the caller,
+        /// other exception types at once.
+        /// </summary>
+        public static TResult ExecuteWithRetry<TResult, TException>(System.Func<TResult> action, TaskType taskType, int retries)
+            where TException : System.Exception
+        {
+            for (int attempt = 1; ; attempt++)
+            {
+                try
+                {
+                    return action();
+                }
+                catch (TException)
+                {
+                    if (attempt >= retries)
+                        throw;
+                }
+            }
+        }
     }
 }

@@ -88,8 +88,8 @@ namespace WelroVex.LC.Translation
             // A bad LCID or culture name is swallowed, so the pair is cached as having no engine.
             try
             {
-                var srcLC = AddInComponent.StaticAppTools.ConvertLcidToCultureInfo(srcLang);
-                var trnLC = AddInComponent.StaticAppTools.ConvertLcidToCultureInfo(trnLang);
+                var srcLC = CultureInfoLcidConversion.ConvertLcidToCultureInfo(AddInComponent.StaticAppTools, srcLang, null);
+                var trnLC = CultureInfoLcidConversion.ConvertLcidToCultureInfo(AddInComponent.StaticAppTools, trnLang, null);
 
                 string srcLangName = srcLC.Name.ToLower();
                 string trnLangName = trnLC.Name.ToLower();

@@ -1,0 +1,42 @@
+using System;
+using System.IO;
+using System.Net;
+
+namespace WelroVex.Forms
+{
+    /// <summary>
+    /// Access tokens of the translator service, issued for the subscription key; a token is reused for
+    /// five minutes (it lives ten).
+    /// </summary>
+    internal class AzureAuthToken
+    {
+        private const string ServiceUrl = "https://api.cognitive.microsoft.com/sts/v1.0/issueToken";
+        private static readonly TimeSpan TokenCacheDuration = new TimeSpan(0, 5, 0);
+
+        private readonly string _subscriptionKey;
+        private string _storedToken;
+        private DateTime _storedTokenTime = DateTime.MinValue;
+
+        public AzureAuthToken(string subscriptionKey)
+        {
+            _subscriptionKey = subscriptionKey;
+        }
+
+        public string GetAccessToken()
+        {
+            if (string.IsNullOrEmpty(_subscriptionKey))
+                throw new InvalidOperationException("No subscription key.");
+            if (_storedToken != null && DateTime.Now - _storedTokenTime < TokenCacheDuration)
+                return _storedToken;
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(ServiceUrl);
+            request.Method = "POST";
+            request.ContentLength = 0;
+            request.Headers.Add("Ocp-Apim-Subscription-Key", _subscriptionKey);
+            using (WebResponse response = request.GetResponse())
+            using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+                _storedToken = reader.ReadToEnd();
+            _storedTokenTime = DateTime.Now;
+            return _storedToken;
+        }
+    }
+}
