@@ -45,7 +45,7 @@ namespace Kernel32Ini
                     }
                 }
                 Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(file)));
-                File.WriteAllLines(file, lines, Encoding.UTF8);
+                File.WriteAllLines(file, lines, new UTF8Encoding(false));
                 return true;
             }
         }

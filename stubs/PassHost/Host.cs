@@ -378,6 +378,31 @@ namespace PassHost
         {
             return new CultureInfo(code).LCID;
         }
+
+        static int _cookie;
+
+        /// <summary>Asks a translations add-in for one string as the host does: first for pretranslation, answered
+        /// at once through the list handed in (AddTranslation); then asynchronously with a cookie, answered through
+        /// SendTranslation: waits up to timeout ms for the first answer and half a second for further ones.</summary>
+        public List<CPAITranslationResult> Translate(LoadedAddIn addIn, int lang1, int lang2, string text, out List<CPAITranslationResult> sent, int timeout = 30000)
+        {
+            IPAINetTranslations translations = Component<Translations>(addIn);
+            CPAITranslations pre = new CPAITranslations { Lang1 = lang1, Lang2 = lang2, Type = TranslationType.PreTranslation };
+            translations.Translate(text, 100, 1, pre);
+            int cookie = System.Threading.Interlocked.Increment(ref _cookie);
+            lock (AppTools.SentTranslations)
+            {
+                int before = AppTools.SentTranslations.Count;
+                translations.Translate(text, 70, 5, new CPAITranslations { Lang1 = lang1, Lang2 = lang2, Type = TranslationType.Fuzzymatch, Cookie = cookie });
+                DateTime end = DateTime.Now.AddMilliseconds(timeout);
+                while (!AppTools.SentTranslations.Skip(before).Any(t => t.Cookie == cookie) && DateTime.Now < end)
+                    System.Threading.Monitor.Wait(AppTools.SentTranslations, end - DateTime.Now);
+                if (AppTools.SentTranslations.Skip(before).Any(t => t.Cookie == cookie))
+                    System.Threading.Monitor.Wait(AppTools.SentTranslations, 500);
+                sent = AppTools.SentTranslations.Where(t => t.Cookie == cookie).ToList();
+            }
+            return pre.Results;
+        }
     }
 
     public class HostException : Exception

@@ -2,6 +2,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Collections.Generic;
 using Pass.AddIn.Core;
 
 namespace PassHost
@@ -21,7 +22,8 @@ namespace PassHost
   export <add-in> <out file> <parser add-in> <source file> <language> <translations.tsv>
   options <add-in> <source file> source|target|all
   convert <add-in> <source file>
-  rules <add-in>";
+  rules <add-in>
+  translate <add-in> <source lang> <target lang> <text>   (pretranslation, then the asynchronous answers)";
 
         public static int Main(string[] args)
         {
@@ -138,6 +140,17 @@ namespace PassHost
                         foreach (string[] rule in host.TargetPathRules(host.Find(args[1]), out data))
                             o.WriteLine("rule\t{0}\t{1}\t{2}", rule[0], rule[2], rule[1]);
                         o.WriteLine("files\t{0}\t{1}\t0x{2:X}", data.FileExt, data.FileDesc, data.Flags);
+                        return 0;
+                    }
+                case "translate/5":
+                    {
+                        LoadedAddIn addIn = host.Find(args[1]);
+                        List<CPAITranslationResult> sent;
+                        foreach (CPAITranslationResult t in host.Translate(addIn, Host.Language(args[2]), Host.Language(args[3]), args[4], out sent))
+                            o.WriteLine("pretranslation\t{0}\t{1}\t{2}", t.Origin, t.Score, t.Translation);
+                        foreach (CPAITranslationResult t in sent)
+                            o.WriteLine("sent\t{0}\t{1}\t{2}\t{3}", t.Cookie, t.Origin, t.Score, t.Translation);
+                        addIn.Component.Exit();
                         return 0;
                     }
                 case "export/7":

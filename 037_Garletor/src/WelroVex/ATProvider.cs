@@ -131,7 +131,7 @@ namespace WelroVex
             {
                 WritePrivateProfileString(ProviderName, key, value, ini);
             }
-            catch (DllNotFoundException)
+            catch (Exception e) when (e is DllNotFoundException || e is EntryPointNotFoundException)
             {   // no kernel32 on this machine
                 Kernel32Ini.PrivateProfile.WritePrivateProfileString(ProviderName, key, value, ini);
             }
@@ -148,7 +148,7 @@ namespace WelroVex
             {
                 GetPrivateProfileString(ProviderName, key, "", sb, 20000, ini);
             }
-            catch (DllNotFoundException)
+            catch (Exception e) when (e is DllNotFoundException || e is EntryPointNotFoundException)
             {   // no kernel32 on this machine
                 Kernel32Ini.PrivateProfile.GetPrivateProfileString(ProviderName, key, "", sb, 20000, ini);
             }

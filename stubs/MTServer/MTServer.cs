@@ -1,0 +1,182 @@
+// Stand-in for the machine-translation web services the providers of 037 call, which can't be had here: a small
+// HttpListener server on this machine answering
+//   <base>/google/.../v2            Google Translate v2 (q, target, source, key): {"data":{"translations":[...]}}
+//   <base>/mt/v2/engines            the cloud MT proxy's engines of the account (Bearer token)
+//   <base>/mt/v2/translations       the cloud MT proxy's translation of a json-bcm document (Bearer token)
+// Translations are computed from the request: "[<target language>] <source text>". Data folder (shared with
+// stubs/CloudApiServer): tokens.txt (accepted Bearer tokens, one a line), mt-engines.json (JSON array of engines:
+// id, type, label, features, languagePair {source, target}). It may listen on the same port as CloudApiServer.
+// Start: MTServer.exe <data folder> [port]  (listens on http://127.0.0.1:<port>/mt/ and /google/, default 5080)
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading;
+
+namespace MTServer
+{
+    public class MTServer
+    {
+        readonly string Root;
+        readonly HttpListener Listener = new HttpListener();
+
+        /// <summary>Requests received, "METHOD path?query", for the tests.</summary>
+        public System.Collections.Generic.List<string> Requests { get; } = new System.Collections.Generic.List<string>();
+
+        public MTServer(string dataFolder, string baseUrl)
+        {
+            Root = Path.GetFullPath(dataFolder);
+            Listener.Prefixes.Add(baseUrl.TrimEnd('/') + "/mt/");
+            Listener.Prefixes.Add(baseUrl.TrimEnd('/') + "/google/");
+        }
+
+        public static int Main(string[] args)
+        {
+            if (args.Length < 1)
+            {
+                Console.Error.WriteLine("usage: MTServer <data folder> [port]");
+                return 1;
+            }
+            string baseUrl = $"http://127.0.0.1:{(args.Length > 1 ? args[1] : "5080")}/";
+            new MTServer(args[0], baseUrl).Start();
+            Console.WriteLine($"serving {args[0]} on {baseUrl}mt/ and {baseUrl}google/");
+            Thread.Sleep(Timeout.Infinite);
+            return 0;
+        }
+
+        public void Start()
+        {
+            Listener.Start();
+            new Thread(() =>
+            {
+                while (Listener.IsListening)
+                {
+                    HttpListenerContext ctx;
+                    try { ctx = Listener.GetContext(); }
+                    catch { break; }
+                    ThreadPool.QueueUserWorkItem(_ => Handle(ctx));
+                }
+            }) { IsBackground = true }.Start();
+        }
+
+        public void Stop()
+        {
+            Listener.Close();
+        }
+
+        void Handle(HttpListenerContext ctx)
+        {
+            var req = ctx.Request;
+            string path = req.Url.AbsolutePath;
+            lock (Requests)
+                Requests.Add(req.HttpMethod + " " + req.Url.PathAndQuery);
+            try
+            {
+                string body;
+                using (var reader = new StreamReader(req.InputStream, Encoding.UTF8))
+                    body = reader.ReadToEnd();
+                if (path.Contains("/google/"))
+                    Google(ctx, body);
+                else if (!Authorized(req))
+                    Reply(ctx, 401, new JObject { ["message"] = "invalid token" });
+                else if (path.EndsWith("/mt/v2/engines") && req.HttpMethod == "GET")
+                    Reply(ctx, 200, new JObject { ["items"] = Engines() });
+                else if (path.EndsWith("/mt/v2/translations") && req.HttpMethod == "POST")
+                    Translate(ctx, JObject.Parse(body));
+                else
+                    Reply(ctx, 404, new JObject { ["message"] = "not found" });
+            }
+            catch (Exception e)
+            {
+                Reply(ctx, 400, new JObject { ["message"] = e.Message });
+            }
+        }
+
+        bool Authorized(HttpListenerRequest req)
+        {
+            string auth = req.Headers["Authorization"] ?? "";
+            string file = Path.Combine(Root, "tokens.txt");
+            return auth.StartsWith("Bearer ") && File.Exists(file)
+                && File.ReadAllLines(file).Select(l => l.Trim()).Contains(auth.Substring(7).Trim());
+        }
+
+        JArray Engines()
+        {
+            string file = Path.Combine(Root, "mt-engines.json");
+            return File.Exists(file) ? JArray.Parse(File.ReadAllText(file)) : new JArray();
+        }
+
+        static string Translation(string target, string text)
+        {
+            return "[" + target + "] " + text;
+        }
+
+        // Google v2: parameters in the query (GET) or form body (POST); every q gets its translation.
+        void Google(HttpListenerContext ctx, string body)
+        {
+            var query = System.Web.HttpUtility.ParseQueryString(ctx.Request.Url.Query);
+            if (ctx.Request.HttpMethod == "POST" && body.Length > 0 && !body.TrimStart().StartsWith("{"))
+                query.Add(System.Web.HttpUtility.ParseQueryString(body));
+            if (string.IsNullOrEmpty(query["key"]))
+            {
+                Reply(ctx, 403, new JObject { ["error"] = new JObject { ["code"] = 403, ["message"] = "The request is missing a valid API key." } });
+                return;
+            }
+            string target = query["target"];
+            if (string.IsNullOrEmpty(target))
+            {
+                Reply(ctx, 400, new JObject { ["error"] = new JObject { ["code"] = 400, ["message"] = "Missing target language." } });
+                return;
+            }
+            var translations = new JArray((query.GetValues("q") ?? new string[0])
+                .Select(q => new JObject { ["translatedText"] = Translation(target, q) }));
+            Reply(ctx, 200, new JObject { ["data"] = new JObject { ["translations"] = translations } });
+        }
+
+        // MT proxy: the engine must be one of the account's, for the request's language pair; each json-bcm
+        // document comes back with a target holding the translated text of its source.
+        void Translate(HttpListenerContext ctx, JObject request)
+        {
+            string engineId = (string)request.SelectToken("Definition.Resources[0].ResourceId");
+            string source = (string)request.SelectToken("LanguagePair.Source");
+            string target = (string)request.SelectToken("LanguagePair.Target");
+            JToken engine = Engines().FirstOrDefault(e => (string)e["id"] == engineId);
+            if (engine == null || !string.Equals((string)engine.SelectToken("languagePair.source"), source, StringComparison.OrdinalIgnoreCase)
+                || !string.Equals((string)engine.SelectToken("languagePair.target"), target, StringComparison.OrdinalIgnoreCase))
+            {
+                Reply(ctx, 400, new JObject { ["message"] = "engine " + engineId + " does not translate " + source + " to " + target });
+                return;
+            }
+            var results = new JArray();
+            foreach (string text in request.SelectToken("Content.Text").Values<string>())
+            {
+                JObject bcm = JObject.Parse(text);
+                foreach (JObject unit in bcm.SelectTokens("files[*].paragraphUnits[*]"))
+                {
+                    JToken targetTree = unit["source"].DeepClone();
+                    foreach (JObject node in targetTree.SelectTokens("..children[*]").OfType<JObject>().Where(n => (string)n["type"] == "text").ToList())
+                        node["text"] = Translation(target, (string)node["text"]);
+                    unit["target"] = targetTree;
+                }
+                results.Add(new JObject
+                {
+                    ["Translations"] = new JArray(new JObject { ["TranslationProposal"] = new JObject { ["Text"] = bcm.ToString(Formatting.None) } })
+                });
+            }
+            Reply(ctx, 200, new JObject { ["LanguagePair"] = request["LanguagePair"], ["Results"] = results });
+        }
+
+        static void Reply(HttpListenerContext ctx, int status, JToken json)
+        {
+            byte[] data = Encoding.UTF8.GetBytes(json.ToString(Formatting.None));
+            ctx.Response.StatusCode = status;
+            ctx.Response.ContentType = "application/json; charset=utf-8";
+            ctx.Response.ContentLength64 = data.Length;
+            ctx.Response.OutputStream.Write(data, 0, data.Length);
+            ctx.Response.OutputStream.Close();
+        }
+    }
+}
