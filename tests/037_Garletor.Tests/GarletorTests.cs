@@ -15,6 +15,55 @@ using Xunit;
 
 namespace Garletor.Tests
 {
+    // One UI thread for every window, as in the host: Mono's WinForms keeps its synchronization
+    // context on the first thread that used it.
+    static class UiThread
+    {
+        static Control Invoker;
+
+        public static void Run(Action action)
+        {
+            lock (typeof(UiThread))
+                if (Invoker == null)
+                {
+                    var ready = new ManualResetEvent(false);
+                    var t = new Thread(() =>
+                    {
+                        Invoker = new Control();
+                        Invoker.CreateControl();
+                        ready.Set();
+                        Application.Run();
+                    }) { IsBackground = true };
+                    t.SetApartmentState(ApartmentState.STA);
+                    t.Start();
+                    ready.WaitOne();
+                }
+            Invoker.Invoke(action);
+        }
+
+        /// <summary>Runs the call that opens a modal window; handle(form) is called every 100 ms until it returns true.</summary>
+        public static void Modal(string formType, Func<Form, bool> handle, Action open)
+        {
+            Run(() =>
+            {
+                var timer = new System.Windows.Forms.Timer { Interval = 100 };
+                DateTime end = DateTime.Now.AddSeconds(20);
+                timer.Tick += (s, e) =>
+                {
+                    Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == formType);
+                    if (form != null && (handle(form) || DateTime.Now > end))
+                    {
+                        timer.Stop();
+                        form.Close();
+                    }
+                };
+                timer.Start();
+                open();
+                timer.Stop();
+            });
+        }
+    }
+
     // The add-in keeps one translator per process, reading its settings once: every test shares one host,
     // one data folder and the servers (the cloud API and the MT services on one port).
     public class GarletorTests
@@ -170,6 +219,67 @@ namespace Garletor.Tests
             {
                 SetProfile("Google Translate v2", "CountCharacter", "0");
             }
+        }
+
+        static Control Find(Control parent, string name)
+        {
+            return parent.Controls.Find(name, true).Single();
+        }
+
+        [Fact]
+        public void SetupDialogOpensAndShowsTheSignedInAccount()
+        {
+            string status = null;
+            int rc = -1;
+            UiThread.Modal("FormMainSetup", form =>
+            {
+                status = Find(form, "lblStatus").Text;
+                return status.Contains("Alpha") && Find(form, "linkLogout").Visible && Find(form, "linkSettings").Enabled;
+            }, () => rc = Host.Setup(AddIn));
+            Assert.Equal(0, rc);
+            Assert.Equal("Logged in as Alpha ", status);
+        }
+
+        [Fact]
+        public void ConsentIsAskedUntilTheUserSaysNotAgain()
+        {
+            object google = Provider("Google Translate v2");
+            FieldInfo noPrompt = google.GetType().GetField("_NoThirdPartyPrompt", BindingFlags.NonPublic | BindingFlags.Instance);
+            MethodInfo canActivate = google.GetType().GetMethod("CanActivate");
+            noPrompt.SetValue(google, false);
+            bool answer = true;
+            UiThread.Modal("ThirdPartyPrompt", form =>
+            {
+                ((CheckBox)form.Controls.OfType<CheckBox>().Single()).Checked = true;
+                form.DialogResult = DialogResult.No;
+                return false;
+            }, () => answer = (bool)canActivate.Invoke(google, null));
+            Assert.False(answer);
+            Assert.Equal("Yes", GetProfile("Google Translate v2", "NoThirdPartyPrompt"));
+            // not asked again
+            UiThread.Run(() => answer = (bool)canActivate.Invoke(google, null));
+            Assert.True(answer);
+        }
+
+        [Fact]
+        public void ServiceAddressesComeFromTheConfigurationFileByUICulture()
+        {
+            CultureInfoSwap(new System.Globalization.CultureInfo("en-US"), () =>
+                Assert.Equal("http://127.0.0.1:5080/toolkit", UrlsConfig.Config.TranslationToolkit.GetUrlForCurrentUI()));
+            CultureInfoSwap(new System.Globalization.CultureInfo("de-CH"), () =>
+                Assert.Equal("http://127.0.0.1:5080/de/toolkit", UrlsConfig.Config.TranslationToolkit.GetUrlForCurrentUI()));
+            Assert.Equal("http://127.0.0.1:5080/login", UrlsConfig.Config.LoginUrl);
+            var settings = new BestMatchServiceSettings(BestMatchConfigurationSections.GetBestMatchConfigurationSections());
+            Assert.Equal("autotranslation", settings.ClientId);
+            Assert.Equal(settings.ApplicationInstanceID, new BestMatchServiceSettings(BestMatchConfigurationSections.GetBestMatchConfigurationSections()).ApplicationInstanceID);
+        }
+
+        static void CultureInfoSwap(System.Globalization.CultureInfo culture, Action action)
+        {
+            var saved = Thread.CurrentThread.CurrentUICulture;
+            Thread.CurrentThread.CurrentUICulture = culture;
+            try { action(); }
+            finally { Thread.CurrentThread.CurrentUICulture = saved; }
         }
     }
 }
