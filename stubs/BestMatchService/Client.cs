@@ -29,7 +29,7 @@ namespace CloudPlatform.Common
 
 namespace Garletor.BestMatchService.Common
 {
-    public class ApiContext
+    public partial class ApiContext
     {
         public static ApiContext Current { get; } = new ApiContext();
         public TranslationResourcesCache TranslationResourcesCache { get; set; } = new TranslationResourcesCache();

@@ -729,3 +729,12 @@ namespace Pass.AddIn.Core
         prpStrFilesWorkingFolder = 9,
     }
 }
+
+namespace Pass.AddIn.Core
+{
+    public enum EditionStringTypes
+    {
+        All = 0,
+        Edition = 1,
+    }
+}

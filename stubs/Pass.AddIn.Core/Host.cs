@@ -169,3 +169,24 @@ namespace Pass.AddIn.Core
         }
     }
 }
+
+namespace Pass.AddIn.Core
+{
+    public partial class CPAIApplicationTools
+    {
+        /// <summary>Host side: the id of this installation and the host's version (major.minor...).</summary>
+        public string InstanceID { get; set; } = string.Empty;
+        public string Version { get; set; } = "22.0";
+
+        public string GetInstanceID()
+        {
+            return InstanceID;
+        }
+
+        /// <summary>All: version and edition, e.g. "22.0 Team Edition"; otherwise the edition alone.</summary>
+        public string GetEditionString(EditionStringTypes type)
+        {
+            return type == EditionStringTypes.All ? (Version + " " + Edition).Trim() : Edition;
+        }
+    }
+}

@@ -13,6 +13,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Pass.AddIn.Core;
 using Pass.AddIn.Framework;
+using Garletor.BestMatchService.Common;
 
 namespace WelroVex
 {

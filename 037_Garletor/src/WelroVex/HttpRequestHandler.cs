@@ -12,7 +12,7 @@ namespace WelroVex
         /// Headers are added as given; a body is sent as UTF-8, as JSON for REST requests and for
         /// the JSON services alike.
         /// </summary>
-        public HttpWebRequest CreateWebRequest(string url, NameValueCollection headers, string method, string body, bool isRestRequest = true)
+        public HttpWebRequest CreateWebRequest(string url, NameValueCollection headers, string method, string body = null, bool isRestRequest = true)
         {
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
             request.Method = method;

@@ -38,6 +38,16 @@ namespace WelroVex.Properties {
         /// <summary>
         ///   Looks up a localized resource of type System.Drawing.Bitmap.
         /// </summary>
+        internal static System.Drawing.Bitmap LanguageCloud {
+            get {
+                object obj = ResourceManager.GetObject("LanguageCloud", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
         internal static System.Drawing.Bitmap LanguageCloudLogo {
             get {
                 object obj = ResourceManager.GetObject("LanguageCloudLogo", resourceCulture);
