@@ -1,12 +1,14 @@
 // Stand-in for the machine-translation web services the providers of 037 call, which can't be had here: a small
 // HttpListener server on this machine answering
 //   <base>/google/.../v2            Google Translate v2 (q, target, source, key): {"data":{"translations":[...]}}
+//   <base>/azure/sts/v1.0/issueToken  Azure token for the subscription key (Ocp-Apim-Subscription-Key)
+//   <base>/azure/languages, /azure/translate  Azure Translator v3 (Bearer token from issueToken)
 //   <base>/mt/v2/engines            the cloud MT proxy's engines of the account (Bearer token)
 //   <base>/mt/v2/translations       the cloud MT proxy's translation of a json-bcm document (Bearer token)
 // Translations are computed from the request: "[<target language>] <source text>". Data folder (shared with
 // stubs/CloudApiServer): tokens.txt (accepted Bearer tokens, one a line), mt-engines.json (JSON array of engines:
 // id, type, label, features, languagePair {source, target}). It may listen on the same port as CloudApiServer.
-// Start: MTServer.exe <data folder> [port]  (listens on http://127.0.0.1:<port>/mt/ and /google/, default 5080)
+// Start: MTServer.exe <data folder> [port]  (listens on http://127.0.0.1:<port>/mt/, /google/, /azure/; default 5080)
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -31,6 +33,7 @@ namespace MTServer
             Root = Path.GetFullPath(dataFolder);
             Listener.Prefixes.Add(baseUrl.TrimEnd('/') + "/mt/");
             Listener.Prefixes.Add(baseUrl.TrimEnd('/') + "/google/");
+            Listener.Prefixes.Add(baseUrl.TrimEnd('/') + "/azure/");
         }
 
         public static int Main(string[] args)
@@ -80,6 +83,8 @@ namespace MTServer
                     body = reader.ReadToEnd();
                 if (path.Contains("/google/"))
                     Google(ctx, body);
+                else if (path.Contains("/azure/"))
+                    Azure(ctx, body);
                 else if (!Authorized(req))
                     Reply(ctx, 401, new JObject { ["message"] = "invalid token" });
                 else if (path.EndsWith("/mt/v2/engines") && req.HttpMethod == "GET")
@@ -134,6 +139,55 @@ namespace MTServer
             var translations = new JArray((query.GetValues("q") ?? new string[0])
                 .Select(q => new JObject { ["translatedText"] = Translation(target, q) }));
             Reply(ctx, 200, new JObject { ["data"] = new JObject { ["translations"] = translations } });
+        }
+
+        // Azure Translator v3: a token is "azure-" + the subscription key; languages and translations need it.
+        void Azure(HttpListenerContext ctx, string body)
+        {
+            var req = ctx.Request;
+            string path = req.Url.AbsolutePath;
+            if (path.EndsWith("/sts/v1.0/issueToken"))
+            {
+                string key = req.Headers["Ocp-Apim-Subscription-Key"];
+                if (string.IsNullOrEmpty(key))
+                    Reply(ctx, 401, new JObject { ["error"] = new JObject { ["code"] = "401000", ["message"] = "missing subscription key" } });
+                else
+                    ReplyText(ctx, 200, "azure-" + key);
+                return;
+            }
+            if (!(req.Headers["Authorization"] ?? "").StartsWith("Bearer azure-"))
+            {
+                Reply(ctx, 401, new JObject { ["error"] = new JObject { ["code"] = "401000", ["message"] = "invalid token" } });
+                return;
+            }
+            var codes = new[] { "de", "en", "fr", "ja", "zh-Hans" };
+            if (path.EndsWith("/languages"))
+                Reply(ctx, 200, new JObject { ["translation"] = new JObject(codes.Select(c => new JProperty(c, new JObject { ["name"] = c, ["nativeName"] = c, ["dir"] = "ltr" }))) });
+            else if (path.EndsWith("/translate") && req.HttpMethod == "POST")
+            {
+                string to = req.QueryString["to"];
+                if (!codes.Contains(to) || !codes.Contains(req.QueryString["from"]))
+                {
+                    Reply(ctx, 400, new JObject { ["error"] = new JObject { ["code"] = "400036", ["message"] = "The target language is not valid." } });
+                    return;
+                }
+                Reply(ctx, 200, new JArray(JArray.Parse(body).Select(t => new JObject
+                {
+                    ["translations"] = new JArray(new JObject { ["text"] = Translation(to, (string)t["Text"]), ["to"] = to })
+                })));
+            }
+            else
+                Reply(ctx, 404, new JObject { ["message"] = "not found" });
+        }
+
+        static void ReplyText(HttpListenerContext ctx, int status, string text)
+        {
+            byte[] data = Encoding.UTF8.GetBytes(text);
+            ctx.Response.StatusCode = status;
+            ctx.Response.ContentType = "text/plain";
+            ctx.Response.ContentLength64 = data.Length;
+            ctx.Response.OutputStream.Write(data, 0, data.Length);
+            ctx.Response.OutputStream.Close();
         }
 
         // MT proxy: the engine must be one of the account's, for the request's language pair; each json-bcm

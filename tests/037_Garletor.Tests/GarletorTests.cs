@@ -104,6 +104,7 @@ namespace Garletor.Tests
             }.ToString());
             File.WriteAllText(Path.Combine(addin, "settings.ini"),
                 "[Google Translate v2]\nActivated=Yes\nAPIKey=test-key\nServiceUrl=" + Url + "/google/\nNoThirdPartyPrompt=Yes\nUseLimit=Yes\nLimitChars=1000\n" +
+                "[Microsoft Translator Hub (Azure Subscription)]\nActivated=Yes\nAPIKey=az-key\nServiceUrl=" + Url + "/azure/\n" +
                 "[Drarovex Cloud]\nActivated=Yes\nAccount=acc1\nEngines=eng-ende;en-US;de-DE;1\n");
             Host host = new Host();
             host.Load(Path.Combine(Here, "..", "..", "..", "bin"));
@@ -153,8 +154,17 @@ namespace Garletor.Tests
         {
             List<CPAITranslationResult> sent;
             Translate("Open file", En, De, out sent);
+            // the providers answer one after another: wait for all three
+            int cookie = sent[0].Cookie;
+            for (int i = 0; i < 100 && sent.Count < 3; i++)
+            {
+                Thread.Sleep(100);
+                lock (Host.AppTools.SentTranslations)
+                    sent = Host.AppTools.SentTranslations.Where(t => t.Cookie == cookie).ToList();
+            }
             Assert.Contains(sent, t => t.Origin == "{{Google}}" && t.Translation == "[de] Open file" && t.Source == "Open file" && t.Score == 200);
             Assert.Contains(sent, t => t.Origin == "Drarovex Cloud" && t.Translation == "[de-DE] Open file");
+            Assert.Contains(sent, t => t.Origin == "Microsoft Translator Hub (Azure Subscription)" && t.Translation == "[de] Open file");
             Assert.Single(sent.Select(t => t.Cookie).Distinct());
         }
 
@@ -163,7 +173,8 @@ namespace Garletor.Tests
         {
             List<CPAITranslationResult> sent;
             var added = Translate("Save \"all\"\nnow", En, De, out sent);
-            Assert.Equal(new[] { "[de] Save \"all\"\nnow", "[de-DE] Save \"all\"\nnow" }, added.Select(t => t.Translation));
+            // in the providers' order: Google, the cloud, Azure
+            Assert.Equal(new[] { "[de] Save \"all\"\nnow", "[de-DE] Save \"all\"\nnow", "[de] Save \"all\"\nnow" }, added.Select(t => t.Translation));
         }
 
         [Fact]

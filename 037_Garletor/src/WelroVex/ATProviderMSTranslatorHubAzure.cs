@@ -15,9 +15,10 @@ namespace WelroVex
     {
         #region Constants
 
-        // API URL contstants
-        private static readonly string TRANSLATE_URL = "https://api.cognitive.microsofttranslator.com/translate?api-version=3.0";
-        private static readonly string LANGUAGES_URL = "https://api.cognitive.microsofttranslator.com/languages?api-version=3.0";
+        // API URL contstants (the service's address can be set in the settings: ServiceUrl)
+        private string TRANSLATE_URL = "https://api.cognitive.microsofttranslator.com/translate?api-version=3.0";
+        private string LANGUAGES_URL = "https://api.cognitive.microsofttranslator.com/languages?api-version=3.0";
+        private string TOKEN_URL = "https://api.cognitive.microsoft.com/sts/v1.0/issueToken";
 
         #endregion
 
@@ -60,13 +61,20 @@ namespace WelroVex
             // key; both must stay in step or a saved category will not be read back.
             APIKey = GetProfileString("APIKey");
             Category = GetProfileString("ACategory");
+            string serviceUrl = GetProfileString("ServiceUrl");
+            if (serviceUrl != "")
+            {
+                TRANSLATE_URL = serviceUrl + "translate?api-version=3.0";
+                LANGUAGES_URL = serviceUrl + "languages?api-version=3.0";
+                TOKEN_URL = serviceUrl + "sts/v1.0/issueToken";
+            }
 
             // Define the azure token manager class
             if (!string.IsNullOrEmpty(APIKey))
             {
                 // The token manager is recreated only when a key is present. With an empty key,
                 // any earlier manager stays in place.
-                azureTokenManager = new AzureAuthToken(this.APIKey);
+                azureTokenManager = new AzureAuthToken(this.APIKey, TOKEN_URL);
             }
         }
 
@@ -82,7 +90,7 @@ namespace WelroVex
             {
                 // Saving rebuilds the token manager so a changed key takes effect without
                 // reloading settings.
-                azureTokenManager = new AzureAuthToken(this.APIKey);
+                azureTokenManager = new AzureAuthToken(this.APIKey, TOKEN_URL);
             }
         }
         #endregion

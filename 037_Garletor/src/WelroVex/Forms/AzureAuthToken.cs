@@ -10,16 +10,17 @@ namespace WelroVex.Forms
     /// </summary>
     internal class AzureAuthToken
     {
-        private const string ServiceUrl = "https://api.cognitive.microsoft.com/sts/v1.0/issueToken";
         private static readonly TimeSpan TokenCacheDuration = new TimeSpan(0, 5, 0);
 
         private readonly string _subscriptionKey;
+        private readonly string _serviceUrl;
         private string _storedToken;
         private DateTime _storedTokenTime = DateTime.MinValue;
 
-        public AzureAuthToken(string subscriptionKey)
+        public AzureAuthToken(string subscriptionKey, string serviceUrl)
         {
             _subscriptionKey = subscriptionKey;
+            _serviceUrl = serviceUrl;
         }
 
         public string GetAccessToken()
@@ -28,7 +29,7 @@ namespace WelroVex.Forms
                 throw new InvalidOperationException("No subscription key.");
             if (_storedToken != null && DateTime.Now - _storedTokenTime < TokenCacheDuration)
                 return _storedToken;
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(ServiceUrl);
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(_serviceUrl);
             request.Method = "POST";
             request.ContentLength = 0;
             request.Headers.Add("Ocp-Apim-Subscription-Key", _subscriptionKey);
