@@ -44,7 +44,7 @@ namespace Garletor.BestMatchService.Common
     public enum TaskType
     {
         Translation,
-        Other
+        General
     }
 
     public enum ProviderType

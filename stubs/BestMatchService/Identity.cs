@@ -24,7 +24,44 @@ namespace Garletor.BestMatchService.Common
         public string AccessToken { get; set; }
         public string IdToken { get; set; }
         public string RefreshToken { get; set; }
-        public DateTime AccessExpirationDateTime { get; set; }
+        public DateTime? AccessExpirationDateTime { get; set; }
+        public string SessionId { get; set; }
+        public string UserId { get; set; }
+        public string Audience { get; set; }
+        public DateTime SessionTimeout { get; private set; }
+
+        /// <summary>Addresses and client settings from the add-in's configuration file (004), where present.</summary>
+        public ApiContext()
+        {
+            try
+            {
+                var urls = WelroVex.Configuration.UrlsConfig.Config;
+                Auth0Url = urls.Auth0Url;
+                LogoutUrl = urls.LogoutUrl;
+                ApiUrl = urls.LoginUrl;
+                var settings = new WelroVex.Configuration.BestMatchServiceSettings(WelroVex.Configuration.BestMatchConfigurationSections.GetBestMatchConfigurationSections());
+                ClientId = settings.ClientId;
+                Audience = settings.Audience;
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>The session lasts as long as the access token.</summary>
+        public void UpdateSessionTimeout()
+        {
+            SessionTimeout = AccessExpirationDateTime ?? DateTime.Now;
+        }
+
+        /// <summary>Renews the access token with the refresh token.</summary>
+        public void RefreshSession()
+        {
+            var response = new Client.Identity.RemoteUserServiceClient(this).RefreshAccessToken();
+            AccessToken = response.AccessToken;
+            if (!string.IsNullOrEmpty(response.RefreshToken))
+                RefreshToken = response.RefreshToken;
+        }
         public bool HasUserLoggedIn { get; set; }
         public string Email { get; set; }
         public string Password { get; set; }
@@ -85,6 +122,8 @@ namespace Garletor.BestMatchService.Common
     public interface IHelperApiClient
     {
         void SetWorkingAccount(string tenantId);
+        bool IsValidApiKey(string apiKey);
+        object CreateFreeSubscription();
         dynamic GetSubscription();
         PackageTemplateContract GetPackageTemplate(string id);
     }
@@ -102,6 +141,24 @@ namespace Garletor.BestMatchService.Common
         public dynamic GetSubscription()
         {
             return HandleServerResponse<dynamic>(SendRequest(Context.ApiUrl, "account/v2/accounts/" + _tenantId + "/subscription", HttpMethod.Get));
+        }
+
+        /// <summary>An API key is valid when the service accepts it for the user's profile.</summary>
+        public bool IsValidApiKey(string apiKey)
+        {
+            Context.ApiKey = apiKey;
+            var response = SendRequest(Context.ApiUrl, "gw-identity-web/api-key/validate", HttpMethod.Post, new { apiKey });
+            if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized)
+                throw new System.Security.Authentication.AuthenticationException(response.ReasonPhrase);
+            return response.IsSuccessStatusCode;
+        }
+
+        public object CreateFreeSubscription()
+        {
+            var response = SendRequest(Context.ApiUrl, "account/v2/accounts/" + _tenantId + "/subscription/free", HttpMethod.Post, "{}");
+            if (response.StatusCode == System.Net.HttpStatusCode.NotFound)
+                throw new Exceptions.LanguageCloudNoSubscriptionException(response.ReasonPhrase);
+            return HandleServerResponse<dynamic>(response);
         }
 
         public PackageTemplateContract GetPackageTemplate(string id)
@@ -183,26 +240,32 @@ namespace Garletor.BestMatchService.Contracts.Identity
         [JsonProperty("expires_in")] public long ExpiresIn { get; set; }
         [JsonProperty("token_type")] public string TokenType { get; set; }
     }
-
-    public class SyncUserProfileResponse
-    {
-        [JsonProperty("email")] public string Email { get; set; }
-        [JsonProperty("name")] public string Name { get; set; }
-    }
 }
 
 namespace Garletor.BestMatchService.Contracts.Identity.V2
 {
-    public class BusinessAccountsReponse
+    public class SyncUserProfileResponse
     {
-        [JsonProperty("accounts")] public List<BusinessAccount> Accounts { get; set; }
+        [JsonProperty("user")] public UserTO User { get; set; }
     }
 
-    public class BusinessAccount
+    public class UserTO
     {
         [JsonProperty("id")] public string Id { get; set; }
+        [JsonProperty("email")] public string Email { get; set; }
+    }
+
+    public class BusinessAccountsReponse
+    {
+        [JsonProperty("items")] public List<BusinessAccountTO> Items { get; set; }
+    }
+
+    public class BusinessAccountTO : IAccount
+    {
+        [JsonProperty("id")] public string Id { get; set; }
+        [JsonProperty("oosId")] public string OosId { get; set; }
         [JsonProperty("name")] public string Name { get; set; }
-        [JsonProperty("tenantId")] public string TenantId { get; set; }
+        [JsonIgnore] public string FullName { get; set; }
     }
 }
 

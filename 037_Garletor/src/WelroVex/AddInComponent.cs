@@ -9,6 +9,7 @@ namespace WelroVex
     public class AddInComponent : Pass.AddIn.Framework.AddIn
     {
         public static CPAIApplicationTools StaticAppTools { get; private set; }
+        internal static CPAIAddIn StaticAddIn { get; private set; }
 
         static AutoTranslator _Translator;
 
@@ -28,6 +29,7 @@ namespace WelroVex
             init.ReferFile = "WelroVex.dll";
             init.InfoText = Strings.AddInInfoText;
             StaticAppTools = apptools;
+            StaticAddIn = addin;
             return PAIExitCode.PAI_OK;
         }
 

@@ -27,5 +27,26 @@ namespace Garletor.BestMatchService.Common
                 }
             }
         }
+
+        /// <summary>
+        /// As above; <paramref name="beforeRetry"/> runs after each failure that is retried (e.g. to renew the session).
+        /// </summary>
+        public static TResult ExecuteWithRetry<TResult, TException>(System.Func<TResult> action, System.Action beforeRetry, TaskType taskType, int retries)
+            where TException : System.Exception
+        {
+            for (int attempt = 1; ; attempt++)
+            {
+                try
+                {
+                    return action();
+                }
+                catch (TException)
+                {
+                    if (attempt >= retries)
+                        throw;
+                    beforeRetry();
+                }
+            }
+        }
     }
 }
