@@ -8,7 +8,8 @@
 // Translations are computed from the request: "[<target language>] <source text>". Data folder (shared with
 // stubs/CloudApiServer): tokens.txt (accepted Bearer tokens, one a line), mt-engines.json (JSON array of engines:
 // id, type, label, features, languagePair {source, target}). It may listen on the same port as CloudApiServer.
-// Start: MTServer.exe <data folder> [port]  (listens on http://127.0.0.1:<port>/mt/, /google/, /azure/; default 5080)
+// Start: MTServer.exe <data folder> [port]  (listens on http://127.0.0.1:<port>/mt/, /google/, /azure/, default 5080,
+// and starts stubs/CloudApiServer on the same port for the sign-in)
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -44,8 +45,10 @@ namespace MTServer
                 return 1;
             }
             string baseUrl = $"http://127.0.0.1:{(args.Length > 1 ? args[1] : "5080")}/";
+            // the cloud API beside the MT proxy, on the same port: sign-in and accounts come from it
+            new CloudApiServer.CloudApiServer(args[0], baseUrl).Start();
             new MTServer(args[0], baseUrl).Start();
-            Console.WriteLine($"serving {args[0]} on {baseUrl}mt/ and {baseUrl}google/");
+            Console.WriteLine($"serving {args[0]} on {baseUrl} (cloud API), {baseUrl}mt/, {baseUrl}google/, {baseUrl}azure/");
             Thread.Sleep(Timeout.Infinite);
             return 0;
         }

@@ -383,7 +383,7 @@ namespace PassHost
 
         /// <summary>Asks a translations add-in for one string as the host does: first for pretranslation, answered
         /// at once through the list handed in (AddTranslation); then asynchronously with a cookie, answered through
-        /// SendTranslation: waits up to timeout ms for the first answer and half a second for further ones.</summary>
+        /// SendTranslation: waits up to timeout ms for the first answer, then as long as further ones come within a second.</summary>
         public List<CPAITranslationResult> Translate(LoadedAddIn addIn, int lang1, int lang2, string text, out List<CPAITranslationResult> sent, int timeout = 30000)
         {
             IPAINetTranslations translations = Component<Translations>(addIn);
@@ -398,7 +398,7 @@ namespace PassHost
                 while (!AppTools.SentTranslations.Skip(before).Any(t => t.Cookie == cookie) && DateTime.Now < end)
                     System.Threading.Monitor.Wait(AppTools.SentTranslations, end - DateTime.Now);
                 if (AppTools.SentTranslations.Skip(before).Any(t => t.Cookie == cookie))
-                    System.Threading.Monitor.Wait(AppTools.SentTranslations, 500);
+                    while (System.Threading.Monitor.Wait(AppTools.SentTranslations, 1000) && DateTime.Now < end) { }
                 sent = AppTools.SentTranslations.Where(t => t.Cookie == cookie).ToList();
             }
             return pre.Results;
