@@ -196,6 +196,36 @@ namespace Garletor.Tests
         }
 
         [Fact]
+        public void EngineDialogGroupsEnginesByLanguagePairAndReplacesTheSelection()
+        {
+            dynamic lc = LC();
+            lc.InitAsync().Wait();
+            var saved = new List<string>(lc.Translation.GetSelectedEngines());
+            try
+            {
+                Type dialog = ((object)lc).GetType().Assembly.GetType("WelroVex.FormLC2Settings");
+                List<string> groups = null;
+                UiThread.Modal("FormLC2Settings", form =>
+                {
+                    var boxes = form.Controls.OfType<CheckBox>().ToList();
+                    var lists = form.Controls.OfType<ComboBox>().ToList();
+                    groups = boxes.Select(b => b.Text + (b.Checked ? " (on)" : "")).ToList();
+                    lists[0].SelectedIndex = 1;
+                    boxes[1].Checked = true;
+                    form.DialogResult = DialogResult.OK;
+                    return true;
+                }, () => ((Form)Activator.CreateInstance(dialog, BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { lc }, null)).ShowDialog());
+                Assert.Equal(new[] { "English (United States) > German (Germany) (on)", "English (United States) > French (France)" }, groups);
+                Assert.Equal(new[] { "eng-ende2;en-US;de-DE;0", "eng-enfr;en-US;fr-FR;0" }, (IEnumerable<string>)lc.Translation.GetSelectedEngines());
+                Assert.Equal("eng-enfr", (string)lc.Translation.FindSuitableEngine(En, 1036).Id);
+            }
+            finally
+            {
+                lc.Translation.SetSelectedEngines(saved);
+            }
+        }
+
+        [Fact]
         public void CloudErrorsAreKeptAsLastError()
         {
             dynamic lc = LC();
