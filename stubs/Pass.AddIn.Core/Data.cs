@@ -737,17 +737,23 @@ namespace Pass.AddIn.Core
 
     public class CPAITranslations
     {
-        readonly int _lang1, _lang2;
-
         public CPAITranslations()
         {
         }
 
         public CPAITranslations(int lang1, int lang2)
         {
-            _lang1 = lang1;
-            _lang2 = lang2;
+            Lang1 = lang1;
+            Lang2 = lang2;
         }
+
+        /// <summary>Host side: the request's languages, its async cookie (0 = none), its kind, and whether the host
+        /// still wants results.</summary>
+        public int Lang1 { get; set; }
+        public int Lang2 { get; set; }
+        public int Cookie { get; set; }
+        public TranslationType Type { get; set; }
+        public bool Cancelled { get; set; }
 
         /// <summary>Host side: the translations, terms and project translations handed in.</summary>
         public List<CPAITranslation> Translations { get; } = new List<CPAITranslation>();
@@ -757,13 +763,23 @@ namespace Pass.AddIn.Core
 
         public void GetLanguages(ref int lang1, ref int lang2)
         {
-            lang1 = _lang1;
-            lang2 = _lang2;
+            lang1 = Lang1;
+            lang2 = Lang2;
+        }
+
+        public void GetAsyncCookie(ref int cookie)
+        {
+            cookie = Cookie;
+        }
+
+        public new TranslationType GetType()
+        {
+            return Type;
         }
 
         public uint AddTranslation(string trnstr, string srcstr, int match, string origin)
         {
-            Translations.Add(new CPAITranslation { Translation = trnstr, Source = srcstr, Match = match, Origin = origin });
+            Translations.Add(new CPAITranslation { Cookie = Cookie, Translation = trnstr, Source = srcstr, Match = match, Origin = origin });
             return 0;
         }
 
@@ -787,7 +803,7 @@ namespace Pass.AddIn.Core
 
         public bool Continue()
         {
-            return Translations.Count < MaxCount;
+            return !Cancelled && Translations.Count < MaxCount;
         }
     }
 
@@ -863,6 +879,8 @@ namespace Pass.AddIn.Core
     /// <summary>Host side: one result handed to CPAITranslations.</summary>
     public class CPAITranslation
     {
+        /// <summary>The request's async cookie (SendTranslation), or 0.</summary>
+        public int Cookie { get; set; }
         public string Translation { get; set; }
         public string Source { get; set; }
         public int Match { get; set; }

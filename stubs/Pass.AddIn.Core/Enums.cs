@@ -762,3 +762,12 @@ namespace Pass
         atProjectState = 0,
     }
 }
+
+namespace Pass.AddIn.Core
+{
+    public enum EditionStringTypes
+    {
+        All = 0,
+        Edition = 1,
+    }
+}

@@ -153,19 +153,26 @@ namespace Pass.AddIn.Core
             Console.Error.WriteLine("[" + type + "] " + text);
         }
 
-        /// <summary>Host side: the common glossaries, and the results sent back by translators (with their cookies).</summary>
+        /// <summary>Host side: the common glossaries.</summary>
         public List<CPAIGlossary> Glossaries { get; } = new List<CPAIGlossary>();
-        public List<KeyValuePair<int, CPAITranslation>> Sent { get; } = new List<KeyValuePair<int, CPAITranslation>>();
 
         public CPAIGlossary GetGlossary(int index)
         {
             return index >= 0 && index < Glossaries.Count ? Glossaries[index] : null;
         }
 
+        /// <summary>Host side: translations, terms and concordances add-ins sent for asynchronous requests, in arrival
+        /// order, each with its request's cookie.</summary>
+        public List<CPAITranslation> SentTranslations { get; } = new List<CPAITranslation>();
+
         void Send(int cookie, CPAITranslation translation)
         {
-            lock (Sent)
-                Sent.Add(new KeyValuePair<int, CPAITranslation>(cookie, translation));
+            translation.Cookie = cookie;
+            lock (SentTranslations)
+            {
+                SentTranslations.Add(translation);
+                System.Threading.Monitor.PulseAll(SentTranslations);
+            }
         }
 
         public void SendTranslation(CPAIAddIn addin, int cookie, string trnstr, string srcstr, int match, string origin)
@@ -253,6 +260,21 @@ namespace Pass.AddIn.Core
             {
                 return 0;
             }
+        }
+
+        /// <summary>Host side: the id of this installation and the host's version (major.minor...).</summary>
+        public string InstanceID { get; set; } = string.Empty;
+        public string Version { get; set; } = "22.0";
+
+        public string GetInstanceID()
+        {
+            return InstanceID;
+        }
+
+        /// <summary>All: version and edition, e.g. "22.0 Team Edition"; otherwise the edition alone.</summary>
+        public string GetEditionString(EditionStringTypes type)
+        {
+            return type == EditionStringTypes.All ? (Version + " " + Edition).Trim() : Edition;
         }
     }
 }

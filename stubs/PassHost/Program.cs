@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Collections.Generic;
 using Pass.AddIn.Core;
 
 namespace PassHost
@@ -29,7 +30,8 @@ namespace PassHost
   check <add-in> <glossary file> <terminology|blocked> <language> <source text> <translation>
   tool-export <add-in> <format> <project folder> <parser add-in> <source file> <language> <translations.tsv>
   tool-sync <add-in> <mode> <silent|interactive> <project folder> <parser add-in> <source file> <language> <translations.tsv>
-  macro <add-in> <command> <text>";
+  macro <add-in> <command> <text>
+  translate <add-in> <source lang> <target lang> <text>   (pretranslation, then the asynchronous answers)";
 
         public static int Main(string[] args)
         {
@@ -150,6 +152,17 @@ namespace PassHost
                         foreach (string[] rule in host.TargetPathRules(host.Find(args[1]), out data))
                             o.WriteLine("rule\t{0}\t{1}\t{2}", rule[0], rule[2], rule[1]);
                         o.WriteLine("files\t{0}\t{1}\t0x{2:X}", data.FileExt, data.FileDesc, data.Flags);
+                        return 0;
+                    }
+                case "translate/5":
+                    {
+                        LoadedAddIn addIn = host.Find(args[1]);
+                        List<CPAITranslation> sent;
+                        foreach (CPAITranslation t in host.Translate(addIn, Host.Language(args[2]), Host.Language(args[3]), args[4], out sent))
+                            o.WriteLine("pretranslation\t{0}\t{1}\t{2}", t.Origin, t.Match, t.Translation);
+                        foreach (CPAITranslation t in sent)
+                            o.WriteLine("sent\t{0}\t{1}\t{2}\t{3}", t.Cookie, t.Origin, t.Match, t.Translation);
+                        addIn.Component.Exit();
                         return 0;
                     }
                 case "export/7":
