@@ -9,6 +9,7 @@ using System.Xml.Linq;
 using System.Globalization;
 using System.Text.RegularExpressions;
 using BelviVel.Components;
+using PeldeZo;
 
 namespace BelviVel
 {

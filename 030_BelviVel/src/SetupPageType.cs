@@ -1,5 +1,5 @@
 using System.Windows.Forms;
-using BelviVel.Components.AddInComponent;
+using static BelviVel.Components.AddInComponent;
 using Pass.AddIn.Core;
 
 namespace BelviVel

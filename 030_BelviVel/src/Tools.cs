@@ -1,6 +1,6 @@
 using Pass.AddIn.Core;
 
-using BelviVel.Components.AddInComponent;
+using static BelviVel.Components.AddInComponent;
 
 namespace BelviVel
 {

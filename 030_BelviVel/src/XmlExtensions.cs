@@ -119,4 +119,41 @@ namespace BelviVel
             get { return this.linePosition; }
         }
     }
+
+    /// <summary>
+    /// Extension methods the parser uses on the values it reads and on the strings it hands to the host.
+    /// </summary>
+    internal static class XmlExtensions
+    {
+        /// <summary>
+        /// True when the text holds an apostrophe that is not escaped by a backslash (Android needs \').
+        /// </summary>
+        internal static bool ContainsUnescapedApostrophe(this string text)
+        {
+            for (int i = 0; i < text.Length; i++)
+            {
+                if (text[i] != '\'')
+                    continue;
+                int backslashes = 0;
+                for (int j = i - 1; j >= 0 && text[j] == '\\'; j--)
+                    backslashes++;
+                if (backslashes % 2 == 0)
+                    return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Stores where the element stands in the source file (line, column of its '&lt;', length of its
+        /// markup) with the string, for the source display. An element without line info sets nothing.
+        /// </summary>
+        internal static void SetHighlightInfo(this Pass.AddIn.Core.CPAIToken token, XmlElementEx element)
+        {
+            if (element == null || !element.HasLineInfo())
+                return;
+            token.SetProperty(HighlightInfo.Line, element.LineNumber);
+            token.SetProperty(HighlightInfo.Column, element.LinePosition - 1);
+            token.SetProperty(HighlightInfo.Length, element.OuterXml.Length);
+        }
+    }
 }

@@ -23,4 +23,9 @@ namespace Pass.AddIn.Core
         public const long cpaiFinishedWithoutInput = 2;
         public const long cpaiNoTranslation = 3;
     }
+
+    public static class NetConstants
+    {
+        public const int PAIOK = 0;
+    }
 }

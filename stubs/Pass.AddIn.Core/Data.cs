@@ -237,6 +237,16 @@ namespace Pass.AddIn.Core
             CPAIListInfo info = _file != null ? _file.GetListInfo(ref aborted) : new CPAIListInfo();
             return new CPAIStringList(info.Lang1, info.Lang2, Tokens) { CustomFile = _file, FileOptions = _file?.SourceOptions };
         }
+
+        /// <summary>The path of the file the parser stored with the source file under the name (0 = found).</summary>
+        public int GetResFile(string name, ref string path, int length)
+        {
+            string stored = null;
+            if (_file == null || !_file.ResFiles.TryGetValue(name, out stored))
+                return CPAIReturnValues.RV_NO_DATA;
+            path = stored;
+            return 0;
+        }
     }
 
     /// <summary>A source file as the host hands it to a parser.</summary>
@@ -469,6 +479,13 @@ namespace Pass.AddIn.Core
         public CPAIFileOptions GetFileOptions()
         {
             return FileOptions;
+        }
+
+        /// <summary>The source text or the translation of the string at the index.</summary>
+        public string GetTokenText(int index, TokenTextType type)
+        {
+            return _tokens[index].GetProperty(enmTokenProperties.tkpDefaultString,
+                type == TokenTextType.Target ? PropSelectionType.PROP_TARGET : PropSelectionType.PROP_ORIGINAL) as string;
         }
     }
 

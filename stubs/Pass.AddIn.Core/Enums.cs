@@ -66,7 +66,7 @@ namespace Pass.AddIn.Core
         PAIPTInitial = 9,
         PAIPTTransfer = 10,
         PAIPTUpdate = 11,
-        ParseMediaProcess = 12,
+        ParseMediaProcess = 1,
         ParseTargetCopy = 13,
         PopulateTable = 14,
         Pts_ListResources = 15,
@@ -351,7 +351,7 @@ namespace Pass.AddIn.Core
         FILE_PROP_UICODEPAGE = 6,
         SRCENCODING = 7,
         TARGETENCODING = 8,
-        TargetLanguages = 9,
+        TargetLanguages = 1000,
         TargetLanguagesCount = 10,
         cfpFrameworkVersion = 11,
     }
@@ -727,5 +727,19 @@ namespace Pass.AddIn.Core
         PROJECT_ORIGINALFILENAME = 7,
         eLPUName = 8,
         prpStrFilesWorkingFolder = 9,
+    }
+
+    /// <summary>The kind of a resource's strings.</summary>
+    public enum ResourceKindTypes
+    {
+        rkString = 0,
+        rkText = 1,
+    }
+
+    /// <summary>Which text of a string list's string: the source or the translation.</summary>
+    public enum TokenTextType
+    {
+        Source = 0,
+        Target = 1,
     }
 }

@@ -17,6 +17,8 @@ namespace Pass.AddIn.Core
         public string ReferFile { get; set; }
         public enmPAIStyle Style { get; set; }
         public bool IsRegistration { get; set; }
+        /// <summary>The project events the add-in asks the host for.</summary>
+        public PassoloEvent Events { get; set; }
     }
 
     /// <summary>The host's side of one loaded add-in.</summary>
@@ -86,6 +88,12 @@ namespace Pass.AddIn.Core
         public CPAIProject EnumProjects(int index)
         {
             return index >= 0 && index < Projects.Count ? Projects[index] : null;
+        }
+
+        /// <summary>The current project: the first open one (null = none).</summary>
+        public CPAIProject GetCurProject()
+        {
+            return EnumProjects(0);
         }
 
         public void WriteLog(string text, ATLogType type)

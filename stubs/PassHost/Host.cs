@@ -56,6 +56,10 @@ namespace PassHost
             AppTools.Licensed = Services.License.IsLicensed();
             if (!AppTools.Projects.Contains(Project))
                 AppTools.Projects.Add(Project);
+            // The project's id, file and internal id, by which add-ins tell projects apart.
+            Project.SetProperty(ProjectProperties.ProjectId, 1);
+            Project.SetProperty(ProjectProperties.InternalID, 1);
+            Project.SetProperty(ProjectProperties.ProjectFileName, Path.Combine(Project.Folder, Project.Name + ".lpu"));
             AddInManager.DetermineAddIns(folder, AppTools);
             for (int i = _determined; ; i = ++_determined)
             {
@@ -194,6 +198,41 @@ namespace PassHost
             return file;
         }
 
+        /// <summary>Tells each add-in with an events component of a project event (e.g. targets generated).</summary>
+        public void ProjectEvent(PassoloEvent ev)
+        {
+            foreach (LoadedAddIn addIn in AddIns)
+            {
+                Events events = AddInManager.RequestAddInComponent<Events>(addIn.Index);
+                if (events != null && Implements(addIn, "OnProjectEvent"))
+                    events.OnProjectEvent(ev, Project);
+            }
+        }
+
+        /// <summary>The target file of the source file in the language, by the target path rule the parser suggests
+        /// while checking the file: "&lt;SrcDir&gt;|&lt;QueryAddIn&gt;.ext" is the source folder, then the path the
+        /// parser answers (QueryTargetPath), then the extension.</summary>
+        public string TargetPath(LoadedAddIn addIn, string source, int language)
+        {
+            Parser parser = Component<Parser>(addIn);
+            CPAICustomFile file = NewFile(source, 0, null);
+            parser.ParseFile(source, enmParsingTypes.PARSING_TYPE_DETECT, file);
+            string name = null, desc = null, rule = null, result = null;
+            if (file.SuggestedTargetPathRule < 0 || parser.GetTargetPathRule(file.SuggestedTargetPathRule, ref name, ref desc, ref rule) != 0)
+                throw new HostException(addIn.Name + " suggests no target path rule for " + source);
+            string[] parts = rule.Split('|');
+            string folder = parts[0] == "<SrcDir>" ? Path.GetDirectoryName(Path.GetFullPath(source)) : parts[0];
+            string path = parts[parts.Length - 1];
+            if (path.Contains("<QueryAddIn>"))
+            {
+                int rc = parser.QueryTargetPath(rule, Project.Folder, Path.GetFullPath(source), language, ref result);
+                if (rc != 0)
+                    throw new HostException(string.Format("Error 0x{0:X8} asking {1} for the target path", rc, addIn.Name));
+                path = path.Replace("<QueryAddIn>", result);
+            }
+            return Path.GetFullPath(folder + "/" + path.Replace('\\', '/'));
+        }
+
         /// <summary>Exports the source file's strings, with their translations, through the export add-in.</summary>
         public int Export(LoadedAddIn exporter, string outFile, LoadedAddIn parser, string source, int language, Dictionary<string, string> translations)
         {
@@ -313,6 +352,9 @@ namespace PassHost
         CPAICustomFile NewFile(string source, int language, string target)
         {
             CPAICustomFile file = new CPAICustomFile();
+            // The file's string lists by language: its own (default) resources, language 0.
+            file.SetFileProperty(CustFileProperty.TargetLanguagesCount, 1);
+            file.SetFileProperty(CustFileProperty.TargetLanguages + 0, 0);
             CPAIFileOptions[] options = ReadFileOptions(source);
             file.SourceOptions = options[0];
             file.TargetOptions = options[1];

@@ -18,6 +18,7 @@ namespace PassHost
   tag <add-in> <reason> <mode> <string>          (enmTagReasons, enmTagMode names; control characters shown as \xNN)
   untag <add-in> <reason> <mode> <tagged string>
   generate <add-in> <source file> <target file> <language> <translations.tsv>
+  target <add-in> <source file> <language>      (the target file the parser's target path rule gives)
   export <add-in> <out file> <parser add-in> <source file> <language> <translations.tsv>
   options <add-in> <source file> source|target|all
   convert <add-in> <source file>
@@ -110,8 +111,12 @@ namespace PassHost
                     {
                         CPAICustomFile file = host.Generate(host.Find(args[1]), args[2], args[3], Host.Language(args[4]), Host.ReadTranslations(args[5]));
                         o.WriteLine("generated {0} ({1} strings)", args[3], file.Resources.Sum(r => r.Tokens.Count));
+                        host.ProjectEvent(PassoloEvent.media_targetGenerated);
                         return 0;
                     }
+                case "target/4":
+                    o.WriteLine(host.TargetPath(host.Find(args[1]), args[2], Host.Language(args[3])));
+                    return 0;
                 case "options/4":
                     {
                         int rc = host.EditFileOptions(host.Find(args[1]), args[2], args[3] == "target" ? 2 : args[3] == "source" ? 1 : 0);

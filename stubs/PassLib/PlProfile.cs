@@ -27,5 +27,11 @@ namespace PassLib
             ProfileName = name;
             Type = type;
         }
+
+        /// <summary>The profile file, of the type last set.</summary>
+        public static void SetProfileName(string name)
+        {
+            ProfileName = name;
+        }
     }
 }

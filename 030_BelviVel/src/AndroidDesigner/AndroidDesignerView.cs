@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.IO;
-using BelviVel.Components.AddInComponent;
+using static BelviVel.Components.AddInComponent;
 
 namespace BelviVel.AndroidDesigner
 {

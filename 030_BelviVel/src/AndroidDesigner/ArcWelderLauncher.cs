@@ -6,7 +6,7 @@ using System.Diagnostics;
 using System.Threading;
 using Microsoft.Win32;
 using Pass.AddIn.Core;
-using BelviVel.Components.AddInComponent;
+using static BelviVel.Components.AddInComponent;
 
 namespace BelviVel.AndroidDesigner
 {

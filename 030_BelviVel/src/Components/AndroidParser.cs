@@ -1,10 +1,7 @@
 using Pass.AddIn.Core;
-using BelviVel.Components.AddInComponent;
-using BelviVel.Components.XmlFormat;
+using static BelviVel.Components.AddInComponent;
 using System.Windows.Forms;
 using BelviVel.Components;
-using BelviVel.Builders;
-using AppResource = BelviVel.Components.Resource;
 
 namespace BelviVel.Components
 {

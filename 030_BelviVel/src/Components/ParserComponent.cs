@@ -1,4 +1,3 @@
-using BelviVel.Components.Entities;
 using BelviVel.setup;
 using Pass.AddIn.Core;
 using Pass.AddIn.Framework;

@@ -31,7 +31,7 @@ namespace BelviVel.Components
                 CPAIResourceDisplay source = new CPAIResourceDisplay {
                     Name = Resources.dispNameSourceText,
                     Ident = "Source Text",
-                    ID = (uint)enmResourceDisplayID.ResourceDisplayIDPrimary,
+                    ID = (int)enmResourceDisplayID.ResourceDisplayIDPrimary,
                     Type = ResourceDisplayType.enmTypeUnicode | ResourceDisplayType.enmTypeIsFile,
                     Flags = ResourceDisplayFlags.PAIResourceDisplayDisableLockButton | ResourceDisplayFlags.PAIResourceDisplayStoredInMemory
                 };
@@ -44,7 +44,7 @@ namespace BelviVel.Components
                 CPAIResourceDisplay translation = new CPAIResourceDisplay {
                     Name = Resources.dispNameTranslation,
                     Ident = "Translation",
-                    ID = (uint)enmResourceDisplayID.ResourceDisplayIDPrimary,
+                    ID = (int)enmResourceDisplayID.ResourceDisplayIDPrimary,
                     Type = 0,
                     Flags = ResourceDisplayFlags.PAIResourceDisplayDisableLockButton
                 };
@@ -54,7 +54,7 @@ namespace BelviVel.Components
                 CPAIResourceDisplay sourceRes = new CPAIResourceDisplay {
                     Name = Resources.dispNameSourceText,
                     Ident = "Source",
-                    ID = (uint)enmResourceDisplayID.ResourceDisplayIDSource,
+                    ID = (int)enmResourceDisplayID.ResourceDisplayIDSource,
                     Type = ResourceDisplayType.enmTypeUnicode | ResourceDisplayType.enmTypeIsFile,
                     Flags = ResourceDisplayFlags.PAIResourceDisplayStoredInMemory | ResourceDisplayFlags.PAIResourceDisplayDisableLockButton | ResourceDisplayFlags.PAIResourceDisplayFrameOnly
                 };

@@ -121,8 +121,8 @@ namespace BelviVel.Components
                 // Reads back the archive stored as "ApkSource" during media processing, passing
                 // 512 as the buffer length. If nothing is stored, an empty path is returned.
                 if (_resource.GetResFile("ApkSource", ref packedPath, 512) == NetConstants.PAIOK) { //read resource first
-                    packPath = APKTools.GetUnpackedAPKPath(sourceFile);
-                    APKTools.UnpackAPK(packedPath, packPath);
+                    packPath = APKTools.GetUnpackedAPKPath(sourceFile, false);
+                    APKTools.UnpackAPK(packedPath, packPath, false);
                 }
                 Cursor.Current = Cursors.Default;
             }
