@@ -198,7 +198,7 @@ namespace BelviVel.Components
                 return;
             }
 
-            string program = "\"" + System.IO.Path.Combine(settings.SigningJDKPath, "jarsigner.exe") + "\"";
+            string program = System.IO.Path.Combine(settings.SigningJDKPath, "jarsigner.exe");
             // The keystore password is passed on the command line.
             string proc = "-sigalg SHA1withRSA -digestalg SHA1 -keystore " + QuoteArgument(settings.SigningKeystorePath) + " -storepass " + QuoteArgument(settings.SigningKeystorePassword) + " " + QuoteArgument(destPack) + " " + QuoteArgument(settings.SigningKeyAlias);
 
@@ -275,7 +275,7 @@ namespace BelviVel.Components
         {
             // Derived from the file name only, so two packages with the same name in different
             // folders share one unpack folder.
-            string path = System.IO.Path.Combine(AddInComponent.StaticApplicationTools.GetTempProjectFolder(), "R\\DnAndoridParser", System.IO.Path.GetFileNameWithoutExtension(apkSource));
+            string path = System.IO.Path.Combine(AddInComponent.StaticApplicationTools.GetTempProjectFolder(), "R", "DnAndoridParser", System.IO.Path.GetFileNameWithoutExtension(apkSource));
             if (target)
                 path += "_TARGET";
             return path;
