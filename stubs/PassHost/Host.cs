@@ -150,6 +150,9 @@ namespace PassHost
             if (rc != 0)
                 throw new HostException(string.Format("Error 0x{0:X8} parsing {1}: {2}", rc, source, ErrorText(addIn, rc)));
             file.Parsed = true;
+            // The resources of the source list.
+            foreach (CPAIResource resource in file.Resources)
+                resource.SetProperty(enmDefaultResourceProperties.ResType, 0);
             return file;
         }
 

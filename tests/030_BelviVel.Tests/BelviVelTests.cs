@@ -8,6 +8,7 @@ using System.Text;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using Pass.AddIn.Core;
+using Pass.AddIn.Framework;
 using PassHost;
 using Xunit;
 
@@ -165,6 +166,42 @@ namespace BelviVel.Tests
 
             Assert.Contains("0x80040136", e.Message);
             Assert.Contains(Host.AppTools.Log.Skip(logged), l => l.Key == ATLogType.Error);
+        }
+
+        [Fact]
+        public void ResourceDisplay_ShowsTheSourceFileWithEachStringsPlace()
+        {
+            string source = Write("res/values/strings.xml", Strings);
+            CPAIResource resource = Host.Parse(AddIn, source).Resources.Single();
+            ResourceDisplays displays = Host.Component<ResourceDisplays>(AddIn);
+            List<CPAIResourceDisplay> list = new List<CPAIResourceDisplay>();
+
+            displays.GetResourceDisplays(resource, ref list);
+            IPAINetStandardResourceInfo info = displays.GetStandardResourceInfo(resource, list.Single().ID);
+
+            string path = null;
+            bool temporary = false;
+            Assert.Equal(0, info.GetData(ref path, ref temporary));
+            Assert.True(temporary);
+            Assert.Equal(Strings, File.ReadAllText(path));
+            int line = 0, col = 0, len = 0;
+            info.GetTokenTextPosition(resource.Tokens[1], ref line, ref col, ref len);
+            Assert.Equal("<string name=\"quote\">Don\\'t \\\"panic\\\"</string>", Strings.Split('\n')[line - 1].Substring(col - 1, len));
+            CPAIPropertyDefinitions definitions = new CPAIPropertyDefinitions();
+            Host.Component<CustomProperties>(AddIn).GetPropertyDefinitions(new object[] { "Line", "StringListFile" }, definitions);
+            Assert.Equal(new[] { 2, 1 }, definitions.Flags.Values);
+        }
+
+        [Fact]
+        public void Tag_MarkupBecomesHostTagsAndUntagGivesItBack()
+        {
+            const string text = "Hello <b>World</b>, <br/>!";
+
+            string tagged = Host.Tag(AddIn, text, enmTagReasons.TAGFORREVIEW, enmTagMode.NetRCDLDesigner);
+
+            Assert.Equal("Hello \u0002s0101nb>\u0004x:=<b>\u0003World\u0002e0101n<b\u0004x:=</b>\u0003, \u0002p0000n<br>\u0004x:=<br/>\u0003!", tagged);
+            Assert.Equal(text, Host.Untag(AddIn, tagged, enmTagReasons.TAGFORREVIEW, enmTagMode.NetRCDLDesigner));
+            Assert.Equal("a < b", Host.Tag(AddIn, "a < b", enmTagReasons.TAGFORREVIEW, enmTagMode.NetRCDLDesigner));
         }
 
         [Fact]
