@@ -339,6 +339,9 @@ namespace Pass.AddIn.Core
         public object GetProperty(string property, PropSelectionType selection)
         {
             object value = selection == PropSelectionType.PST_TARGET ? TargetOptions?.GetProperty(property) : null;
+            // ptsFilePropertyFirst: the file's own (target) options come first, as for PST_TARGET.
+            if (selection == PropSelectionType.ptsFilePropertyFirst)
+                value = TargetOptions?.GetProperty(property);
             return value ?? SourceOptions?.GetProperty(property);
         }
 

@@ -232,7 +232,7 @@ namespace BelviVel.Tests
         }
 
         [Fact]
-        public void Apk_ParseThenGenerate_RebuildsTheTranslatedPackageAndSignsIt()
+        public void Apk_ParseThenGenerate_RebuildsTheTranslatedPackageWithItsOptionsAndSignsIt()
         {
             // A small package made for the test (its name is unique: unpacked folders are kept by name).
             string name = "app" + Guid.NewGuid().ToString("N").Substring(0, 8);
@@ -252,10 +252,20 @@ namespace BelviVel.Tests
             CPAICustomFile file = Host.Parse(AddIn, apk);
             Assert.Equal(new[] { "app_name", "greeting" }, file.Resources.SelectMany(r => r.Tokens).Select(Id));
 
+            // The package's target options: rebuilt with aapt2.
+            OnDialog(form =>
+            {
+                Find<CheckBox>(form, "m_useAapt2").Checked = true;
+                Find<Button>(form, "btnOK").PerformClick();
+            });
+            Assert.Equal(0, Host.EditFileOptions(AddIn, apk, 2));
+            int logged = Host.AppTools.Log.Count;
             string target = Path.Combine(_dir, "de", name + ".apk");
             Host.Generate(AddIn, apk, target, 1031, new Dictionary<string, string> { { "greeting", "Guten Morgen" } });
             Host.ProjectEvent(PassoloEvent.media_targetGenerated);
 
+            // apktool's warning names the aapt it builds with.
+            Assert.Contains(Host.AppTools.Log.Skip(logged), l => l.Value.Contains("aapt2"));
             string resources = Run("aapt", "dump --values resources " + target, _dir);
             Assert.Contains("\"Guten Morgen\"", resources);
             Assert.Contains("\"Good morning\"", resources);
