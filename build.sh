@@ -7,11 +7,16 @@ cd "$(dirname "$0")"
 need=()
 command -v mono >/dev/null || need+=(mono-complete)
 command -v xvfb-run >/dev/null || need+=(xvfb xauth)
+command -v apktool >/dev/null || need+=(apktool)
+command -v jarsigner >/dev/null && command -v jar >/dev/null || need+=(default-jdk-headless)
 if [ ${#need[@]} -gt 0 ]; then
   apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${need[@]}" >/dev/null || exit 1
 fi
 
 dotnet build Parts.sln -nologo -clp:ErrorsOnly -p:WarningLevel=0 || { echo "build failed"; exit 1; }
+
+# Java and apktool where the Android parser (030) looks for them.
+bash 030_BelviVel/java-setup.sh >/dev/null || exit 1
 
 # Servers some tests talk to, on 127.0.0.1 (installed from Debian when missing).
 bash tests/038_DnFTPExportTarget.Tests/servers.sh || exit 1

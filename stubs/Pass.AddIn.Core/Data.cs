@@ -201,6 +201,12 @@ namespace Pass.AddIn.Core
             return Properties.TryGetValue(property, out value) ? value : null;
         }
 
+        /// <summary>Host side: e.g. ResType (0 = a resource of the source list).</summary>
+        public void SetProperty(enmDefaultResourceProperties property, object value)
+        {
+            Properties[property] = value;
+        }
+
         /// <summary>The list info of the resource (by default the file's); isTarget: whether it is a target list.</summary>
         public void GetListInfo(ref bool isTarget, ref CPAIListInfo info)
         {
@@ -243,6 +249,16 @@ namespace Pass.AddIn.Core
             bool aborted = false;
             CPAIListInfo info = _file != null ? _file.GetListInfo(ref aborted) : new CPAIListInfo();
             return new CPAIStringList(info.Lang1, info.Lang2, Tokens) { CustomFile = _file, FileOptions = _file?.SourceOptions };
+        }
+
+        /// <summary>The path of the file the parser stored with the source file under the name (0 = found).</summary>
+        public int GetResFile(string name, ref string path, int length)
+        {
+            string stored = null;
+            if (_file == null || !_file.ResFiles.TryGetValue(name, out stored))
+                return CPAIReturnValues.RV_NO_DATA;
+            path = stored;
+            return 0;
         }
     }
 
@@ -338,6 +354,9 @@ namespace Pass.AddIn.Core
         public object GetProperty(string property, PropSelectionType selection)
         {
             object value = selection == PropSelectionType.PST_TARGET ? TargetOptions?.GetProperty(property) : null;
+            // ptsFilePropertyFirst: the file's own (target) options come first, as for PST_TARGET.
+            if (selection == PropSelectionType.ptsFilePropertyFirst)
+                value = TargetOptions?.GetProperty(property);
             return value ?? SourceOptions?.GetProperty(property);
         }
 
@@ -484,6 +503,13 @@ namespace Pass.AddIn.Core
         public CPAIFileOptions GetFileOptions()
         {
             return FileOptions;
+        }
+
+        /// <summary>The source text or the translation of the string at the index.</summary>
+        public string GetTokenText(int index, TokenTextType type)
+        {
+            return _tokens[index].GetProperty(enmTokenProperties.tkpDefaultString,
+                type == TokenTextType.Target ? PropSelectionType.PROP_TARGET : PropSelectionType.PROP_ORIGINAL) as string;
         }
     }
 

@@ -17,6 +17,7 @@ namespace Pass.AddIn.Core
         public string ReferFile { get; set; }
         public enmPAIStyle Style { get; set; }
         public bool IsRegistration { get; set; }
+        /// <summary>The project events the add-in asks the host for.</summary>
         public PassoloEvent Events { get; set; }
     }
 
@@ -142,9 +143,10 @@ namespace Pass.AddIn.Core
         /// <summary>Host side: the active project (null: none).</summary>
         public CPAIProject CurProject { get; set; }
 
+        /// <summary>The current project: the active one, else the first open one (null = none).</summary>
         public CPAIProject GetCurProject()
         {
-            return CurProject;
+            return CurProject ?? EnumProjects(0);
         }
 
         public void WriteLog(string text, ATLogType type)

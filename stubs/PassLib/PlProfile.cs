@@ -48,5 +48,11 @@ namespace PassLib
             int result;
             return _values.TryGetValue(section + "/" + key, out value) && int.TryParse(value, out result) ? result : 0;
         }
+
+        /// <summary>The profile file, of the type last set.</summary>
+        public static void SetProfileName(string name)
+        {
+            ProfileName = name;
+        }
     }
 }
