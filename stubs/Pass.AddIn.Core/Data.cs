@@ -31,6 +31,14 @@ namespace Pass.AddIn.Core
     /// <summary>One string of a resource: source values, and the translation the host holds for it.</summary>
     public class CPAIToken : CPAIWrapperBase
     {
+        /// <summary>Host side: the token's custom properties (attribute values).</summary>
+        public CPAICustomProperties CustomProperties { get; } = new CPAICustomProperties();
+
+        public CPAICustomProperties GetCustomProperties(PropSelectionType selection)
+        {
+            return CustomProperties;
+        }
+
         readonly Dictionary<object, object> _target = new Dictionary<object, object>();
 
         /// <summary>Host side: set while a target file is written, so that the current text is the translation.</summary>
@@ -779,14 +787,37 @@ namespace Pass.AddIn.Core
         {
             return Translations.Count < MaxCount;
         }
+
+        /// <summary>Host side: what the host asks for, and the cookie of an asynchronous request (0 = answer now).</summary>
+        public TranslationType Type { get; set; }
+        public int AsyncCookie { get; set; }
+
+        public new TranslationType GetType()
+        {
+            return Type;
+        }
+
+        public void GetAsyncCookie(ref int cookie)
+        {
+            cookie = AsyncCookie;
+        }
     }
 
+    /// <summary>A translations component's answer to which lookups it makes and in which string form.</summary>
     public class CPAITranslateData
     {
+        public TranslationType Type { get; set; }
+        public int TagFormatTranslate { get; set; }
+        public int TagFormatConcordance { get; set; }
     }
 
+    /// <summary>One TM or term database a translations component offers, and the lookups it is used for.</summary>
     public class CPAITransConnection
     {
+        public string ID { get; set; }
+        public string Name { get; set; }
+        public TranslationType Type { get; set; }
+        public TranslationType ActiveTypes { get; set; }
     }
 
     public class CPAIExtProject

@@ -445,16 +445,19 @@ namespace Pass.AddIn.Core
         fullcontextmode = 3,
     }
 
+    /// <summary>Flags (connections report their types OR-ed). One kind of lookup, one value: pre-translation
+    /// {AutoTranslate, PreTranslation, Preview}, fuzzy matches {FuzzyMatch, Fuzzymatch, WordCount}.</summary>
+    [System.Flags]
     public enum TranslationType
     {
-        AutoTranslate = 0,
-        Concordance = 1,
+        AutoTranslate = 1,
+        Concordance = 4,
         FuzzyMatch = 2,
-        Fuzzymatch = 3,
-        PreTranslation = 4,
-        Preview = 5,
-        Terminology = 6,
-        WordCount = 7,
+        Fuzzymatch = 2,
+        PreTranslation = 1,
+        Preview = 1,
+        Terminology = 8,
+        WordCount = 2,
     }
 
     public enum UpdateCtrlFlags
@@ -655,6 +658,7 @@ namespace Pass.AddIn.Core
     {
         PA_PROPERTY_APP_FULL_VERSION = 1,
         ATP_ASSEMBLIES_FOUND = 2,
+        UserName = 7,
     }
 
     public enum ResourceDisplayTypeExt

@@ -64,8 +64,13 @@ namespace Pass.AddIn.Core
 
         /// <summary>The host's properties: the full version is what the licensing bridge answers (see Licensed);
         /// ATP_ASSEMBLIES_FOUND is 1 when the spreadsheet automation assemblies load here.</summary>
+        /// <summary>Host side: the user signed in to the host (ATProperties.UserName).</summary>
+        public string UserName { get; set; } = Environment.UserName;
+
         public object GetProperty(ATProperties property)
         {
+            if (property == ATProperties.UserName)
+                return UserName;
             if (property == ATProperties.PA_PROPERTY_APP_FULL_VERSION)
                 return Licensed ? 1 : 0;
             if (property != ATProperties.ATP_ASSEMBLIES_FOUND)

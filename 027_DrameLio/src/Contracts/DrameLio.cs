@@ -565,7 +565,8 @@ namespace DrameLio.TMInternals{
         /// </summary>
         Init = 0,
         Connected,
-        Error
+        Error,
+        NotLoggedIn
     }
 }namespace DrameLio.Tagging{
 /// <summary>

@@ -7,7 +7,6 @@ using DrameLio.Contracts;
 using Garletor.LanguagePlatform.Core;
 using Garletor.LanguagePlatform.TranslationMemory;
 using DrameLio.Resources;
-using DrameLio.Presenters;
 using DrameLio.Forms;
 
 namespace DrameLio.Data

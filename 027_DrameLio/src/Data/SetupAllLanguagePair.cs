@@ -3,7 +3,6 @@ using System.IO;
 using System.Windows.Forms;
 using System.Xml;
 using DrameLio.Contracts;
-using DrameLio.Presenters;
 using DrameLio.Properties;
 using DrameLio.Resources;
 using Garletor.LanguagePlatform.Core;

@@ -570,7 +570,7 @@ namespace DrameLio.TMInternals
                         // Lookup can return null when the memory lacks the field; the Remove below
                         // then throws on fieldVal.Name and is swallowed, and an empty value is
                         // sent.
-                        FieldValue fieldVal = fields.Lookup((int)fieldValue.ID, (FieldValueType)fieldValue.Type);
+                        FieldValue fieldVal = fields.Lookup(fieldValue.ID, (FieldValueType)fieldValue.Type);
                         try
                         {
                             // Sent fields are removed from the memory's field list so the

@@ -5,7 +5,6 @@ using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using Garletor.LanguagePlatform.TranslationMemory;
 using Garletor.LanguagePlatform.Core;
-using PEParameters = DrameLio.Parameters.PEParameters;
 using DrameLio.Data;
 using Garletor.Core.Globalization;
 using DrameLio.Tools;

@@ -6,7 +6,6 @@ using Garletor.LanguagePlatform.TranslationMemory;
 using DrameLio.Data;
 using DrameLio.Tools;
 using DrameLio.Contracts;
-using PEParameters = DrameLio.Parameters.PEParameters;
 
 namespace DrameLio.TMInternals
 {
@@ -100,7 +99,7 @@ namespace DrameLio.TMInternals
                 if (false == CheckFilterCondition(condition))
                     continue;
 
-                AtomicExpression.Operator op = condition.Operator;
+                AtomicExpression.Operator op = (AtomicExpression.Operator)condition.Operator;
                 FilterExpression expr = null;
 
                 string name = condition.Field.Name;

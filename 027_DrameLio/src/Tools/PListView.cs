@@ -627,7 +627,7 @@ namespace DrameLio.Tools
 	/// <summary>
 	/// 공통으로 사용되는 유틸리티 메소드들을 모아둔 공간입니다.
 	/// </summary>
-	public class PTools
+	public static class PTools
 	{
 		#region Culture Information _ 언어문화정보 관련 메소드
 
@@ -689,7 +689,7 @@ namespace DrameLio.Tools
 		/// <param name="values">변환할 문자열</param>
 		/// <param name="separator">string 분리자</param>
 		/// <returns></returns>
-		public static List<string> ToListFromString(string values, char separator)
+		public static List<string> ToListFromString(this string values, char separator)
 		{
 			List<string> collection = new List<string>();
 
