@@ -210,24 +210,25 @@ namespace Garletor.LanguagePlatform.TranslationMemoryApi
             return text.Split(new[] { ' ', '\t', '\r', '\n', '.', ',', ';', ':', '!', '?', '(', ')', '"' }, StringSplitOptions.RemoveEmptyEntries);
         }
 
-        /// <summary>Word-level similarity in percent (100 = same words in the same order).</summary>
+        /// <summary>Similarity in percent: 100 for the same text, else one less than the share of characters kept by the
+        /// edit distance (case and spacing differences count as edits).</summary>
         public static int Similarity(string a, string b)
         {
             if (string.Equals(a, b, StringComparison.Ordinal))
                 return 100;
-            string[] x = Words(a.ToLowerInvariant());
-            string[] y = Words(b.ToLowerInvariant());
-            int max = Math.Max(x.Length, y.Length);
+            int max = Math.Max(a.Length, b.Length);
             if (max == 0)
                 return 0;
-            int[,] d = new int[x.Length + 1, y.Length + 1];
-            for (int i = 0; i <= x.Length; i++) d[i, 0] = i;
-            for (int j = 0; j <= y.Length; j++) d[0, j] = j;
-            for (int i = 1; i <= x.Length; i++)
-                for (int j = 1; j <= y.Length; j++)
-                    d[i, j] = Math.Min(Math.Min(d[i - 1, j] + 1, d[i, j - 1] + 1), d[i - 1, j - 1] + (x[i - 1] == y[j - 1] ? 0 : 1));
-            // Equal words that differ only in case or punctuation are not a full match.
-            return Math.Min(99, (int)Math.Round(100.0 * (max - d[x.Length, y.Length]) / max));
+            int[] previous = new int[b.Length + 1], current = new int[b.Length + 1];
+            for (int j = 0; j <= b.Length; j++) previous[j] = j;
+            for (int i = 1; i <= a.Length; i++)
+            {
+                current[0] = i;
+                for (int j = 1; j <= b.Length; j++)
+                    current[j] = Math.Min(Math.Min(previous[j] + 1, current[j - 1] + 1), previous[j - 1] + (a[i - 1] == b[j - 1] ? 0 : 1));
+                int[] swap = previous; previous = current; current = swap;
+            }
+            return Math.Min(99, (int)Math.Floor(100.0 * (max - previous[b.Length]) / max));
         }
 
         static string TagKey(Segment segment)

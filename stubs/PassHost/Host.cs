@@ -496,6 +496,83 @@ namespace PassHost
             return checker.Errors.Select(e => e.Value).ToList();
         }
 
+        static int _tmCookie;
+
+        /// <summary>Waits until the add-in reports its status (ATLogType.StatusPr) after log entry <paramref name="from"/>:
+        /// a translations add-in with a worker reports it once its queue is done. At most 10 s.</summary>
+        void WaitForStatus(int from)
+        {
+            for (int waited = 0; waited < 10000; waited += 20)
+            {
+                for (int i = from; i < AppTools.Log.Count; i++)
+                {
+                    if (AppTools.Log[i].Key == ATLogType.StatusPr)
+                        return;
+                }
+                Thread.Sleep(20);
+            }
+        }
+
+        /// <summary>Has the translations component look each text up: pre-translation (AutoTranslate) answers at once
+        /// through the translations object; fuzzy and concordance requests are queued with a cookie each and answered
+        /// through the host (SendTranslation) until the add-in reports it is done. One list of results per text.</summary>
+        public List<List<CPAITranslation>> TmLookup(LoadedAddIn addIn, TranslationType type, int language, IList<string> texts, int minMatch)
+        {
+            Translations component = Component<Translations>(addIn);
+            var results = new List<List<CPAITranslation>>();
+            var cookies = new List<int>();
+            for (int n = 0; n < texts.Count; n++)
+            {
+                CPAITranslations trans = new CPAITranslations(SourceLanguage, language) { Type = type };
+                if (type == TranslationType.AutoTranslate)
+                {
+                    component.Translate(texts[n], minMatch, 10, trans);
+                    results.Add(trans.Translations);
+                    continue;
+                }
+                trans.AsyncCookie = Interlocked.Increment(ref _tmCookie);
+                cookies.Add(trans.AsyncCookie);
+                int from = AppTools.Log.Count;
+                if (type == TranslationType.Concordance)
+                    component.GetConcordances(texts[n], minMatch, 10, trans);
+                else
+                    component.Translate(texts[n], minMatch, 10, trans);
+                if (n == texts.Count - 1)
+                    WaitForStatus(from);
+            }
+            lock (AppTools.Sent)
+            {
+                foreach (int cookie in cookies)
+                    results.Add(AppTools.Sent.Where(p => p.Key == cookie).Select(p => p.Value).ToList());
+            }
+            return results;
+        }
+
+        /// <summary>Has the translations component store a translation of a string whose custom properties
+        /// (attribute values) are given, and waits until the add-in reports it is done. Empty source and
+        /// translation ask only whether the add-in would store one.</summary>
+        public uint TmStore(LoadedAddIn addIn, int language, string source, string translation, IEnumerable<KeyValuePair<string, string>> properties)
+        {
+            CPAIToken token = new CPAIToken();
+            foreach (KeyValuePair<string, string> property in properties)
+                token.CustomProperties.SetProperty(property.Key, property.Value);
+            int from = AppTools.Log.Count;
+            uint rc = Component<Translations>(addIn).StoreTranslation(source, translation, SourceLanguage, language, 0, token);
+            if (!string.IsNullOrEmpty(source))
+                WaitForStatus(from);
+            return rc;
+        }
+
+        /// <summary>The TMs the translations component offers (GetTransConnection by index until it returns false).</summary>
+        public List<CPAITransConnection> TmConnections(LoadedAddIn addIn)
+        {
+            Translations component = Component<Translations>(addIn);
+            var connections = new List<CPAITransConnection>();
+            for (CPAITransConnection c = new CPAITransConnection(); component.GetTransConnection(connections.Count, c); c = new CPAITransConnection())
+                connections.Add(c);
+            return connections;
+        }
+
         /// <summary>Reads a UTF-8 file of project strings: one "string id TAB source TAB translation" a line.</summary>
         public static List<string[]> ReadProjectStrings(string path)
         {

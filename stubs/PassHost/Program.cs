@@ -25,7 +25,11 @@ namespace PassHost
   glossary-translate <add-in> <glossary file> <language> <min match> <text>
   project-index <add-in> <project folder> <project name> <language> <strings.tsv>
   project-translate <add-in> <project folder> <project name> <min match> <strings.tsv> <text>
-  check <add-in> <glossary file> <terminology|blocked> <language> <source text> <translation>";
+  check <add-in> <glossary file> <terminology|blocked> <language> <source text> <translation>
+  translations <add-in> connections
+  translations <add-in> pretranslate|fuzzy|concordance <language> <text>
+  translations <add-in> pretranslate-strings|fuzzy-strings <language> <strings.tsv>
+  translations <add-in> store <language> <source text> <translation> [<attribute>=<value> ...]";
 
         public static int Main(string[] args)
         {
@@ -154,6 +158,9 @@ namespace PassHost
                         o.WriteLine("export: {0} {1}", rc == 0 ? "OK" : "failed", args[2]);
                         return rc == 0 ? 0 : 1;
                     }
+                case "translations/3":
+                case "translations/5":
+                    return RunTranslations(host, args);
                 case "glossary-index/3":
                 case "glossary-translate/6":
                 case "project-index/6":
@@ -161,8 +168,43 @@ namespace PassHost
                 case "check/7":
                     return RunGlossaryTranslator(host, args);
             }
+            if (args[0] == "translations" && args.Length >= 6 && args[2] == "store")
+                return RunTranslations(host, args);
             Console.Error.WriteLine(Usage);
             return 2;
+        }
+
+        /// <summary>The translations commands: TM connections, lookups (one text, or each string of a strings file,
+        /// printed as id, match, source, translation, origin) and storing a translation.</summary>
+        static int RunTranslations(Host host, string[] args)
+        {
+            TextWriter o = host.Out;
+            LoadedAddIn addIn = host.Find(args[1]);
+            if (args[2] == "connections")
+            {
+                foreach (CPAITransConnection c in host.TmConnections(addIn))
+                    o.WriteLine("{0}\t{1}\t{2}\t{3}", c.ID, c.Name, c.Type, c.ActiveTypes);
+                return 0;
+            }
+            int language = Host.Language(args[3]);
+            if (args[2] == "store")
+            {
+                var properties = args.Skip(6).Select(a => a.Split(new[] { '=' }, 2)).Select(a => new System.Collections.Generic.KeyValuePair<string, string>(a[0], a.Length > 1 ? a[1] : ""));
+                uint rc = host.TmStore(addIn, language, args[4], args[5], properties);
+                o.WriteLine("store: {0}", rc == 0 ? "OK" : "0x" + rc.ToString("X"));
+                return rc == 0 ? 0 : 1;
+            }
+            bool strings = args[2].EndsWith("-strings");
+            string mode = strings ? args[2].Substring(0, args[2].Length - "-strings".Length) : args[2];
+            var items = strings ? Host.ReadProjectStrings(args[4]) : new System.Collections.Generic.List<string[]> { new[] { "", args[4], "" } };
+            TranslationType type = mode == "pretranslate" ? TranslationType.AutoTranslate : mode == "concordance" ? TranslationType.Concordance : TranslationType.FuzzyMatch;
+            var results = host.TmLookup(addIn, type, language, items.Select(i => i[1]).ToList(), mode == "pretranslate" ? 100 : 50);
+            for (int i = 0; i < items.Count; i++)
+            {
+                foreach (CPAITranslation t in results[i])
+                    o.WriteLine("{0}\t{1}\t{2}\t{3}\t{4}", items[i][0], t.Match, t.Source, t.Translation, t.Origin);
+            }
+            return 0;
         }
     
         /// <summary>The glossary translation commands: the translator is started first and ended last, as the host does.</summary>

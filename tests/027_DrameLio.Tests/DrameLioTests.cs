@@ -1,0 +1,218 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using Pass.AddIn.Core;
+using Pass.AddIn.Framework;
+using PassHost;
+using Xunit;
+
+namespace DrameLio.Tests
+{
+    public class DrameLioTests
+    {
+        const int German = 1031, French = 1036;
+        static readonly string Dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+        static readonly string TMPath = MakeTM("Software.tm",
+            Unit(1, "Open the file", "Datei öffnen", "Project", "Alpha"),
+            Unit(2, "Save the file", "Datei speichern", "Project", "Beta"),
+            Unit(3, "Print the page", "Seite drucken", "Project", "Alpha"));
+        static readonly Host Host = LoadHost();
+        static readonly Lazy<int> SetupResult = new Lazy<int>(RunSetup);
+        static readonly object Lock = new object();
+
+        static string Unit(int id, string source, string target, string field, string value)
+        {
+            const string date = "2026-01-01T00:00:00.0000000Z";
+            return "<tu id=\"" + id + "\" guid=\"" + Guid.NewGuid() + "\"><source><text>" + source + "</text></source><target><text>" + target + "</text></target>"
+                + "<sys cru=\"a\" crd=\"" + date + "\" chu=\"a\" chd=\"" + date + "\" usu=\"a\" usd=\"" + date + "\" usc=\"0\" />"
+                + "<value name=\"" + field + "\" type=\"SingleString\"><v>" + value + "</v></value></tu>";
+        }
+
+        /// <summary>A file TM (en-US to de-DE) in the TM stand-in's format, with a user field Project.</summary>
+        static string MakeTM(string name, params string[] units)
+        {
+            string path = Path.Combine(Dir, name);
+            File.WriteAllText(path, "<tm name=\"" + Path.GetFileNameWithoutExtension(name) + "\" description=\"\" copyright=\"\" creationUser=\"a\" creationDate=\"2026-01-01T00:00:00.0000000Z\" "
+                + "recognizers=\"RecognizeAll\" source=\"en-US\" target=\"de-DE\"><field name=\"Project\" type=\"SingleString\" />" + string.Concat(units) + "</tm>");
+            return path;
+        }
+
+        static Host LoadHost()
+        {
+            Host host = new Host { DataFolder = Path.Combine(Dir, "data") };
+            host.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "bin"));
+            return host;
+        }
+
+        static LoadedAddIn AddIn => Host.Find("DrameLio");
+        static string DataFolder => AddIn.PAIAddIn.GetDataFolder();
+        static Assembly DrameLio => AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "DrameLio");
+
+        static void Click(Form form, string button)
+        {
+            ((Button)form.Controls.Find(button, true)[0]).PerformClick();
+        }
+
+        static T Find<T>(Form form, string name) where T : Control
+        {
+            return (T)form.Controls.Find(name, true)[0];
+        }
+
+        /// <summary>The setup job as a user does it: a language pair added, the file TM added to it and marked for
+        /// update, a TM server added with its credentials, then OK.</summary>
+        static int RunSetup()
+        {
+            EventHandler idle = null;
+            idle = (s, e) =>
+            {
+                Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible && f.GetType().Name == "TMSetupForm");
+                if (form == null)
+                    return;
+                Application.Idle -= idle;
+                ComboBox source = Find<ComboBox>(form, "comboBoxSource"), target = Find<ComboBox>(form, "comboBoxTarget");
+                source.SelectedItem = source.Items.Cast<System.Globalization.CultureInfo>().First(c => c.Name == "en-US");
+                target.SelectedItem = target.Items.Cast<System.Globalization.CultureInfo>().First(c => c.Name == "de-DE");
+                Click(form, "buttonAddLanguagePair");
+                Find<TextBox>(form, "textBoxTMPath").Text = TMPath;
+                Click(form, "buttonAddFileTM");
+                Find<CheckBox>(form, "checkBoxUpdate").Checked = true;
+                TabPage servers = Find<TabPage>(form, "tabPageServers");
+                ((TabControl)servers.Parent).SelectedTab = servers;
+                Find<TextBox>(form, "textBoxServerAddress").Text = "http://127.0.0.1:9/";
+                Find<TextBox>(form, "textBoxUser").Text = "translator";
+                Find<TextBox>(form, "textBoxPassword").Text = "secret";
+                Click(form, "buttonAddServer");
+                Click(form, "buttonOK");
+            };
+            Application.Idle += idle;
+            return Host.Setup(AddIn);
+        }
+
+        static List<CPAITranslation> Lookup(TranslationType type, string text, int language = German, int minMatch = 50)
+        {
+            Assert.Equal(0, SetupResult.Value);
+            lock (Lock)
+                return Host.TmLookup(AddIn, type, language, new[] { text }, minMatch).Single();
+        }
+
+        [Fact]
+        public void Setup_SavesLanguagePairTMAndServer_PasswordEncryptedAndReadBack()
+        {
+            Assert.Equal(0, SetupResult.Value);
+
+            XDocument settings = XDocument.Load(Path.Combine(DataFolder, "DrarovexStudioConfig.xfg"));
+            XElement pair = settings.Descendants("LanguagePair").Single();
+            Assert.Equal("en-US", (string)pair.Attribute("SourceLanguage"));
+            XElement tm = pair.Descendants("TranslationMemory").Single();
+            Assert.Equal(TMPath, (string)tm.Element("TMUri"));
+            Assert.Equal("1", (string)tm.Element("TMUpdateOption"));
+
+            string serversFile = Path.Combine(DataFolder, "SDLTMServerConfig.xfg");
+            string stored = (string)XDocument.Load(serversFile).Descendants("Password").Single();
+            Assert.False(string.IsNullOrEmpty(stored));
+            Assert.DoesNotContain("secret", File.ReadAllText(serversFile));
+            Type listType = DrameLio.GetType("DrameLio.Data.GARLETORServerInfoList");
+            object list = Activator.CreateInstance(listType);
+            listType.GetMethod("LoadServers").Invoke(list, new object[] { serversFile });
+            object server = ((System.Collections.IEnumerable)list).Cast<object>().Single();
+            Assert.Equal("secret", server.GetType().GetProperty("Password").GetValue(server));
+            Assert.Equal("translator", server.GetType().GetProperty("User").GetValue(server));
+
+            CPAITransConnection connection = Host.TmConnections(AddIn).Single();
+            Assert.Equal(TMPath + "?English (United States)->German (Germany)", connection.ID);
+            Assert.Equal("Software (en-US->de-DE)", connection.Name);
+            Assert.Equal(TranslationType.AutoTranslate | TranslationType.FuzzyMatch | TranslationType.Concordance, connection.ActiveTypes);
+        }
+
+        [Fact]
+        public void Translate_Fuzzy_AnswersThroughHostWithMatchValues()
+        {
+            List<CPAITranslation> results = Lookup(TranslationType.FuzzyMatch, "Open the files");
+
+            CPAITranslation best = results.First();
+            Assert.Equal("Datei öffnen", best.Translation);
+            Assert.Equal("Open the file", best.Source);
+            Assert.InRange(best.Match, 90, 99);
+            Assert.Equal("Drarovex Studio: Software", best.Origin);
+            Assert.True(results.Select(r => r.Match).SequenceEqual(results.Select(r => r.Match).OrderByDescending(m => m)));
+            Assert.DoesNotContain(results, r => r.Source == "Print the page");
+        }
+
+        [Fact]
+        public void Translate_MinimumMatchAboveAllCandidates_AnswersNothing()
+        {
+            Assert.Empty(Lookup(TranslationType.FuzzyMatch, "Open the files", minMatch: 95));
+        }
+
+        [Fact]
+        public void Pretranslate_ProjectStrings_TakesExactMatchesOnly()
+        {
+            Assert.Equal(0, SetupResult.Value);
+            List<List<CPAITranslation>> results;
+            lock (Lock)
+                results = Host.TmLookup(AddIn, TranslationType.AutoTranslate, German, new[] { "Save the file", "Open the files", "Print the page" }, 100);
+
+            Assert.Equal("Datei speichern", results[0].Single().Translation);
+            Assert.Equal(100, results[0].Single().Match);
+            Assert.Empty(results[1]);
+            Assert.Equal("Seite drucken", results[2].Single().Translation);
+        }
+
+        [Fact]
+        public void Concordance_FindsUnitsHoldingTheWords()
+        {
+            List<CPAITranslation> results = Lookup(TranslationType.Concordance, "file");
+
+            Assert.Equal(new[] { "Datei öffnen", "Datei speichern" }, results.Select(r => r.Translation).OrderBy(t => t));
+            Assert.All(results, r => Assert.Equal(100, r.Match));
+        }
+
+        [Fact]
+        public void Translate_LanguagePairNotSetUp_AnswersNothing()
+        {
+            Assert.Empty(Lookup(TranslationType.FuzzyMatch, "Open the file", French));
+        }
+
+        [Fact]
+        public void StoreTranslation_AddsUnitToTheUpdateTM_ThenFound()
+        {
+            Assert.Equal(0, SetupResult.Value);
+            lock (Lock)
+                Assert.Equal(0u, Host.TmStore(AddIn, German, "Close the window", "Fenster schließen", new KeyValuePair<string, string>[0]));
+
+            XDocument tm = XDocument.Load(TMPath);
+            XElement unit = tm.Root.Elements("tu").Single(u => u.Element("source").Value == "Close the window");
+            Assert.Equal("Fenster schließen", unit.Element("target").Value);
+            Assert.Equal(Environment.UserName, (string)unit.Element("sys").Attribute("cru"));
+            Assert.Equal("Fenster schließen", Lookup(TranslationType.AutoTranslate, "Close the window", minMatch: 100).Single().Translation);
+        }
+
+        [Fact]
+        public void StoreTranslation_WithoutStrings_AnswersWhetherATMTakesUpdates()
+        {
+            Assert.Equal(0, SetupResult.Value);
+            Assert.Equal(0u, Host.TmStore(AddIn, German, "", "", new KeyValuePair<string, string>[0]));
+            Assert.Equal(1u, Host.TmStore(AddIn, French, "", "", new KeyValuePair<string, string>[0]));
+        }
+
+        [Fact]
+        public void BatchOfRequests_RunsAsBigJob_EachAnswered()
+        {
+            Assert.Equal(0, SetupResult.Value);
+            string[] texts = Enumerable.Range(0, 14).Select(i => i % 2 == 0 ? "Open the file" : "Save the file").ToArray();
+            int from = Host.AppTools.Log.Count;
+            List<List<CPAITranslation>> results;
+            lock (Lock)
+                results = Host.TmLookup(AddIn, TranslationType.FuzzyMatch, German, texts, 100);
+
+            Assert.Equal(14, results.Count);
+            Assert.All(results, r => Assert.Contains(r, t => t.Match == 100));
+            List<KeyValuePair<ATLogType, string>> log = Host.AppTools.Log.Skip(from).ToList();
+            Assert.Contains(log, l => l.Key == ATLogType.WarnLevelOneLog && l.Value.Contains("MSGBOX_BIG_JOB_START"));
+        }
+    }
+}
