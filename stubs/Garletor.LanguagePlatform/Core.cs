@@ -142,9 +142,19 @@ namespace Garletor.LanguagePlatform.Core
             Culture = culture;
         }
 
+        [Newtonsoft.Json.JsonIgnore]
         public CultureInfo Culture { get; set; }
+
+        /// <summary>The culture by name (how a segment travels as JSON).</summary>
+        public string CultureName
+        {
+            get { return Culture == null ? null : Culture.Name; }
+            set { Culture = value == null ? null : new CultureInfo(value); }
+        }
+
         public List<SegmentElement> Elements { get; private set; }
 
+        [Newtonsoft.Json.JsonIgnore]
         public bool IsEmpty { get { return Elements.Count == 0; } }
 
         public void Add(string text)
@@ -169,6 +179,7 @@ namespace Garletor.LanguagePlatform.Core
             return string.Concat(Elements.OfType<Text>().Select(t => t.Value));
         }
 
+        [Newtonsoft.Json.JsonIgnore]
         public IEnumerable<Tag> Tags { get { return Elements.OfType<Tag>(); } }
 
         public Segment Duplicate()

@@ -455,16 +455,19 @@ namespace Garletor.TmService.Sdk
             return "api/tmservice/tms/" + id + "/" + Uri.EscapeDataString(source ?? string.Empty) + "/" + Uri.EscapeDataString(target ?? string.Empty);
         }
 
+        /// <summary>Segment elements and field values travel with their type names.</summary>
+        public static readonly JsonSerializerSettings JsonSettings = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto };
+
         T Send<T>(HttpMethod method, string path, object body)
         {
             var request = new HttpRequestMessage(method, path);
             if (body != null)
-                request.Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
+                request.Content = new StringContent(JsonConvert.SerializeObject(body, JsonSettings), Encoding.UTF8, "application/json");
             HttpResponseMessage response = _http.SendAsync(request).GetAwaiter().GetResult();
             string text = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
             if (!response.IsSuccessStatusCode)
                 throw new HttpRequestException((int)response.StatusCode + " " + response.ReasonPhrase + ": " + text);
-            return JsonConvert.DeserializeObject<T>(text);
+            return JsonConvert.DeserializeObject<T>(text, JsonSettings);
         }
 
         public RestPagedResponse<TranslationMemory> GetTranslationMemories(TranslationMemoryQuery query)

@@ -47,6 +47,7 @@ namespace Garletor.LanguagePlatform.TranslationMemory
         public FieldValueType ValueType { get; private set; }
 
         /// <summary>The values as strings (one for single-valued types).</summary>
+        [Newtonsoft.Json.JsonIgnore]
         public abstract IList<string> Strings { get; }
 
         public abstract void Clear();
@@ -72,6 +73,7 @@ namespace Garletor.LanguagePlatform.TranslationMemory
     public class MultipleStringFieldValue : FieldValue
     {
         public MultipleStringFieldValue(string name) : this(name, new string[0]) { }
+        [Newtonsoft.Json.JsonConstructor]
         public MultipleStringFieldValue(string name, IEnumerable<string> values) : base(name, FieldValueType.MultipleString) { Values = new List<string>(values); }
         public List<string> Values { get; private set; }
         public override IList<string> Strings { get { return Values; } }
@@ -116,6 +118,7 @@ namespace Garletor.LanguagePlatform.TranslationMemory
     }
 
     /// <summary>The field values of a unit, by name (names compare case-insensitively).</summary>
+    [Newtonsoft.Json.JsonObject]
     public class FieldValues : IEnumerable<FieldValue>
     {
         public FieldValues()
@@ -124,6 +127,7 @@ namespace Garletor.LanguagePlatform.TranslationMemory
         }
 
         public List<FieldValue> Values { get; private set; }
+        [Newtonsoft.Json.JsonIgnore]
         public int Count { get { return Values.Count; } }
 
         public static FieldValue Create(string name, FieldValueType type)
@@ -207,6 +211,7 @@ namespace Garletor.LanguagePlatform.TranslationMemory
         public string Name { get; set; }
         public FieldValueType ValueType { get; set; }
         public List<PicklistItem> PicklistItems { get; private set; }
+        [Newtonsoft.Json.JsonIgnore]
         public bool IsPicklist { get { return ValueType == FieldValueType.SinglePicklist || ValueType == FieldValueType.MultiplePicklist; } }
     }
 
@@ -591,6 +596,7 @@ namespace Garletor.LanguagePlatform.TranslationMemory
         public bool AdvancedTokenizationLegacyScoring { get; set; }
         public SortSpecification SortSpecification { get; set; }
         public AutoLocalizationSettings AutoLocalizationSettings { get; set; }
+        [Newtonsoft.Json.JsonIgnore]
         public bool IsConcordanceSearch { get { return Mode == SearchMode.ConcordanceSearch || Mode == SearchMode.TargetConcordanceSearch || Mode == SearchMode.SourceAndTargetConcordanceSearch; } }
 
         public void AddPenalty(PenaltyType type, int malus)
@@ -646,6 +652,7 @@ namespace Garletor.LanguagePlatform.TranslationMemory
     public class ScoringResult
     {
         public int BaseScore { get; set; }
+        [Newtonsoft.Json.JsonIgnore]
         public int Match { get { return Math.Max(0, BaseScore - (AppliedPenalties == null ? 0 : AppliedPenalties.Sum(p => p.Malus))); } }
         public List<AppliedPenalty> AppliedPenalties { get; set; } = new List<AppliedPenalty>();
         public bool IsStructureContextMatch { get; set; }

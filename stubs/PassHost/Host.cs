@@ -498,18 +498,20 @@ namespace PassHost
 
         static int _tmCookie;
 
-        /// <summary>Waits until the add-in reports its status (ATLogType.StatusPr) after log entry <paramref name="from"/>:
-        /// a translations add-in with a worker reports it once its queue is done. At most 10 s.</summary>
+        /// <summary>Waits until the add-in reports its status (ATLogType.StatusPr) after log entry <paramref name="from"/>
+        /// and then writes nothing more for 300 ms: a translations add-in with a worker reports its progress and, once
+        /// its queue is done, that it is done. At most 10 s.</summary>
         void WaitForStatus(int from)
         {
-            for (int waited = 0; waited < 10000; waited += 20)
+            int quiet = 0, count = -1;
+            for (int waited = 0; waited < 10000 && quiet < 300; waited += 20)
             {
-                for (int i = from; i < AppTools.Log.Count; i++)
-                {
-                    if (AppTools.Log[i].Key == ATLogType.StatusPr)
-                        return;
-                }
                 Thread.Sleep(20);
+                bool reported = false;
+                for (int i = from; i < AppTools.Log.Count && !reported; i++)
+                    reported = AppTools.Log[i].Key == ATLogType.StatusPr;
+                quiet = reported && AppTools.Log.Count == count ? quiet + 20 : 0;
+                count = AppTools.Log.Count;
             }
         }
 

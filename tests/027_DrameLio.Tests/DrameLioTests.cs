@@ -20,6 +20,7 @@ namespace DrameLio.Tests
             Unit(1, "Open the file", "Datei öffnen", "Project", "Alpha"),
             Unit(2, "Save the file", "Datei speichern", "Project", "Beta"),
             Unit(3, "Print the page", "Seite drucken", "Project", "Alpha"));
+        static readonly TmServer.Server Server = StartServer();
         static readonly Host Host = LoadHost();
         static readonly Lazy<int> SetupResult = new Lazy<int>(RunSetup);
         static readonly object Lock = new object();
@@ -39,6 +40,19 @@ namespace DrameLio.Tests
             File.WriteAllText(path, "<tm name=\"" + Path.GetFileNameWithoutExtension(name) + "\" description=\"\" copyright=\"\" creationUser=\"a\" creationDate=\"2026-01-01T00:00:00.0000000Z\" "
                 + "recognizers=\"RecognizeAll\" source=\"en-US\" target=\"de-DE\"><field name=\"Project\" type=\"SingleString\" />" + string.Concat(units) + "</tm>");
             return path;
+        }
+
+        /// <summary>The TM server stand-in with one user and one TM, "/Server" (en-US to de-DE).</summary>
+        static TmServer.Server StartServer()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(Dir, "server")).FullName;
+            File.WriteAllText(Path.Combine(folder, "users.txt"), "translator\tsecret\n");
+            File.Move(MakeTM("Server.tm", Unit(1, "Close the door", "Tür schließen", "Project", "Gamma")), Path.Combine(folder, "Server.tm"));
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return new TmServer.Server(folder, port);
         }
 
         static Host LoadHost()
@@ -82,10 +96,14 @@ namespace DrameLio.Tests
                 Find<CheckBox>(form, "checkBoxUpdate").Checked = true;
                 TabPage servers = Find<TabPage>(form, "tabPageServers");
                 ((TabControl)servers.Parent).SelectedTab = servers;
-                Find<TextBox>(form, "textBoxServerAddress").Text = "http://127.0.0.1:9/";
+                Find<TextBox>(form, "textBoxServerAddress").Text = Server.Address;
                 Find<TextBox>(form, "textBoxUser").Text = "translator";
                 Find<TextBox>(form, "textBoxPassword").Text = "secret";
                 Click(form, "buttonAddServer");
+                TabPage pairs = Find<TabPage>(form, "tabPageLanguagePairs");
+                ((TabControl)pairs.Parent).SelectedTab = pairs;
+                Find<TextBox>(form, "textBoxServerTM").Text = "/Server";
+                Click(form, "buttonAddServerTM");
                 Click(form, "buttonOK");
             };
             Application.Idle += idle;
@@ -107,7 +125,7 @@ namespace DrameLio.Tests
             XDocument settings = XDocument.Load(Path.Combine(DataFolder, "DrarovexStudioConfig.xfg"));
             XElement pair = settings.Descendants("LanguagePair").Single();
             Assert.Equal("en-US", (string)pair.Attribute("SourceLanguage"));
-            XElement tm = pair.Descendants("TranslationMemory").Single();
+            XElement tm = pair.Descendants("TranslationMemory").First();
             Assert.Equal(TMPath, (string)tm.Element("TMUri"));
             Assert.Equal("1", (string)tm.Element("TMUpdateOption"));
 
@@ -122,10 +140,10 @@ namespace DrameLio.Tests
             Assert.Equal("secret", server.GetType().GetProperty("Password").GetValue(server));
             Assert.Equal("translator", server.GetType().GetProperty("User").GetValue(server));
 
-            CPAITransConnection connection = Host.TmConnections(AddIn).Single();
-            Assert.Equal(TMPath + "?English (United States)->German (Germany)", connection.ID);
-            Assert.Equal("Software (en-US->de-DE)", connection.Name);
-            Assert.Equal(TranslationType.AutoTranslate | TranslationType.FuzzyMatch | TranslationType.Concordance, connection.ActiveTypes);
+            List<CPAITransConnection> connections = Host.TmConnections(AddIn);
+            Assert.Equal(new[] { TMPath, "/Server" }.Select(id => id + "?English (United States)->German (Germany)"), connections.Select(c => c.ID));
+            Assert.Equal("Software (en-US->de-DE)", connections[0].Name);
+            Assert.Equal(TranslationType.AutoTranslate | TranslationType.FuzzyMatch | TranslationType.Concordance, connections[0].ActiveTypes);
         }
 
         [Fact]
@@ -140,6 +158,17 @@ namespace DrameLio.Tests
             Assert.Equal("Drarovex Studio: Software", best.Origin);
             Assert.True(results.Select(r => r.Match).SequenceEqual(results.Select(r => r.Match).OrderByDescending(m => m)));
             Assert.DoesNotContain(results, r => r.Source == "Print the page");
+        }
+
+        [Fact]
+        public void Translate_ServerTM_SignsInAndSearchesThroughTheRestApi()
+        {
+            CPAITranslation match = Lookup(TranslationType.FuzzyMatch, "Close the doors").Single(r => r.Origin == "Drarovex Studio: Server");
+
+            Assert.Equal("Tür schließen", match.Translation);
+            Assert.Equal("Close the door", match.Source);
+            Assert.InRange(match.Match, 90, 99);
+            Assert.Equal("Tür schließen", Lookup(TranslationType.Concordance, "door").Single().Translation);
         }
 
         [Fact]
