@@ -28,12 +28,13 @@ namespace TmServer
         readonly HttpListener _listener = new HttpListener();
         readonly object _lock = new object();
 
-        /// <summary>Serves the folder at http://127.0.0.1:&lt;port&gt;/.</summary>
+        /// <summary>Serves the folder at http://127.0.0.1:&lt;port&gt;/ (and http://localhost:&lt;port&gt;/).</summary>
         public Server(string folder, int port)
         {
             _folder = folder;
             Address = "http://127.0.0.1:" + port + "/";
             _listener.Prefixes.Add(Address);
+            _listener.Prefixes.Add("http://localhost:" + port + "/");
             _listener.Start();
             new Thread(Listen) { IsBackground = true }.Start();
         }

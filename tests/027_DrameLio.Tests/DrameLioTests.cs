@@ -128,6 +128,7 @@ namespace DrameLio.Tests
             XElement tm = pair.Descendants("TranslationMemory").First();
             Assert.Equal(TMPath, (string)tm.Element("TMUri"));
             Assert.Equal("1", (string)tm.Element("TMUpdateOption"));
+            Assert.Equal("Project", (string)tm.Descendants("FieldValue").Single().Attribute("name"));
 
             string serversFile = Path.Combine(DataFolder, "SDLTMServerConfig.xfg");
             string stored = (string)XDocument.Load(serversFile).Descendants("Password").Single();
@@ -218,6 +219,56 @@ namespace DrameLio.Tests
             Assert.Equal("Fenster schließen", unit.Element("target").Value);
             Assert.Equal(Environment.UserName, (string)unit.Element("sys").Attribute("cru"));
             Assert.Equal("Fenster schließen", Lookup(TranslationType.AutoTranslate, "Close the window", minMatch: 100).Single().Translation);
+        }
+
+        [Fact]
+        public void StoreTranslation_UpdateExistingTranslations_OverwritesTheUnitOfTheSameSource()
+        {
+            Assert.Equal(0, SetupResult.Value);
+            Translations component = Host.Component<Translations>(AddIn);
+            lock (Lock)
+            {
+                Host.TmStore(AddIn, German, "Open the window", "Fenster aufmachen", new KeyValuePair<string, string>[0]);
+                Host.TmStore(AddIn, German, "Open the window", "Fenster auf", new KeyValuePair<string, string>[0]);
+                component.UpdateExistingTranslations(1);
+                try
+                {
+                    Host.TmStore(AddIn, German, "Open the window", "Fenster öffnen", new KeyValuePair<string, string>[0]);
+                }
+                finally
+                {
+                    component.UpdateExistingTranslations(0);
+                }
+            }
+
+            List<string> targets = XDocument.Load(TMPath).Root.Elements("tu").Where(u => u.Element("source").Value == "Open the window")
+                .Select(u => u.Element("target").Value).ToList();
+            Assert.Equal(2, targets.Count);
+            Assert.Contains("Fenster öffnen", targets);
+            Assert.Contains("Fenster auf", targets);
+        }
+
+        [Fact]
+        public void ServerTM_WrongPassword_IsRefusedBySignIn()
+        {
+            Type setupType = DrameLio.GetType("DrameLio.Data.SetupTranslationMemory"), infoType = DrameLio.GetType("DrameLio.Data.GARLETORServerInfo");
+            // The server by another name than in the setup: sign-ins are kept per server address.
+            string address = Server.Address.Replace("127.0.0.1", "localhost");
+            Guid id;
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+                id = new Guid(md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes("server")));
+            object tm = Activator.CreateInstance(setupType, id.ToString());
+            setupType.GetProperty("Uri").SetValue(tm, address + "Server");
+            object info = Activator.CreateInstance(infoType);
+            infoType.GetProperty("Address").SetValue(info, address);
+            infoType.GetProperty("User").SetValue(info, "translator");
+            infoType.GetProperty("Password").SetValue(info, "wrong");
+            Type serverTMType = DrameLio.GetType("DrameLio.TMInternals.GARLETORDrarovexServerTM");
+            object serverTM = Activator.CreateInstance(serverTMType, tm, info);
+
+            var e = Assert.Throws<TargetInvocationException>(() => serverTMType.GetMethod("OpenTranslationMemory").Invoke(serverTM, null));
+            Assert.Contains("401", e.InnerException.Message);
+            Assert.Equal("Error", serverTMType.GetProperty("ConnectionState").GetValue(serverTM).ToString());
         }
 
         [Fact]

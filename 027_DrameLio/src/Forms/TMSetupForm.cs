@@ -221,10 +221,19 @@ namespace DrameLio
             }
         }
 
-        private void AddTM(ISetupTranslationMemory tm)
+        /// <summary>Adds the TM to the language pair with the user fields it defines (none when it cannot be opened).</summary>
+        private void AddTM(ISetupTranslationMemory tm, ISDLDrarovexBaseTM access)
         {
             if (_Pair == null || _Pair.IsTranslationMemoryExist(tm.Id))
                 return;
+            try
+            {
+                tm.Fields.AddRange(access.GetUserDefinedFields());
+            }
+            catch (Exception e)
+            {
+                AddinLogger.Singleton().LogMessage("TMSetupForm.AddTM", e, PExceptionLogger.eLogLevel.error);
+            }
             _Pair.AddTranslationMemory(tm);
             FillTMs();
             listViewTMs.Items[listViewTMs.Items.Count - 1].Selected = true;
@@ -241,7 +250,7 @@ namespace DrameLio
             tm.Name = Path.GetFileNameWithoutExtension(path);
             tm.Uri = path;
             tm.Type = TranslationMemoryType.File;
-            AddTM(tm);
+            AddTM(tm, new DrameLio.TMInternals.GARLETORDrarovexFileTM(tm));
         }
 
         /// <summary>A server TM is known by its path (or id) on the server; its Uri is the server's address with that path.</summary>
@@ -255,7 +264,7 @@ namespace DrameLio
             tm.Name = path.Split('/').Last(p => p.Length > 0);
             tm.Uri = new Uri(server.GetUri(), path.TrimStart('/')).ToString();
             tm.Type = TranslationMemoryType.Server;
-            AddTM(tm);
+            AddTM(tm, new DrameLio.TMInternals.GARLETORDrarovexServerTM(tm, server));
         }
 
         private void OnRemoveTM(object sender, EventArgs e)
