@@ -173,6 +173,31 @@ namespace DrameLio.Tests
         }
 
         [Fact]
+        public void ActivateTransConnection_FuzzyOff_TMNoLongerAnswersFuzzy()
+        {
+            Assert.Equal(0, SetupResult.Value);
+            Translations component = Host.Component<Translations>(AddIn);
+            string id = TMPath + "?English (United States)->German (Germany)";
+            List<CPAITranslation> off;
+            lock (Lock)
+            {
+                component.ActivateTransConnection(id, TranslationType.FuzzyMatch, false);
+                try
+                {
+                    off = Host.TmLookup(AddIn, TranslationType.FuzzyMatch, German, new[] { "Open the files" }, 50).Single();
+                    Assert.Equal(TranslationType.AutoTranslate | TranslationType.Concordance, Host.TmConnections(AddIn)[0].ActiveTypes);
+                }
+                finally
+                {
+                    component.ActivateTransConnection(id, TranslationType.FuzzyMatch, true);
+                }
+            }
+
+            Assert.DoesNotContain(off, r => r.Origin == "Drarovex Studio: Software");
+            Assert.Contains(Lookup(TranslationType.FuzzyMatch, "Open the files"), r => r.Origin == "Drarovex Studio: Software");
+        }
+
+        [Fact]
         public void Translate_MinimumMatchAboveAllCandidates_AnswersNothing()
         {
             Assert.Empty(Lookup(TranslationType.FuzzyMatch, "Open the files", minMatch: 95));
