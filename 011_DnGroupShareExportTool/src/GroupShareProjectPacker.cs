@@ -84,7 +84,7 @@ namespace DnGroupShareExportTool
         
         private string getFileName(string filePath)
         {
-            string[] filePathSplitted = filePath.Split('\\');
+            string[] filePathSplitted = filePath.Split('\\', '/');
             return filePathSplitted.Last();
         }
 

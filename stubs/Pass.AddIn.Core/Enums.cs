@@ -655,6 +655,8 @@ namespace Pass.AddIn.Core
     {
         PA_PROPERTY_APP_FULL_VERSION = 1,
         ATP_ASSEMBLIES_FOUND = 2,
+        AddInLicensed = 3,
+        ApplicationTypeNET = 4,
     }
 
     public enum ResourceDisplayTypeExt
@@ -727,5 +729,11 @@ namespace Pass.AddIn.Core
         PROJECT_ORIGINALFILENAME = 7,
         eLPUName = 8,
         prpStrFilesWorkingFolder = 9,
+    }
+
+    /// <summary>The host's edition, as ATProperties.ApplicationTypeNET answers it.</summary>
+    public enum PassoloEdition
+    {
+        DesignerEdition = 1,
     }
 }

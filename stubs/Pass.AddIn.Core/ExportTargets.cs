@@ -18,6 +18,7 @@ namespace Pass.AddIn.Core
     public enum ImportFlags
     {
         PA_IMPORT_FLAG_USE_PROVIDED_FILE = 0x1,
+        impfImmediateImport = 0x2,
     }
 
     /// <summary>One import the host was asked to make.</summary>

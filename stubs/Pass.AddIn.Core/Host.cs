@@ -67,6 +67,10 @@ namespace Pass.AddIn.Core
         {
             if (property == ATProperties.PA_PROPERTY_APP_FULL_VERSION)
                 return Licensed ? 1 : 0;
+            if (property == ATProperties.AddInLicensed)
+                return Licensed ? 1 : 0;
+            if (property == ATProperties.ApplicationTypeNET)
+                return Licensed ? null : (object)PassoloEdition.DesignerEdition;
             if (property != ATProperties.ATP_ASSEMBLIES_FOUND)
                 return 0;
             try
