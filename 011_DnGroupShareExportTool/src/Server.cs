@@ -33,7 +33,7 @@ namespace DnGroupShareExportTool
         {
             Address = server_url;
             this.User = new User(user);
-            password = pwd;
+            Password = pwd;
             BearerId = bearerId;
         }
         /// <summary>
