@@ -54,6 +54,8 @@ namespace Pass.AddIn.Core
         object Get(object key, PropSelectionType selection)
         {
             object value;
+            if (selection == PropSelectionType.NonCached && _target.TryGetValue(key, out value))
+                return value;
             bool target = selection == PropSelectionType.PROP_TARGET
                 || (selection == PropSelectionType.PS_PROP_NONE && CurrentIsTarget);
             if (target && _target.TryGetValue(key, out value))
@@ -109,6 +111,12 @@ namespace Pass.AddIn.Core
         public string GetText()
         {
             return GetProperty(enmTokenProperties.tkpDefaultString) as string;
+        }
+
+        /// <summary>Converts the tags of a text between the host's tag formats; the stand-in keeps one format.</summary>
+        public string TransformTags(string text, int fromFormat, int toFormat)
+        {
+            return text;
         }
     }
 
@@ -426,6 +434,7 @@ namespace Pass.AddIn.Core
         public int Lang2 { get; set; }
         public int CodePage1 { get; set; }
         public int CodePage2 { get; set; }
+        public int ID { get; set; }
     }
 
     /// <summary>The strings of one source file in one target language, as the host hands them to export writers.</summary>
@@ -469,6 +478,31 @@ namespace Pass.AddIn.Core
         public CPAIFileOptions GetFileOptions()
         {
             return FileOptions;
+        }
+
+        /// <summary>Host side: the resources of the list, with their strings.</summary>
+        public List<CPAIResource> Resources { get; } = new List<CPAIResource>();
+
+        public int GetResourceCount()
+        {
+            return Resources.Count;
+        }
+
+        public CPAIResource GetResource(int index)
+        {
+            return Resources[index];
+        }
+
+        public object GetProperty(StringListProperties property)
+        {
+            object value;
+            return Properties.TryGetValue(property, out value) ? value : null;
+        }
+
+        /// <summary>Host side.</summary>
+        public void SetProperty(StringListProperties property, object value)
+        {
+            Properties[property] = value;
         }
     }
 
@@ -717,8 +751,48 @@ namespace Pass.AddIn.Core
     {
     }
 
+    /// <summary>An import of translations into the project's string lists: DefineID selects a list, whose strings
+    /// the importer reads and translates.</summary>
     public class CPAIImport
     {
+        CPAIStringList _list;
+
+        /// <summary>Host side: the string lists the import may write to.</summary>
+        public List<CPAIStringList> Lists { get; } = new List<CPAIStringList>();
+
+        public int DefineID(int listId)
+        {
+            _list = Lists.Find(l => l.GetListInfo().ID == listId);
+            return _list != null ? 0 : 1;
+        }
+
+        public int GetTokenCount()
+        {
+            return _list != null ? _list.GetTokenCount() : 0;
+        }
+
+        public CPAIToken GetToken(int index)
+        {
+            return _list.GetToken(index, false);
+        }
+
+        /// <summary>Flag 0x10000 sets the translation of the string with the item id and instance; returns the id
+        /// of an alternative list to update too (0 = none).</summary>
+        public int Translate(int itemId, int instance, int flags, string text, int altListId = 0)
+        {
+            if ((flags & 0x10000) == 0)
+                return 0;
+            for (int i = 0; i < GetTokenCount(); i++)
+            {
+                CPAIToken token = GetToken(i);
+                if (token.GetProperty(enmTokenProperties.tpItemID, PropSelectionType.psFirstInstance).ToString() == itemId.ToString()
+                    && token.GetProperty(enmTokenProperties.tpsTargetInstanceIdx, PropSelectionType.psFirstInstance).ToString() == instance.ToString())
+                {
+                    token.SetTargetProperty(enmTokenProperties.tkpDefaultString, text);
+                }
+            }
+            return 0;
+        }
     }
 
     /// <summary>The options of one project file, by name; the host keeps them with the file.</summary>

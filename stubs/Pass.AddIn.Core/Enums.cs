@@ -736,4 +736,9 @@ namespace Pass.AddIn.Core
     {
         DesignerEdition = 1,
     }
+
+    public enum StringListProperties
+    {
+        eSLIST_FILENAME = 0,
+    }
 }
