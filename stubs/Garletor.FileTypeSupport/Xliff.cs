@@ -54,7 +54,7 @@ namespace Garletor.FileTypeSupport.Bilingual.GarletorXliff
         public void SetFileProperties(IFileProperties fileInfo)
         {
             IPersistentFileConversionProperties p = fileInfo.FileConversionProperties;
-            XElement info = new XElement(Ns.S + "file-info",
+            XElement info = new XElement(Ns.S + "file-info", new XAttribute("xmlns", Ns.S),
                 new XElement(Ns.S + "value", new XAttribute("key", "SDL:FileId"), p.FileId.Id),
                 new XElement(Ns.S + "value", new XAttribute("key", "SDL:FileTypeDefinitionId"), p.FileTypeDefinitionId?.Id ?? ""),
                 Ns.Values(p));

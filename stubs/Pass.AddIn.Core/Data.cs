@@ -203,6 +203,12 @@ namespace Pass.AddIn.Core
             return Properties.TryGetValue(property, out value) ? value : null;
         }
 
+        /// <summary>Host side.</summary>
+        public void SetProperty(enmDefaultResourceProperties property, object value)
+        {
+            Properties[property] = value;
+        }
+
         /// <summary>The list info of the file; first asks for the one of the main target file.</summary>
         public void GetListInfo(ref bool first, ref CPAIListInfo info)
         {
