@@ -660,6 +660,8 @@ namespace Pass.AddIn.Core
         PA_PROPERTY_APP_FULL_VERSION = 1,
         ATP_ASSEMBLIES_FOUND = 2,
         UserName = 7,
+        AddInLicensed = 3,
+        ApplicationTypeNET = 4,
     }
 
     public enum ResourceDisplayTypeExt
@@ -734,6 +736,17 @@ namespace Pass.AddIn.Core
         PROJECT_ORIGINALFILENAME = 7,
         eLPUName = 8,
         prpStrFilesWorkingFolder = 9,
+    }
+
+    /// <summary>The host's edition, as ATProperties.ApplicationTypeNET answers it.</summary>
+    public enum PassoloEdition
+    {
+        DesignerEdition = 1,
+    }
+
+    public enum StringListProperties
+    {
+        eSLIST_FILENAME = 0,
     }
 
     /// <summary>The kind of a resource's strings.</summary>
