@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Builds every part (Parts.sln, into bin/) and runs every test assembly under tests/ with the xunit console
-# runner under Mono inside Xvfb. Installs what a new machine lacks. Ends with "N passed, N failed".
+# runner under Mono with an Xvfb display. Installs what a new machine lacks. Ends with "N passed, N failed".
 set -u
 cd "$(dirname "$0")"
 
@@ -21,10 +21,18 @@ bash 030_BelviVel/java-setup.sh >/dev/null || exit 1
 # Servers some tests talk to, on 127.0.0.1 (installed from Debian when missing).
 bash tests/038_DnFTPExportTarget.Tests/servers.sh || exit 1
 
+# One X server for all the tests (Windows Forms windows).
+displayfile=$(mktemp)
+Xvfb -displayfd 3 -screen 0 1280x1024x24 -nolisten tcp 3>"$displayfile" >/dev/null 2>&1 &
+xvfb=$!
+trap 'kill $xvfb 2>/dev/null; rm -f "$displayfile"' EXIT
+for i in $(seq 50); do [ -s "$displayfile" ] && break; sleep 0.1; done
+export DISPLAY=":$(head -1 "$displayfile")"
+
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 passed=0; failed=0
 for dll in tests/*/bin/*.Tests.dll; do
-  out=$(MONO_IOMAP=all timeout 900 xvfb-run -a mono "$runner" "$dll" -noshadow 2>&1)
+  out=$(MONO_IOMAP=all timeout 900 mono "$runner" "$dll" -noshadow 2>&1)
   summary=$(echo "$out" | grep -E "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+, Skipped: [0-9]+" | tail -1)
   if [ -z "$summary" ]; then
     echo "$out" | tail -20; echo "$dll: no result"; failed=$((failed + 1)); continue
