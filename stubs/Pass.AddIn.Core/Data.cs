@@ -703,14 +703,80 @@ namespace Pass.AddIn.Core
 
     public class CPAITranslations
     {
+        readonly int _lang1, _lang2;
+
+        public CPAITranslations()
+        {
+        }
+
+        public CPAITranslations(int lang1, int lang2)
+        {
+            _lang1 = lang1;
+            _lang2 = lang2;
+        }
+
+        /// <summary>Host side: the translations, terms and project translations handed in.</summary>
+        public List<CPAITranslation> Translations { get; } = new List<CPAITranslation>();
+
+        public void GetLanguages(ref int lang1, ref int lang2)
+        {
+            lang1 = _lang1;
+            lang2 = _lang2;
+        }
+
+        public uint AddTranslation(string trnstr, string srcstr, int match, string origin)
+        {
+            Translations.Add(new CPAITranslation { Translation = trnstr, Source = srcstr, Match = match, Origin = origin });
+            return 0;
+        }
+
+        public uint AddTerminology(int from, int len, string srcstr, string trnstr, string origin, string definition)
+        {
+            Translations.Add(new CPAITranslation { Translation = trnstr, Source = srcstr, From = from, Length = len, Origin = origin, Definition = definition });
+            return 0;
+        }
+
+        /// <summary>Host side: what the host asks for, and the cookie of an asynchronous request (0 = answer now).</summary>
+        public TranslationType Type { get; set; }
+        public int AsyncCookie { get; set; }
+
+        public new TranslationType GetType()
+        {
+            return Type;
+        }
+
+        public void GetAsyncCookie(ref int cookie)
+        {
+            cookie = AsyncCookie;
+        }
     }
 
+    /// <summary>Host side: one result handed to CPAITranslations.</summary>
+    public class CPAITranslation
+    {
+        public string Translation { get; set; }
+        public string Source { get; set; }
+        public int Match { get; set; }
+        public string Origin { get; set; }
+        public int From { get; set; }
+        public int Length { get; set; }
+        public string Definition { get; set; }
+    }
+
+    /// <summary>A translations component's answer to which lookups it makes and in which string form.</summary>
     public class CPAITranslateData
     {
+        public TranslationType Type { get; set; }
+        public int TagFormatTranslate { get; set; }
     }
 
+    /// <summary>One TM or term database a translations component offers, and the lookups it is used for.</summary>
     public class CPAITransConnection
     {
+        public string ID { get; set; }
+        public string Name { get; set; }
+        public TranslationType Type { get; set; }
+        public TranslationType ActiveTypes { get; set; }
     }
 
     public class CPAIExtProject

@@ -445,16 +445,19 @@ namespace Pass.AddIn.Core
         fullcontextmode = 3,
     }
 
+    /// <summary>Flags (connections report their types OR-ed). One kind of lookup, one value: pre-translation
+    /// {AutoTranslate, PreTranslation, Preview}, fuzzy matches {FuzzyMatch, Fuzzymatch, WordCount}.</summary>
+    [System.Flags]
     public enum TranslationType
     {
-        AutoTranslate = 0,
-        Concordance = 1,
+        AutoTranslate = 1,
+        Concordance = 4,
         FuzzyMatch = 2,
-        Fuzzymatch = 3,
-        PreTranslation = 4,
-        Preview = 5,
-        Terminology = 6,
-        WordCount = 7,
+        Fuzzymatch = 2,
+        PreTranslation = 1,
+        Preview = 1,
+        Terminology = 8,
+        WordCount = 2,
     }
 
     public enum UpdateCtrlFlags
@@ -655,6 +658,10 @@ namespace Pass.AddIn.Core
     {
         PA_PROPERTY_APP_FULL_VERSION = 1,
         ATP_ASSEMBLIES_FOUND = 2,
+        WebProxyAuto = 3,
+        WebProxy = 4,
+        WebProxyUsername = 5,
+        WebProxyPassword = 6,
     }
 
     public enum ResourceDisplayTypeExt
@@ -727,5 +734,26 @@ namespace Pass.AddIn.Core
         PROJECT_ORIGINALFILENAME = 7,
         eLPUName = 8,
         prpStrFilesWorkingFolder = 9,
+    }
+
+    /// <summary>Return codes of the host's translation calls.</summary>
+    public enum PA_RC : uint
+    {
+        OK = 0,
+        ERROR_NOT_SUPPORTED = 0x80070032,
+    }
+
+    /// <summary>The host's web proxy setting (ATProperties.WebProxyAuto).</summary>
+    public enum PA_WEBPROXY
+    {
+        NO_PROXY = 0,
+        AUTO_PROXY = 1,
+    }
+
+    /// <summary>The string form a translation provider takes and returns.</summary>
+    public enum TranslateFormat
+    {
+        Plain = 0,
+        BothFile = 1,
     }
 }

@@ -17,6 +17,7 @@ namespace Pass.AddIn.Core
         public string ReferFile { get; set; }
         public enmPAIStyle Style { get; set; }
         public bool IsRegistration { get; set; }
+        public int Language { get; set; }
     }
 
     /// <summary>The host's side of one loaded add-in.</summary>
@@ -92,6 +93,25 @@ namespace Pass.AddIn.Core
         {
             Log.Add(new KeyValuePair<ATLogType, string>(type, text));
             Console.Error.WriteLine("[" + type + "] " + text);
+        }
+
+        /// <summary>Host side: the results sent back by translators (with their cookies).</summary>
+        public List<KeyValuePair<int, CPAITranslation>> Sent { get; } = new List<KeyValuePair<int, CPAITranslation>>();
+
+        void Send(int cookie, CPAITranslation translation)
+        {
+            lock (Sent)
+                Sent.Add(new KeyValuePair<int, CPAITranslation>(cookie, translation));
+        }
+
+        public void SendTranslation(CPAIAddIn addin, int cookie, string trnstr, string srcstr, int match, string origin)
+        {
+            Send(cookie, new CPAITranslation { Translation = trnstr, Source = srcstr, Match = match, Origin = origin });
+        }
+
+        public void SendTerminology(CPAIAddIn addin, int cookie, int from, int len, string source, string trans, string origin, string definition)
+        {
+            Send(cookie, new CPAITranslation { Translation = trans, Source = source, From = from, Length = len, Origin = origin, Definition = definition });
         }
 
         static int[] _languages;

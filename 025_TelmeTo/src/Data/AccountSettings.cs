@@ -1,5 +1,6 @@
 using System;
 using Com.Idiominc.Webservices.Client;
+using DnFTPExportTarget;
 
 namespace TelmeTo.Data
 {
@@ -20,7 +21,7 @@ namespace TelmeTo.Data
 	    /// </summary>
 	    public string Password
 		{
-			get { return Encryption.DecryptString(_EncryptedPassword, ""); }
+			get { return Encryption.DecryptString(_EncryptedPassword, "wspsl"); }
             set { _EncryptedPassword = Encryption.EncryptString(value, "wspsl"); }
 		}
 

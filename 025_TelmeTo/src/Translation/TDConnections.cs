@@ -360,6 +360,41 @@ namespace TelmeTo.Translation
         }
 
         /// <summary>
+        /// Collects the terms that hold the source string from every active terminology-enabled
+        /// database, for the lookup dialog. Null when the worker was cancelled.
+        /// </summary>
+        internal List<TermLookup> LookupTerminology(TerminologyTask task, WorldServerSettings settings, System.ComponentModel.BackgroundWorker worker)
+        {
+            var lookups = new List<TermLookup>();
+            lock (_LockObject)
+            {
+                this.BuildList(task.SrcLang, task.TrnLang, settings);
+
+                foreach (TDConnection conn in this)
+                {
+                    if (worker.CancellationPending)
+                        return null;
+                    if (!conn.Active || !conn.Settings.UseForTerminology || conn.TD == null)
+                        continue;
+
+                    try
+                    {
+                        foreach (WSTdTerm term in conn.TD.lookup(task.SourceString, conn.SrcLang, conn.TrgLang))
+                            lookups.Add(new TermLookup(term, conn.Settings));
+                    }
+                    catch (Exception ex)
+                    {
+                        _ApplicationTools.WriteLog(Resources.strTDException2, ATLogType.Error);
+                        _ApplicationTools.WriteLog(string.Format(Resources.strServerInfo, conn.Settings.Account), ATLogType.Information);
+                        _ApplicationTools.WriteLog(string.Format(Resources.strMessageInfo, ex.Message), ATLogType.Information);
+                        conn.Active = false;
+                    }
+                }
+            }
+            return lookups;
+        }
+
+        /// <summary>
         /// Pairs a found term with the settings of the database it came from.
         /// </summary>
         public class TermLookup
