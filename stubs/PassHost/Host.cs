@@ -68,7 +68,17 @@ namespace PassHost
                 AddIn addIn = AddInManager.RequestAddInComponent<AddIn>(i);
                 if (addIn == null) continue;
                 CPAIInit init = new CPAIInit();
-                int rc = addIn.Initialize(init, AppTools, paiAddIn);
+                int rc;
+                try
+                {
+                    rc = addIn.Initialize(init, AppTools, paiAddIn);
+                }
+                catch (Exception e)
+                {
+                    // As the host does: an add-in whose Initialize throws is not loaded.
+                    AppTools.WriteLog(string.Format("Add-in {0} not loaded (Initialize failed: {1})", paiAddIn.Name, e.Message), ATLogType.Information);
+                    continue;
+                }
                 if (rc != 0)
                 {
                     AppTools.WriteLog(string.Format("Add-in {0} not loaded (Initialize returned 0x{1:X8})", paiAddIn.Name, rc), ATLogType.Information);
@@ -308,6 +318,90 @@ namespace PassHost
             for (int i = 0; parser.GetTargetPathRule(i, ref name, ref desc, ref path) == 0; i++)
                 rules.Add(new[] { name, desc, path });
             return rules;
+        }
+
+        /// <summary>Ends every loaded add-in as the host does when it closes (Exit).</summary>
+        public void Exit()
+        {
+            foreach (LoadedAddIn addIn in AddIns)
+                addIn.Component.Exit();
+        }
+
+        static int _cookie;
+
+        /// <summary>Has the translations component look the text up (source language en-US): pretranslate answers at
+        /// once; fuzzy, concordance and terms-async are answered through the host with a cookie, collected until
+        /// the answers stop (or 2 s without any); terms, search and lookup (the add-in's dialog) answer at once.</summary>
+        public List<CPAITranslation> Translate(LoadedAddIn addIn, string mode, int language, string text)
+        {
+            Translations component = Component<Translations>(addIn);
+            int cookie = System.Threading.Interlocked.Increment(ref _cookie);
+            CPAITranslations trans = new CPAITranslations(SourceLanguage, language);
+            switch (mode)
+            {
+                case "pretranslate":
+                    trans.Type = TranslationType.PreTranslation;
+                    component.Translate(text, 100, 10, trans);
+                    return trans.Translations;
+                case "fuzzy":
+                    trans.Type = TranslationType.Fuzzymatch;
+                    trans.AsyncCookie = cookie;
+                    component.Translate(text, 50, 10, trans);
+                    break;
+                case "concordance":
+                    trans.Type = TranslationType.Concordance;
+                    trans.AsyncCookie = cookie;
+                    component.GetConcordances(text, 50, 10, trans);
+                    break;
+                case "terms-async":
+                    trans.Type = TranslationType.Terminology;
+                    component.GetTerminology(text, trans, cookie, 100, 10);
+                    break;
+                case "terms":
+                    trans.Type = TranslationType.Terminology;
+                    component.GetSyncTerminology(text, trans);
+                    return trans.Translations;
+                case "search":
+                    trans.Type = TranslationType.Terminology;
+                    component.SearchTerminology(text, trans);
+                    return trans.Translations;
+                case "lookup":
+                    component.LookupTerminology(text, SourceLanguage, language);
+                    return trans.Translations;
+                default:
+                    throw new HostException("No translation mode " + mode);
+            }
+            List<CPAITranslation> sent = new List<CPAITranslation>();
+            for (int quiet = 0; quiet < (sent.Count == 0 ? 2000 : 300); quiet += 50)
+            {
+                System.Threading.Thread.Sleep(50);
+                lock (AppTools.Sent)
+                {
+                    List<CPAITranslation> now = AppTools.Sent.Where(p => p.Key == cookie).Select(p => p.Value).ToList();
+                    if (now.Count != sent.Count)
+                        quiet = 0;
+                    sent = now;
+                }
+            }
+            return sent;
+        }
+
+        /// <summary>Has the translations component store a translation, or a term (store-term).</summary>
+        public uint Store(LoadedAddIn addIn, bool term, int language, string source, string translation)
+        {
+            Translations component = Component<Translations>(addIn);
+            return term ? component.StoreTerminology(source, translation, SourceLanguage, language)
+                : component.StoreTranslation(source, translation, SourceLanguage, language, 0, null);
+        }
+
+        /// <summary>The TMs and term databases the translations component offers, by index until it returns false.</summary>
+        public List<CPAITransConnection> TransConnections(LoadedAddIn addIn)
+        {
+            Translations component = Component<Translations>(addIn);
+            List<CPAITransConnection> connections = new List<CPAITransConnection>();
+            for (CPAITransConnection c = new CPAITransConnection(); component.GetTransConnection(connections.Count, c); c = new CPAITransConnection())
+                connections.Add(c);
+            return connections;
         }
 
         CPAICustomFile NewFile(string source, int language, string target)

@@ -21,7 +21,10 @@ namespace PassHost
   export <add-in> <out file> <parser add-in> <source file> <language> <translations.tsv>
   options <add-in> <source file> source|target|all
   convert <add-in> <source file>
-  rules <add-in>";
+  rules <add-in>
+  translate <add-in> pretranslate|fuzzy|concordance|terms|terms-async|search|lookup <language> <text>
+  translate <add-in> store|store-term <language> <source text> <translation>
+  translate <add-in> connections";
 
         public static int Main(string[] args)
         {
@@ -48,6 +51,10 @@ namespace PassHost
                 {
                     Console.Error.WriteLine("Error: " + e.Message);
                     return 1;
+                }
+                finally
+                {
+                    host.Exit();
                 }
             }
         }
@@ -140,6 +147,20 @@ namespace PassHost
                         o.WriteLine("files\t{0}\t{1}\t0x{2:X}", data.FileExt, data.FileDesc, data.Flags);
                         return 0;
                     }
+                case "translate/5":
+                    foreach (CPAITranslation t in host.Translate(host.Find(args[1]), args[2], Host.Language(args[3]), args[4]))
+                        o.WriteLine("{0}\t{1}\t{2}\t{3}\t{4}\t{5}", t.Match, t.From, t.Length, t.Source, t.Translation, t.Origin);
+                    return 0;
+                case "translate/6":
+                    {
+                        uint rc = host.Store(host.Find(args[1]), args[2] == "store-term", Host.Language(args[3]), args[4], args[5]);
+                        o.WriteLine("{0}: 0x{1:X8}", args[2], rc);
+                        return rc == 0 ? 0 : 1;
+                    }
+                case "translate/3":
+                    foreach (CPAITransConnection c in host.TransConnections(host.Find(args[1])))
+                        o.WriteLine("{0}\t{1}\t{2}\t{3}", c.ID, c.Name, c.Type, c.ActiveTypes);
+                    return 0;
                 case "export/7":
                     {
                         int rc = host.Export(host.Find(args[1]), args[2], host.Find(args[3]), args[4], Host.Language(args[5]), Host.ReadTranslations(args[6]));
