@@ -13,10 +13,13 @@ fi
 
 dotnet build Parts.sln -nologo -clp:ErrorsOnly -p:WarningLevel=0 || { echo "build failed"; exit 1; }
 
+# Servers some tests talk to, on 127.0.0.1 (installed from Debian when missing).
+bash tests/038_DnFTPExportTarget.Tests/servers.sh || exit 1
+
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 passed=0; failed=0
 for dll in tests/*/bin/*.Tests.dll; do
-  out=$(MONO_IOMAP=all xvfb-run -a mono "$runner" "$dll" -noshadow 2>&1)
+  out=$(MONO_IOMAP=all timeout 900 xvfb-run -a mono "$runner" "$dll" -noshadow 2>&1)
   summary=$(echo "$out" | grep -E "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+, Skipped: [0-9]+" | tail -1)
   if [ -z "$summary" ]; then
     echo "$out" | tail -20; echo "$dll: no result"; failed=$((failed + 1)); continue

@@ -6,9 +6,7 @@ namespace VelnoBex
     using System.IO;
     using System.Reflection;
     using Pass.AddIn.Core;
-    using VelnoBex.Translators;
     using VelnoBex.Interfaces;
-    using VelnoBex.Providers;
     using Pass.AddIn.Framework;
     using VelnoBex.TranslationManagers;
     using PExceptionLogger;
@@ -336,11 +334,11 @@ namespace VelnoBex
         public static void SetIndexState(TMType type, ITMConnection connection)
         {
             // Common-glossary connections go to the glossary manager; any other glossary context
-            // goes to the project manager. Types other than CommonGlossary and ProjectTM are
+            // goes to the project manager. Types other than GlossaryTM and ProjectTM are
             // ignored.
             lock (m_Lock)
             {
-                if (type == TMType.CommonGlossary)
+                if (type == TMType.GlossaryTM)
                 {
                     if (connection.GlossaryContext == GlossaryContext.CommonGlossaryContext)
                     {

@@ -656,6 +656,7 @@ namespace Pass.AddIn.Core
 
     public enum ATProperties
     {
+        ImportFilesPath = 0,
         PA_PROPERTY_APP_FULL_VERSION = 1,
         ATP_ASSEMBLIES_FOUND = 2,
         WebProxyAuto = 3,
@@ -716,6 +717,8 @@ namespace Pass.AddIn.Core
 
     public enum ProjectProperties
     {
+        /// <summary>The project's folder; 038 reads it as (ProjectProperties)(-1).</summary>
+        ProjectFolder = -1,
         PROJECT_DIRECTORY = 0,
         ProjectDir = 0,
         Name = 1,
@@ -723,9 +726,9 @@ namespace Pass.AddIn.Core
         PR_PRJNAME = 1,
         ProjectName = 1,
         eProjectName = 1,
-        Id = 2,
-        PP_PROJECT_ID = 2,
-        ProjectId = 2,
+        Id = -10,
+        PP_PROJECT_ID = -10,
+        ProjectId = -10,
         PRI_FILENAME = 3,
         ProjectFileName = 3,
         InternalID = 4,
@@ -755,5 +758,35 @@ namespace Pass.AddIn.Core
     {
         Plain = 0,
         BothFile = 1,
+    }
+
+    public enum GlossaryContext
+    {
+        CommonGlossaryContext = 0,
+        CommonGlossary = 0,
+        ProjectGlossaryContext = 1,
+        ProjectGlossary = 1,
+        Project = 1,
+        ProjectLocalGlossaryContext = 2,
+        BilingualGlossary = 3,
+    }
+
+    public enum GlossaryState
+    {
+        Created = 0,
+        Indexing = 1,
+        Fetching = 2,
+        Indexed = 3,
+        Complete = 3,
+        Invalid = 4,
+        Error = 5,
+    }
+}
+
+namespace Pass
+{
+    public enum PlcProperties
+    {
+        atProjectState = 0,
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the host application's add-in API (Pass.AddIn.Core): what the host hands to export-target tools
-// (tool info, export target data and files, project import, data and temp folders) and the return codes they use.
+// (project import) and the return codes they use.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -41,28 +41,6 @@ namespace Pass.AddIn.Core
                 return unchecked((int)0x80004005);
             Imports.Add(new ProjectImport { Format = format, FileName = file, Content = File.ReadAllText(file), Flags = flags, StringListIDs = stringListIds });
             return PAIErrors.PAI_OK;
-        }
-    }
-
-    public partial class CPAIApplicationTools
-    {
-        public string GetTempProjectFolder()
-        {
-            string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "PassHost", "project");
-            Directory.CreateDirectory(folder);
-            return folder;
-        }
-
-        /// <summary>Flags are not drawn by the stand-in.</summary>
-        public void DrawLanguageFlag(IntPtr hdc, Rectangle bounds, int langId, bool disabled)
-        {
-        }
-
-        /// <summary>Host-internal messages (such as help requests) are logged only.</summary>
-        public int _InternalMessage(string message, int param, string text)
-        {
-            WriteLog(message + " " + text, ATLogType.enmATLogInformation);
-            return 0;
         }
     }
 }

@@ -6,6 +6,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using Pass.AddIn.Core;
 using Pass.AddIn.Framework;
 
@@ -320,13 +321,6 @@ namespace PassHost
             return rules;
         }
 
-        /// <summary>Ends every loaded add-in as the host does when it closes (Exit).</summary>
-        public void Exit()
-        {
-            foreach (LoadedAddIn addIn in AddIns)
-                addIn.Component.Exit();
-        }
-
         static int _cookie;
 
         /// <summary>Has the translations component look the text up (source language en-US): pretranslate answers at
@@ -404,6 +398,55 @@ namespace PassHost
             return connections;
         }
 
+        /// <summary>Opens the project whose data folder is the folder (the add-ins keep their project settings there).</summary>
+        public CPAIProject OpenProject(string folder)
+        {
+            folder = Path.GetFullPath(folder);
+            Directory.CreateDirectory(folder);
+            AppTools.ProjectFolder = folder;
+            AppTools.Properties[Pass.PlcProperties.atProjectState] = 1;
+            AppTools.Properties[ATProperties.ImportFilesPath] = folder;
+            CPAIProject project = new CPAIProject();
+            project.SetProperty(ProjectProperties.ProjectFolder, folder);
+            return project;
+        }
+
+        /// <summary>The project's target file of the source file in the language (folder/language/file name), written
+        /// through the parser when the mode sends it; a file to fetch is only named.</summary>
+        public CPAIExportTargetFile TargetFile(CPAIProject project, SyncBundleMode mode, LoadedAddIn parser, string source, int language,
+            Dictionary<string, string> translations)
+        {
+            string folder = Path.Combine((string)project.GetProperty(ProjectProperties.ProjectFolder), new CultureInfo(language).Name);
+            string target = Path.Combine(folder, Path.GetFileName(source));
+            if (mode == SyncBundleMode.BUNDLE_TO_FTP_UPLOAD || mode == SyncBundleMode.BUNDLE_TO_CONNECTION_UPLOAD || mode == SyncBundleMode.BUNDLE_TO_PROJECT_UPLOAD)
+            {
+                Directory.CreateDirectory(folder);
+                Generate(parser, source, target, language, translations);
+            }
+            return new CPAIExportTargetFile { Path = target, Mode = mode, LangID = language, ExportInfo = string.Empty };
+        }
+
+        /// <summary>Asks the tool for its export target for the format, then hands it the files to export.</summary>
+        public uint ToolHandleExport(LoadedAddIn addIn, string format, CPAIProject project, List<CPAIExportTargetFile> files)
+        {
+            Pass.AddIn.Framework.Tools tools = Component<Pass.AddIn.Framework.Tools>(addIn);
+            CPAIExportTargetData data = new CPAIExportTargetData();
+            if (!tools.ToolGetExportTargetData(format, data))
+                throw new HostException(string.Format("{0} has no export target for {1}", addIn.Name, format));
+            Out.WriteLine("export target: {0}", data.TargetName);
+            return tools.ToolHandleExport(format, project, files);
+        }
+
+        public int ToolSynchronizeBundle(LoadedAddIn addIn, CPAIProject project, List<CPAIExportTargetFile> files, bool silent)
+        {
+            return Component<Pass.AddIn.Framework.Tools>(addIn).ToolSynchronizeBundle(project, files, silent);
+        }
+
+        public int MacroMessage(LoadedAddIn addIn, string command, int lPar, string strPar)
+        {
+            return addIn.Component.OnMacroMessage(command, lPar, strPar);
+        }
+
         CPAICustomFile NewFile(string source, int language, string target)
         {
             CPAICustomFile file = new CPAICustomFile();
@@ -465,6 +508,134 @@ namespace PassHost
         public static string Unescape(string text)
         {
             return System.Text.RegularExpressions.Regex.Replace(text, "\\\\x([0-9a-fA-F]{2})", m => ((char)System.Convert.ToInt32(m.Groups[1].Value, 16)).ToString());
+        }
+
+        /// <summary>Ends every loaded add-in as the host does when it closes (Exit).</summary>
+        public void Exit()
+        {
+            foreach (LoadedAddIn addIn in AddIns)
+                addIn.Component.Exit();
+        }
+
+        /// <summary>The add-in's glossary translator, started as the host starts it (Initialize); the caller ends it
+        /// with Destroy.</summary>
+        public IPAINetGlossaryTranslator GlossaryTranslator(LoadedAddIn addIn)
+        {
+            IPAINetGlossaryTranslator translator = Component<GlossaryTranslation>(addIn).GetGlossaryTranslator();
+            int rc = translator.Initialize();
+            if (rc != 0)
+                throw new HostException(string.Format("Glossary translator of {0} not started (0x{1:X8})", addIn.Name, rc));
+            return translator;
+        }
+
+        /// <summary>Adds a common glossary to the host's list; transType: what it is used for (flags).</summary>
+        public CPAIGlossary AddGlossary(string path, int transType)
+        {
+            CPAIGlossary glossary = new CPAIGlossary { Path = Path.GetFullPath(path), Enabled = true, TransType = transType,
+                Context = GlossaryContext.CommonGlossaryContext };
+            AppTools.Glossaries.Add(glossary);
+            return glossary;
+        }
+
+        /// <summary>The host's project (id 1) in a folder; attached = open in the host.</summary>
+        public static CPAIProject NewProject(string folder, string name, bool attached)
+        {
+            CPAIProject project = new CPAIProject { Attached = attached };
+            project.SetProperty(ProjectProperties.Path, Path.GetFullPath(folder));
+            project.SetProperty(ProjectProperties.Name, name);
+            project.SetProperty(ProjectProperties.Id, 1);
+            return project;
+        }
+
+        public uint ProjectEvent(LoadedAddIn addIn, PassoloEvent ev, CPAIProject project)
+        {
+            return Component<Events>(addIn).OnProjectEvent(ev, project);
+        }
+
+        /// <summary>Has the translator index a glossary (project null: a common glossary) unless its index is valid,
+        /// and waits for the background indexing to end. Returns the index state.</summary>
+        public GlossaryState IndexGlossary(IPAINetGlossaryTranslator translator, CPAIGlossary glossary, CPAIProject project)
+        {
+            project = project ?? new CPAIProject();
+            translator.GetIndexState(DateTime.Now, glossary, project);
+            if (glossary.State == GlossaryState.Indexed)
+                return glossary.State;
+            return WaitForIndex(translator, glossary, project, () => translator.CreateGlossaryIndex(glossary, project));
+        }
+
+        /// <summary>Exports the project's strings (id, source, translation) to a CSV file and has the translator
+        /// index them; waits for the background indexing to end. Returns the index state.</summary>
+        public GlossaryState IndexProject(IPAINetGlossaryTranslator translator, CPAIProject project, int language, List<string[]> strings)
+        {
+            string csv = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".csv");
+            using (StreamWriter writer = new StreamWriter(csv, false, Encoding.Unicode))
+            {
+                writer.WriteLine("ID\t{0}\t{1}", SourceLanguage, language);
+                foreach (string[] item in strings)
+                    writer.WriteLine(string.Join("\t", item.Select(EscapeCsv)));
+            }
+            CPAIGlossary glossary = new CPAIGlossary { Path = string.Empty };
+            return WaitForIndex(translator, glossary, project, () => translator.CreateProjectIndex(csv, project));
+        }
+
+        static string EscapeCsv(string text)
+        {
+            return text.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r");
+        }
+
+        /// <summary>Starts the indexing with the host's (ordered) UI context, then asks for the state until it is no
+        /// longer Indexing (one minute at most).</summary>
+        static GlossaryState WaitForIndex(IPAINetGlossaryTranslator translator, CPAIGlossary glossary, CPAIProject project, Func<int> create)
+        {
+            SynchronizationContext previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(new OrderedSynchronizationContext());
+            int rc;
+            try
+            {
+                rc = create();
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+            }
+            if (rc != 0)
+                throw new HostException(string.Format("Index not created (0x{0:X8})", rc));
+            DateTime end = DateTime.Now.AddMinutes(1);
+            do
+            {
+                Thread.Sleep(100);
+                translator.GetIndexState(DateTime.Now, glossary, project);
+            }
+            while (glossary.State == GlossaryState.Indexing && DateTime.Now < end);
+            return glossary.State;
+        }
+
+        /// <summary>Has the token check component check one translated string; both custom checks (terminology
+        /// 16779264, blocked words 16781312) are on. Returns the errors reported.</summary>
+        public List<string> CheckToken(LoadedAddIn addIn, CPAIProject project, int language, string source, string translation)
+        {
+            CPAIToken token = new CPAIToken();
+            token.SetProperty(enmTokenProperties.tkpDefaultString, source);
+            token.SetProperty(enmTokenProperties.Pe_intNumCharacters, source.Length);
+            token.SetTargetProperty(enmTokenProperties.tkpDefaultString, translation);
+            CPAIResource resource = new CPAIResource(null, "String", "1", language)
+            {
+                Project = project,
+                ListInfo = new CPAIListInfo { Lang1 = SourceLanguage, Lang2 = language },
+                IsTargetList = true
+            };
+            CPAITokenCheck checker = new CPAITokenCheck();
+            checker.Options.Add(16779264);
+            checker.Options.Add(16781312);
+            TokenCheck check = Component<TokenCheck>(addIn);
+            check.CheckToken(token, resource, checker);
+            return checker.Errors.Select(e => e.Value).ToList();
+        }
+
+        /// <summary>Reads a UTF-8 file of project strings: one "string id TAB source TAB translation" a line.</summary>
+        public static List<string[]> ReadProjectStrings(string path)
+        {
+            return File.ReadAllLines(path, Encoding.UTF8).Select(l => l.Split('\t')).Where(f => f.Length >= 3).ToList();
         }
 
         /// <summary>An LCID from a language code such as de-DE.</summary>

@@ -1,5 +1,8 @@
-// Stand-in for the host automation library's settings profile (PassLib.PlProfile): the profile file that
-// the add-in's settings go to, as set by its callers.
+// Stand-in for the host automation library's settings profile (PassLib.PlProfile): the profile file an add-in's
+// settings go to, as set by its callers, read as "section/key=value" lines.
+using System.Collections.Generic;
+using System.IO;
+
 namespace PassLib
 {
     public static partial class PlProfile
@@ -19,6 +22,8 @@ namespace PassLib
             ptPassolo,
         }
 
+        static readonly Dictionary<string, string> _values = new Dictionary<string, string>();
+
         public static string ProfileName { get; private set; }
         public static ProfileType Type { get; private set; }
 
@@ -26,6 +31,22 @@ namespace PassLib
         {
             ProfileName = name;
             Type = type;
+            _values.Clear();
+            if (!File.Exists(name))
+                return;
+            foreach (string line in File.ReadAllLines(name))
+            {
+                int eq = line.IndexOf('=');
+                if (eq > 0)
+                    _values[line.Substring(0, eq)] = line.Substring(eq + 1);
+            }
+        }
+
+        public static int GetInt(string section, string key)
+        {
+            string value;
+            int result;
+            return _values.TryGetValue(section + "/" + key, out value) && int.TryParse(value, out result) ? result : 0;
         }
     }
 }
