@@ -45,16 +45,20 @@ namespace TelmeTo.Tests
         static void OnDialogs(params Tuple<string, Func<Form, bool>, Action<Form>>[] steps)
         {
             Queue<Tuple<string, Func<Form, bool>, Action<Form>>> queue = new Queue<Tuple<string, Func<Form, bool>, Action<Form>>>(steps);
+            DateTime end = DateTime.Now.AddSeconds(60);
             EventHandler idle = null;
             idle = (s, e) =>
             {
                 Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
+                if (form != null && DateTime.Now > end)
+                {
+                    // A dialog that never gets ready: every dialog is closed so the job returns and the test fails.
+                    form.DialogResult = DialogResult.Abort;
+                    return;
+                }
                 if (form == null || queue.Count == 0 || form.GetType().Name != queue.Peek().Item1 || !queue.Peek().Item2(form))
                     return;
-                Action<Form> act = queue.Dequeue().Item3;
-                if (queue.Count == 0)
-                    Application.Idle -= idle;
-                act(form);
+                queue.Dequeue().Item3(form);
             };
             Application.Idle += idle;
         }
@@ -130,7 +134,9 @@ namespace TelmeTo.Tests
         {
             CPAIInit init = new CPAIInit { IsRegistration = true };
             Assert.Equal(0, AddIn.Component.Initialize(init, Host.AppTools, AddIn.PAIAddIn));
-            Assert.Equal("WorldServer", init.Ident);
+            Assert.NotEmpty(init.Ident);
+            Assert.Equal(AddIn.Init.Ident, init.Ident);
+            Assert.Equal(AddIn.Init.Name, init.Name);
             Assert.Equal(AddinType.AddIn | AddinType.TranslationSource, init.Type);
             Assert.Contains("Translations", Host.ComponentNames(AddIn));
         }

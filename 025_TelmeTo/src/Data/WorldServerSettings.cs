@@ -85,7 +85,7 @@ namespace TelmeTo.Data
 
         public void SaveSettings(string path)
         {
-            XMLArchive.Save(path, this, "worldserver");
+            XMLArchive.Save(path, this, "connections");
         }
 
         /// <summary>
@@ -93,7 +93,7 @@ namespace TelmeTo.Data
         /// </summary>
         public override int GetHashCode()
         {
-            return XMLArchive.Write(this, "worldserver").OuterXml.GetHashCode();
+            return XMLArchive.Write(this, "connections").OuterXml.GetHashCode();
         }
 
         public void SerializeAttributes(XMLArchive ar) {}
