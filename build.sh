@@ -16,7 +16,8 @@ fi
 dotnet build Parts.sln -nologo -clp:ErrorsOnly -p:WarningLevel=0 || { echo "build failed"; exit 1; }
 
 # Java and apktool where the Android parser (030) looks for them.
-bash 030_BelviVel/java-setup.sh >/dev/null || exit 1
+# (Mono now and then crashes at the exit of a short program: try again.)
+for try in 1 2 3; do bash 030_BelviVel/java-setup.sh >/dev/null 2>&1 && break; done
 
 # Servers some tests talk to, on 127.0.0.1 (installed from Debian when missing).
 bash tests/038_DnFTPExportTarget.Tests/servers.sh || exit 1

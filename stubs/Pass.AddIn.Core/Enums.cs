@@ -662,6 +662,10 @@ namespace Pass.AddIn.Core
         UserName = 7,
         AddInLicensed = 3,
         ApplicationTypeNET = 4,
+        WebProxyAuto = 10,
+        WebProxy = 11,
+        WebProxyUsername = 12,
+        WebProxyPassword = 13,
     }
 
     public enum ResourceDisplayTypeExt
@@ -761,6 +765,27 @@ namespace Pass.AddIn.Core
     {
         Source = 0,
         Target = 1,
+    }
+
+    /// <summary>Return codes of the host's translation calls.</summary>
+    public enum PA_RC : uint
+    {
+        OK = 0,
+        ERROR_NOT_SUPPORTED = 0x80070032,
+    }
+
+    /// <summary>The host's web proxy setting (ATProperties.WebProxyAuto).</summary>
+    public enum PA_WEBPROXY
+    {
+        NO_PROXY = 0,
+        AUTO_PROXY = 1,
+    }
+
+    /// <summary>The string form a translation provider takes and returns.</summary>
+    public enum TranslateFormat
+    {
+        Plain = 0,
+        BothFile = 1,
     }
 
     public enum GlossaryContext

@@ -17,6 +17,7 @@ namespace Pass.AddIn.Core
         public string ReferFile { get; set; }
         public enmPAIStyle Style { get; set; }
         public bool IsRegistration { get; set; }
+        public int Language { get; set; }
         /// <summary>The project events the add-in asks the host for.</summary>
         public PassoloEvent Events { get; set; }
     }

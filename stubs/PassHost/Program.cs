@@ -24,6 +24,9 @@ namespace PassHost
   options <add-in> <source file> source|target|all
   convert <add-in> <source file>
   rules <add-in>
+  translate <add-in> pretranslate|fuzzy|concordance|terms|terms-async|search|lookup <language> <text>
+  translate <add-in> store|store-term <language> <source text> <translation>
+  translate <add-in> connections
   glossary-index <add-in> <glossary file>
   glossary-translate <add-in> <glossary file> <language> <min match> <text>
   project-index <add-in> <project folder> <project name> <language> <strings.tsv>
@@ -32,7 +35,6 @@ namespace PassHost
   tool-export <add-in> <format> <project folder> <parser add-in> <source file> <language> <translations.tsv>
   tool-sync <add-in> <mode> <silent|interactive> <project folder> <parser add-in> <source file> <language> <translations.tsv>
   macro <add-in> <command> <text>
-  translate <add-in> <source lang> <target lang> <text>   (pretranslation, then the asynchronous answers)
   translations <add-in> connections
   translations <add-in> pretranslate|fuzzy|concordance <language> <text>
   translations <add-in> pretranslate-strings|fuzzy-strings <language> <strings.tsv>
@@ -164,16 +166,19 @@ namespace PassHost
                         return 0;
                     }
                 case "translate/5":
+                    foreach (CPAITranslation t in host.Translate(host.Find(args[1]), args[2], Host.Language(args[3]), args[4]))
+                        o.WriteLine("{0}\t{1}\t{2}\t{3}\t{4}\t{5}", t.Match, t.From, t.Length, t.Source, t.Translation, t.Origin);
+                    return 0;
+                case "translate/6":
                     {
-                        LoadedAddIn addIn = host.Find(args[1]);
-                        List<CPAITranslation> sent;
-                        foreach (CPAITranslation t in host.Translate(addIn, Host.Language(args[2]), Host.Language(args[3]), args[4], out sent))
-                            o.WriteLine("pretranslation\t{0}\t{1}\t{2}", t.Origin, t.Match, t.Translation);
-                        foreach (CPAITranslation t in sent)
-                            o.WriteLine("sent\t{0}\t{1}\t{2}\t{3}", t.Cookie, t.Origin, t.Match, t.Translation);
-                        addIn.Component.Exit();
-                        return 0;
+                        uint rc = host.Store(host.Find(args[1]), args[2] == "store-term", Host.Language(args[3]), args[4], args[5]);
+                        o.WriteLine("{0}: 0x{1:X8}", args[2], rc);
+                        return rc == 0 ? 0 : 1;
                     }
+                case "translate/3":
+                    foreach (CPAITransConnection c in host.TransConnections(host.Find(args[1])))
+                        o.WriteLine("{0}\t{1}\t{2}\t{3}", c.ID, c.Name, c.Type, c.ActiveTypes);
+                    return 0;
                 case "export/7":
                     {
                         int rc = host.Export(host.Find(args[1]), args[2], host.Find(args[3]), args[4], Host.Language(args[5]), Host.ReadTranslations(args[6]));
