@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 
-using ICSharpCode.SharpDevelop.Services;
 
 using Mono.Cecil;
 

@@ -196,6 +196,14 @@ public struct DotNetObjectValue
         Invariant = 13,     // Text part is Invariant String, TypeName holds its type
 
         Binary = 14,        // Data part is a generic byte[]
+
+        NULL = Null,
+        FONT = Font,
+        Bool = Boolean,
+        Int32 = Int,
+        Byte = SByte,
+        AsInt = Enum,       // enum value, stored as int or string
+        Full = Invariant,
     };
 
     public EType ObjType;

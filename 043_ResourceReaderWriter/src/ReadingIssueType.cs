@@ -11,5 +11,9 @@ namespace ResourceReaderWriter
     DifferentOriginalFramework = 3,
     ParseError = 4,
     Comment = 5,
+    ASSEMBLY_LOAD_ERROR = 6,
+    FONT_NOT_INSTALLED = MissingFont,
+    TYPE_LOAD_ERROR = MissingType,
+    FRAMEWORK_ERROR = DifferentOriginalFramework,
   }
 }

@@ -29,3 +29,15 @@ namespace Pass.AddIn.Core
         public const int PAIOK = 0;
     }
 }
+
+namespace Pass.AddIn.Core
+{
+    /// <summary>Parse action codes as 018 gets them from 017 (1 scan, 3 manage); transfer and multi-language by their use in 018.</summary>
+    public static class CPConst
+    {
+        public const int ACT_SCAN = 1;
+        public const int ACT_TRANSFER = 2;
+        public const int ACT_MANAGE = 3;
+        public const int ACT_MULTI = 4;
+    }
+}

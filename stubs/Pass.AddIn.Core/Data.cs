@@ -8,6 +8,12 @@ namespace Pass.AddIn.Core
     /// <summary>Base of the host objects that carry properties.</summary>
     public class CPAIWrapperBase : MarshalByRefObject
     {
+        /// <summary>A value of any kind under a property name (017: binary data, list indexes).</summary>
+        public void SetProperty(string property, object value)
+        {
+            Properties[property] = value;
+        }
+
         /// <summary>Property values by key: an enum member of a property enum, or a property name.</summary>
         protected readonly Dictionary<object, object> Properties = new Dictionary<object, object>();
 
@@ -31,6 +37,59 @@ namespace Pass.AddIn.Core
     /// <summary>One string of a resource: source values, and the translation the host holds for it.</summary>
     public class CPAIToken : CPAIWrapperBase
     {
+        /// <summary>A property by name is one of the string's custom properties.</summary>
+        public new void SetProperty(string property, object value)
+        {
+            Properties[property] = value;
+            CustomProperties.SetProperty(property, value);
+        }
+
+        public object GetProperty(int property, PropSelectionType selection)
+        {
+            return Get(property, selection);
+        }
+
+        /// <summary>Host side: the resource the string was handed to.</summary>
+        public CPAIResource Resource { get; set; }
+
+        /// <summary>Host side: the flags of the last Update (TokenUpdate/PAITokenFilter), 0 = none since.</summary>
+        public uint UpdatedFlags { get; private set; }
+
+        public CPAIResource GetResource()
+        {
+            return Resource;
+        }
+
+        public CPAICustomProperties GetCustomProperties()
+        {
+            return CustomProperties;
+        }
+
+        /// <summary>Hands the changed values to the host; the stand-in holds them already and keeps the flags.</summary>
+        public void Update(uint flags)
+        {
+            UpdatedFlags = flags;
+        }
+
+        public void DefineProperty(int property, object value, PropertyFlags flags)
+        {
+            Properties[property] = value;
+        }
+
+        /// <summary>The string's description: the resource's name (DSCF_CATEGORY_NAME) and the element, without
+        /// accelerators or ampersands when asked.</summary>
+        public string GetDescription(int flags)
+        {
+            string text = GetProperty(enmTokenProperties.tpcElement) as string ?? string.Empty;
+            if ((flags & (int)DescriptionFlags.DSCF_NO_ACCELERATORS) != 0 && text.IndexOf('\t') >= 0)
+                text = text.Substring(0, text.IndexOf('\t'));
+            if ((flags & (int)DescriptionFlags.DSCF_NO_AMPERSANDS) != 0)
+                text = text.Replace("&", string.Empty);
+            if ((flags & (int)DescriptionFlags.DSCF_CATEGORY_NAME) != 0 && Resource != null)
+                text = Resource.ID + ": " + text;
+            return text;
+        }
+
         /// <summary>Host side: the token's custom properties (attribute values).</summary>
         public CPAICustomProperties CustomProperties { get; } = new CPAICustomProperties();
 
@@ -131,6 +190,33 @@ namespace Pass.AddIn.Core
     /// <summary>One resource of a source file, with its strings.</summary>
     public class CPAIResource : CPAIWrapperBase
     {
+        /// <summary>Host side: the sub-resources (e.g. the menus of a form).</summary>
+        public List<CPAIResource> SubResources { get; } = new List<CPAIResource>();
+
+        /// <summary>True for the resource of a translation list.</summary>
+        public bool IsTranslation()
+        {
+            return IsTargetList;
+        }
+
+        public CPAIResource HandleSubResource(int type, string id, int lang, int flags)
+        {
+            CPAIResource sub = new CPAIResource(_file, type.ToString(), id, lang);
+            SubResources.Add(sub);
+            return sub;
+        }
+
+        /// <summary>A property by its numeric id (ids the enumerations do not name).</summary>
+        public object GetProperty(int property)
+        {
+            return GetProperty(property.ToString());
+        }
+
+        public void SetProperty(int property, object value)
+        {
+            Properties[property.ToString()] = value;
+        }
+
         readonly CPAICustomFile _file;
         CPAIToken _pending;
 
@@ -140,6 +226,12 @@ namespace Pass.AddIn.Core
             Type = type;
             ID = id;
             Lang = lang;
+            // What the host answers about a resource it was handed: its GUID, type (-2) and name.
+            Properties[enmDefaultResourceProperties.rpcGUID] = Guid.NewGuid().ToString("B");
+            Properties[(enmDefaultResourceProperties)(-2)] = type;
+            Properties[enmDefaultResourceProperties.Name] = id;
+            Properties[enmDefaultResourceProperties.RES_ID] = id;
+            Properties[enmDefaultResourceProperties.PAI_RC_DefResName] = id;
         }
 
         /// <summary>Host side: the resource type, id and language the parser gave.</summary>
@@ -195,6 +287,7 @@ namespace Pass.AddIn.Core
             CPAIToken token = _pending;
             _pending = null;
             Tokens.Add(token);
+            token.Resource = this;
             _file?.OnTokenHandled(this, token);
         }
 
@@ -482,6 +575,25 @@ namespace Pass.AddIn.Core
     /// <summary>The strings of one source file in one target language, as the host hands them to export writers.</summary>
     public class CPAIStringList : CPAIWrapperBase
     {
+        /// <summary>The list's resource of that type name and id, or null.</summary>
+        public CPAIResource FindResource(string type, string id)
+        {
+            return Resources.Find(r => r.ID == id && string.Equals(r.Type, type, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>A sub-resource of the resource, of that predefined type and name, or null.</summary>
+        public CPAIResource FindResource(enmPredefinedResourceTypes type, string name, CPAIResource parent)
+        {
+            return parent.SubResources.Find(r => r.ID == name && r.Type == ((int)type).ToString());
+        }
+
+        /// <summary>The list's resource of that kind and id (the kind's name without the "CPAIResType" prefix), or null.</summary>
+        public CPAIResource FindResource(enmResourceType type, string id)
+        {
+            string kind = type.ToString().Replace("CPAIResType", "");
+            return Resources.Find(r => r.ID == id && string.Equals(r.Type, kind, StringComparison.OrdinalIgnoreCase));
+        }
+
         readonly CPAIListInfo _info;
         readonly List<CPAIToken> _tokens;
 
@@ -581,6 +693,22 @@ namespace Pass.AddIn.Core
 
     public class CPAIPropertyDefinitions
     {
+        /// <summary>Host side: the custom properties of the string the definitions are asked for.</summary>
+        public CPAICustomProperties CustomProperties { get; set; } = new CPAICustomProperties();
+        public Dictionary<int, List<KeyValuePair<string, int>>> Choices { get; } = new Dictionary<int, List<KeyValuePair<string, int>>>();
+
+        public CPAICustomProperties GetCustomProperties()
+        {
+            return CustomProperties;
+        }
+
+        public void AddChoice(int index, string name, int value)
+        {
+            if (!Choices.ContainsKey(index))
+                Choices[index] = new List<KeyValuePair<string, int>>();
+            Choices[index].Add(new KeyValuePair<string, int>(name, value));
+        }
+
         /// <summary>Host side: the definitions set, by slot.</summary>
         public Dictionary<int, PropertyTypeDefinitions> Types { get; } = new Dictionary<int, PropertyTypeDefinitions>();
         public Dictionary<int, string> Prompts { get; } = new Dictionary<int, string>();
@@ -609,6 +737,14 @@ namespace Pass.AddIn.Core
 
     public partial class CPAIProject : CPAIWrapperBase
     {
+        /// <summary>Removes the add-in's file of that name from the project, if there.</summary>
+        public void DeleteResFile(CPAIAddIn addin, string name)
+        {
+            string target = GetResFile(addin, name);
+            if (System.IO.File.Exists(target))
+                System.IO.File.Delete(target);
+        }
+
         /// <summary>Host side: the project's name, and the folder holding the files add-ins store in it.</summary>
         public string Name { get; set; }
         public string Folder { get; set; }
@@ -645,6 +781,11 @@ namespace Pass.AddIn.Core
 
     public class CPAITokenSelection
     {
+        public CPAIToken GetToken(int index, ref int tokenIndex)
+        {
+            return GetToken(index, ref tokenIndex, false);
+        }
+
         /// <summary>Host side: the selected strings with their indexes.</summary>
         public List<KeyValuePair<int, CPAIToken>> Selected { get; } = new List<KeyValuePair<int, CPAIToken>>();
 
@@ -672,6 +813,33 @@ namespace Pass.AddIn.Core
 
     public class CPAIResourceEditor
     {
+        /// <summary>Host side: the project, a child window given by handle, and how often the editor was rebuilt.</summary>
+        public CPAIProject Project { get; set; }
+        public IntPtr ChildHandle { get; private set; }
+        public int Rebuilds { get; private set; }
+
+        public CPAIProject GetProject()
+        {
+            return Project;
+        }
+
+        public void SetChild(IntPtr child, bool fill)
+        {
+            ChildHandle = child;
+        }
+
+        /// <summary>The editor's window: the child's handle and its place.</summary>
+        public void GetWindow(ref IntPtr handle, ref System.Drawing.Point location)
+        {
+            handle = Child != null ? Child.Handle : ChildHandle;
+            location = Child != null ? Child.Location : System.Drawing.Point.Empty;
+        }
+
+        public void Rebuild()
+        {
+            Rebuilds++;
+        }
+
         /// <summary>Host side: the display shown, the strings, the editor's child window and the selected string.</summary>
         public PropSelectionType Display { get; set; }
         public CPAIStringList StringList { get; set; }
@@ -751,6 +919,19 @@ namespace Pass.AddIn.Core
 
     public class CPAITokenCheck
     {
+        /// <summary>Host side: the strings handed to the host's own standard checks.</summary>
+        public List<CPAIToken> StandardChecked { get; } = new List<CPAIToken>();
+
+        public void StandardCheck(CPAIToken token, object options)
+        {
+            StandardChecked.Add(token);
+        }
+
+        public void ErrorOutput(CPAIToken token, string message, bool resourceEditor)
+        {
+            ErrorOutput(token, message);
+        }
+
         /// <summary>Host side: the check options switched on.</summary>
         public HashSet<int> Options { get; } = new HashSet<int>();
 

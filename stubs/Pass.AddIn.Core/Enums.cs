@@ -188,7 +188,7 @@ namespace Pass.AddIn.Core
         ATTRPROP_TOKEN_TRANSOR_TEXT = 1,
         Disabled = 12,
         ExStyleV3 = 14,
-        Flags = 15,
+        Flags = 22,
         Height = 16,
         Layer = 18,
         Original = 19,
@@ -228,7 +228,7 @@ namespace Pass.AddIn.Core
         eptObjectName = 53,
         eptReadOnly = 54,
         eptSegmented = 55,
-        eptSourceValue = 56,
+        eptSourceValue = 0,
         name = 57,
         prpIsHelpKeyword = 60,
         prpIsReadOnly = 61,
@@ -241,7 +241,7 @@ namespace Pass.AddIn.Core
         token_dblLeft = 71,
         token_dblTop = 72,
         token_dblWidth = 73,
-        token_dwFlags = 74,
+        token_dwFlags = 22,
         token_ipText = 75,
         tpATSource = 76,
         tpATSuggestionType = 77,
@@ -259,12 +259,12 @@ namespace Pass.AddIn.Core
         tpType = 89,
         tpWordsToCount = 90,
         tpcCxoClassConstant = 91,
-        tpcDescription = 92,
-        tpcElement = 93,
+        tpcDescription = 2,
+        tpcElement = 1,
         tpcLanguageID = 94,
         tpcLocDescription = 95,
         tpcSegStart = 96,
-        tpcText = 97,
+        tpcText = 0,
         tpsTargetInstanceIdx = 98,
     }
 
@@ -747,6 +747,10 @@ namespace Pass.AddIn.Core
     public enum StringListProperties
     {
         eSLIST_FILENAME = 0,
+        STRINGLIST_ORIGINALFILENAME = 0,
+        PSI_FILENAME = 0,
+        sllcFileClassPath = 0,
+        sptStringFile = 1,
     }
 
     /// <summary>The kind of a resource's strings.</summary>
@@ -800,5 +804,40 @@ namespace Pass.AddIn.Core
     {
         All = 0,
         Edition = 1,
+    }
+}
+
+namespace Pass.AddIn.Core
+{
+    /// <summary>What CPAIToken.GetDescription puts into the description.</summary>
+    [System.Flags]
+    public enum DescriptionFlags
+    {
+        DSCF_CATEGORY_NAME = 1,
+        DSCF_NO_ACCELERATORS = 2,
+        DSCF_NO_AMPERSANDS = 4,
+    }
+
+    /// <summary>Flags of a custom property definition (CPAIPropertyDefinitions.SetFlags).</summary>
+    [System.Flags]
+    public enum PropertyFlagsDefinitions
+    {
+        READONLY = 1,
+        HIDDEN = 2,
+    }
+
+    /// <summary>What CPAIToken.Update hands to the host.</summary>
+    [System.Flags]
+    public enum TokenUpdate
+    {
+        Text = 1,
+        NotCreateSubResDll = 2,
+    }
+
+    [System.Flags]
+    public enum PAITokenFilter
+    {
+        ProcessInclusion = 4,
+        ModelProperties = 8,
     }
 }

@@ -289,3 +289,15 @@ namespace Pass.AddIn.Core
         }
     }
 }
+
+namespace Pass.AddIn.Core
+{
+    /// <summary>The host objects are handed into add-in AppDomains (017's parse sandbox) by reference.</summary>
+    public partial class CPAIAddIn : MarshalByRefObject
+    {
+    }
+
+    public partial class CPAIApplicationTools : MarshalByRefObject
+    {
+    }
+}

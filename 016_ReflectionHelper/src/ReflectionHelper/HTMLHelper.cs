@@ -31,7 +31,12 @@ namespace ReflectionHelper
       new HTMLTagPair("<font color=\"#663300\">", "</font>"),
       new HTMLTagPair("<font color=\"#CC0099\">", "</font>"),
       new HTMLTagPair("<a href=\"{0}\" target=\"_blank\">", "</a>"),
-      new HTMLTagPair("<span title=\"{0}\">", "</span>")
+      new HTMLTagPair("<span title=\"{0}\">", "</span>"),
+      new HTMLTagPair("<i>", "</i>"),
+      new HTMLTagPair("<font color=\"#cc0000\"><a href=\"{0}\" target=\"_blank\">", "</a></font>"),
+      new HTMLTagPair("<u><a href=\"{0}\" target=\"_blank\">", "</a></u>"),
+      new HTMLTagPair("<tt>", "</tt>"),
+      new HTMLTagPair("<em>", "</em>")
       };
 
     /// <summary>
@@ -86,7 +91,14 @@ namespace ReflectionHelper
       Function, //Brown
       Constant, //Violet
       Reference, //underlined
-      Tooltip //title shown on hover
+      Tooltip, //title shown on hover
+      ITALIC,
+      FONTBAL, //red link, {0} is the link
+      U,
+      TT,
+      EM,
+      PLAIN = None,
+      BLUE = Keyword
     }
 
     /// <summary>

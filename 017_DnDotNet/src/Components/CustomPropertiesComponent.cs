@@ -60,13 +60,13 @@ namespace DnDotNet.Components
 							}
 							else
 							{
-								PropertyAttrType propType = controlPropList.GetPropertyType(myName);
-								if (propType != PropertyAttrType.UNSUPPORTED)
+								global::DotNetCoreSupport.Common.PropertyAttrType propType = controlPropList.GetPropertyType(myName);
+								if (propType != global::DotNetCoreSupport.Common.PropertyAttrType.UNSUPPORTED)
 								{
 									propdefs.SetPrompt(i, myName);
-									if (propType == PropertyAttrType.ENUM || propType == PropertyAttrType.FLAGS || propType == PropertyAttrType.BOOLEAN)
+									if (propType == global::DotNetCoreSupport.Common.PropertyAttrType.ENUM || propType == global::DotNetCoreSupport.Common.PropertyAttrType.FLAGS || propType == global::DotNetCoreSupport.Common.PropertyAttrType.BOOLEAN)
 									{
-										propdefs.SetType(i, ((propType == PropertyAttrType.ENUM) ? PropertyTypeDefinitions.COMBOBOX : PropertyTypeDefinitions.CHECKBOX));
+										propdefs.SetType(i, ((propType == global::DotNetCoreSupport.Common.PropertyAttrType.ENUM) ? PropertyTypeDefinitions.COMBOBOX : PropertyTypeDefinitions.CHECKBOX));
 										// For RightToLeftLayout on a ToolStrip-derived control the
 										// type is swapped to Label before the value strings are
 										// built, so the list comes from Label's definition.
@@ -80,7 +80,7 @@ namespace DnDotNet.Components
 										}
 										controlPropList.EnumStringsToPassolo(myName, i, propType, propdefs);
 									}
-									else if (propType == PropertyAttrType.STRING)
+									else if (propType == global::DotNetCoreSupport.Common.PropertyAttrType.STRING)
 									{
 										propdefs.SetType(i, PropertyTypeDefinitions.STRINGSTRINGTABLE);
 									}

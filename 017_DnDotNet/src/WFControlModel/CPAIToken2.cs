@@ -156,6 +156,18 @@ namespace DnDotNet.WFControlModel
 			res.InvariantFromText(text, typeString);
 		}
 
+		public object GetProperty(string id)
+		{
+			return _Inner.GetProperty(id);
+		}
+		public long SetProperty(string id, object obj, bool localizable)
+		{
+			return obj == null ? 0 : SetProperty(id, obj, obj.GetType().AssemblyQualifiedName, localizable);
+		}
+		public DotNetObjectValue? GetPropertyValue(string id)
+		{
+			return GetPropertyValue(id, null);
+		}
 		public object GetProperty(int id)
 		{
 			return _Inner.GetProperty(id);
@@ -399,13 +411,17 @@ namespace DnDotNet.WFControlModel
 			switch (value.GetType().FullName)
 			{
 				case "System.String":
-					retVal = this._Inner.SetProperty(name, (string)value);
+					this._Inner.SetProperty(name, (string)value);
 					break;
 				case "System.Int32":
-					retVal = this._Inner.SetProperty(name, (int)value);
+					this._Inner.SetProperty(name, (int)value);
 					break;
 			}
 			return retVal;
+		}
+		public object GetProperty(enmTokenProperties prop)
+		{
+			return GetProperty(prop, PropSelectionType.PST_Default);
 		}
 		public object GetProperty(enmTokenProperties prop, PropSelectionType select)
 		{
@@ -415,15 +431,22 @@ namespace DnDotNet.WFControlModel
 		}
 		public int SetProperty(ReflectionHelper.enmDotNetTokenProperties name, string value)
 		{
-			return this._Inner.SetProperty((int)name, value);
+			this._Inner.SetProperty((int)name, value);
+			return 0;
 		}
 		public int DefineProperty(ReflectionHelper.enmDotNetTokenProperties name, string value, PropertyFlags flags)
 		{
-			return _Inner.DefineProperty((int)name, value, flags);
+			_Inner.DefineProperty((int)name, value, flags);
+			return 0;
 		}
 		public int SetProperty(ReflectionHelper.enmDotNetTokenProperties name, bool value)
 		{
-			return this._Inner.SetProperty((int)name, value ? 1 : 0);
+			this._Inner.SetProperty((int)name, value ? 1 : 0);
+			return 0;
+		}
+		public object GetProperty(ReflectionHelper.enmDotNetTokenProperties prop)
+		{
+			return GetProperty(prop, PropSelectionType.PST_Default);
 		}
 		public object GetProperty(ReflectionHelper.enmDotNetTokenProperties prop, PropSelectionType select)
 		{

@@ -28,11 +28,13 @@ namespace DnDotNet.WFControlModel
 		}
 		public int SetProperty(enmResourceProperties name, int value)
 		{
-			return Resource.SetProperty(name, value);
+			Resource.SetProperty(name, value);
+			return 0;
 		}
 		public int HandleToken()
 		{
-			return Resource.HandleToken();
+			Resource.HandleToken();
+			return 0;
 		}
 	}
 }

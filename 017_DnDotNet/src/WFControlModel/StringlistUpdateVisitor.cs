@@ -1,13 +1,9 @@
 using System;
 using System.Runtime.CompilerServices;
 using DnDotNet.Editor.WFEditor;
-using DnDotNet.Enums;
 using DotNetCoreSupport.Common;
 using ExtensionMethods;
 using Pass.AddIn.Core;
-using Pass.WPFParser.Data;
-using Pass.WPFParser.Glyphs;
-using Pass.WPFParser.Markup;
 using ReflectionHelper;
 
 

@@ -160,6 +160,9 @@ namespace DnDotNet.ProblemReport
                 NotFound,
                 Found,
                 SelfReference,
+                REFERENCE_NOT_RESOLVED = Found,
+                REFERENCE_UNRESOLVED = NotFound,
+                MAIN_ASSEMBLY_ADDED = SelfReference,
             }
 
             public class AssemblyInfo

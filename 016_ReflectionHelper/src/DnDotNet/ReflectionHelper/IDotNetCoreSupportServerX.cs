@@ -15,7 +15,9 @@ namespace DnDotNet.ReflectionHelper
 		None = 0,
 		Symbols = 1,
 		StringConstants = 2,
-		ControlFlow = 4
+		ControlFlow = 4,
+		StringEncryption = StringConstants,
+		MethodRenaming = Symbols
 	}
 
 	/// <summary>
@@ -26,7 +28,8 @@ namespace DnDotNet.ReflectionHelper
 	{
 		None = 0,
 		Framework1X = 1,
-		Framework2X = 2
+		Framework2X = 2,
+		Resx = 4
 	}
 
 	/// <summary>
@@ -36,7 +39,12 @@ namespace DnDotNet.ReflectionHelper
 	{
 		TYPE = 1,
 		PARENT = 2,
-		Flipped
+		Flipped,
+		SourceFile,
+		tsDotNetColumn_9 = TYPE,
+		tsDotNetParent = PARENT,
+		tsDotNetColumn_10 = Flipped,
+		ControlIsFlipped = Flipped
 	}
 
 	public enum enmBinaryType
@@ -84,7 +92,10 @@ namespace DnDotNet.ReflectionHelper
 		/// Equals UnresovledDependecy | InstantiationError (2 | 4); plain Unresolved (1) is not
 		/// included, so a test against this mask misses it.
 		/// </summary>
-		AnyUnresolved = 6
+		AnyUnresolved = 6,
+		Community = 128,
+		tsResolveFlagUnresolved = Unresolved,
+		tsResolveFlagAddRange = AddedByAddRage
 	}
 
 	/// <summary>
@@ -103,6 +114,18 @@ namespace DnDotNet.ReflectionHelper
 		/// 0x10 is 16.
 		/// </summary>
 		TabPage = 0x10,
+		None = Normal,
+		Control = Normal,
+		MenuStrip = MainMenu,
+		ContextMenuStrip = PopupMenu,
+		ContextMenu = PopupMenu,
+		IconMenu = 0x20,
+		ImageList = 0x40,
+		OpenFileDialog = 0x80,
+		SaveFileDialog = 0x100,
+		T_Template = 0x200,
+		T_DataTree = 0x400,
+		T_Bitmap = 0x800,
 	}
 }
 #if DOTNETCORESUPPORT_OWN_CONTRACT // the contract is built from 039 (DotNetCoreSupport)

@@ -8,6 +8,8 @@ using System.Reflection;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.ComponentModel.Design.Serialization;
+using DotNetCoreSupport.Common.Editor;
+using TelneRo.Editor.WFEditor;
 
 namespace DnDotNet.Editor.WFEditor
 {
@@ -142,7 +144,7 @@ namespace DnDotNet.Editor.WFEditor
 
         private bool IsSubResourceComponent(IComponent component)
         {
-            ReflectionHelper.ControlType type = ReflectionHelper.GlobalAssemblyManager.Singleton().InheritedFrom(component.GetType());
+            ReflectionHelper.ControlType type = global::ReflectionHelper.DotNetHelper.InheritedFrom(global::ReflectionHelper.DotNetHelper.GetDotNetType(component.GetType().AssemblyQualifiedName));
             switch( type )
             {
             case ReflectionHelper.ControlType.ImageList:
@@ -256,7 +258,7 @@ namespace DnDotNet.Editor.WFEditor
                 }
 
                 {
-                    componentName =  WFDesignerTools.GetComponentName(idh, comp);
+                    componentName =  WFDesignSurface.GetComponentName(idh, comp);
                     ScanProperties(comp, componentName, props, value);
                 }
 
@@ -334,7 +336,7 @@ namespace DnDotNet.Editor.WFEditor
                                 continue; 
                             }
 
-                            _editorControler.SetChangedValue(componentName, propName, currValue, type.AssemblyQualifiedName);
+                            _editorControler.SetChangedValue(componentName, propName, global::ReflectionHelper.DotNetHelper.GetObjectValue(currValue, propName, false), type.AssemblyQualifiedName);
                         }
                         break;
 

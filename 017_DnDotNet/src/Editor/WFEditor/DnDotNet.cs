@@ -14,6 +14,10 @@ using DnDotNet.WFControlModel;
 using DnDotNet.Tools;
 using Pass.AddIn.Core;
 using Pass.AddIn.Framework;
+using TelneRo.Editor.WFEditor;
+using MenuEventArgs = TelneRo.Editor.WFEditor.MenuEventArgs;
+using DotNetCoreSupport.Common;
+using DotNetCoreSupport.Common.Editor;
 
 namespace DnDotNet.Editor.WFEditor
 {

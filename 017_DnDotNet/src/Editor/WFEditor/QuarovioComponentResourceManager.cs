@@ -223,7 +223,7 @@ public class QuarovioComponentResourceManager : IDotNetComponentResourceManagerV
         // A null component counts as a template. Only templates, data trees and bitmaps may use
         // external resources.
         ControlType ct= (value == null) ? ControlType.T_Template :
-                             ((IDotNetBasicObject)value).GetObjectType().InheritedFrom();
+                             (ControlType)((IDotNetBasicObject)value).GetObjectType().InheritedFrom();
         if(ct != ControlType.T_Template && ct != ControlType.T_DataTree && ct != ControlType.T_Bitmap)
             return false;
 

@@ -8,12 +8,8 @@ using DnDotNet.WFControlModel;
 using DraviRia;
 using DotNetSetup;
 using ExtensionMethods;
-using static DraviRia.ResCommon;
 using DotNetCoreSupport.Common;
-using static DnDotNet.ReflectionHelper.ReflectionFunctions;
 using static DotNetCoreSupport.Common.DotNetLog;
-using static DotNetCoreSupport.CommonConstants;
-using static ReflectionHelper.XamlHelper;
 using System.Windows.Forms;
 
 namespace DnDotNet.Editor.WFEditor
@@ -202,7 +198,7 @@ namespace DnDotNet.Editor.WFEditor
                 // gives the property name "Text".
                 string prop= nm.Substring(skip);
                 string val = token.GetProperty(enmTokenProperties.Text, SelType) as string;
-                val = val.NewlineEncodingElnemexToDotNet();
+                val = val.NewlineEncodingPassoloToDotNet();
 
                 value.SetPropertyValue(prop, val); // this is a DotNetCoreSupport positional property
                 

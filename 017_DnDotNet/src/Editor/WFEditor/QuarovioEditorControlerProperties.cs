@@ -101,26 +101,26 @@ namespace DnDotNet.Editor.WFEditor
     {
       ControlType = type;
     }
-    public PropertyAttrType GetPropertyType(string propertyName)
+    public global::DotNetCoreSupport.Common.PropertyAttrType GetPropertyType(string propertyName)
     {
       if (ControlType == null)
-        return PropertyAttrType.Unsupported;
+        return global::DotNetCoreSupport.Common.PropertyAttrType.Unsupported;
       return ControlType.GetPropertyAttrType(propertyName);
     }
 
     // Method adds enum names to Elnemex, CPAIWinformControl.UpdItemNames - CPAIWinformControl (-> AddChoice...)
-    public void EnumStringsToElnemex(string propertyName, int propertyIndex, PropertyAttrType propAttrType, CPAIPropertyDefinitions propdefs)
+    public void EnumStringsToPassolo(string propertyName, int propertyIndex, global::DotNetCoreSupport.Common.PropertyAttrType propAttrType, CPAIPropertyDefinitions propdefs)
     {
       try
       {
-        PropertyAttrType lPropertyAttrType = GetPropertyType(propertyName);
+        global::DotNetCoreSupport.Common.PropertyAttrType lPropertyAttrType = GetPropertyType(propertyName);
 
         // Unsupported properties get no choices.
-        if (lPropertyAttrType == PropertyAttrType.Unsupported) // Issue: The property itself is only collected if allowed but we need the enum
+        if (lPropertyAttrType == global::DotNetCoreSupport.Common.PropertyAttrType.Unsupported) // Issue: The property itself is only collected if allowed but we need the enum
           return;
 
         // Booleans get fixed choices: "false" with value 0 and "true" with value 1.
-        if (lPropertyAttrType == PropertyAttrType.BooleanType)
+        if (lPropertyAttrType == global::DotNetCoreSupport.Common.PropertyAttrType.BooleanType)
         {
           propdefs.AddChoice(propertyIndex, "false", 0);
           propdefs.AddChoice(propertyIndex, "true", 1);
@@ -136,7 +136,7 @@ namespace DnDotNet.Editor.WFEditor
         // list.
         for (int i = 0; i < enumvalues.Length; ++i)
         {
-          if (!(lPropertyAttrType == PropertyAttrType.ArrayedLocationBoundType && enumvalues[i] == 0))
+          if (!(lPropertyAttrType == global::DotNetCoreSupport.Common.PropertyAttrType.ArrayedLocationBoundType && enumvalues[i] == 0))
             propdefs.AddChoice(propertyIndex, enumnames[i], enumvalues[i]);
         }
       }

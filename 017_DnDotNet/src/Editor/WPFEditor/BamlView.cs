@@ -7,17 +7,13 @@ using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using DnDotNet.Editor.WFEditor;
-using DnDotNet.Enums;
 using DnDotNet.ReflectionHelper;
-using DnDotNet.WPFParser.Glyphs;
 using DotNetCoreSupport.Common;
 using ExtensionMethods;
 using Pass.AddIn.Core;
 using Pass.AddIn.Framework;
 using ReflectionHelper;
 using DnDotNet.Editor.WPFEditor;
-using ReflectionHelper.XmlTraverser;
-using Pass.AddIn.Framework.Project;
 using Pass.BamlParser;
 using ReflectionHelper.Assembly;
 

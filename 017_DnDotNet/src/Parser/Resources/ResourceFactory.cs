@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Resources;
-using DnDotNetCommon;
 using Pass.AddIn.Core;
 using DnDotNet.ReflectionHelper;
 using Mono.Cecil;

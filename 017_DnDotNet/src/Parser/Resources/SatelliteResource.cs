@@ -44,7 +44,7 @@ namespace DnDotNet.Parser.Resources
       return 0;
     }
 
-    public long ToFromElnemex()
+    public long ToFromPassolo()
     {
       return 0;
     }

@@ -168,7 +168,7 @@ namespace DnDotNet.Parser.Resources
 
       WFControl form = _Controls["$this"];
       // An unresolved root gets no RightToLeft default.
-      if (form.ResolveState == ResolvingFlags.None)
+      if (form.ResolveState == ResolvingFlags.Unresolved)
         return 0;
 
       IDotNetObject bvalue = DotNetHelper.GetDotNetType(DotNetCoreSupportSpecialType.BooleanType).ConvertFromInvariantString("No");
@@ -601,9 +601,9 @@ namespace DnDotNet.Parser.Resources
     }
 
     //--------------------------------------
-    public long ToFromElnemex()
+    public long ToFromPassolo()
     {
-      ACAction action = GlobalParseData.Singleton().Action;
+      enmParsingTypes action = GlobalParseData.Singleton().Action;
 
       // Without a root, a non-resx form produces no output. A resx form continues, with an info
       // message logged.

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Specialized;
 using System.Collections.Generic;
 using Pass.AddIn.Core;
-using DnDotNet.Parser.Controls.Foundation;
 using DnDotNet.WFControlModel;
 using DnDotNet.ReflectionHelper;
 using DnDotNet.ProblemReport;
@@ -13,6 +12,7 @@ using System.IO;
 using DotNetCoreSupport.Common;
 using ExtensionMethods;
 using ResourceReaderWriter;
+using DotNetSetup;
 
 using ReflectionHelper;
 

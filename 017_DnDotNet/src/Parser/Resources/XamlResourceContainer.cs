@@ -116,7 +116,7 @@ namespace DnDotNet.Parser.Resources
 		/// </summary>
 		/// <param name="stream">The stream to write the report to</param>
 		/// <returns>returns true if there would be an exception</returns>
-		public bool GenerateReport(DnDotNet.ProblemReport.ReportStreamWriter stream)
+		public bool GenerateReport(DnDotNet.ReportStreamWriter stream)
 		{
 			return false;
 		}

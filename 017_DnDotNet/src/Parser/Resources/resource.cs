@@ -6,7 +6,6 @@ namespace DnDotNet.Parser.Resources {
     using ResourceReaderWriter;
 	using Mono.Cecil;
 	using Pass.AddIn.Core;
-	using DnDotNet.DraviRia;
 	using Pass.AddIn.Framework;
     using DnDotNet.Checks.WPFChecks;
     using System.Windows.Markup.Localizer;
@@ -24,7 +23,7 @@ namespace DnDotNet.Parser.Resources {
         long ToFromPassolo();
         long Reduce();
         long GenerateTarget(string sourcefile, string targetfile);
-        bool GenerateReport(DnDotNet.ProblemReport.ReportStreamWriter stream);
+        bool GenerateReport(DnDotNet.ReportStreamWriter stream);
         void Accept(IVisitor visitor);
         bool IsModified();
         string GetResourceId();

@@ -10,14 +10,12 @@ using Pass.AddIn.Core;
 using DnDotNet.ReflectionHelper;
 using DotNetCoreSupport.Common;
 using ReflectionHelper;   
-using Pass.LocalCopy.DnDotNet.ReflectionHelper;
 using DnDotNet.Tools;
 using DnDotNet.Parser.Resources;
 using DnDotNet.ProblemReport;
 using ReflectionHelper.Assembly;
 using ResourceReaderWriter;
 using DraviRia;
-using DraviRia.ResourceModel;
 using WinResParser;
 
 namespace DnDotNet.Parser.WFParser
@@ -213,7 +211,8 @@ namespace DnDotNet.Parser.WFParser
 
             // Need to allow enum retrieving from
             // .NET framework enumerators
-            adSetup.SandboxInterop = true;
+            // (Mono's AppDomainSetup has no SandboxInterop: set where the runtime has it.)
+            typeof(AppDomainSetup).GetProperty("SandboxInterop")?.SetValue(adSetup, true);
 
             AppDomain domainRunner;
             AppDomain domain;
@@ -438,7 +437,7 @@ namespace DnDotNet.Parser.WFParser
                             }
                             else
 							{
-                                res = resource.ToFromElnemex();
+                                res = resource.ToFromPassolo();
 
                                 // Referenced assemblies are stored only after a full parse that
                                 // succeeded in the conversion step.

@@ -1,4 +1,5 @@
 using DnDotNet.WFControlModel;
+using DnDotNet.ReflectionHelper;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -96,7 +97,7 @@ namespace DnDotNet.Parser.WFParser
 
         private bool HasDefaultValue(IWFProperty property)
         {
-            if ((property.ResolveState & EnmResolveState.HasDefaultValue) == EnmResolveState.HasDefaultValue)
+            if ((property.ResolveState & ResolvingFlags.DefaultValue) == ResolvingFlags.DefaultValue)
             {
                 return true;
             }
@@ -165,9 +166,9 @@ namespace DnDotNet.Parser.WFParser
         {
             // A root control that was already loaded is emptied completely so it is not written
             // again.
-            if ((wfControl.ModifiableFlags & EnmModifiableFlags.IsRootControl) == EnmModifiableFlags.IsRootControl)
+            if ((wfControl.ModifiableFlags & ModifiableFlags.IsRootControl) == ModifiableFlags.IsRootControl)
             {
-                if ((wfControl.ModifiableFlags & EnmModifiableFlags.WasAlreadyLoaded) == EnmModifiableFlags.WasAlreadyLoaded)
+                if ((wfControl.ModifiableFlags & ModifiableFlags.WasAlreadyLoaded) == ModifiableFlags.WasAlreadyLoaded)
                 {
                     wfControl.Clear();
                     return;

@@ -27,7 +27,7 @@ namespace DnDotNet.Parser.WPFParser
 
         public IDotNetAssemblyManager GetDotNetAssemblyManager
         {
-            get { return ReflectionHelper.Assembly.DotNetAssemblyManager.Instance; }
+            get { return global::ReflectionHelper.Assembly.DotNetAssemblyManager.Instance; }
         }
 
         public DotNetCoreSupport.Common.IBamlParserApp CreateParserApp(string sourceFile, bool isCore)
@@ -36,7 +36,7 @@ namespace DnDotNet.Parser.WPFParser
             if (!isCore)
                 parserApp = new Pass.BamlParser.App.BamlHelper();
             else
-                parserApp = ReflectionHelper.DotNetHelper.CreateBamlApp();
+                parserApp = global::ReflectionHelper.DotNetHelper.CreateBamlApp();
             // The parser is initialised with a new BamlManager, not with this instance.
             parserApp.InitBamlApp(sourceFile, new BamlManager());
             return parserApp;

@@ -316,7 +316,7 @@ namespace DnDotNet.Parser.WPFParser
                             token.SetProperty( "$ListIndex",
                                 resourceTreeElement.ListIndexValue );
 
-                        ICPAICustomProperties customProperties =
+                        CPAICustomProperties customProperties =
                                 token.GetCustomProperties( PropSelectionType.Document );
 
                         if ( !resourceTreeElement.LinkedResourceNameIsNull )

@@ -300,6 +300,14 @@ namespace DotNetCoreSupport.Common
 					return typeof(Form);
 				case DotNetCoreSupportSpecialType.RightToLeft:
 					return typeof(RightToLeft);
+				case DotNetCoreSupportSpecialType.TOOLSTRIP:
+					return typeof(ToolStrip);
+				case DotNetCoreSupportSpecialType.LABEL:
+					return typeof(Label);
+				case DotNetCoreSupportSpecialType.DBNull:
+					return typeof(System.DBNull);
+				case DotNetCoreSupportSpecialType.Button:
+					return typeof(Button);
 				default:
 					return null;
 			}

@@ -282,7 +282,13 @@ namespace DotNetCoreSupport.Common
         Panel,
         QUAROVIOPanel,
         Form,
-        RightToLeft
+        RightToLeft,
+        TOOLSTRIP,
+        LABEL,
+        DBNull,
+        Button,
+        BooleanType = RightToLeft,
+        GenericPanel = Panel
     }
 
     /// <summary>
@@ -295,7 +301,15 @@ namespace DotNetCoreSupport.Common
         AttrTypeBool,
         AttrTypeEnum,
         AttrTypeFlags,
-        AttrTypeColor
+        AttrTypeColor,
+        ArrayedLocationBoundType,
+        UNSUPPORTED = AttrTypeNull,
+        Unsupported = AttrTypeNull,
+        STRING = AttrTypeString,
+        BOOLEAN = AttrTypeBool,
+        BooleanType = AttrTypeBool,
+        ENUM = AttrTypeEnum,
+        FLAGS = AttrTypeFlags
     }
 
     [System.Serializable]
@@ -330,7 +344,15 @@ namespace DotNetCoreSupport.Common
         NET60,
         NET70,
         NET80,
-        NET90
+        NET90,
+        CustomControl,
+        Net45Resources,
+        NET_1 = Framework10,
+        NET_1_1 = Framework11,
+        NET_4 = Framework40,
+        DotNet_8 = NET80,
+        Undefined = UnknownFramework,
+        None = UnknownFramework
     }
 
     /// <summary>
@@ -350,7 +372,11 @@ namespace DotNetCoreSupport.Common
         TextFitsSize,
         OutsideParent,
         Mnemonic,
-        Overlapped
+        Overlapped,
+        FitSize = TextFitsSize,
+        Outside = OutsideParent,
+        Duplicate = Mnemonic,
+        Overlap = Overlapped
     }
 
     public enum ElementRootType
@@ -361,7 +387,8 @@ namespace DotNetCoreSupport.Common
         Page,
         UserControl,
         Visual,
-        None = Unknown
+        None = Unknown,
+        none = Unknown
     }
 
     #endregion enums

@@ -1,5 +1,6 @@
-using TelneRo.Tools;
-using TelneRo.WFControlModel;
+using DnDotNet.WFControlModel;
+using DotNetCoreSupport.Common.Editor;
+using ModifiableFlags = DnDotNet.WFControlModel.ModifiableFlags;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
