@@ -469,7 +469,7 @@ namespace DnDotNet.Parser.WFParser
             catch (Exception ex)
             {
                 DotNetLog.Fail(ex, "Parse " + fileName);
-                string msg = Messages.ParseErrorPrefix + DotNetLog.GetExceptionMessage(ex);
+                string msg = string.Format(Messages.ParseErrorPrefix, DotNetLog.GetExceptionMessage(ex));
                 res = gp.LogError(msg);
             }
 

@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Resources;
+using Pass.AddIn.Core;
+using Pass.AddIn.Framework;
+using PassHost;
+using Xunit;
+
+namespace DnDotNet.Tests
+{
+    public class DnDotNetTests
+    {
+        static readonly Host Host = LoadHost();
+        readonly string _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+
+        static Host LoadHost()
+        {
+            Host host = new Host();
+            host.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "bin"));
+            return host;
+        }
+
+        LoadedAddIn Parser => Host.Find("DnDotNet");
+
+        string Data(string name)
+        {
+            string path = Path.Combine(_dir, name);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", name), path);
+            return path;
+        }
+
+        string Resources(string name, params string[] pairs)
+        {
+            string path = Path.Combine(_dir, name);
+            using (ResourceWriter writer = new ResourceWriter(path))
+            {
+                for (int i = 0; i < pairs.Length; i += 2)
+                    writer.AddResource(pairs[i], pairs[i + 1]);
+            }
+            return path;
+        }
+
+        static string Text(CPAIToken token) => token.GetProperty(enmTokenProperties.tkpDefaultString) as string;
+        static string Id(CPAIToken token) => token.GetProperty(enmTokenProperties.tkpTokenStringRef) as string;
+
+        [Fact]
+        public void Parse_Resx_ImportsStringTableWithComments()
+        {
+            CPAICustomFile file = Host.Parse(Parser, Data("Strings.resx"));
+
+            CPAIResource table = file.Resources.Single();
+            Assert.Equal("StringTable.NET", table.Type);
+            Assert.Equal(new[] { "Hello", "Open" }, table.Tokens.Select(Id));
+            Assert.Equal(new[] { "Hello {0}", "&Open" }, table.Tokens.Select(Text));
+            Assert.Equal("greeting", table.Tokens[0].GetProperty(enmTokenProperties.Comment));
+        }
+
+        [Fact]
+        public void Parse_Resources_ImportsStrings()
+        {
+            CPAICustomFile file = Host.Parse(Parser, Resources("Texts.resources", "Title", "Main window", "Quit", "E&xit"));
+
+            Assert.Equal(new[] { "Main window", "E&xit" }, file.Resources.Single().Tokens.Select(Text).OrderByDescending(t => t.Length));
+        }
+
+        [Fact]
+        public void Generate_Resx_WritesTranslations()
+        {
+            string target = Path.Combine(_dir, "de", "Strings.de.resx");
+            Host.Generate(Parser, Data("Strings.resx"), target, 1031, new Dictionary<string, string> { { "Hello {0}", "Hallo {0}" }, { "&Open", "Ö&ffnen" } });
+
+            using (ResXResourceReader reader = new ResXResourceReader(target))
+            {
+                Dictionary<string, object> values = reader.Cast<System.Collections.DictionaryEntry>().ToDictionary(e => (string)e.Key, e => e.Value);
+                Assert.Equal("Hallo {0}", values["Hello"]);
+                Assert.Equal("Ö&ffnen", values["Open"]);
+            }
+        }
+
+        [Fact]
+        public void Parse_Assembly_StopsAtThePresentationFrameworkLoad()
+        {
+            // 016's PrepareFramework loads PresentationFramework (WPF) for every assembly; Mono has none.
+            string dll = Path.Combine(_dir, "DotNetSetup.dll");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "bin", "DotNetSetup.dll"), dll);
+
+            HostException e = Assert.Throws<HostException>(() => Host.Parse(Parser, dll));
+            Assert.Contains("PresentationFramework", e.Message);
+        }
+
+        [Fact]
+        public void TargetPathRules_AndQueryTargetPath()
+        {
+            CPAICustomParserData data;
+            List<string[]> rules = Host.TargetPathRules(Parser, out data);
+            Assert.Equal(4, rules.Count);
+            Assert.Equal("resx;resw;resources;dll;exe", data.FileExt);
+
+            string result = null;
+            Assert.Equal(0, Host.Component<Pass.AddIn.Framework.Parser>(Parser).QueryTargetPath(rules[2][2], _dir, Path.Combine(_dir, "Form1.en.resx"), 1036, ref result));
+            Assert.Equal("Form1.fr-FR.resx", result);
+            Assert.Equal(0, Host.Component<Pass.AddIn.Framework.Parser>(Parser).QueryTargetPath(rules[2][2], _dir, Path.Combine(_dir, "My.Form.resx"), 1031, ref result));
+            Assert.Equal("My.Form.de-DE.resx", result);
+        }
+
+        [Fact]
+        public void Tagging_RoundTrip()
+        {
+            string tagged = Host.Tag(Parser, "&Open&nbsp;file\tCtrl+O", enmTagReasons.InAScriptingContext, enmTagMode.fullcontextmode);
+            Assert.NotEqual("&Open\u00A0file\tCtrl+O", tagged);
+            Assert.Equal("&Open&nbsp;file\tCtrl+O", Host.Untag(Parser, tagged, enmTagReasons.InAScriptingContext, enmTagMode.fullcontextmode));
+            // Outside a scripting context, full-context mode leaves the string as it is.
+            Assert.Equal("a\tb", Host.Tag(Parser, "a\tb", enmTagReasons.TAGFORPREVIEW, enmTagMode.fullcontextmode));
+        }
+    }
+}
