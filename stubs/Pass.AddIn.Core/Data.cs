@@ -120,6 +120,9 @@ namespace Pass.AddIn.Core
 
         object Get(object key, PropSelectionType selection)
         {
+            // The host's internal ids of the text (-2) and of the string id (-5), as 017 asks for them.
+            if (key is enmTokenProperties && ((int)key == -2 || (int)key == -5))
+                key = (int)key == -2 ? enmTokenProperties.tkpDefaultString : enmTokenProperties.tkpTokenStringRef;
             object value;
             if (selection == PropSelectionType.NonCached && _target.TryGetValue(key, out value))
                 return value;

@@ -422,6 +422,9 @@ namespace PassHost
             file.SetFileProperty(CustFileProperty.FILE_PROP_CODEPAGE, CodePage(SourceLanguage));
             file.SetFileProperty(CustFileProperty.FILE_PROP_UICODEPAGE, CodePage(SourceLanguage));
             file.SetFileProperty(CustFileProperty.SRCENCODING, CodePage(SourceLanguage));
+            // The framework version the host keeps for the file (none yet), and the target id (-6: the target language).
+            file.SetFileProperty(CustFileProperty.cfpFrameworkVersion, 0);
+            file.SetFileProperty((CustFileProperty)(-6), language);
             if (target != null)
             {
                 file.SetFileProperty(CustFileProperty.TargetLanguage, language);

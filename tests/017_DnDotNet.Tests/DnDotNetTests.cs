@@ -114,5 +114,34 @@ namespace DnDotNet.Tests
             // Outside a scripting context, full-context mode leaves the string as it is.
             Assert.Equal("a\tb", Host.Tag(Parser, "a\tb", enmTagReasons.TAGFORPREVIEW, enmTagMode.fullcontextmode));
         }
+    
+        [Fact]
+        public void Check_StringTable_PlaceholdersAndMnemonics()
+        {
+            CPAIResource table = Host.Parse(Parser, Data("Strings.resx")).Resources.Single();
+            table.Tokens[0].SetTargetProperty(enmTokenProperties.tkpDefaultString, "Hallo {1}");
+            table.Tokens[1].SetTargetProperty(enmTokenProperties.tkpDefaultString, "Oeffnen");
+            CPAITokenCheck checker = new CPAITokenCheck();
+            checker.Options.Add(1048576);
+            checker.Options.Add(16777218);
+
+            Host.Component<TokenCheck>(Parser).BeginCheckTokens(table, checker);
+
+            Assert.Equal(2, checker.StandardChecked.Count);
+            Assert.Equal(new[] { "Hello", "Open" }, checker.Errors.Select(e => Id(e.Key)));
+            Assert.Contains("placeholder", checker.Errors[0].Value, StringComparison.OrdinalIgnoreCase);
+        }
+
+        [Fact]
+        public void Check_OptionsOff_ReportsNothing()
+        {
+            CPAIResource table = Host.Parse(Parser, Data("Strings.resx")).Resources.Single();
+            table.Tokens[0].SetTargetProperty(enmTokenProperties.tkpDefaultString, "Hallo {1}");
+            CPAITokenCheck checker = new CPAITokenCheck();
+
+            Host.Component<TokenCheck>(Parser).BeginCheckTokens(table, checker);
+
+            Assert.Empty(checker.Errors);
+        }
     }
 }
