@@ -231,6 +231,7 @@ namespace Pass.AddIn.Core
             Lang = lang;
             // What the host answers about a resource it was handed: its GUID, type (-2) and name.
             Properties[enmDefaultResourceProperties.rpcGUID] = Guid.NewGuid().ToString("B");
+            Properties[enmDefaultResourceProperties.PAIResourceID] = Properties[enmDefaultResourceProperties.rpcGUID];
             Properties[(enmDefaultResourceProperties)(-2)] = type;
             Properties[enmDefaultResourceProperties.Name] = id;
             Properties[enmDefaultResourceProperties.RES_ID] = id;

@@ -205,6 +205,20 @@ namespace PassHost
             return file;
         }
 
+        /// <summary>Opens the add-in's custom editor (CustomGUI.CreateCustomEditor) on a parsed resource, in the display
+        /// given, as the host's resource editor window does; the editor's child control is what it shows.</summary>
+        public IPAINetCustomEditor OpenEditor(LoadedAddIn addIn, CPAIResource resource, PropSelectionType display, out CPAIResourceEditor editor)
+        {
+            editor = new CPAIResourceEditor { Display = display, Project = Project };
+            IPAINetCustomEditor custom = Component<CustomGUI>(addIn).CreateCustomEditor(editor, resource);
+            if (custom == null)
+                throw new HostException(addIn.Name + " has no editor for " + resource.Type + " " + resource.ID);
+            CPAICEInfo info = new CPAICEInfo();
+            custom.GetInfoData(ref info);
+            custom.OnSize(new System.Drawing.Size(640, 480));
+            return custom;
+        }
+
         /// <summary>Tells each add-in with an events component of a project event (e.g. targets generated).</summary>
         public void ProjectEvent(PassoloEvent ev)
         {

@@ -143,5 +143,19 @@ namespace DnDotNet.Tests
 
             Assert.Empty(checker.Errors);
         }
+
+        [Fact]
+        public void Editor_OnAParsedForm_StopsAtTheDesignSurfacesSetParent()
+        {
+            CPAICustomFile file = Host.Parse(Parser, Data("Form1.resx"));
+            CPAIResource form = file.Resources.Single();
+            Assert.Equal("Dialog.NET", form.Type);
+            Assert.Equal(new[] { "Settings", "&OK" }, form.Tokens.Select(Text));
+
+            // The panel becomes the editor's child, then 039's surface parents its view with user32 SetParent (Windows only).
+            CPAIResourceEditor editor = null;
+            Exception e = Assert.ThrowsAny<Exception>(() => Host.OpenEditor(Parser, form, PropSelectionType.PST_TRANSLATION, out editor));
+            Assert.Contains("SetParent", e.Message);
+        }
     }
 }
