@@ -157,5 +157,44 @@ namespace DnDotNet.Tests
             Exception e = Assert.ThrowsAny<Exception>(() => Host.OpenEditor(Parser, form, PropSelectionType.PST_TRANSLATION, out editor));
             Assert.Contains("SetParent", e.Message);
         }
+
+        [Fact]
+        public void Report_WrittenPerParsedFile_WhenTheProjectEnablesIt()
+        {
+            string settings = Host.Project.GetResFile(Parser.PAIAddIn, "ProjectSettings.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(settings));
+            File.WriteAllText(settings, "<ProjectSettings version=\"1\"><Logging><Option name=\"EnableDiagnosticReport\" value=\"true\" /></Logging></ProjectSettings>");
+            try
+            {
+                string form = Data("Form1.resx");
+                Host.Parse(Parser, form);
+
+                string report = File.ReadAllText(form + ".log.htm");
+                Assert.Contains("Root class type is", report);
+                Assert.Contains("Winform ResourceReader Schemes", report);
+            }
+            finally
+            {
+                File.Delete(settings);
+            }
+        }
+
+        [Fact]
+        public void CustomProperties_PerControlProperty()
+        {
+            Host.Parse(Parser, Data("Form1.resx"));
+            CPAIPropertyDefinitions definitions = new CPAIPropertyDefinitions();
+            definitions.CustomProperties.SetProperty(1, typeof(System.Windows.Forms.Button).AssemblyQualifiedName);
+
+            Host.Component<CustomProperties>(Parser).GetPropertyDefinitions(new object[] { "1", "2", "Text", "RightToLeft" }, definitions);
+
+            Assert.Equal("Type", definitions.Prompts[0]);
+            Assert.Equal((int)PropertyFlagsDefinitions.READONLY, definitions.Flags[0]);
+            Assert.Equal((int)PropertyFlagsDefinitions.HIDDEN, definitions.Flags[1]);
+            Assert.Equal("", definitions.Prompts[1]);
+            Assert.Equal(PropertyTypeDefinitions.STRINGSTRINGTABLE, definitions.Types[2]);
+            Assert.Equal(PropertyTypeDefinitions.COMBOBOX, definitions.Types[3]);
+            Assert.Contains(definitions.Choices[3], c => c.Key == "Yes" && c.Value == (int)System.Windows.Forms.RightToLeft.Yes);
+        }
     }
 }
