@@ -196,5 +196,19 @@ namespace DnDotNet.Tests
             Assert.Equal(PropertyTypeDefinitions.COMBOBOX, definitions.Types[3]);
             Assert.Contains(definitions.Choices[3], c => c.Key == "Yes" && c.Value == (int)System.Windows.Forms.RightToLeft.Yes);
         }
+
+        [Fact]
+        public void Parse_SilverlightAssembly_GoesTo018_WhoseResolverNeedsTheSilverlightInstall()
+        {
+            string dll = Path.Combine(_dir, "SlApp.dll");
+            Mono.Cecil.AssemblyDefinition ad = Mono.Cecil.AssemblyDefinition.CreateAssembly(new Mono.Cecil.AssemblyNameDefinition("SlApp", new Version(1, 0, 0, 0)), "SlApp.dll", Mono.Cecil.ModuleKind.Dll);
+            ad.MainModule.AssemblyReferences.Add(new Mono.Cecil.AssemblyNameReference("System.Windows", new Version(2, 0, 5, 0)));
+            ad.MainModule.Resources.Add(new Mono.Cecil.EmbeddedResource("SlApp.g.resources", Mono.Cecil.ManifestResourceAttributes.Public, File.ReadAllBytes(Resources("g.resources", "x", "y"))));
+            ad.Write(dll);
+
+            // 018's SilverlightAssemblyResolver reads the Silverlight folder from HKCR (CLSID of the runtime's server).
+            HostException e = Assert.Throws<HostException>(() => Host.Parse(Parser, dll));
+            Assert.Contains("SilverlightAssemblyResolver", e.Message);
+        }
     }
 }

@@ -59,8 +59,9 @@ namespace DnDotNet.Parser.Resources
 			}
 			if (gp.IsSilverLightAssembly)
 			{
-				_Resources.Add(new XamlResourceContainer(FileName, 0));
-				return 0;
+				XamlResourceContainer xaml = new XamlResourceContainer(FileName, 0);
+				_Resources.Add(xaml);
+				return xaml.Parse();
 			}
 
 			_Framework = global::ReflectionHelper.DotNetHelper.PrepareFramework(FileName, BamlManager.GetInstance(), new FrameworkVersionStore(ad));
