@@ -114,7 +114,7 @@ namespace DnDotNet.WFControlModel
             if (shortcut == null)
                 return menuentry.Text;
 
-            if (shortcut.ResolveState == ResolvingFlags.tsResolveFlagUnresolved)
+            if (shortcut.ResolveState == ResolvingFlags.Unresolved)
                 return menuentry.Text;
 
             int shortcutcode = shortcut.Obj.GetObjectToInt();
@@ -307,7 +307,7 @@ namespace DnDotNet.WFControlModel
             int level = 0;
             // A context menu has no visible root entry, so a fixed "CONTEXTMENU" popup token is
             // written at level 0 and the real items start at level 1.
-            if (menu.ControlType == ControlType.ContextMenuStrip)      // Dotnet syntax
+            if (menu.ControlType == ControlType.PopupMenu)      // Dotnet syntax
             {
                 CPAIToken token = subResource.GetToken(0, true);
                 token.SetProperty(enmTokenProperties.PAIToken_PosX, level);
@@ -322,7 +322,7 @@ namespace DnDotNet.WFControlModel
                 subResource.HandleToken();
                 level = 1;
             }
-            else if (menu.ControlType == ControlType.MenuStrip && menu.Parent == null &&
+            else if (menu.ControlType == ControlType.MainMenu && menu.Parent == null &&
                      menu.Type.StartsWith("System.Windows.Forms.ToolStripDropDownMenu, "))
             {
                 CPAIToken token = subResource.GetToken(0, true);
@@ -359,7 +359,7 @@ namespace DnDotNet.WFControlModel
         private void VisitorProperty(WFComplexProperty wfProperty)
         {
 
-            ControlType ct = ControlType.None;
+            ControlType ct = ControlType.Normal;
 
             if (wfProperty is WFControl)
             {
@@ -367,7 +367,7 @@ namespace DnDotNet.WFControlModel
                 ct = _CurrentControl.ControlType;
             }
 
-            if (ct == ControlType.MenuStrip || ct == ControlType.ContextMenuStrip)
+            if (ct == ControlType.MainMenu || ct == ControlType.PopupMenu)
             {
                 MenuHandler(wfProperty as WFControl);
                 return;
@@ -389,7 +389,7 @@ namespace DnDotNet.WFControlModel
             // A property with no control type whose name is in the last menu's item list is a menu
             // entry that was already written as a menu token; it is removed so a later property
             // with the same name is not matched again.
-            if (ismenu == false && ct == ControlType.None && _LastMenuItems.Contains(wfProperty.ResName))
+            if (ismenu == false && ct == ControlType.Normal && _LastMenuItems.Contains(wfProperty.ResName))
             {
                 ismenu = true;
                 _LastMenuItems.Remove(wfProperty.ResName);
@@ -515,7 +515,7 @@ namespace DnDotNet.WFControlModel
                     _Token.SetProperty("$InitBlob", wfProperty.Obj, wfProperty.Type, false);
                     TokenFlags tflags = (TokenFlags)_Token.GetProperty(enmTokenProperties.PAIToken_Flags, PropSelectionType.Initial);
                     tflags |= TokenFlags.IsComplexInitData;
-                    if ((wfProperty.ResolveState & ResolvingFlags.tsResolveFlagAddRange) != 0)
+                    if ((wfProperty.ResolveState & ResolvingFlags.AddedByAddRage) != 0)
                         tflags |= TokenFlags.AddedByAddRange;
                     _Token.SetProperty(enmTokenProperties.PAIToken_Flags, (int)tflags);
                 }
@@ -606,7 +606,7 @@ namespace DnDotNet.WFControlModel
                 string initText = prop.Obj.GetObjectToString();
                 _Token.SetProperty(enmTokenProperties.PAIToken_text, initText.NewlineEncodingDotNetToPassolo());
                 TokenFlags tflags = TokenFlags.HasText | TokenFlags.IsSimpleInitData;
-                if ((prop.ResolveState & ResolvingFlags.tsResolveFlagAddRange) != 0)
+                if ((prop.ResolveState & ResolvingFlags.AddedByAddRage) != 0)
                     tflags |= TokenFlags.AddedByAddRange;
                 _Token.SetProperty(enmTokenProperties.PAIToken_Flags, (int)tflags);
                 _Resource.HandleToken();
@@ -693,9 +693,9 @@ namespace DnDotNet.WFControlModel
                     wfProperty.SetData(obj);
                     // A property that was unresolved but has now received a changed value is
                     // marked as resolved.
-                    if (((wfProperty.ResolveState & ResolvingFlags.tsResolveFlagUnresolved) != 0) && (wfProperty.changedFlag))
+                    if (((wfProperty.ResolveState & ResolvingFlags.Unresolved) != 0) && (wfProperty.changedFlag))
                     {
-                        wfProperty.ResolveState &= ~ResolvingFlags.tsResolveFlagUnresolved;
+                        wfProperty.ResolveState &= ~ResolvingFlags.Unresolved;
                     }
                 }
             }

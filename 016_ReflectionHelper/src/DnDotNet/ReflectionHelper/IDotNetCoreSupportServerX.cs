@@ -15,9 +15,7 @@ namespace DnDotNet.ReflectionHelper
 		None = 0,
 		Symbols = 1,
 		StringConstants = 2,
-		ControlFlow = 4,
-		StringEncryption = StringConstants,
-		MethodRenaming = Symbols
+		ControlFlow = 4
 	}
 
 	/// <summary>
@@ -93,9 +91,7 @@ namespace DnDotNet.ReflectionHelper
 		/// included, so a test against this mask misses it.
 		/// </summary>
 		AnyUnresolved = 6,
-		Community = 128,
-		tsResolveFlagUnresolved = Unresolved,
-		tsResolveFlagAddRange = AddedByAddRage
+		Community = 128
 	}
 
 	/// <summary>
@@ -114,11 +110,6 @@ namespace DnDotNet.ReflectionHelper
 		/// 0x10 is 16.
 		/// </summary>
 		TabPage = 0x10,
-		None = Normal,
-		Control = Normal,
-		MenuStrip = MainMenu,
-		ContextMenuStrip = PopupMenu,
-		ContextMenu = PopupMenu,
 		IconMenu = 0x20,
 		ImageList = 0x40,
 		OpenFileDialog = 0x80,

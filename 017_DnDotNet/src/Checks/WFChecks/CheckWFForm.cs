@@ -99,16 +99,16 @@ namespace DnDotNet.Checks.WFChecks
                     {
                         switch (issue.Type)
                         {
-                            case EIssueType.FitSize:
+                            case EIssueType.TextFitsSize:
                                 OutputError(token.GetInner(), null, Messages.ChkMsgFitTextSize, true);
                                 break;
-                            case EIssueType.Outside:
+                            case EIssueType.OutsideParent:
                                 OutputError(token.GetInner(), null, Messages.ChkMsgOutsideParent, true);
                                 break;
-                            case EIssueType.Duplicate:
+                            case EIssueType.Mnemonic:
                                 OutputError(issue, token, EditorControler, Messages.ChkMsgDuplicateAccessKey, false);
                                 break;
-                            case EIssueType.Overlap:
+                            case EIssueType.Overlapped:
                                 OutputError(issue, token, EditorControler, Messages.ChkMsgControlOverlap, true);
                                 break;
                         }

@@ -130,7 +130,7 @@ namespace DnDotNet.Checks.WPFChecks
             try
             {
                 var type = Resource.GetProperty(3840);
-                var rootType = type == null ? ElementRootType.none : (ElementRootType)type;
+                var rootType = type == null ? ElementRootType.None : (ElementRootType)type;
                 var editor = global::ReflectionHelper.DotNetHelper.BamlApp.CreateWpfEditor(winFormsFilename, rootType, cacheId, System.Globalization.CultureInfo.CurrentCulture.Name);
                 // Only the translation editor is refreshed from the current token data; the source
                 // editor keeps the data loaded from the file.
@@ -172,18 +172,18 @@ namespace DnDotNet.Checks.WPFChecks
                     {
                         switch (issue.Type)
                         {
-                            case EIssueType.FitSize:
+                            case EIssueType.TextFitsSize:
                                 OutputError(token.GetInner(), null, Messages.ChkMsgFitTextSize, true);
                                 break;
-                            case EIssueType.Outside:
+                            case EIssueType.OutsideParent:
                                 OutputError(token.GetInner(), null, Messages.ChkMsgOutsideParent, true);
                                 break;
-                            case EIssueType.Duplicate:
+                            case EIssueType.Mnemonic:
                                 // Duplicate access keys are reported outside the resource editor,
                                 // unlike the layout issues.
                                 OutputError(issue, token, EditorControler, Messages.ChkMsgDuplicateAccessKey, false);
                                 break;
-                            case EIssueType.Overlap:
+                            case EIssueType.Overlapped:
                                 OutputError(issue, token, EditorControler, Messages.ChkMsgControlOverlap, true);
                                 break;
                         }

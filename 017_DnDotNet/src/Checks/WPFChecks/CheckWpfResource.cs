@@ -21,7 +21,7 @@ namespace DnDotNet.Checks.WPFChecks
 
             var type = resource.GetProperty(3840);
             // Resources without a WPF root type are not elements this check can load.
-            if (type == null || (ElementRootType)type == ElementRootType.none)
+            if (type == null || (ElementRootType)type == ElementRootType.None)
                 return 0;
 
             using (var chk = new CheckWPFElement(resource, checker, options))

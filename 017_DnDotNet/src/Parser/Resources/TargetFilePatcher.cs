@@ -50,7 +50,7 @@ namespace DnDotNet.Parser.Resources
       
       DotNetCoreSupport.Common.DotNetVersion sourceframework = DotNetVersionInfo.GetFrameworkType( version );
       // No patching needed
-      if(sourceframework == DotNetCoreSupport.Common.DotNetVersion.NET_4)
+      if(sourceframework == DotNetCoreSupport.Common.DotNetVersion.Framework40)
         return;
 
       // Replace the start of the target file
@@ -66,10 +66,10 @@ namespace DnDotNet.Parser.Resources
       string newheader;
       switch(sourceframework)
       {
-        case DotNetCoreSupport.Common.DotNetVersion.NET_1:
+        case DotNetCoreSupport.Common.DotNetVersion.Framework10:
           newheader = ResXHeaders.ResX10Header;
           break;
-        case DotNetCoreSupport.Common.DotNetVersion.NET_1_1:
+        case DotNetCoreSupport.Common.DotNetVersion.Framework11:
           newheader = ResXHeaders.ResX11Header;
           break;
         default:
@@ -94,9 +94,9 @@ namespace DnDotNet.Parser.Resources
               || targetcontent.StartsWith( "  <assembly alias=\"System.Windows.Forms\"" )
               || targetcontent.StartsWith( "  <assembly alias=\"System.Drawing\"" ) )
           {
-            if( sourceframework != DotNetCoreSupport.Common.DotNetVersion.NET_1 )
+            if( sourceframework != DotNetCoreSupport.Common.DotNetVersion.Framework10 )
             {
-              if( sourceframework == DotNetCoreSupport.Common.DotNetVersion.NET_1_1 )
+              if( sourceframework == DotNetCoreSupport.Common.DotNetVersion.Framework11 )
                 sw.WriteLine( targetcontent.Replace( ", Version=4.0.0.0, ", ResXHeaders.Net11Version ) );
               else
                 sw.WriteLine( targetcontent.Replace( ", Version=4.0.0.0, ", ResXHeaders.Net20Version ) );
@@ -110,10 +110,10 @@ namespace DnDotNet.Parser.Resources
           {
             switch(sourceframework)
             {
-              case DotNetCoreSupport.Common.DotNetVersion.NET_1:
+              case DotNetCoreSupport.Common.DotNetVersion.Framework10:
                 sw.WriteLine( targetcontent.Replace( " xml:space=\"preserve\"", "" ) );
                 break;
-              case DotNetCoreSupport.Common.DotNetVersion.NET_1_1:
+              case DotNetCoreSupport.Common.DotNetVersion.Framework11:
                 sw.WriteLine( targetcontent.Replace( " xml:space=\"preserve\"", "" ) );
                 break;
               default:

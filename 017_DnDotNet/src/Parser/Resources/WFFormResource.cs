@@ -171,7 +171,7 @@ namespace DnDotNet.Parser.Resources
       if (form.ResolveState == ResolvingFlags.Unresolved)
         return 0;
 
-      IDotNetObject bvalue = DotNetHelper.GetDotNetType(DotNetCoreSupportSpecialType.BooleanType).ConvertFromInvariantString("No");
+      IDotNetObject bvalue = DotNetHelper.GetDotNetType(DotNetCoreSupportSpecialType.RightToLeft).ConvertFromInvariantString("No");
       if (bvalue == null)
         return 0;
       string btype = bvalue.GetObjectType().GetAssemblyQualifiedName();
@@ -249,11 +249,11 @@ namespace DnDotNet.Parser.Resources
       {
         WFControl parent = _Controls[control.Parent];
         // If menu's parent is icon menu or context menu leave as is
-        if (parent.ControlType == ControlType.IconMenu || parent.ControlType == ControlType.ContextMenu)
+        if (parent.ControlType == ControlType.IconMenu || parent.ControlType == ControlType.PopupMenu)
           return;
 
         // A plain parent control without translatable strings, with a Location or being a root that is no form becomes an IconMenu
-        if (parent.ControlType == ControlType.Control)
+        if (parent.ControlType == ControlType.Normal)
         {
           // A Control parent becomes an IconMenu if any one of these holds: it has no translatable
           // strings, it has a Location, or it is the root of something that is not a WinForm.
@@ -390,7 +390,7 @@ namespace DnDotNet.Parser.Resources
           else
           {
             AddParseError(ctltypestring + " is not a qualified assembly name. Type will be replaced by a panel.");
-            IDotNetType dt = DotNetHelper.GetDotNetType(DotNetCoreSupportSpecialType.GenericPanel);
+            IDotNetType dt = DotNetHelper.GetDotNetType(DotNetCoreSupportSpecialType.Panel);
             _Controls.ProbeAddControl(new WFControl(id, dt.GetAssemblyQualifiedName()));
           }
         }
@@ -549,7 +549,7 @@ namespace DnDotNet.Parser.Resources
           }
 
           if (v.StringdEcryption == true)
-            GlobalParseData.Singleton().ParseInfos.SetObfuscationLevel(ObfuscationLevel.StringEncryption);
+            GlobalParseData.Singleton().ParseInfos.SetObfuscationLevel(ObfuscationLevel.StringConstants);
 
           // The form becomes read-only when no reader scheme was found, or when neither GetString
           // nor ApplyResources appears.
@@ -560,7 +560,7 @@ namespace DnDotNet.Parser.Resources
 
           if (!InitializeComponent.Name.Equals("InitializeComponent"))
           {
-            GlobalParseData.Singleton().ParseInfos.SetObfuscationLevel(ObfuscationLevel.MethodRenaming);
+            GlobalParseData.Singleton().ParseInfos.SetObfuscationLevel(ObfuscationLevel.Symbols);
           }
 
         ResourceReaderScheme = v.ResourceReaderScheme;
@@ -843,7 +843,7 @@ namespace DnDotNet.Parser.Resources
         {
           DotNetVersion deptech = _ResReader.GetDependentFramework();
           // A .resources target needs a known framework, so an Undefined framework throws.
-          if (deptech == DotNetVersion.Undefined)
+          if (deptech == DotNetVersion.UnknownFramework)
             throw new Exception("Dependent framework cannot be retrieve for .resource file");
           // Frameworks other than Net45Resources and .NET Core go through a rebuilt satellite
           // assembly. The others write the .resources file directly.

@@ -401,11 +401,11 @@ namespace DnDotNet.Parser.Resources
             {
                 if (resource)
                 {
-                    if (DependentFramework == DotNetCoreSupport.Common.DotNetVersion.None)
+                    if (DependentFramework == DotNetCoreSupport.Common.DotNetVersion.UnknownFramework)
                         throw new Exception("Dependent framework cannot be retrieve for .resource file");
                     // Only frameworks that are neither .NET 8 nor .NET Core rebuild a satellite
                     // assembly; the others write the .resources file directly.
-                    if (DependentFramework != DotNetCoreSupport.Common.DotNetVersion.DotNet_8 && !DotNetVersionInfo.IsDotNetCore(DependentFramework))
+                    if (DependentFramework != DotNetCoreSupport.Common.DotNetVersion.NET80 && !DotNetVersionInfo.IsDotNetCore(DependentFramework))
                     {
                         return GenerateTargetForSingleResource(sourcefile, targetfile);
                     }

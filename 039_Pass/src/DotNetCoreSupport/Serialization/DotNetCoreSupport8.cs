@@ -286,9 +286,7 @@ namespace DotNetCoreSupport.Common
         TOOLSTRIP,
         LABEL,
         DBNull,
-        Button,
-        BooleanType = RightToLeft,
-        GenericPanel = Panel
+        Button
     }
 
     /// <summary>
@@ -346,13 +344,7 @@ namespace DotNetCoreSupport.Common
         NET80,
         NET90,
         CustomControl,
-        Net45Resources,
-        NET_1 = Framework10,
-        NET_1_1 = Framework11,
-        NET_4 = Framework40,
-        DotNet_8 = NET80,
-        Undefined = UnknownFramework,
-        None = UnknownFramework
+        Net45Resources
     }
 
     /// <summary>
@@ -372,11 +364,7 @@ namespace DotNetCoreSupport.Common
         TextFitsSize,
         OutsideParent,
         Mnemonic,
-        Overlapped,
-        FitSize = TextFitsSize,
-        Outside = OutsideParent,
-        Duplicate = Mnemonic,
-        Overlap = Overlapped
+        Overlapped
     }
 
     public enum ElementRootType
@@ -387,8 +375,7 @@ namespace DotNetCoreSupport.Common
         Page,
         UserControl,
         Visual,
-        None = Unknown,
-        none = Unknown
+        None = Unknown
     }
 
     #endregion enums

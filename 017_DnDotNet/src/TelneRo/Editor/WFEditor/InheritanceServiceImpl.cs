@@ -60,7 +60,7 @@ namespace TelneRo.Editor.WFEditor
             // gives NotInherited.
             if ((_modifiableFlags & ModifiableFlags.Inherited) != 0)
             {
-                if ((_modifiableFlags & ModifiableFlags.ReadOnly) != 0)
+                if ((_modifiableFlags & ModifiableFlags.ReadOnlyForm) != 0)
                 {
                     inheritanceAttribute = InheritanceAttribute.InheritedReadOnly;
                 }
