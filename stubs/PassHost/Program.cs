@@ -32,6 +32,7 @@ namespace PassHost
   tool-export <add-in> <format> <project folder> <parser add-in> <source file> <language> <translations.tsv>
   tool-sync <add-in> <mode> <silent|interactive> <project folder> <parser add-in> <source file> <language> <translations.tsv>
   macro <add-in> <command> <text>
+  edit <add-in> <source file> <resource index>   (the add-in's custom editor on a parsed resource, in a window)
   translate <add-in> <source lang> <target lang> <text>   (pretranslation, then the asynchronous answers)
   translations <add-in> connections
   translations <add-in> pretranslate|fuzzy|concordance <language> <text>
@@ -207,6 +208,22 @@ namespace PassHost
                         int rc = host.ToolSynchronizeBundle(host.Find(args[1]), project, files, args[3] == "silent");
                         o.WriteLine("tool-sync: 0x{0:X8} {1}", rc, files[0].Path);
                         return rc == 0 ? 0 : 1;
+                    }
+                case "edit/4":
+                    {
+                        LoadedAddIn addIn = host.Find(args[1]);
+                        CPAIResource resource = host.Parse(addIn, args[2]).Resources[int.Parse(args[3])];
+                        CPAIResourceEditor editor;
+                        IPAINetCustomEditor view = host.OpenEditor(addIn, resource, PropSelectionType.PST_TRANSLATION, out editor);
+                        using (System.Windows.Forms.Form window = new System.Windows.Forms.Form { Text = resource.Type + " " + resource.ID })
+                        {
+                            if (editor.Child != null)
+                                window.Controls.Add(editor.Child);
+                            window.Show();
+                            System.Windows.Forms.Application.DoEvents();
+                            o.WriteLine("editor {0} {1}: {2}", resource.Type, resource.ID, editor.Child != null ? editor.Child.GetType().Name : "no child window");
+                        }
+                        return view.Destroy() == 0 ? 0 : 1;
                     }
                 case "macro/4":
                     {
