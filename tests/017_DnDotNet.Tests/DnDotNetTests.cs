@@ -80,6 +80,21 @@ namespace DnDotNet.Tests
         }
 
         [Fact]
+        public void Generate_Resources_WritesTranslationsThroughTheTargetBuilder()
+        {
+            string target = Path.Combine(_dir, "de", "Texts.de.resources");
+            Host.Generate(Parser, Resources("Texts.resources", "Title", "Main window", "Quit", "E&xit"), target, 1031,
+                new Dictionary<string, string> { { "Main window", "Hauptfenster" }, { "E&xit", "&Beenden" } });
+
+            using (ResourceReader reader = new ResourceReader(target))
+            {
+                Dictionary<string, object> values = reader.Cast<System.Collections.DictionaryEntry>().ToDictionary(e => (string)e.Key, e => e.Value);
+                Assert.Equal("Hauptfenster", values["Title"]);
+                Assert.Equal("&Beenden", values["Quit"]);
+            }
+        }
+
+        [Fact]
         public void Parse_Assembly_StopsAtThePresentationFrameworkLoad()
         {
             // 016's PrepareFramework loads PresentationFramework (WPF) for every assembly; Mono has none.
