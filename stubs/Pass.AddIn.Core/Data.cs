@@ -310,6 +310,8 @@ namespace Pass.AddIn.Core
 
         public object GetProperty(enmDefaultResourceProperties property)
         {
+            if (property == enmDefaultResourceProperties.rpcTokenCount)
+                return Tokens.Count;
             object value;
             return Properties.TryGetValue(property, out value) ? value : null;
         }

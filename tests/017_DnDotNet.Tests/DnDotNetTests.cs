@@ -225,5 +225,20 @@ namespace DnDotNet.Tests
             HostException e = Assert.Throws<HostException>(() => Host.Parse(Parser, dll));
             Assert.Contains("SilverlightAssemblyResolver", e.Message);
         }
+
+        [Fact]
+        public void Check_Form_TranslationTooLongForTheButton()
+        {
+            CPAIResource form = Host.Parse(Parser, Data("Form1.resx")).Resources.Single();
+            form.IsTargetList = true;
+            form.Tokens[1].SetTargetProperty(enmTokenProperties.tkpDefaultString, "&OK - a translation far too long for a button of 75 pixels");
+            CPAITokenCheck checker = new CPAITokenCheck();
+            checker.Options.Add((int)enmCheckOptions.CKOP_CHECK_CONTROL_SIZE);
+
+            Host.Component<TokenCheck>(Parser).BeginCheckTokens(form, checker);
+
+            Assert.Equal(new[] { "button1" }, checker.Errors.Select(e => Id(e.Key)));
+            Assert.Contains("Text too large to fit", checker.Errors[0].Value);
+        }
     }
 }

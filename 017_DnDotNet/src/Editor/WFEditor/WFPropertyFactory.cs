@@ -36,6 +36,8 @@ namespace DnDotNet.Editor.WFEditor
 			}
 			string parentName = token.GetProperty(enmDotNetTokenProperties.PARENT) as string ?? parent?.ID;
 			TokenFlags flags = (TokenFlags)Convert.ToInt32(token.GetProperty(enmTokenProperties.PAIToken_Flags) ?? 0);
+			// The values of the display the controller shows (source or translation).
+			PropSelectionType display = controler != null ? controler.SelType : PropSelectionType.PST_Default;
 
 			if ((flags & TokenFlags.IsControlToken) != 0)
 			{
@@ -44,7 +46,7 @@ namespace DnDotNet.Editor.WFEditor
 				{
 					foreach (string name in token.GetPropertyNames())
 					{
-						IDotNetObject value = token.GetPropertyObject(name, null);
+						IDotNetObject value = token.GetPropertyObject(name, null, display);
 						if (value != null)
 						{
 							control.AddResourceProperty(name, value.GetObjectType().GetAssemblyQualifiedName(), value);
@@ -55,11 +57,11 @@ namespace DnDotNet.Editor.WFEditor
 			}
 			if ((flags & TokenFlags.IsComplexInitData) != 0)
 			{
-				IDotNetObject blob = token.GetPropertyObject("$InitBlob", type);
+				IDotNetObject blob = token.GetPropertyObject("$InitBlob", type, display);
 				return new WFComplexProperty(id, type, blob, (flags & TokenFlags.AddedByAddRange) != 0) { Parent = parentName };
 			}
 			string property = id.Substring(id.LastIndexOf('.') + 1);
-			return new WFSimpleProperty(id, type, token.GetPropertyObject(property, type));
+			return new WFSimpleProperty(id, type, token.GetPropertyObject(property, type, display));
 		}
 	}
 }
