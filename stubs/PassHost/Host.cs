@@ -215,6 +215,20 @@ namespace PassHost
             return file;
         }
 
+        /// <summary>Opens the add-in's custom editor (CustomGUI.CreateCustomEditor) on a parsed resource, in the display
+        /// given, as the host's resource editor window does; the editor's child control is what it shows.</summary>
+        public IPAINetCustomEditor OpenEditor(LoadedAddIn addIn, CPAIResource resource, PropSelectionType display, out CPAIResourceEditor editor)
+        {
+            editor = new CPAIResourceEditor { Display = display, Project = Project };
+            IPAINetCustomEditor custom = Component<CustomGUI>(addIn).CreateCustomEditor(editor, resource);
+            if (custom == null)
+                throw new HostException(addIn.Name + " has no editor for " + resource.Type + " " + resource.ID);
+            CPAICEInfo info = new CPAICEInfo();
+            custom.GetInfoData(ref info);
+            custom.OnSize(new System.Drawing.Size(640, 480));
+            return custom;
+        }
+
         /// <summary>Tells each add-in with an events component of a project event (e.g. targets generated).</summary>
         public void ProjectEvent(PassoloEvent ev)
         {
@@ -509,6 +523,9 @@ namespace PassHost
             file.SetFileProperty(CustFileProperty.FILE_PROP_CODEPAGE, CodePage(SourceLanguage));
             file.SetFileProperty(CustFileProperty.FILE_PROP_UICODEPAGE, CodePage(SourceLanguage));
             file.SetFileProperty(CustFileProperty.SRCENCODING, CodePage(SourceLanguage));
+            // The framework version the host keeps for the file (none yet), and the target id (-6: the target language).
+            file.SetFileProperty(CustFileProperty.cfpFrameworkVersion, 0);
+            file.SetFileProperty((CustFileProperty)(-6), language);
             if (target != null)
             {
                 file.SetFileProperty(CustFileProperty.TargetLanguage, language);

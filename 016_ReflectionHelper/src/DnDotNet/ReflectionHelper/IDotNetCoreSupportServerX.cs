@@ -26,7 +26,8 @@ namespace DnDotNet.ReflectionHelper
 	{
 		None = 0,
 		Framework1X = 1,
-		Framework2X = 2
+		Framework2X = 2,
+		Resx = 4
 	}
 
 	/// <summary>
@@ -36,7 +37,12 @@ namespace DnDotNet.ReflectionHelper
 	{
 		TYPE = 1,
 		PARENT = 2,
-		Flipped
+		Flipped,
+		SourceFile,
+		tsDotNetColumn_9 = TYPE,
+		tsDotNetParent = PARENT,
+		tsDotNetColumn_10 = Flipped,
+		ControlIsFlipped = Flipped
 	}
 
 	public enum enmBinaryType
@@ -84,7 +90,8 @@ namespace DnDotNet.ReflectionHelper
 		/// Equals UnresovledDependecy | InstantiationError (2 | 4); plain Unresolved (1) is not
 		/// included, so a test against this mask misses it.
 		/// </summary>
-		AnyUnresolved = 6
+		AnyUnresolved = 6,
+		Community = 128
 	}
 
 	/// <summary>
@@ -103,6 +110,13 @@ namespace DnDotNet.ReflectionHelper
 		/// 0x10 is 16.
 		/// </summary>
 		TabPage = 0x10,
+		IconMenu = 0x20,
+		ImageList = 0x40,
+		OpenFileDialog = 0x80,
+		SaveFileDialog = 0x100,
+		T_Template = 0x200,
+		T_DataTree = 0x400,
+		T_Bitmap = 0x800,
 	}
 }
 #if DOTNETCORESUPPORT_OWN_CONTRACT // the contract is built from 039 (DotNetCoreSupport)

@@ -282,7 +282,11 @@ namespace DotNetCoreSupport.Common
         Panel,
         QUAROVIOPanel,
         Form,
-        RightToLeft
+        RightToLeft,
+        TOOLSTRIP,
+        LABEL,
+        DBNull,
+        Button
     }
 
     /// <summary>
@@ -295,7 +299,15 @@ namespace DotNetCoreSupport.Common
         AttrTypeBool,
         AttrTypeEnum,
         AttrTypeFlags,
-        AttrTypeColor
+        AttrTypeColor,
+        ArrayedLocationBoundType,
+        UNSUPPORTED = AttrTypeNull,
+        Unsupported = AttrTypeNull,
+        STRING = AttrTypeString,
+        BOOLEAN = AttrTypeBool,
+        BooleanType = AttrTypeBool,
+        ENUM = AttrTypeEnum,
+        FLAGS = AttrTypeFlags
     }
 
     [System.Serializable]
@@ -330,7 +342,9 @@ namespace DotNetCoreSupport.Common
         NET60,
         NET70,
         NET80,
-        NET90
+        NET90,
+        CustomControl,
+        Net45Resources
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
-using TelneRo.Tools;
-using TelneRo.WFControlModel;
+using DnDotNet.WFControlModel;
+using DotNetCoreSupport.Common.Editor;
+using ModifiableFlags = DnDotNet.WFControlModel.ModifiableFlags;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -59,7 +60,7 @@ namespace TelneRo.Editor.WFEditor
             // gives NotInherited.
             if ((_modifiableFlags & ModifiableFlags.Inherited) != 0)
             {
-                if ((_modifiableFlags & ModifiableFlags.ReadOnly) != 0)
+                if ((_modifiableFlags & ModifiableFlags.ReadOnlyForm) != 0)
                 {
                     inheritanceAttribute = InheritanceAttribute.InheritedReadOnly;
                 }
