@@ -10,6 +10,7 @@ using Pass.AddIn.Framework;
 using DrameLio.Contracts;
 using DrameLio.Data;
 using DrameLio.Tools;
+using VelnoBex.Tools;
 using DrameLio.Resources;
 
 using Garletor.Core.Bcm.BcmModel;
