@@ -444,7 +444,7 @@ namespace PassHost
         {
             Translations component = Component<Translations>(addIn);
             return term ? component.StoreTerminology(source, translation, SourceLanguage, language)
-                : component.StoreTranslation(source, translation, SourceLanguage, language, 0, null);
+                : component.StoreTranslation(source, translation, SourceLanguage, language, 0, new CPAIToken());
         }
 
         /// <summary>The TMs and term databases the translations component offers, by index until it returns false.</summary>
@@ -764,16 +764,6 @@ namespace PassHost
             if (!string.IsNullOrEmpty(source))
                 WaitForStatus(from);
             return rc;
-        }
-
-        /// <summary>The TMs the translations component offers (GetTransConnection by index until it returns false).</summary>
-        public List<CPAITransConnection> TmConnections(LoadedAddIn addIn)
-        {
-            Translations component = Component<Translations>(addIn);
-            var connections = new List<CPAITransConnection>();
-            for (CPAITransConnection c = new CPAITransConnection(); component.GetTransConnection(connections.Count, c); c = new CPAITransConnection())
-                connections.Add(c);
-            return connections;
         }
 
         /// <summary>Reads a UTF-8 file of project strings: one "string id TAB source TAB translation" a line.</summary>

@@ -25,7 +25,8 @@ namespace PassHost
   convert <add-in> <source file>
   rules <add-in>
   translate <add-in> pretranslate|fuzzy|concordance|terms|terms-async|search|lookup <language> <text>
-  translate <add-in> store|store-term <language> <source text> <translation>
+  translate <add-in> pretranslate-strings|fuzzy-strings <language> <strings.tsv>
+  translate <add-in> store|store-term <language> <source text> <translation> [<attribute>=<value> ...]
   translate <add-in> connections
   glossary-index <add-in> <glossary file>
   glossary-translate <add-in> <glossary file> <language> <min match> <text>
@@ -35,11 +36,7 @@ namespace PassHost
   tool-export <add-in> <format> <project folder> <parser add-in> <source file> <language> <translations.tsv>
   tool-sync <add-in> <mode> <silent|interactive> <project folder> <parser add-in> <source file> <language> <translations.tsv>
   macro <add-in> <command> <text>
-  edit <add-in> <source file> <resource index>   (the add-in's custom editor on a parsed resource, in a window)
-  translations <add-in> connections
-  translations <add-in> pretranslate|fuzzy|concordance <language> <text>
-  translations <add-in> pretranslate-strings|fuzzy-strings <language> <strings.tsv>
-  translations <add-in> store <language> <source text> <translation> [<attribute>=<value> ...]";
+  edit <add-in> <source file> <resource index>   (the add-in's custom editor on a parsed resource, in a window)";
 
         public static int Main(string[] args)
         {
@@ -166,6 +163,9 @@ namespace PassHost
                         o.WriteLine("files\t{0}\t{1}\t0x{2:X}", data.FileExt, data.FileDesc, data.Flags);
                         return 0;
                     }
+                case "translate/5" when args[2].EndsWith("-strings"):
+                case "translate/6" when args[2] == "store":
+                    return RunTranslations(host, args);
                 case "translate/5":
                     foreach (CPAITranslation t in host.Translate(host.Find(args[1]), args[2], Host.Language(args[3]), args[4]))
                         o.WriteLine("{0}\t{1}\t{2}\t{3}\t{4}\t{5}", t.Match, t.From, t.Length, t.Source, t.Translation, t.Origin);
@@ -186,9 +186,6 @@ namespace PassHost
                         o.WriteLine("export: {0} {1}", rc == 0 ? "OK" : "failed", args[2]);
                         return rc == 0 ? 0 : 1;
                     }
-                case "translations/3":
-                case "translations/5":
-                    return RunTranslations(host, args);
                 case "glossary-index/3":
                 case "glossary-translate/6":
                 case "project-index/6":
@@ -239,7 +236,7 @@ namespace PassHost
                         return rc == 0 ? 0 : 1;
                     }
             }
-            if (args[0] == "translations" && args.Length >= 6 && args[2] == "store")
+            if (args[0] == "translate" && args.Length >= 6 && args[2] == "store")
                 return RunTranslations(host, args);
             Console.Error.WriteLine(Usage);
             return 2;
@@ -251,12 +248,6 @@ namespace PassHost
         {
             TextWriter o = host.Out;
             LoadedAddIn addIn = host.Find(args[1]);
-            if (args[2] == "connections")
-            {
-                foreach (CPAITransConnection c in host.TmConnections(addIn))
-                    o.WriteLine("{0}\t{1}\t{2}\t{3}", c.ID, c.Name, c.Type, c.ActiveTypes);
-                return 0;
-            }
             int language = Host.Language(args[3]);
             if (args[2] == "store")
             {
@@ -265,9 +256,8 @@ namespace PassHost
                 o.WriteLine("store: {0}", rc == 0 ? "OK" : "0x" + rc.ToString("X"));
                 return rc == 0 ? 0 : 1;
             }
-            bool strings = args[2].EndsWith("-strings");
-            string mode = strings ? args[2].Substring(0, args[2].Length - "-strings".Length) : args[2];
-            var items = strings ? Host.ReadProjectStrings(args[4]) : new System.Collections.Generic.List<string[]> { new[] { "", args[4], "" } };
+            string mode = args[2].Substring(0, args[2].Length - "-strings".Length);
+            var items = Host.ReadProjectStrings(args[4]);
             TranslationType type = mode == "pretranslate" ? TranslationType.AutoTranslate : mode == "concordance" ? TranslationType.Concordance : TranslationType.FuzzyMatch;
             var results = host.TmLookup(addIn, type, language, items.Select(i => i[1]).ToList(), mode == "pretranslate" ? 100 : 50);
             for (int i = 0; i < items.Count; i++)

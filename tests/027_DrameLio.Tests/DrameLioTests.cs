@@ -141,7 +141,7 @@ namespace DrameLio.Tests
             Assert.Equal("secret", server.GetType().GetProperty("Password").GetValue(server));
             Assert.Equal("translator", server.GetType().GetProperty("User").GetValue(server));
 
-            List<CPAITransConnection> connections = Host.TmConnections(AddIn);
+            List<CPAITransConnection> connections = Host.TransConnections(AddIn);
             Assert.Equal(new[] { TMPath, "/Server" }.Select(id => id + "?English (United States)->German (Germany)"), connections.Select(c => c.ID));
             Assert.Equal("Software (en-US->de-DE)", connections[0].Name);
             Assert.Equal(TranslationType.AutoTranslate | TranslationType.FuzzyMatch | TranslationType.Concordance, connections[0].ActiveTypes);
@@ -185,7 +185,7 @@ namespace DrameLio.Tests
                 try
                 {
                     off = Host.TmLookup(AddIn, TranslationType.FuzzyMatch, German, new[] { "Open the files" }, 50).Single();
-                    Assert.Equal(TranslationType.AutoTranslate | TranslationType.Concordance, Host.TmConnections(AddIn)[0].ActiveTypes);
+                    Assert.Equal(TranslationType.AutoTranslate | TranslationType.Concordance, Host.TransConnections(AddIn)[0].ActiveTypes);
                 }
                 finally
                 {
