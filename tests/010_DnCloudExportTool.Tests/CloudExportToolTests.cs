@@ -15,33 +15,6 @@ using Xunit;
 
 namespace DnCloudExportTool.Tests
 {
-    // One UI thread for every window, as in the host: Mono's WinForms keeps its synchronization
-    // context on the first thread that used it.
-    static class UiThread
-    {
-        static Control Invoker;
-
-        public static void Run(Action action)
-        {
-            lock (typeof(UiThread))
-                if (Invoker == null)
-                {
-                    var ready = new ManualResetEvent(false);
-                    var t = new Thread(() =>
-                    {
-                        Invoker = new Control();
-                        Invoker.CreateControl();
-                        ready.Set();
-                        Application.Run();
-                    }) { IsBackground = true };
-                    t.SetApartmentState(ApartmentState.STA);
-                    t.Start();
-                    ready.WaitOne();
-                }
-            Invoker.Invoke(action);
-        }
-    }
-
     public class CloudExportToolTests : IDisposable
     {
         const string Format = "SDLXLIFF Export/Import";

@@ -12,45 +12,6 @@ using Xunit;
 
 namespace DnGroupShareExportTool.Tests
 {
-    // One UI thread for every window, as in the host.
-    static class UiThread
-    {
-        static Control Invoker;
-
-        public static void Run(Action action)
-        {
-            lock (typeof(UiThread))
-                if (Invoker == null)
-                {
-                    var ready = new ManualResetEvent(false);
-                    var t = new Thread(() =>
-                    {
-                        Invoker = new Control();
-                        Invoker.CreateControl();
-                        ready.Set();
-                        Application.Run();
-                    }) { IsBackground = true };
-                    t.SetApartmentState(ApartmentState.STA);
-                    t.Start();
-                    ready.WaitOne();
-                }
-            Invoker.Invoke(action);
-        }
-
-        /// <summary>Calls step on the UI thread every 100 ms until it returns true (or 10 s passed).</summary>
-        public static void Every(Func<bool> step)
-        {
-            var timer = new System.Windows.Forms.Timer { Interval = 100 };
-            int ticks = 0;
-            timer.Tick += (s, e) =>
-            {
-                if (step() || ++ticks > 100)
-                    timer.Stop();
-            };
-            timer.Start();
-        }
-    }
-
     public class GroupShareExportToolTests : IDisposable
     {
         const string Format = "SDLXLIFF Export/Import";

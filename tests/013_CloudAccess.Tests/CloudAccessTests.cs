@@ -28,33 +28,6 @@ namespace CloudAccess.Tests
         public override string appendParams(string url) => $"{url}{(url.Contains("?") ? "&" : "?")}top={Top}&skip={Skip}";
     }
 
-    // One UI thread for every window, as in the host: Mono's WinForms keeps its synchronization
-    // context on the first thread that used it.
-    static class UiThread
-    {
-        static Control Invoker;
-
-        public static void Run(Action action)
-        {
-            lock (typeof(UiThread))
-                if (Invoker == null)
-                {
-                    var ready = new ManualResetEvent(false);
-                    var t = new Thread(() =>
-                    {
-                        Invoker = new Control();
-                        Invoker.CreateControl();
-                        ready.Set();
-                        Application.Run();
-                    }) { IsBackground = true };
-                    t.SetApartmentState(ApartmentState.STA);
-                    t.Start();
-                    ready.WaitOne();
-                }
-            Invoker.Invoke(action);
-        }
-    }
-
     public class CloudAccessTests : IDisposable
     {
         readonly string Dir = Path.Combine(Path.GetTempPath(), "cloudaccess-" + Guid.NewGuid().ToString("N"));

@@ -15,55 +15,6 @@ using Xunit;
 
 namespace Garletor.Tests
 {
-    // One UI thread for every window, as in the host: Mono's WinForms keeps its synchronization
-    // context on the first thread that used it.
-    static class UiThread
-    {
-        static Control Invoker;
-
-        public static void Run(Action action)
-        {
-            lock (typeof(UiThread))
-                if (Invoker == null)
-                {
-                    var ready = new ManualResetEvent(false);
-                    var t = new Thread(() =>
-                    {
-                        Invoker = new Control();
-                        Invoker.CreateControl();
-                        ready.Set();
-                        Application.Run();
-                    }) { IsBackground = true };
-                    t.SetApartmentState(ApartmentState.STA);
-                    t.Start();
-                    ready.WaitOne();
-                }
-            Invoker.Invoke(action);
-        }
-
-        /// <summary>Runs the call that opens a modal window; handle(form) is called every 100 ms until it returns true.</summary>
-        public static void Modal(string formType, Func<Form, bool> handle, Action open)
-        {
-            Run(() =>
-            {
-                var timer = new System.Windows.Forms.Timer { Interval = 100 };
-                DateTime end = DateTime.Now.AddSeconds(20);
-                timer.Tick += (s, e) =>
-                {
-                    Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == formType);
-                    if (form != null && (handle(form) || DateTime.Now > end))
-                    {
-                        timer.Stop();
-                        form.Close();
-                    }
-                };
-                timer.Start();
-                open();
-                timer.Stop();
-            });
-        }
-    }
-
     // The add-in keeps one translator per process, reading its settings once: every test shares one host,
     // one data folder and the servers (the cloud API and the MT services on one port).
     public class GarletorTests
