@@ -6,6 +6,7 @@ using System.IO;
 using System.Threading;
 using System.ComponentModel;
 using Pass.AddIn.Core;
+using DnDotNet.ReflectionHelper;
 
 namespace TelneRo.ReflectionHelper
 {
