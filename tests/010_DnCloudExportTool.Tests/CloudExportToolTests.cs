@@ -203,6 +203,27 @@ namespace DnCloudExportTool.Tests
         }
 
         [Fact]
+        public void SynchronizeKeepsTheTargetLanguagesOfOneSourceApart()
+        {
+            SignedIn("acc1");
+            List<CPAIExportTargetFile> files = ExportedFiles();
+            files.Add(new CPAIExportTargetFile { Path = Path.Combine(Dir, "app_fr.xlf"), StringListIDs = "3" });
+            File.WriteAllText(files[1].Path, File.ReadAllText(files[0].Path).Replace("de-DE", "fr-FR"));
+            var project = new CPAIProject();
+            project.SetProperty(AutoData, "project_name=Demo\nlocation=Root\ntemplate=Standard");
+            OnHostThread(() => Tool.ToolHandleExport(Format, project, files));
+            Host.AppTools.ProjectFolder = Directory.CreateDirectory(Path.Combine(Dir, "temp")).FullName;
+            // The translators deliver every target file of both sources, each in its own language.
+            string dir = ProjectFolder();
+            foreach (JObject target in JArray.Parse(File.ReadAllText(Path.Combine(dir, "target-files.json"))))
+                File.WriteAllText(Path.Combine(dir, "target", (string)target["id"]), (string)target["languageDirection"]["targetLanguage"]["languageCode"] == "de-DE" ? "Öffnen" : "Ouvrir");
+
+            project.SetProperty(AutoData, "project_name=Demo");
+            Assert.Equal(0, OnHostThread(() => Tool.ToolSynchronizeBundle(project, new List<CPAIExportTargetFile>(), true)));
+            Assert.Equal(new[] { "Öffnen", "Ouvrir", "Öffnen", "Ouvrir" }, project.Imports.Select(i => i.Content));
+        }
+
+        [Fact]
         public void SetupShowsTheSignInDialogWithTheAccounts()
         {
             SignedIn("acc2");

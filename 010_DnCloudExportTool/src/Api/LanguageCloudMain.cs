@@ -351,9 +351,9 @@ namespace DnCloudExportTool.Api
             {
                 File = file;
                 Result = result;
-                // Named after the source file id, so several target languages of one source map to
-                // the same path.
-                FullPath = Path.Combine(tempFolder, file.sourceFile.id + ".sdlxliff");
+                // Named after the target file id, so each target language of a source keeps its own
+                // path.
+                FullPath = Path.Combine(tempFolder, file.id + ".sdlxliff");
             }
 
             public bool IsNative()
