@@ -188,6 +188,7 @@ namespace Garletor.Passolo.Telemetry
         private void CurrentDomain_UnhandledException(object sender, System.UnhandledExceptionEventArgs e)
         {
             this.telemetryService.TrackUnhandledException(e);
+            this.telemetryService.FlushData();
         }
 
         public TelemetryService GetTelemetryService()
