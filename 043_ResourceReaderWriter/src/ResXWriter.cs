@@ -65,7 +65,23 @@ namespace ResourceReaderWriter
     public override void AddResource(String key, Object data)
     {
       AddKey(key);
-      _Writer.AddResource(key, data);
+      AddData(key, data);
+    }
+
+    /// <summary>
+    /// A value whose type the reader could not resolve stays its ResXDataNode: it is written as it was read.
+    /// </summary>
+    private void AddData(String key, Object data)
+    {
+      if (data is ResXDataNode node)
+      {
+        node.Name = key;
+        _Writer.AddResource(node);
+      }
+      else
+      {
+        _Writer.AddResource(key, data);
+      }
     }
 
     /// <summary>
@@ -77,7 +93,7 @@ namespace ResourceReaderWriter
       if (!IsKeyWritten(key))
       {
         AddKey(key);
-        _Writer.AddResource(key, data);
+        AddData(key, data);
       }
     }
 

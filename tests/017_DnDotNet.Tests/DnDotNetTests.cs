@@ -80,6 +80,20 @@ namespace DnDotNet.Tests
         }
 
         [Fact]
+        public void Generate_Resx_KeepsAValueOfTheShortTypeFormWithAnAssemblyAlias()
+        {
+            // The short form Visual Studio writes is not resolved on reading: the value is written back as it was read.
+            string source = Data("Strings.resx");
+            File.WriteAllText(source, File.ReadAllText(source).Replace("</root>", "<assembly alias=\"System.Drawing\" name=\"System.Drawing, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a\" />"
+                + "<data name=\"Where\" type=\"System.Drawing.Point, System.Drawing\"><value>12, 34</value></data></root>"));
+            string target = Path.Combine(_dir, "de", "Strings.de.resx");
+            Host.Generate(Parser, source, target, 1031, new Dictionary<string, string>());
+
+            using (ResXResourceReader reader = new ResXResourceReader(target))
+                Assert.Equal("{X=12,Y=34}", reader.Cast<System.Collections.DictionaryEntry>().Single(e => (string)e.Key == "Where").Value.ToString());
+        }
+
+        [Fact]
         public void Generate_Resources_WritesTranslationsThroughTheTargetBuilder()
         {
             string target = Path.Combine(_dir, "de", "Texts.de.resources");
