@@ -253,6 +253,10 @@ namespace DnDotNet.Tests
 
             Assert.Equal(new[] { "button1" }, checker.Errors.Select(e => Id(e.Key)));
             Assert.Contains("Text too large to fit", checker.Errors[0].Value);
+
+            // A text that fits goes on to the draw through gdi32/user32 (Windows only), which hands the form's HDC back.
+            form.Tokens[1].SetTargetProperty(enmTokenProperties.tkpDefaultString, "&Ja");
+            Assert.Throws<EntryPointNotFoundException>(() => Host.Component<TokenCheck>(Parser).BeginCheckTokens(form, checker));
         }
     }
 }

@@ -272,31 +272,39 @@ namespace DotNetCoreSupport.Common.Editor
             }
 
             IntPtr hDC = graphics.GetHdc();
-            IntPtr hFont = _control!.Font.ToHfont();
-            IntPtr hOldFont = SelectObject(hDC, hFont);
-            DrawTextW(hDC, _ctrlPlainText!, _ctrlPlainText!.Length, ref rect, format);
-
-            if ((rect.GetWidth() + extSize.Width) > _control.Size.Width || (rect.GetHeight() + extSize.Height) > _control.Size.Height)
+            // The HDC goes back even when the gdi32/user32 calls throw (they exist on Windows only): a
+            // Graphics still holding it cannot be disposed.
+            try
             {
-                if (wordWrap)
-                {
-                    format &= ~DT_SINGLELINE;
-                    format |= DT_WORDBREAK;
-                    rect._left = 0;
-                    rect._right = _control.Size.Width - extSize.Width;
-                    DrawTextW(hDC, _ctrlPlainText!, _ctrlPlainText!.Length, ref rect, format);
-                    result = ((rect.GetWidth() + extSize.Width) <= _control.Size.Width) && ((rect.GetHeight() + extSize.Height) <= _control.Size.Height);
-                }
-                else
-                {
-                    result = false;
-                }
-            }
+                IntPtr hFont = _control!.Font.ToHfont();
+                IntPtr hOldFont = SelectObject(hDC, hFont);
+                DrawTextW(hDC, _ctrlPlainText!, _ctrlPlainText!.Length, ref rect, format);
 
-            SelectObject(hDC, hOldFont);
-            DeleteObject(hFont);
-            DeleteObject(hOldFont);
-            graphics.ReleaseHdc(hDC);
+                if ((rect.GetWidth() + extSize.Width) > _control.Size.Width || (rect.GetHeight() + extSize.Height) > _control.Size.Height)
+                {
+                    if (wordWrap)
+                    {
+                        format &= ~DT_SINGLELINE;
+                        format |= DT_WORDBREAK;
+                        rect._left = 0;
+                        rect._right = _control.Size.Width - extSize.Width;
+                        DrawTextW(hDC, _ctrlPlainText!, _ctrlPlainText!.Length, ref rect, format);
+                        result = ((rect.GetWidth() + extSize.Width) <= _control.Size.Width) && ((rect.GetHeight() + extSize.Height) <= _control.Size.Height);
+                    }
+                    else
+                    {
+                        result = false;
+                    }
+                }
+
+                SelectObject(hDC, hOldFont);
+                DeleteObject(hFont);
+                DeleteObject(hOldFont);
+            }
+            finally
+            {
+                graphics.ReleaseHdc(hDC);
+            }
 
             return result;
         }
