@@ -63,6 +63,21 @@ namespace BriteTia.Tests
         }
 
         [Fact]
+        public void Scan_Hhp_PicksUpPagesAndImagesATopicLinksTo()
+        {
+            string source = Project("");
+            File.WriteAllText(Path.Combine(_dir, "page.htm"), "<html><body><a href=\"sub/more.htm\">more</a><img src=\"pic.png\"></body></html>");
+            Directory.CreateDirectory(Path.Combine(_dir, "sub"));
+            File.WriteAllText(Path.Combine(_dir, "sub", "more.htm"), "<html><body><p>Details</p></body></html>");
+            File.WriteAllBytes(Path.Combine(_dir, "pic.png"), new byte[] { 0x89, 0x50 });
+
+            CPAICustomFile file = Host.Scan(AddIn, source);
+
+            Assert.Equal(new[] { "Details" }, Strings(file, Path.Combine("sub", "more.htm")));
+            Assert.Contains(file.Resources, r => r.ID == "pic.png");
+        }
+
+        [Fact]
         public void Generate_Hhp_WritesTranslatedProjectAndItsFiles()
         {
             string target = Path.Combine(_dir, "de", "help.hhp");

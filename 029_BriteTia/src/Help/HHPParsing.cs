@@ -194,7 +194,7 @@ namespace BriteTia.Help
 						string refpath = Path.GetFullPath(
 							Path.Combine(Path.GetDirectoryName(sourcefile), reffile));
 						// only refs under the source dir are of interest
-						if (refpath.StartsWith(SourceDir + "\\"))
+						if (refpath.StartsWith(SourceDir + Path.DirectorySeparatorChar))
 						{
 							// remove source dir from path
 							refpath = refpath.Substring(SourceDir.Length + 1);
