@@ -75,6 +75,7 @@ namespace DnFTPExportTarget
             }
 
             _ftp.Hostname = connection.Login.Address;
+            _ftp.Port = connection.Login.Port;
 
             if (!connection.AnonymousConnection)
             {

@@ -13,7 +13,7 @@ using Xunit;
 namespace DnFTPExportTarget.Tests
 {
     /// <summary>
-    /// Runs against the servers servers.sh starts on 127.0.0.1: FTP on 21, SFTP on 2222, SMTP on 2525 (maildir
+    /// Runs against the servers servers.sh starts on 127.0.0.1: FTP on 21 and 2121, SFTP on 2222, SMTP on 2525 (maildir
     /// /tmp/pass038-mail), user pass038. Dialogs are driven from Application.Idle, as a user would.
     /// </summary>
     public class FTPExportTargetTests : IDisposable
@@ -286,6 +286,16 @@ namespace DnFTPExportTarget.Tests
             Assert.True(TestConnection(Connection("sftp", FTPType.SFTP)));
             Assert.False(TestConnection(Connection("ftp", FTPType.FTP, "wrong")));
             Assert.False(TestConnection(Connection("sftp", FTPType.SFTP, "wrong")));
+        }
+
+        [Fact]
+        public void ConnectionTest_UsesTheConnectionsPort()
+        {
+            FTPConnection connection = Connection("ftp-2121", FTPType.FTP);
+            connection.Login.Port = 2121;
+            Assert.True(TestConnection(connection));
+            connection.Login.Port = 2122;
+            Assert.False(TestConnection(connection));
         }
 
         [Fact]

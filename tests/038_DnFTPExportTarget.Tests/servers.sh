@@ -1,5 +1,5 @@
 #!/bin/bash
-# Test servers for 038_DnFTPExportTarget on 127.0.0.1: FTP and explicit FTPS (vsftpd, port 21, self-signed
+# Test servers for 038_DnFTPExportTarget on 127.0.0.1: FTP and explicit FTPS (vsftpd, ports 21 and 2121, self-signed
 # certificate), SFTP (sshd, port 2222) and
 # SMTP (aiosmtpd, port 2525, mails kept in the maildir /tmp/pass038-mail), with the test user pass038.
 # Installs the Debian packages when missing; starting again is harmless (a server already listening is kept).
@@ -47,6 +47,7 @@ strict_ssl_read_eof=NO
 CONF
     vsftpd /etc/vsftpd-038.conf
 fi
+listening 2121 || vsftpd /etc/vsftpd-038.conf -olisten_port=2121
 
 if ! listening 2222; then
     mkdir -p /run/sshd
@@ -60,8 +61,8 @@ if ! listening 2525; then
         >/tmp/pass038-smtp.log 2>&1 < /dev/null &
 fi
 
-for port in 21 2222 2525; do
+for port in 21 2121 2222 2525; do
     for i in $(seq 50); do listening $port && break; sleep 0.2; done
     listening $port || { echo "servers.sh: nothing listens on 127.0.0.1:$port" >&2; exit 1; }
 done
-echo "servers.sh: FTP 127.0.0.1:21, SFTP 127.0.0.1:2222, SMTP 127.0.0.1:2525 (user $user)"
+echo "servers.sh: FTP 127.0.0.1:21 and :2121, SFTP 127.0.0.1:2222, SMTP 127.0.0.1:2525 (user $user)"
