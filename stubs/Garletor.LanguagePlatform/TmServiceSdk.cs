@@ -409,7 +409,7 @@ namespace Garletor.TmService.Sdk
 
     /// <summary>
     /// Sends each call as JSON over HTTP to the TM service under the server address
-    /// (&lt;address&gt;/api/tmservice/...), signed with basic credentials or a bearer token.
+    /// (&lt;address&gt;/api/tmservice/...) with the token of a sign-in or of single sign-on (Windows sign-in: none).
     /// </summary>
     public class TmServiceRestClient : ITmServiceRestClient
     {
@@ -421,12 +421,15 @@ namespace Garletor.TmService.Sdk
         {
         }
 
-        /// <summary>User name and password.</summary>
+        /// <summary>User name and password: signs in at the server (a refused sign-in throws); the token it hands
+        /// out goes with each request.</summary>
         public TmServiceRestClient(Uri baseAddress, string userName, string password, ClientSettings settings)
             : this(new HttpClientHandler(), baseAddress, settings)
         {
-            _http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic",
+            var signIn = new HttpRequestMessage(HttpMethod.Post, "authentication/api/signin");
+            signIn.Headers.Authorization = new AuthenticationHeaderValue("Basic",
                 Convert.ToBase64String(Encoding.UTF8.GetBytes(userName + ":" + password)));
+            _http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Send<string>(signIn));
         }
 
         /// <summary>A token (single sign-on); the handler renews it before it runs out.</summary>
@@ -463,6 +466,11 @@ namespace Garletor.TmService.Sdk
             var request = new HttpRequestMessage(method, path);
             if (body != null)
                 request.Content = new StringContent(JsonConvert.SerializeObject(body, JsonSettings), Encoding.UTF8, "application/json");
+            return Send<T>(request);
+        }
+
+        T Send<T>(HttpRequestMessage request)
+        {
             HttpResponseMessage response = _http.SendAsync(request).GetAwaiter().GetResult();
             string text = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
             if (!response.IsSuccessStatusCode)

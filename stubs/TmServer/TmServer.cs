@@ -1,8 +1,9 @@
 // Stand-in for the TM server (its REST API) on this machine: serves the file TMs of a folder (the TM
 // stand-in's format, one TM a file; its path on the server is "/" + file name without extension) under the
-// health, TM, field template, search and translation unit endpoints the TM client calls. Users are
-// checked against users.txt ("user TAB password" a line; basic sign-in) and tokens.txt (one bearer token a
-// line; single sign-on); without users.txt any caller is let in (Windows sign-in).
+// health, sign-in, TM, field template, search and translation unit endpoints the TM client calls. The sign-in
+// checks the user against users.txt ("user TAB password" a line; basic credentials) and hands out a token;
+// the TM endpoints take the tokens it handed out and those of tokens.txt (one bearer token a line; single
+// sign-on); without users.txt any caller is let in (Windows sign-in).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -27,6 +28,7 @@ namespace TmServer
         readonly string _folder;
         readonly HttpListener _listener = new HttpListener();
         readonly object _lock = new object();
+        readonly HashSet<string> _signedIn = new HashSet<string>();
 
         /// <summary>Serves the folder at http://127.0.0.1:&lt;port&gt;/ (and http://localhost:&lt;port&gt;/).</summary>
         public Server(string folder, int port)
@@ -213,19 +215,33 @@ namespace TmServer
             return settings;
         }
 
+        /// <summary>A token for the user and password of the basic credentials, null when users.txt has no such pair.</summary>
+        string SignIn(HttpListenerRequest request)
+        {
+            string users = Path.Combine(_folder, "users.txt"), header = request.Headers["Authorization"] ?? string.Empty;
+            if (File.Exists(users))
+            {
+                string pair = header.StartsWith("Basic ") ? Encoding.UTF8.GetString(Convert.FromBase64String(header.Substring(6))) : null;
+                if (!File.ReadAllLines(users).Any(l => l.Replace('\t', ':') == pair))
+                    return null;
+            }
+            string token = Guid.NewGuid().ToString("N");
+            lock (_signedIn)
+                _signedIn.Add(token);
+            return token;
+        }
+
         bool SignedIn(HttpListenerRequest request)
         {
-            string users = Path.Combine(_folder, "users.txt");
-            if (!File.Exists(users))
+            if (!File.Exists(Path.Combine(_folder, "users.txt")))
                 return true;
-            string header = request.Headers["Authorization"] ?? string.Empty;
-            if (header.StartsWith("Basic "))
-            {
-                string pair = Encoding.UTF8.GetString(Convert.FromBase64String(header.Substring(6)));
-                return File.ReadAllLines(users).Any(l => l.Replace('\t', ':') == pair);
-            }
-            string tokens = Path.Combine(_folder, "tokens.txt");
-            return header.StartsWith("Bearer ") && File.Exists(tokens) && File.ReadAllLines(tokens).Contains(header.Substring(7));
+            string header = request.Headers["Authorization"] ?? string.Empty, tokens = Path.Combine(_folder, "tokens.txt");
+            if (!header.StartsWith("Bearer "))
+                return false;
+            lock (_signedIn)
+                if (_signedIn.Contains(header.Substring(7)))
+                    return true;
+            return File.Exists(tokens) && File.ReadAllLines(tokens).Contains(header.Substring(7));
         }
 
         void Answer(HttpListenerContext context)
@@ -239,6 +255,15 @@ namespace TmServer
                 string body = new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd();
                 if (path == "api/resource-management/v1/health")
                     answer = new { Status = "OK", VersionInfo = new { TmService = "3.0.0.0" } };
+                else if (path == "authentication/api/signin" && request.HttpMethod == "POST")
+                {
+                    answer = SignIn(request);
+                    if (answer == null)
+                    {
+                        status = 401;
+                        answer = "Wrong user name or password";
+                    }
+                }
                 else if (!path.StartsWith("api/tmservice/"))
                 {
                     status = 404;

@@ -279,10 +279,8 @@ namespace DrameLio.Tests
             Type setupType = DrameLio.GetType("DrameLio.Data.SetupTranslationMemory"), infoType = DrameLio.GetType("DrameLio.Data.GARLETORServerInfo");
             // The server by another name than in the setup: sign-ins are kept per server address.
             string address = Server.Address.Replace("127.0.0.1", "localhost");
-            Guid id;
-            using (var md5 = System.Security.Cryptography.MD5.Create())
-                id = new Guid(md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes("server")));
-            object tm = Activator.CreateInstance(setupType, id.ToString());
+            // looked up by its path, as the setup names it: the refused sign-in, not a TM that is not found
+            object tm = Activator.CreateInstance(setupType, "/Server");
             setupType.GetProperty("Uri").SetValue(tm, address + "Server");
             object info = Activator.CreateInstance(infoType);
             infoType.GetProperty("Address").SetValue(info, address);
