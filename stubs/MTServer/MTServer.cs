@@ -6,8 +6,10 @@
 //   <base>/mt/v2/engines            the cloud MT proxy's engines of the account (Bearer token)
 //   <base>/mt/v2/translations       the cloud MT proxy's translation of a json-bcm document (Bearer token)
 // Translations are computed from the request: "[<target language>] <source text>". Data folder (shared with
-// stubs/CloudApiServer): tokens.txt (accepted Bearer tokens, one a line), mt-engines.json (JSON array of engines:
-// id, type, label, features, languagePair {source, target}). It may listen on the same port as CloudApiServer.
+// stubs/CloudApiServer), one entry a line: tokens.txt (the MT proxy's Bearer tokens), google-keys.txt (Google
+// API keys), azure-keys.txt (Azure subscription keys), azure-languages.txt (Azure language codes); and
+// mt-engines.json (JSON array of engines: id, type, label, features, languagePair {source, target}). Azure
+// takes only the tokens its issueToken handed out. It may listen on the same port as CloudApiServer.
 // Start: MTServer.exe <data folder> [port]  (listens on http://127.0.0.1:<port>/mt/, /google/, /azure/, default 5080,
 // and starts stubs/CloudApiServer on the same port for the sign-in)
 using Newtonsoft.Json;
@@ -25,6 +27,7 @@ namespace MTServer
     {
         readonly string Root;
         readonly HttpListener Listener = new HttpListener();
+        readonly System.Collections.Generic.HashSet<string> AzureTokens = new System.Collections.Generic.HashSet<string>();
 
         /// <summary>Requests received, "METHOD path?query", for the tests.</summary>
         public System.Collections.Generic.List<string> Requests { get; } = new System.Collections.Generic.List<string>();
@@ -103,12 +106,17 @@ namespace MTServer
             }
         }
 
+        /// <summary>The trimmed lines of a file of the data folder (none if it is missing).</summary>
+        string[] Lines(string name)
+        {
+            string file = Path.Combine(Root, name);
+            return File.Exists(file) ? File.ReadAllLines(file).Select(l => l.Trim()).Where(l => l.Length > 0).ToArray() : new string[0];
+        }
+
         bool Authorized(HttpListenerRequest req)
         {
             string auth = req.Headers["Authorization"] ?? "";
-            string file = Path.Combine(Root, "tokens.txt");
-            return auth.StartsWith("Bearer ") && File.Exists(file)
-                && File.ReadAllLines(file).Select(l => l.Trim()).Contains(auth.Substring(7).Trim());
+            return auth.StartsWith("Bearer ") && Lines("tokens.txt").Contains(auth.Substring(7).Trim());
         }
 
         JArray Engines()
@@ -133,6 +141,13 @@ namespace MTServer
                 Reply(ctx, 403, new JObject { ["error"] = new JObject { ["code"] = 403, ["message"] = "The request is missing a valid API key." } });
                 return;
             }
+            if (!Lines("google-keys.txt").Contains(query["key"]))
+            {
+                const string invalid = "API key not valid. Please pass a valid API key.";
+                Reply(ctx, 400, new JObject { ["error"] = new JObject { ["code"] = 400, ["message"] = invalid,
+                    ["errors"] = new JArray(new JObject { ["message"] = invalid, ["domain"] = "global", ["reason"] = "badRequest" }), ["status"] = "INVALID_ARGUMENT" } });
+                return;
+            }
             string target = query["target"];
             if (string.IsNullOrEmpty(target))
             {
@@ -144,7 +159,8 @@ namespace MTServer
             Reply(ctx, 200, new JObject { ["data"] = new JObject { ["translations"] = translations } });
         }
 
-        // Azure Translator v3: a token is "azure-" + the subscription key; languages and translations need it.
+        // Azure Translator v3: issueToken hands out a token for a known subscription key; languages and
+        // translations need one it handed out.
         void Azure(HttpListenerContext ctx, string body)
         {
             var req = ctx.Request;
@@ -152,18 +168,27 @@ namespace MTServer
             if (path.EndsWith("/sts/v1.0/issueToken"))
             {
                 string key = req.Headers["Ocp-Apim-Subscription-Key"];
-                if (string.IsNullOrEmpty(key))
-                    Reply(ctx, 401, new JObject { ["error"] = new JObject { ["code"] = "401000", ["message"] = "missing subscription key" } });
+                if (string.IsNullOrEmpty(key) || !Lines("azure-keys.txt").Contains(key))
+                    Reply(ctx, 401, new JObject { ["error"] = new JObject { ["code"] = "401", ["message"] = "Access denied due to invalid subscription key." } });
                 else
-                    ReplyText(ctx, 200, "azure-" + key);
+                {
+                    string token = Guid.NewGuid().ToString("N");
+                    lock (AzureTokens)
+                        AzureTokens.Add(token);
+                    ReplyText(ctx, 200, token);
+                }
                 return;
             }
-            if (!(req.Headers["Authorization"] ?? "").StartsWith("Bearer azure-"))
+            string auth = req.Headers["Authorization"] ?? "";
+            bool issued;
+            lock (AzureTokens)
+                issued = auth.StartsWith("Bearer ") && AzureTokens.Contains(auth.Substring(7));
+            if (!issued)
             {
                 Reply(ctx, 401, new JObject { ["error"] = new JObject { ["code"] = "401000", ["message"] = "invalid token" } });
                 return;
             }
-            var codes = new[] { "de", "en", "fr", "ja", "zh-Hans" };
+            string[] codes = Lines("azure-languages.txt");
             if (path.EndsWith("/languages"))
                 Reply(ctx, 200, new JObject { ["translation"] = new JObject(codes.Select(c => new JProperty(c, new JObject { ["name"] = c, ["nativeName"] = c, ["dir"] = "ltr" }))) });
             else if (path.EndsWith("/translate") && req.HttpMethod == "POST")

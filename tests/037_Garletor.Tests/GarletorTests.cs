@@ -213,6 +213,37 @@ namespace Garletor.Tests
             }
         }
 
+        [Fact]
+        public void WrongKeysAreReportedTheProvidersWayAndTranslateNothing()
+        {
+            const string google = "Google Translate v2", azure = "Microsoft Translator Hub (Azure Subscription)";
+            Action<string, string> key = (provider, value) =>
+            {
+                SetProfile(provider, "APIKey", value);
+                object p = Provider(provider);
+                p.GetType().GetMethod("LoadSettings").Invoke(p, null);
+            };
+            try
+            {
+                key(google, "wrong");
+                key(azure, "wrong");
+                int from = Host.AppTools.Log.Count;
+                List<CPAITranslation> sent;
+                var added = Translate("Close all", En, De, out sent);
+                Assert.Equal(new[] { "Drarovex Cloud" }, added.Concat(sent).Select(t => t.Origin).Distinct());
+                Func<string, bool> logged = text => Host.AppTools.Log.Skip(from).ToList().Any(l => l.Key == ATLogType.Error && l.Value.Contains(text));
+                for (int i = 0; i < 50 && !logged("Check the subscription key"); i++)
+                    Thread.Sleep(100);
+                Assert.True(logged("API key not valid. Please pass a valid API key."));
+                Assert.True(logged("Microsoft Translator (Azure) could not handle the request. Check the subscription key."));
+            }
+            finally
+            {
+                key(google, "test-key");
+                key(azure, "az-key");
+            }
+        }
+
         static Control Find(Control parent, string name)
         {
             return parent.Controls.Find(name, true).Single();
