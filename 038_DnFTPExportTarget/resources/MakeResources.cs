@@ -1,21 +1,20 @@
-// Writes the add-in's binary .resources files from its .resx string tables, adding the images the code loads:
+// Writes the add-in's binary .resources files from its .resx tables (texts and layout), adding the images the code loads:
 // ComboDown (the drop-down arrow of the transfer list) and FormSetup's tab image list (users, connections).
 // Run: mcs -r:System.Drawing -r:System.Windows.Forms MakeResources.cs && mono MakeResources.exe ../src
 using System;
+using System.Collections;
 using System.Reflection;
 using System.Drawing;
 using System.Resources;
 using System.Windows.Forms;
-using System.Xml;
 
 class MakeResources
 {
-    static void Strings(ResourceWriter writer, string resx)
+    static void Entries(ResourceWriter writer, string resx)
     {
-        XmlDocument doc = new XmlDocument();
-        doc.Load(resx);
-        foreach (XmlElement data in doc.SelectNodes("/root/data"))
-            writer.AddResource(data.GetAttribute("name"), data.SelectSingleNode("value").InnerText);
+        using (ResXResourceReader reader = new ResXResourceReader(resx))
+            foreach (DictionaryEntry entry in reader)
+                writer.AddResource((string)entry.Key, entry.Value);
     }
 
     static Bitmap Image(Action<Graphics> draw)
@@ -31,12 +30,12 @@ class MakeResources
         string src = args[0];
         using (ResourceWriter writer = new ResourceWriter(src + "/Properties/Resources.resources"))
         {
-            Strings(writer, src + "/Properties/Resources.resx");
+            Entries(writer, src + "/Properties/Resources.resx");
             writer.AddResource("ComboDown", Image(g => g.FillPolygon(Brushes.Black, new[] { new Point(4, 6), new Point(12, 6), new Point(8, 11) })));
         }
         using (ResourceWriter writer = new ResourceWriter(src + "/FormSetup.resources"))
         {
-            Strings(writer, src + "/FormSetup.resx");
+            Entries(writer, src + "/FormSetup.resx");
             ImageList images = new ImageList { ImageSize = new Size(16, 16), ColorDepth = ColorDepth.Depth32Bit };
             images.Images.Add(Image(g => { g.FillEllipse(Brushes.SteelBlue, 4, 1, 8, 7); g.FillEllipse(Brushes.SteelBlue, 1, 8, 14, 10); }));
             images.Images.Add(Image(g => { g.FillRectangle(Brushes.DarkGreen, 1, 3, 5, 10); g.FillRectangle(Brushes.DarkGreen, 10, 3, 5, 10); g.DrawLine(Pens.Black, 6, 8, 10, 8); }));

@@ -201,6 +201,7 @@ namespace DnFTPExportTarget.Tests
             string password = null, connection = null;
             When("FormSetup", form =>
             {
+                Layout.Check(form);
                 password = Field<TextBox>(Field<object>(form, "pageEMailOptions"), "txtSMTPPassword").Text;
                 connection = Field<TextBox>(Field<object>(form, "pageConnections"), "txtPassword").Text;
                 Field<Button>(form, "btnCancel").PerformClick();
