@@ -66,6 +66,7 @@ namespace BriteTia.Tests
             OnDialog(form =>
             {
                 Assert.Equal("HTML Options", Control<TabControl>(form, "tabControl").TabPages[0].Text);
+                Layout.Check(form);
                 Control<CheckBox>(form, "sourceEncodingCheckbox").Checked = false;
                 ComboBox encodings = Control<ComboBox>(form, "encodingComboBox");
                 encodings.SelectedItem = encodings.Items.Cast<string>().First(n => n == "utf-8");
