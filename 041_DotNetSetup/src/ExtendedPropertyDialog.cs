@@ -23,9 +23,9 @@ namespace DotNetSetup
         public ExtendedPropertyDialog(string property, string controltype, bool? localizable = null)
         {
             _IsBaml = controltype == null;
-            lblProperty = new Label { Location = new Point(12, 15), Size = new Size(90, 13), Text = "Property:" };
+            lblProperty = new Label { Location = new Point(12, 15), AutoSize = true, Text = "Property:" };
             txtProperty = new TextBox { Location = new Point(108, 12), Size = new Size(230, 20), Name = "txtProperty", Text = property };
-            lblControltype = new Label { Location = new Point(12, 41), Size = new Size(90, 13), Text = "Control type:", Visible = !_IsBaml };
+            lblControltype = new Label { Location = new Point(12, 41), AutoSize = true, Text = "Control type:", Visible = !_IsBaml };
             txtControltype = new TextBox { Location = new Point(108, 38), Size = new Size(230, 20), Name = "txtControltype", Text = controltype ?? string.Empty, Visible = !_IsBaml };
             chkLocalizable = new CheckBox { Location = new Point(108, 64), Size = new Size(230, 20), Name = "chkLocalizable", Text = "Localizable", Checked = localizable ?? true, Visible = localizable.HasValue };
             btnOK = new Button { Location = new Point(182, 94), Size = new Size(75, 23), Name = "btnOK", Text = "OK" };

@@ -198,6 +198,7 @@ namespace DnGroupShareExportTool.Tests
         public void SetupStoresTheServerWithItsPasswordEncrypted()
         {
             int rc = -1;
+            Exception layout = null;
             UiThread.Run(() =>
             {
                 int step = 0;
@@ -213,6 +214,7 @@ namespace DnGroupShareExportTool.Tests
                     else if (step == 1 && form?.Name == "ServerInformationForm")
                     {
                         step = 2;
+                        layout = Record.Exception(() => Layout.Check(form));
                         control("serverAddressTextBox").Text = Url;
                         control("userNameTextBox").Text = "anna";
                         control("passwordTextBox").Text = "secret";
@@ -228,6 +230,7 @@ namespace DnGroupShareExportTool.Tests
                 rc = Host.Setup(AddIn);
             });
 
+            Assert.Null(layout);
             Assert.Equal(0, rc);
             string stored = File.ReadAllText(Path.Combine(HostData, "DnGroupShareExportTool", "settings.dat"));
             Assert.Contains("anna", stored);

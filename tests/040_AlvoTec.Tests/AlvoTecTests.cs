@@ -218,6 +218,7 @@ namespace AlvoTec.Tests
         public void SetupSavesTheChosenFilterAndImportOptions()
         {
             int rc = -1;
+            Exception layout = null;
             var thread = new Thread(() =>
             {
                 var timer = new System.Windows.Forms.Timer { Interval = 100 };
@@ -227,6 +228,7 @@ namespace AlvoTec.Tests
                     if (form == null)
                         return;
                     timer.Stop();
+                    layout = Record.Exception(() => Layout.Check(form));
                     ((ComboBox)form.Controls.Find("CBFilterTranslation", false)[0]).SelectedIndex = 2;
                     ((CheckBox)form.Controls.Find("CKUpdLocked", false)[0]).Checked = true;
                     form.BeginInvoke((Action)(() => ((Button)form.Controls.Find("okButton", false)[0]).PerformClick()));
@@ -238,6 +240,7 @@ namespace AlvoTec.Tests
             thread.Start();
             Assert.True(thread.Join(20000));
 
+            Assert.Null(layout);
             Assert.Equal(0, rc);
             XDocument settings = XDocument.Load(Path.Combine(AddIn.PAIAddIn.DataFolder, "XLIFFSettings.xml"));
             Func<string, string> option = name => (string)settings.Root.Elements("Option").Single(o => (string)o.Attribute("name") == name).Attribute("value");

@@ -43,6 +43,7 @@ namespace DotNetSetup.Tests
                 Find<CheckBox>(form, "chkBitmaps").Checked = true;
 
                 tree.SelectedNode = tree.Nodes[1].Nodes.Cast<TreeNode>().Single(n => n.Text == "Issue Handling");
+                Layout.Check(form);
                 Find<ComboBox>(form, "cmbMissingBaseForm").SelectedIndex = 2;
 
                 tree.SelectedNode = tree.Nodes[0].Nodes[0];
@@ -61,6 +62,17 @@ namespace DotNetSetup.Tests
             CommonSettings common = new CommonSettings();
             Assert.True(common.Load(addin));
             Assert.Equal(new[] { "/opt/refs" }, common.ExternalReferencesPaths);
+        }
+
+        [Fact]
+        public void PropertyDialog_ShowsItsCaptions()
+        {
+            using (ExtendedPropertyDialog dialog = new ExtendedPropertyDialog("Text", "Label", true))
+            {
+                dialog.Show();
+                Application.DoEvents();
+                Layout.Check(dialog);
+            }
         }
 
         [Fact]
