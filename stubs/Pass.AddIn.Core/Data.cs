@@ -71,9 +71,10 @@ namespace Pass.AddIn.Core
             UpdatedFlags = flags;
         }
 
-        public void DefineProperty(int property, object value, PropertyFlags flags)
+        public int DefineProperty(int property, object value, PropertyFlags flags)
         {
             Properties[property] = value;
+            return 0;
         }
 
         /// <summary>The string's description: the resource's name (DSCF_CATEGORY_NAME) and the element, without
@@ -141,9 +142,10 @@ namespace Pass.AddIn.Core
                 || property == enmTokenProperties.Comment;
         }
 
-        public void SetProperty(enmTokenProperties property, object value)
+        public int SetProperty(enmTokenProperties property, object value)
         {
             (CurrentIsTarget ? _target : Properties)[property] = value;
+            return 0;
         }
 
         /// <summary>Host side: sets a value of the translation.</summary>
@@ -163,9 +165,10 @@ namespace Pass.AddIn.Core
             return Get(property, PropSelectionType.PS_PROP_NONE);
         }
 
-        public void SetProperty(int property, object value)
+        public int SetProperty(int property, object value)
         {
             (CurrentIsTarget ? _target : Properties)[property] = value;
+            return 0;
         }
 
         public void DefineProperty(string name, object value, PropertyFlags flags)
@@ -251,9 +254,10 @@ namespace Pass.AddIn.Core
             return Tokens.Count;
         }
 
-        public void SetProperty(enmResourceProperties property, object value)
+        public int SetProperty(enmResourceProperties property, object value)
         {
             Properties[property] = value;
+            return 0;
         }
 
         /// <summary>Host side: the string list the resource is shown in.</summary>
@@ -284,15 +288,16 @@ namespace Pass.AddIn.Core
 
         /// <summary>Hands the string started by GetToken(-1, true) to the host. While a target file is written the
         /// host puts the translation into it, so that the parser reads it back.</summary>
-        public void HandleToken()
+        public int HandleToken()
         {
             if (_pending == null)
-                return;
+                return 0;
             CPAIToken token = _pending;
             _pending = null;
             Tokens.Add(token);
             token.Resource = this;
             _file?.OnTokenHandled(this, token);
+            return 0;
         }
 
         /// <summary>Host side: the data of an internal resource.</summary>

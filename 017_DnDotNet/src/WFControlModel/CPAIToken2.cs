@@ -411,10 +411,10 @@ namespace DnDotNet.WFControlModel
 			switch (value.GetType().FullName)
 			{
 				case "System.String":
-					this._Inner.SetProperty(name, (string)value);
+					retVal = this._Inner.SetProperty(name, (string)value);
 					break;
 				case "System.Int32":
-					this._Inner.SetProperty(name, (int)value);
+					retVal = this._Inner.SetProperty(name, (int)value);
 					break;
 			}
 			return retVal;
@@ -431,18 +431,15 @@ namespace DnDotNet.WFControlModel
 		}
 		public int SetProperty(ReflectionHelper.enmDotNetTokenProperties name, string value)
 		{
-			this._Inner.SetProperty((int)name, value);
-			return 0;
+			return this._Inner.SetProperty((int)name, value);
 		}
 		public int DefineProperty(ReflectionHelper.enmDotNetTokenProperties name, string value, PropertyFlags flags)
 		{
-			_Inner.DefineProperty((int)name, value, flags);
-			return 0;
+			return _Inner.DefineProperty((int)name, value, flags);
 		}
 		public int SetProperty(ReflectionHelper.enmDotNetTokenProperties name, bool value)
 		{
-			this._Inner.SetProperty((int)name, value ? 1 : 0);
-			return 0;
+			return this._Inner.SetProperty((int)name, value ? 1 : 0);
 		}
 		public object GetProperty(ReflectionHelper.enmDotNetTokenProperties prop)
 		{

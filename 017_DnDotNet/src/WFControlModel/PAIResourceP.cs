@@ -28,13 +28,11 @@ namespace DnDotNet.WFControlModel
 		}
 		public int SetProperty(enmResourceProperties name, int value)
 		{
-			Resource.SetProperty(name, value);
-			return 0;
+			return Resource.SetProperty(name, value);
 		}
 		public int HandleToken()
 		{
-			Resource.HandleToken();
-			return 0;
+			return Resource.HandleToken();
 		}
 	}
 }
