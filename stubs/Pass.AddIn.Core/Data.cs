@@ -300,6 +300,14 @@ namespace Pass.AddIn.Core
             return 0;
         }
 
+        /// <summary>Host side: a resource of a target list starts with the properties of the source list's resource.</summary>
+        internal void CopyProperties(CPAIResource source)
+        {
+            if (source != null)
+                foreach (KeyValuePair<object, object> property in source.Properties)
+                    Properties[property.Key] = property.Value;
+        }
+
         /// <summary>Host side: the data of an internal resource.</summary>
         public CPAIResData Data { get; set; }
 
@@ -396,6 +404,9 @@ namespace Pass.AddIn.Core
         /// <summary>Host side: while a target file is written, gives the translation of a string (null = none).</summary>
         public Func<CPAIResource, CPAIToken, string> Translate { get; set; }
 
+        /// <summary>Host side: while a target file is written, the file's source list (resources as the parser read them).</summary>
+        public CPAICustomFile SourceList { get; set; }
+
         /// <summary>Host side: the project the file belongs to.</summary>
         public CPAIProject Project { get; set; }
 
@@ -455,6 +466,7 @@ namespace Pass.AddIn.Core
             if (resource == null)
             {
                 resource = new CPAIResource(this, type, id, lang);
+                resource.CopyProperties(SourceList?.Resources.Find(r => r.Type == type && r.ID == id));
                 Resources.Add(resource);
             }
             return resource;

@@ -206,6 +206,9 @@ namespace PassHost
         {
             Parser parser = Component<Parser>(addIn);
             CPAICustomFile file = NewFile(source, language, target);
+            // The source list the project holds, whose resources the target list starts from.
+            file.SourceList = NewFile(source, 0, null);
+            parser.ParseFile(source, enmParsingTypes.PARSING_TYPE_SCAN_FILE, file.SourceList);
             file.Translate = (resource, token) => Translation(translations, token);
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(target)));
             long rc = parser.ParseFile(source, enmParsingTypes.PARSING_TYPE_WRITE, file);

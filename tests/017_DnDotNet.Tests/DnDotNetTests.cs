@@ -80,6 +80,21 @@ namespace DnDotNet.Tests
         }
 
         [Fact]
+        public void Generate_FormResx_WritesTranslatedTextsAndKeepsTheLayout()
+        {
+            string target = Path.Combine(_dir, "de", "Form1.de.resx");
+            Host.Generate(Parser, Data("Form1.resx"), target, 1031, new Dictionary<string, string> { { "&OK", "&Übernehmen" }, { "Settings", "Einstellungen" } });
+
+            using (ResXResourceReader reader = new ResXResourceReader(target))
+            {
+                Dictionary<string, object> values = reader.Cast<System.Collections.DictionaryEntry>().ToDictionary(e => (string)e.Key, e => e.Value);
+                Assert.Equal("&Übernehmen", values["button1.Text"]);
+                Assert.Equal("Einstellungen", values["$this.Text"]);
+                Assert.Equal(new System.Drawing.Size(75, 23), values["button1.Size"]);
+            }
+        }
+
+        [Fact]
         public void Generate_Resources_WritesTranslationsThroughTheTargetBuilder()
         {
             string target = Path.Combine(_dir, "de", "Texts.de.resources");
