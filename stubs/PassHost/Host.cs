@@ -222,7 +222,7 @@ namespace PassHost
         /// given, as the host's resource editor window does; the editor's child control is what it shows.</summary>
         public IPAINetCustomEditor OpenEditor(LoadedAddIn addIn, CPAIResource resource, PropSelectionType display, out CPAIResourceEditor editor)
         {
-            editor = new CPAIResourceEditor { Display = display, Project = Project };
+            editor = new CPAIResourceEditor { Display = display, Project = Project, StringList = resource.GetStringList() };
             IPAINetCustomEditor custom = Component<CustomGUI>(addIn).CreateCustomEditor(editor, resource);
             if (custom == null)
                 throw new HostException(addIn.Name + " has no editor for " + resource.Type + " " + resource.ID);

@@ -129,6 +129,21 @@ namespace BriteTia.Tests
         }
 
         [Fact]
+        public void Edit_Page_BuildsThePreviewDocumentFromTheStringList()
+        {
+            CPAIResource page = Host.Parse(AddIn, Write("page.htm", Page, Cp1252)).Resources.First(r => r.Type == "Html.Document");
+            string[] before = Directory.GetFiles(Path.GetTempPath());
+            CPAIResourceEditor editor;
+            IPAINetCustomEditor view = Host.OpenEditor(AddIn, page, PropSelectionType.PST_TRANSLATION, out editor);
+
+            // The document the IE control would show (it does not render under Mono) is written next to the temp files.
+            string preview = Directory.GetFiles(Path.GetTempPath()).Except(before).Single();
+            Assert.Contains("<p><div segmentID=1>Click <a href=\"next.htm\"", File.ReadAllText(preview));
+            view.Destroy();
+            Assert.False(File.Exists(preview));
+        }
+
+        [Fact]
         public void Parse_HtmExtensionWithoutHtml_IsNotDetected()
         {
             HostException e = Assert.Throws<HostException>(() => Host.Parse(AddIn, Write("plain.htm", "just text", Cp1252)));
