@@ -485,7 +485,8 @@ namespace PassHost
                 Directory.CreateDirectory(folder);
                 Generate(parser, source, target, language, translations);
             }
-            return new CPAIExportTargetFile { Path = target, Mode = mode, LangID = language, ExportInfo = string.Empty };
+            // The host hands Windows paths (the add-ins cut names at backslashes; MONO_IOMAP maps them).
+            return new CPAIExportTargetFile { Path = target.Replace('/', '\\'), Mode = mode, LangID = language, ExportInfo = string.Empty };
         }
 
         /// <summary>Asks the tool for its export target for the format, then hands it the files to export.</summary>

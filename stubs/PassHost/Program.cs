@@ -33,7 +33,7 @@ namespace PassHost
   project-index <add-in> <project folder> <project name> <language> <strings.tsv>
   project-translate <add-in> <project folder> <project name> <min match> <strings.tsv> <text>
   check <add-in> <glossary file> <terminology|blocked> <language> <source text> <translation>
-  tool-export <add-in> <format> <project folder> <parser add-in> <source file> <language> <translations.tsv>
+  tool-export <add-in> <format> <project folder> <parser add-in> <source file> <language> <translations.tsv> [<export info: recipient>]
   tool-sync <add-in> <mode> <silent|interactive> <project folder> <parser add-in> <source file> <language> <translations.tsv>
   macro <add-in> <command> <text>
   edit <add-in> <source file> <resource index>   (the add-in's custom editor on a parsed resource, in a window)";
@@ -193,10 +193,13 @@ namespace PassHost
                 case "check/7":
                     return RunGlossaryTranslator(host, args);
                 case "tool-export/8":
+                case "tool-export/9":
                     {
                         CPAIProject project = host.OpenProject(args[3]);
                         List<CPAIExportTargetFile> files = new List<CPAIExportTargetFile> { host.TargetFile(project, SyncBundleMode.BUNDLE_TO_FTP_UPLOAD,
                             host.Find(args[4]), args[5], Host.Language(args[6]), Host.ReadTranslations(args[7])) };
+                        if (args.Length > 8)
+                            files[0].ExportInfo = args[8];
                         uint rc = host.ToolHandleExport(host.Find(args[1]), args[2], project, files);
                         o.WriteLine("tool-export: 0x{0:X8} {1}", rc, files[0].Path);
                         return rc == 0 ? 0 : 1;

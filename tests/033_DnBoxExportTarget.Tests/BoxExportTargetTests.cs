@@ -133,6 +133,23 @@ namespace DnBoxExportTarget.Tests
         }
 
         [Fact]
+        public void PassHostToolExport_SharesWithTheRecipientGiven_AndSynchronizesTheBundle()
+        {
+            SignIn("ann@example.com");
+            string source = Write("ann@example.com", "App.xlf", "<?xml version=\"1.0\" encoding=\"utf-8\"?><xliff version=\"1.2\" xmlns=\"urn:oasis:names:tc:xliff:document:1.2\">"
+                + "<file datatype=\"xml\" source-language=\"en-US\" target-language=\"de-DE\" original=\"App.resw\" tool-id=\"MAT\"><header><tool tool-id=\"MAT\" tool-name=\"Toolkit\" /></header><body>"
+                + "<trans-unit id=\"Hello\" translate=\"yes\"><source>Hello</source></trans-unit></body></file></xliff>");
+            string prj = Path.Combine(dir, "prj"), tsv = Write("ann@example.com", "de.tsv", "Hello\tHallo\n");
+            string[] export = { "tool-export", "DnBoxExportTarget", "Translation bundle", prj, "DnMetroXliffParser", source, "de-DE", tsv, "bob@example.com" };
+
+            Assert.Equal(0, PassHost.Program.Run(Host, export));
+            Assert.Equal(0, PassHost.Program.Run(Host, export));
+            Assert.Equal("bob@example.com", (string)Settings.Projects[0].ExportedToUser);
+            Assert.Equal(0, PassHost.Program.Run(Host, new[] { "tool-sync", "DnBoxExportTarget", "DownloadTranslations", "silent", prj, "DnMetroXliffParser", source, "de-DE", tsv }));
+            Assert.Empty(Host.AppTools.Log.Where(l => l.Key == ATLogType.Error || l.Key == ATLogType.Warning));
+        }
+
+        [Fact]
         public void UpdatesReachTheTranslator()
         {
             SignIn("ann@example.com");
