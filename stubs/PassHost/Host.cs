@@ -206,6 +206,9 @@ namespace PassHost
         {
             Parser parser = Component<Parser>(addIn);
             CPAICustomFile file = NewFile(source, language, target);
+            // The source list the project holds, whose resources the target list starts from.
+            file.SourceList = NewFile(source, 0, null);
+            parser.ParseFile(source, enmParsingTypes.PARSING_TYPE_SCAN_FILE, file.SourceList);
             file.Translate = (resource, token) => Translation(translations, token);
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(target)));
             long rc = parser.ParseFile(source, enmParsingTypes.PARSING_TYPE_WRITE, file);
@@ -219,7 +222,7 @@ namespace PassHost
         /// given, as the host's resource editor window does; the editor's child control is what it shows.</summary>
         public IPAINetCustomEditor OpenEditor(LoadedAddIn addIn, CPAIResource resource, PropSelectionType display, out CPAIResourceEditor editor)
         {
-            editor = new CPAIResourceEditor { Display = display, Project = Project };
+            editor = new CPAIResourceEditor { Display = display, Project = Project, StringList = resource.GetStringList() };
             IPAINetCustomEditor custom = Component<CustomGUI>(addIn).CreateCustomEditor(editor, resource);
             if (custom == null)
                 throw new HostException(addIn.Name + " has no editor for " + resource.Type + " " + resource.ID);
@@ -482,7 +485,8 @@ namespace PassHost
                 Directory.CreateDirectory(folder);
                 Generate(parser, source, target, language, translations);
             }
-            return new CPAIExportTargetFile { Path = target, Mode = mode, LangID = language, ExportInfo = string.Empty };
+            // The host hands Windows paths (the add-ins cut names at backslashes; MONO_IOMAP maps them).
+            return new CPAIExportTargetFile { Path = target.Replace('/', '\\'), Mode = mode, LangID = language, ExportInfo = string.Empty };
         }
 
         /// <summary>Asks the tool for its export target for the format, then hands it the files to export.</summary>
