@@ -166,6 +166,40 @@ namespace DnBoxExportTarget.Tests
             Assert.Equal(0, (int)Settings.Projects.Count);
         }
 
+        /// <summary>The setup dialog after sign-in, and the users dialog its toolbar opens, each checked once open.</summary>
+        [Fact]
+        public void SetupAndUsersDialogsOpenWithEveryControlInsideItsWindowAndNoneOnAnother()
+        {
+            SignIn("ann@example.com");
+            var checkedForms = new List<string>();
+            Exception error = null;
+            DateTime end = DateTime.Now.AddSeconds(20);
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Name == "SetupForm" || f.Name == "UsersForm");
+                Control[] page = form?.Controls.Find("AccountPage", true);
+                if (DateTime.Now > end)
+                    form?.Close();
+                if (form == null || checkedForms.Contains(form.Name) || page.Length == 0 && form.Name == "SetupForm")
+                    return;
+                checkedForms.Add(form.Name);
+                error = error ?? Record.Exception(() => Layout.AssertNoOverlapInside(form));
+                if (form.Name == "SetupForm")
+                    form.BeginInvoke(new Action(() => Item(page[0], "UsersToolstripButton").PerformClick()));
+                else
+                {
+                    form.Close();
+                    Application.OpenForms["SetupForm"].Close();
+                }
+            };
+            timer.Start();
+            Assert.Equal(0, AddIn.Component.Setup());
+            timer.Stop();
+            Assert.Equal(new[] { "SetupForm", "UsersForm" }, checkedForms);
+            Assert.Null(error);
+        }
+
         [Fact]
         public void NothingMovesWithoutSignIn()
         {
