@@ -24,6 +24,7 @@ namespace DrameLio.Tests
         static readonly Host Host = LoadHost();
         static readonly Lazy<int> SetupResult = new Lazy<int>(RunSetup);
         static readonly object Lock = new object();
+        static Exception LayoutError;
 
         static string Unit(int id, string source, string target, string field, string value)
         {
@@ -104,10 +105,18 @@ namespace DrameLio.Tests
                 ((TabControl)pairs.Parent).SelectedTab = pairs;
                 Find<TextBox>(form, "textBoxServerTM").Text = "/Server";
                 Click(form, "buttonAddServerTM");
+                LayoutError = Record.Exception(() => Layout.AssertNoOverlapInside(form));
                 Click(form, "buttonOK");
             };
             Application.Idle += idle;
             return Host.Setup(AddIn);
+        }
+
+        [Fact]
+        public void Setup_OpensWithEveryControlInsideItsWindowAndNoneOnAnother()
+        {
+            Assert.Equal(0, SetupResult.Value);
+            Assert.Null(LayoutError);
         }
 
         static List<CPAITranslation> Lookup(TranslationType type, string text, int language = German, int minMatch = 50)
