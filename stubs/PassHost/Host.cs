@@ -46,8 +46,8 @@ namespace PassHost
         public List<LoadedAddIn> Refused { get; } = new List<LoadedAddIn>();
         public TextWriter Out { get; set; } = Console.Out;
 
-        /// <summary>The open project, and the folder below which each add-in gets its data folder.</summary>
-        public CPAIProject Project { get; } = new CPAIProject { Name = "PassHost", Folder = Path.Combine(Path.GetTempPath(), "PassHost", "project") };
+        /// <summary>The open project (its folder exists), and the folder below which each add-in gets its data folder.</summary>
+        public CPAIProject Project { get; } = new CPAIProject { Name = "PassHost", Folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "PassHost", "project")).FullName };
         public string DataFolder { get; set; } = Path.Combine(Path.GetTempPath(), "PassHost", "data");
 
         /// <summary>Finds the add-ins below the folder and loads each as the host does: Initialize, then LoadAddIn;
