@@ -154,6 +154,7 @@ namespace PassHost
         /// <summary>Checks the source file with the parser, then has it read the file into a new custom file.</summary>
         public CPAICustomFile Parse(LoadedAddIn addIn, string source)
         {
+            source = Path.GetFullPath(source);
             Parser parser = Component<Parser>(addIn);
             CPAICustomFile file = NewFile(source, 0, null);
             long rc = parser.ParseFile(source, enmParsingTypes.PARSING_TYPE_DETECT, file);
@@ -174,6 +175,7 @@ namespace PassHost
         /// without the detect step, as the host does for the file types a parser names.</summary>
         public CPAICustomFile Scan(LoadedAddIn addIn, string source)
         {
+            source = Path.GetFullPath(source);
             Parser parser = Component<Parser>(addIn);
             CPAICustomParserData data = new CPAICustomParserData();
             parser.GetCustomParserData(ref data);
@@ -204,10 +206,12 @@ namespace PassHost
         /// translations (by string id, else by source text).</summary>
         public CPAICustomFile Generate(LoadedAddIn addIn, string source, string target, int language, Dictionary<string, string> translations)
         {
+            source = Path.GetFullPath(source);
+            target = Path.GetFullPath(target);
             Parser parser = Component<Parser>(addIn);
             CPAICustomFile file = NewFile(source, language, target);
             file.Translate = (resource, token) => Translation(translations, token);
-            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(target)));
+            Directory.CreateDirectory(Path.GetDirectoryName(target));
             long rc = parser.ParseFile(source, enmParsingTypes.PARSING_TYPE_WRITE, file);
             if (rc != 0)
                 throw new HostException(string.Format("Error 0x{0:X8} writing {1}: {2}", rc, target, ErrorText(addIn, rc)));
@@ -241,27 +245,27 @@ namespace PassHost
         }
 
         /// <summary>The target file of the source file in the language, by the target path rule the parser suggests
-        /// while checking the file: "&lt;SrcDir&gt;|&lt;QueryAddIn&gt;.ext" is the source folder, then the path the
-        /// parser answers (QueryTargetPath), then the extension.</summary>
+        /// while checking the file: its parts joined, each token replaced (source folder, name, title, language and
+        /// region code, and the path the parser answers for &lt;QueryAddIn&gt; through QueryTargetPath).</summary>
         public string TargetPath(LoadedAddIn addIn, string source, int language)
         {
+            source = Path.GetFullPath(source);
             Parser parser = Component<Parser>(addIn);
             CPAICustomFile file = NewFile(source, 0, null);
             parser.ParseFile(source, enmParsingTypes.PARSING_TYPE_DETECT, file);
             string name = null, desc = null, rule = null, result = null;
             if (file.SuggestedTargetPathRule < 0 || parser.GetTargetPathRule(file.SuggestedTargetPathRule, ref name, ref desc, ref rule) != 0)
                 throw new HostException(addIn.Name + " suggests no target path rule for " + source);
-            string[] parts = rule.Split('|');
-            string folder = parts[0] == "<SrcDir>" ? Path.GetDirectoryName(Path.GetFullPath(source)) : parts[0];
-            string path = parts[parts.Length - 1];
+            string path = rule.Replace("|", "").Replace("<SrcDir>", Path.GetDirectoryName(source)).Replace("<SrcName>", Path.GetFileName(source))
+                .Replace("<SrcTitle>", Path.GetFileNameWithoutExtension(source)).Replace("<LangRgnCode>", new CultureInfo(language).Name);
             if (path.Contains("<QueryAddIn>"))
             {
-                int rc = parser.QueryTargetPath(rule, Project.Folder, Path.GetFullPath(source), language, ref result);
+                int rc = parser.QueryTargetPath(rule, Project.Folder, source, language, ref result);
                 if (rc != 0)
                     throw new HostException(string.Format("Error 0x{0:X8} asking {1} for the target path", rc, addIn.Name));
                 path = path.Replace("<QueryAddIn>", result);
             }
-            return Path.GetFullPath(folder + "/" + path.Replace('\\', '/'));
+            return Path.GetFullPath(path.Replace('\\', '/'));
         }
 
         /// <summary>Exports the source file's strings, with their translations, through the export add-in.</summary>
@@ -309,6 +313,7 @@ namespace PassHost
         /// <summary>Has the parser import the translations the source file already holds (its import action).</summary>
         public CPAICustomFile Convert(LoadedAddIn addIn, string source)
         {
+            source = Path.GetFullPath(source);
             Parser parser = Component<Parser>(addIn);
             CPAICustomFile file = NewFile(source, 0, null);
             long rc = parser.ParseFile(source, enmParsingTypes.FPAR_ACTION_CONVERT, file);
@@ -321,6 +326,7 @@ namespace PassHost
         /// 2 = target options, 0 = all) and keeps what they return with the file.</summary>
         public int EditFileOptions(LoadedAddIn addIn, string source, int select)
         {
+            source = Path.GetFullPath(source);
             Parser parser = Component<Parser>(addIn);
             CPAIFileOptions[] options = ReadFileOptions(source);
             options[0].Project = options[1].Project = Project;

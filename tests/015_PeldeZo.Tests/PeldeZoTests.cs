@@ -217,6 +217,7 @@ namespace PeldeZo.Tests
             Assert.Equal(new[] { "<SrcDir>\\|\\<LangRgnCode>|\\<SrcTitle>.json", "<SrcDir>\\|\\<LangRgnCode>|\\<SrcTitle>.resjson",
                 "<SrcDir>\\|\\<LangRgnCode>|\\<SrcTitle>.arb" }, rules.Select(r => r[2]));
             Assert.All(rules, r => Assert.False(string.IsNullOrEmpty(r[0])));
+            Assert.Equal(Path.Combine(_dir, "de-DE", "app.json"), Host.TargetPath(AddIn, Write("app.json", Json), 1031));
         }
 
         [Fact]

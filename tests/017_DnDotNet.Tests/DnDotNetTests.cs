@@ -48,7 +48,10 @@ namespace DnDotNet.Tests
         [Fact]
         public void Parse_Resx_ImportsStringTableWithComments()
         {
-            CPAICustomFile file = Host.Parse(Parser, Data("Strings.resx"));
+            Data("Strings.resx");
+            Directory.SetCurrentDirectory(_dir);
+            // A relative path, as a user gives it: the host hands the parser the full path.
+            CPAICustomFile file = Host.Parse(Parser, "Strings.resx");
 
             CPAIResource table = file.Resources.Single();
             Assert.Equal("StringTable.NET", table.Type);
