@@ -389,13 +389,14 @@ namespace PassHost
         static int _cookie;
 
         /// <summary>Has the translations component look the text up (source language en-US): pretranslate answers at
-        /// once; fuzzy, concordance and terms-async are answered through the host with a cookie, collected until
-        /// the answers stop (or 2 s without any); terms, search and lookup (the add-in's dialog) answer at once.</summary>
+        /// once; fuzzy, concordance and terms-async are answered through the host with a cookie, collected until the
+        /// add-in reports it is done (WaitForStatus); terms, search and lookup (the add-in's dialog) answer at once.</summary>
         public List<CPAITranslation> Translate(LoadedAddIn addIn, string mode, int language, string text)
         {
             Translations component = Component<Translations>(addIn);
             int cookie = System.Threading.Interlocked.Increment(ref _cookie);
             CPAITranslations trans = new CPAITranslations(SourceLanguage, language);
+            int from = AppTools.Log.Count;
             switch (mode)
             {
                 case "pretranslate":
@@ -430,19 +431,9 @@ namespace PassHost
                 default:
                     throw new HostException("No translation mode " + mode);
             }
-            List<CPAITranslation> sent = new List<CPAITranslation>();
-            for (int quiet = 0; quiet < (sent.Count == 0 ? 2000 : 300); quiet += 50)
-            {
-                System.Threading.Thread.Sleep(50);
-                lock (AppTools.SentTranslations)
-                {
-                    List<CPAITranslation> now = AppTools.SentTranslations.Where(t => t.Cookie == cookie).ToList();
-                    if (now.Count != sent.Count)
-                        quiet = 0;
-                    sent = now;
-                }
-            }
-            return sent;
+            WaitForStatus(from);
+            lock (AppTools.SentTranslations)
+                return AppTools.SentTranslations.Where(t => t.Cookie == cookie).ToList();
         }
 
         /// <summary>Has the translations component store a translation, or a term (store-term).</summary>

@@ -198,6 +198,22 @@ namespace DrameLio.Tests
         }
 
         [Fact]
+        public void TranslateCommand_WaitsForTheServerTMAnsweringAfterTheFileTM()
+        {
+            Assert.Equal(0, SetupResult.Value);
+            // The server is kept busy for a second: its answers come well after the file TM's.
+            object busy = typeof(TmServer.Server).GetField("_lock", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Server);
+            var held = new System.Threading.ManualResetEvent(false);
+            new System.Threading.Thread(() => { lock (busy) { held.Set(); System.Threading.Thread.Sleep(1000); } }).Start();
+            held.WaitOne();
+            List<CPAITranslation> results;
+            lock (Lock)
+                results = Host.Translate(AddIn, "concordance", German, "the");
+
+            Assert.Equal(new[] { "Drarovex Studio: Server", "Drarovex Studio: Software" }, results.Select(r => r.Origin).Distinct().OrderBy(o => o));
+        }
+
+        [Fact]
         public void Translate_MinimumMatchAboveAllCandidates_AnswersNothing()
         {
             Assert.Empty(Lookup(TranslationType.FuzzyMatch, "Open the files", minMatch: 95));
