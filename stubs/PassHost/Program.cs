@@ -323,6 +323,7 @@ namespace PassHost
                         }
                     default:
                         {
+                            host.IndexGlossary(translator, glossary, null);
                             var errors = host.CheckToken(addIn, Host.NewProject(".", "check", false), Host.Language(args[4]), args[5], args[6]);
                             foreach (string error in errors)
                                 o.WriteLine("error: " + error);

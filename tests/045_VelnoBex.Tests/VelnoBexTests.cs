@@ -194,6 +194,19 @@ namespace VelnoBex.Tests
         }
 
         [Fact]
+        public void CheckCommand_IndexesTheGlossaryFirst()
+        {
+            string glossary = Glossary("never-indexed.glo", Terms);
+            StringWriter output = new StringWriter();
+            _host.Out = output;
+
+            Assert.Equal(0, Program.Run(_host, new[] { "check", "VelnoBex", glossary, "terminology", "de-DE", "Open file", "Datei aufmachen" }));
+
+            _host.AppTools.Glossaries.RemoveAll(g => g.Path == glossary);
+            Assert.Contains("error: Missing term Datei öffnen in translation", output.ToString());
+        }
+
+        [Fact]
         public void CheckToken_ReportsBlockedWordsOnlyFromBlockedWordGlossaries()
         {
             Assert.Equal(new[] { "Blocked word blöd in target String" },
