@@ -35,7 +35,7 @@ namespace PassHost
   check <add-in> <glossary file> <terminology|blocked> <language> <source text> <translation>
   tool-export <add-in> <format> <project folder> <parser add-in> <source file> <language> <translations.tsv>
   tool-sync <add-in> <mode> <silent|interactive> <project folder> <parser add-in> <source file> <language> <translations.tsv>
-  macro <add-in> <command> <text>
+  macro <add-in> <command> <text> [<command> <text> ...]   (played in order until one fails)
   edit <add-in> <source file> <resource index>   (the add-in's custom editor on a parsed resource, in a window)";
 
         public static int Main(string[] args)
@@ -227,10 +227,14 @@ namespace PassHost
                         }
                         return view.Destroy() == 0 ? 0 : 1;
                     }
-                case "macro/4":
+                case string _ when args[0] == "macro" && args.Length >= 4 && args.Length % 2 == 0:
                     {
-                        int rc = host.MacroMessage(host.Find(args[1]), args[2], 0, args[3]);
-                        o.WriteLine("macro {0}: {1}", args[2], rc);
+                        int rc = 0;
+                        for (int i = 2; i < args.Length && rc == 0; i += 2)
+                        {
+                            rc = host.MacroMessage(host.Find(args[1]), args[i], 0, args[i + 1]);
+                            o.WriteLine("macro {0}: {1}", args[i], rc);
+                        }
                         foreach (var message in host.AppTools.InternalMessages)
                             o.WriteLine("internal message {0}: {1}", message.Item1, message.Item3.Replace("\n", " | "));
                         return rc == 0 ? 0 : 1;

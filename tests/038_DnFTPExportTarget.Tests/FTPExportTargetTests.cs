@@ -371,10 +371,10 @@ namespace DnFTPExportTarget.Tests
         {
             File.WriteAllText(Path.Combine(ServerFolder, _name), "bundle");
             string target = Path.Combine(_dir, "fetched", _name);
-            Assert.Equal(0, Host.MacroMessage(AddIn, "Connection", 0, Xml(Connection("mailed", FTPType.FTP).WriteData)));
             WhenTransferStart();
 
-            Assert.Equal(0, Host.MacroMessage(AddIn, "Download", 0, "anna:" + target));
+            // One run of the macro command plays the mailed start script: the connection, then the download.
+            Assert.Equal(0, Program.Run(Host, new[] { "macro", "DnFTPExportTarget", "Connection", Xml(Connection("mailed", FTPType.FTP).WriteData), "Download", "anna:" + target }));
 
             Assert.Equal("bundle", File.ReadAllText(target));
             Assert.Contains("<name>mailed</name>", File.ReadAllText(target + ".connections.dat"));
