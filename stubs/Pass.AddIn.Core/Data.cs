@@ -103,6 +103,9 @@ namespace Pass.AddIn.Core
         /// <summary>Host side: set while a target file is written, so that the current text is the translation.</summary>
         public bool CurrentIsTarget { get; set; }
 
+        /// <summary>Host side: the parser marked the string untranslatable (Translatable false): it gets no translation.</summary>
+        internal bool Untranslatable => Properties.TryGetValue(enmTokenProperties.Translatable, out object value) && Equals(value, (int)enmTrueFalse.EnmFalse);
+
         public object GetProperty(enmTokenProperties property)
         {
             return GetProperty(property, PropSelectionType.PS_PROP_NONE);
@@ -558,7 +561,7 @@ namespace Pass.AddIn.Core
 
         internal void OnTokenHandled(CPAIResource resource, CPAIToken token)
         {
-            if (Translate == null)
+            if (Translate == null || token.Untranslatable)
                 return;
             string translation = Translate(resource, token);
             if (translation == null)

@@ -129,13 +129,14 @@ namespace BelviVel.Tests
 
             Host.Generate(AddIn, source, target, 1031, new Dictionary<string, string>
             {
-                { "app_name", "L'appli" }, { "quote", "Keine \"Panik\"" }, { "Mercury", "Merkur" }, { "songs.one", "%d Lied" }, { "songs.other", "%d Lieder" }
+                { "app_name", "L'appli" }, { "quote", "Keine \"Panik\"" }, { "build", "43" }, { "Mercury", "Merkur" }, { "songs.one", "%d Lied" }, { "songs.other", "%d Lieder" }
             });
 
             XElement root = XElement.Load(Path.Combine(_dir, "res", "values-de-rDE", "strings.xml"));
             Dictionary<string, string> strings = root.Elements("string").ToDictionary(e => (string)e.Attribute("name"), e => e.Value);
             Assert.Equal("L\\'appli", strings["app_name"]);
             Assert.Equal("Keine \\\"Panik\\\"", strings["quote"]);
+            Assert.Equal("42", strings["build"]);
             Assert.Equal(new[] { "Merkur", "Venus" }, root.Element("string-array").Elements("item").Select(e => e.Value));
             Assert.Equal(new[] { "%d Lied", "%d Lieder" }, root.Element("plurals").Elements("item").Select(e => e.Value));
         }
