@@ -46,8 +46,8 @@ namespace PassHost
         public List<LoadedAddIn> Refused { get; } = new List<LoadedAddIn>();
         public TextWriter Out { get; set; } = Console.Out;
 
-        /// <summary>The open project, and the folder below which each add-in gets its data folder.</summary>
-        public CPAIProject Project { get; } = new CPAIProject { Name = "PassHost", Folder = Path.Combine(Path.GetTempPath(), "PassHost", "project") };
+        /// <summary>The open project (its folder exists), and the folder below which each add-in gets its data folder.</summary>
+        public CPAIProject Project { get; } = new CPAIProject { Name = "PassHost", Folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "PassHost", "project")).FullName };
         public string DataFolder { get; set; } = Path.Combine(Path.GetTempPath(), "PassHost", "data");
 
         /// <summary>Finds the add-ins below the folder and loads each as the host does: Initialize, then LoadAddIn;
@@ -154,6 +154,7 @@ namespace PassHost
         /// <summary>Checks the source file with the parser, then has it read the file into a new custom file.</summary>
         public CPAICustomFile Parse(LoadedAddIn addIn, string source)
         {
+            source = Path.GetFullPath(source);
             Parser parser = Component<Parser>(addIn);
             CPAICustomFile file = NewFile(source, 0, null);
             long rc = parser.ParseFile(source, enmParsingTypes.PARSING_TYPE_DETECT, file);
@@ -174,6 +175,7 @@ namespace PassHost
         /// without the detect step, as the host does for the file types a parser names.</summary>
         public CPAICustomFile Scan(LoadedAddIn addIn, string source)
         {
+            source = Path.GetFullPath(source);
             Parser parser = Component<Parser>(addIn);
             CPAICustomParserData data = new CPAICustomParserData();
             parser.GetCustomParserData(ref data);
@@ -204,13 +206,15 @@ namespace PassHost
         /// translations (by string id, else by source text).</summary>
         public CPAICustomFile Generate(LoadedAddIn addIn, string source, string target, int language, Dictionary<string, string> translations)
         {
+            source = Path.GetFullPath(source);
+            target = Path.GetFullPath(target);
             Parser parser = Component<Parser>(addIn);
             CPAICustomFile file = NewFile(source, language, target);
             // The source list the project holds, whose resources the target list starts from.
             file.SourceList = NewFile(source, 0, null);
             parser.ParseFile(source, enmParsingTypes.PARSING_TYPE_SCAN_FILE, file.SourceList);
             file.Translate = (resource, token) => Translation(translations, token);
-            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(target)));
+            Directory.CreateDirectory(Path.GetDirectoryName(target));
             long rc = parser.ParseFile(source, enmParsingTypes.PARSING_TYPE_WRITE, file);
             if (rc != 0)
                 throw new HostException(string.Format("Error 0x{0:X8} writing {1}: {2}", rc, target, ErrorText(addIn, rc)));
@@ -244,27 +248,27 @@ namespace PassHost
         }
 
         /// <summary>The target file of the source file in the language, by the target path rule the parser suggests
-        /// while checking the file: "&lt;SrcDir&gt;|&lt;QueryAddIn&gt;.ext" is the source folder, then the path the
-        /// parser answers (QueryTargetPath), then the extension.</summary>
+        /// while checking the file: its parts joined, each token replaced (source folder, name, title, language and
+        /// region code, and the path the parser answers for &lt;QueryAddIn&gt; through QueryTargetPath).</summary>
         public string TargetPath(LoadedAddIn addIn, string source, int language)
         {
+            source = Path.GetFullPath(source);
             Parser parser = Component<Parser>(addIn);
             CPAICustomFile file = NewFile(source, 0, null);
             parser.ParseFile(source, enmParsingTypes.PARSING_TYPE_DETECT, file);
             string name = null, desc = null, rule = null, result = null;
             if (file.SuggestedTargetPathRule < 0 || parser.GetTargetPathRule(file.SuggestedTargetPathRule, ref name, ref desc, ref rule) != 0)
                 throw new HostException(addIn.Name + " suggests no target path rule for " + source);
-            string[] parts = rule.Split('|');
-            string folder = parts[0] == "<SrcDir>" ? Path.GetDirectoryName(Path.GetFullPath(source)) : parts[0];
-            string path = parts[parts.Length - 1];
+            string path = rule.Replace("|", "").Replace("<SrcDir>", Path.GetDirectoryName(source)).Replace("<SrcName>", Path.GetFileName(source))
+                .Replace("<SrcTitle>", Path.GetFileNameWithoutExtension(source)).Replace("<LangRgnCode>", new CultureInfo(language).Name);
             if (path.Contains("<QueryAddIn>"))
             {
-                int rc = parser.QueryTargetPath(rule, Project.Folder, Path.GetFullPath(source), language, ref result);
+                int rc = parser.QueryTargetPath(rule, Project.Folder, source, language, ref result);
                 if (rc != 0)
                     throw new HostException(string.Format("Error 0x{0:X8} asking {1} for the target path", rc, addIn.Name));
                 path = path.Replace("<QueryAddIn>", result);
             }
-            return Path.GetFullPath(folder + "/" + path.Replace('\\', '/'));
+            return Path.GetFullPath(path.Replace('\\', '/'));
         }
 
         /// <summary>Exports the source file's strings, with their translations, through the export add-in.</summary>
@@ -312,6 +316,7 @@ namespace PassHost
         /// <summary>Has the parser import the translations the source file already holds (its import action).</summary>
         public CPAICustomFile Convert(LoadedAddIn addIn, string source)
         {
+            source = Path.GetFullPath(source);
             Parser parser = Component<Parser>(addIn);
             CPAICustomFile file = NewFile(source, 0, null);
             long rc = parser.ParseFile(source, enmParsingTypes.FPAR_ACTION_CONVERT, file);
@@ -324,6 +329,7 @@ namespace PassHost
         /// 2 = target options, 0 = all) and keeps what they return with the file.</summary>
         public int EditFileOptions(LoadedAddIn addIn, string source, int select)
         {
+            source = Path.GetFullPath(source);
             Parser parser = Component<Parser>(addIn);
             CPAIFileOptions[] options = ReadFileOptions(source);
             options[0].Project = options[1].Project = Project;
@@ -386,13 +392,14 @@ namespace PassHost
         static int _cookie;
 
         /// <summary>Has the translations component look the text up (source language en-US): pretranslate answers at
-        /// once; fuzzy, concordance and terms-async are answered through the host with a cookie, collected until
-        /// the answers stop (or 2 s without any); terms, search and lookup (the add-in's dialog) answer at once.</summary>
+        /// once; fuzzy, concordance and terms-async are answered through the host with a cookie, collected until the
+        /// add-in reports it is done (WaitForStatus); terms, search and lookup (the add-in's dialog) answer at once.</summary>
         public List<CPAITranslation> Translate(LoadedAddIn addIn, string mode, int language, string text)
         {
             Translations component = Component<Translations>(addIn);
             int cookie = System.Threading.Interlocked.Increment(ref _cookie);
             CPAITranslations trans = new CPAITranslations(SourceLanguage, language);
+            int from = AppTools.Log.Count;
             switch (mode)
             {
                 case "pretranslate":
@@ -427,19 +434,9 @@ namespace PassHost
                 default:
                     throw new HostException("No translation mode " + mode);
             }
-            List<CPAITranslation> sent = new List<CPAITranslation>();
-            for (int quiet = 0; quiet < (sent.Count == 0 ? 2000 : 300); quiet += 50)
-            {
-                System.Threading.Thread.Sleep(50);
-                lock (AppTools.SentTranslations)
-                {
-                    List<CPAITranslation> now = AppTools.SentTranslations.Where(t => t.Cookie == cookie).ToList();
-                    if (now.Count != sent.Count)
-                        quiet = 0;
-                    sent = now;
-                }
-            }
-            return sent;
+            WaitForStatus(from);
+            lock (AppTools.SentTranslations)
+                return AppTools.SentTranslations.Where(t => t.Cookie == cookie).ToList();
         }
 
         /// <summary>Has the translations component store a translation, or a term (store-term).</summary>
