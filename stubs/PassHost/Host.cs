@@ -59,7 +59,7 @@ namespace PassHost
                 AppTools.Projects.Add(Project);
             // The project is open: its folder holds the add-ins' temporary project files.
             if (AppTools.ProjectFolder == null)
-                AppTools.ProjectFolder = Directory.CreateDirectory(Project.Folder).FullName;
+                AppTools.ProjectFolder = Project.Folder;
             // The project's id, file and internal id, by which add-ins tell projects apart.
             Project.SetProperty(ProjectProperties.ProjectId, 1);
             Project.SetProperty(ProjectProperties.InternalID, 1);
