@@ -629,14 +629,15 @@ namespace Pass.AddIn.Core
         CPAIResTypeIcon = 1,
     }
 
+    /// <summary>Host-side suggestions (not an index into an add-in's rules): the host's default target path.</summary>
     public enum enmTargetFolderSuggestionRules
     {
-        tfrForceFolder = 0,
+        tfrForceFolder = 0x10000,
     }
 
     public enum enmTargetPathRules
     {
-        etUseSuggestedDefaultTgtPath = 0,
+        etUseSuggestedDefaultTgtPath = 0x10000,
     }
 
     public enum enmTokenLayer

@@ -248,7 +248,7 @@ namespace PassHost
         }
 
         /// <summary>The target file of the source file in the language, by the target path rule the parser suggests
-        /// while checking the file: its parts joined, each token replaced (source folder, name, title, language and
+        /// while checking the file (or the host's default): its parts joined, each token replaced (source folder, name, title, language and
         /// region code, and the path the parser answers for &lt;QueryAddIn&gt; through QueryTargetPath).</summary>
         public string TargetPath(LoadedAddIn addIn, string source, int language)
         {
@@ -257,7 +257,10 @@ namespace PassHost
             CPAICustomFile file = NewFile(source, 0, null);
             parser.ParseFile(source, enmParsingTypes.PARSING_TYPE_DETECT, file);
             string name = null, desc = null, rule = null, result = null;
-            if (file.SuggestedTargetPathRule < 0 || parser.GetTargetPathRule(file.SuggestedTargetPathRule, ref name, ref desc, ref rule) != 0)
+            // The host's default (a host-side suggestion): the source's file name in the language's folder beside the source.
+            if (file.SuggestedTargetPathRule == (int)enmTargetPathRules.etUseSuggestedDefaultTgtPath)
+                rule = "<SrcDir>\\<LangRgnCode>\\<SrcName>";
+            else if (file.SuggestedTargetPathRule < 0 || parser.GetTargetPathRule(file.SuggestedTargetPathRule, ref name, ref desc, ref rule) != 0)
                 throw new HostException(addIn.Name + " suggests no target path rule for " + source);
             string path = rule.Replace("|", "").Replace("<SrcDir>", Path.GetDirectoryName(source)).Replace("<SrcName>", Path.GetFileName(source))
                 .Replace("<SrcTitle>", Path.GetFileNameWithoutExtension(source)).Replace("<LangRgnCode>", new CultureInfo(language).Name);

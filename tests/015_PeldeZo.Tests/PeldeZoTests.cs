@@ -218,6 +218,7 @@ namespace PeldeZo.Tests
                 "<SrcDir>\\|\\<LangRgnCode>|\\<SrcTitle>.arb" }, rules.Select(r => r[2]));
             Assert.All(rules, r => Assert.False(string.IsNullOrEmpty(r[0])));
             Assert.Equal(Path.Combine(_dir, "de-DE", "app.json"), Host.TargetPath(AddIn, Write("app.json", Json), 1031));
+            Assert.Equal(Path.Combine(_dir, "de-DE", "app.arb"), Host.TargetPath(AddIn, Write("app.arb", Arb), 1031));
         }
 
         [Fact]
