@@ -961,12 +961,15 @@ namespace Pass.AddIn.Core
         /// <summary>Host side: the check options switched on.</summary>
         public HashSet<int> Options { get; } = new HashSet<int>();
 
+        /// <summary>Host side: every check option on (a user who ticks every box).</summary>
+        public bool AllOptions { get; set; }
+
         /// <summary>Host side: the errors the check reported.</summary>
         public List<KeyValuePair<CPAIToken, string>> Errors { get; } = new List<KeyValuePair<CPAIToken, string>>();
 
         public void GetOption(int option, ref bool value)
         {
-            value = Options.Contains(option);
+            value = AllOptions || Options.Contains(option);
         }
 
         public void ErrorOutput(CPAIToken token, string message)

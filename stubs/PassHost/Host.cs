@@ -698,6 +698,39 @@ namespace PassHost
             return checker.Errors.Select(e => e.Value).ToList();
         }
 
+        /// <summary>Checks the source file's target list as the host's Check does: the parser reads the file into a list of
+        /// the language in which each string carries its translation (as generate has it), then the token check component
+        /// checks each resource (BeginCheckTokens, CheckToken for each string, EndCheckTokens) with every check option on.
+        /// A resource whose check fails is logged, and the others are still checked. Returns the errors reported.</summary>
+        public List<KeyValuePair<CPAIToken, string>> CheckTokens(LoadedAddIn addIn, string source, int language, Dictionary<string, string> translations)
+        {
+            source = Path.GetFullPath(source);
+            CPAICustomFile file = NewFile(source, language, null);
+            file.Translate = (resource, token) => Translation(translations, token);
+            long rc = Component<Parser>(addIn).ParseFile(source, enmParsingTypes.PARSING_TYPE_SCAN_FILE, file);
+            if (rc != 0)
+                throw new HostException(string.Format("Error 0x{0:X8} parsing {1}: {2}", rc, source, ErrorText(addIn, rc)));
+            file.Parsed = true;
+            TokenCheck check = Component<TokenCheck>(addIn);
+            CPAITokenCheck checker = new CPAITokenCheck { AllOptions = true };
+            foreach (CPAIResource resource in file.Resources)
+            {
+                resource.IsTargetList = true;
+                try
+                {
+                    check.BeginCheckTokens(resource, checker);
+                    foreach (CPAIToken token in resource.Tokens)
+                        check.CheckToken(token, resource, checker);
+                    check.EndCheckTokens(resource, checker);
+                }
+                catch (Exception e)
+                {
+                    AppTools.WriteLog(string.Format("Check of {0} {1} failed ({2}): {3}: {4}", resource.Type, resource.ID, addIn.Name, e.GetType().Name, e.Message), ATLogType.Error);
+                }
+            }
+            return checker.Errors;
+        }
+
         static int _tmCookie;
 
         /// <summary>Waits until the add-in reports its status (ATLogType.StatusPr) after log entry <paramref name="from"/>

@@ -33,6 +33,7 @@ namespace PassHost
   project-index <add-in> <project folder> <project name> <language> <strings.tsv>
   project-translate <add-in> <project folder> <project name> <min match> <strings.tsv> <text>
   check <add-in> <glossary file> <terminology|blocked> <language> <source text> <translation>
+  check <add-in> <source file> <language> <translations.tsv>   (the add-in's token checks on the target list, every option on)
   tool-export <add-in> <format> <project folder> <parser add-in> <source file> <language> <translations.tsv> [<export info: recipient>]
   tool-sync <add-in> <mode> <silent|interactive> <project folder> <parser add-in> <source file> <language> <translations.tsv>
   macro <add-in> <command> <text> [<command> <text> ...]   (played in order until one fails)
@@ -192,6 +193,14 @@ namespace PassHost
                 case "project-translate/7":
                 case "check/7":
                     return RunGlossaryTranslator(host, args);
+                case "check/5":
+                    {
+                        var errors = host.CheckTokens(host.Find(args[1]), args[2], Host.Language(args[3]), Host.ReadTranslations(args[4]));
+                        foreach (var error in errors)
+                            o.WriteLine("error: {0}: {1}", error.Key.GetProperty(enmTokenProperties.tkpTokenStringRef), error.Value);
+                        o.WriteLine("check: {0} error(s)", errors.Count);
+                        return 0;
+                    }
                 case "tool-export/8":
                 case "tool-export/9":
                     {

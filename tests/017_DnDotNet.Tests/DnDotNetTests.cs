@@ -180,6 +180,17 @@ namespace DnDotNet.Tests
         }
 
         [Fact]
+        public void CheckTokens_TargetListOfAResx_FlagsTheLostPlaceholderAndMnemonic()
+        {
+            var errors = Host.CheckTokens(Parser, Data("Checks.resx"), 1031,
+                new Dictionary<string, string> { { "Greeting", "Hallo" }, { "Open", "Oeffnen" }, { "Save", "&Speichern {0}" } });
+
+            Assert.Equal(new[] { "Greeting", "Open" }, errors.Select(e => Id(e.Key)));
+            Assert.Contains("formatstring", errors[0].Value);
+            Assert.Contains("mnemonics", errors[1].Value);
+        }
+
+        [Fact]
         public void Check_OptionsOff_ReportsNothing()
         {
             CPAIResource table = Host.Parse(Parser, Data("Strings.resx")).Resources.Single();
