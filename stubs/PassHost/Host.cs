@@ -457,6 +457,15 @@ namespace PassHost
             return connections;
         }
 
+        /// <summary>Switches one kind of lookup of a connection the translations component lists on or off, as the
+        /// host's TM list does; the add-in keeps the switch.</summary>
+        public void ActivateTransConnection(LoadedAddIn addIn, string id, TranslationType type, bool active)
+        {
+            if (!TransConnections(addIn).Any(c => c.ID == id))
+                throw new HostException(string.Format("{0} lists no connection {1}", addIn.Name, id));
+            Component<Translations>(addIn).ActivateTransConnection(id, type, active);
+        }
+
         /// <summary>Opens the project whose data folder is the folder (the add-ins keep their project settings there).</summary>
         public CPAIProject OpenProject(string folder)
         {
@@ -754,14 +763,17 @@ namespace PassHost
 
         /// <summary>Has the translations component store a translation of a string whose custom properties
         /// (attribute values) are given, and waits until the add-in reports it is done. Empty source and
-        /// translation ask only whether the add-in would store one.</summary>
-        public uint TmStore(LoadedAddIn addIn, int language, string source, string translation, IEnumerable<KeyValuePair<string, string>> properties)
+        /// translation ask only whether the add-in would store one. The host's store setting is handed on first:
+        /// update mode 1 replaces an existing unit of the same source, 0 adds one beside it.</summary>
+        public uint TmStore(LoadedAddIn addIn, int language, string source, string translation, IEnumerable<KeyValuePair<string, string>> properties, int updateMode = 0)
         {
             CPAIToken token = new CPAIToken();
             foreach (KeyValuePair<string, string> property in properties)
                 token.CustomProperties.SetProperty(property.Key, property.Value);
             int from = AppTools.Log.Count;
-            uint rc = Component<Translations>(addIn).StoreTranslation(source, translation, SourceLanguage, language, 0, token);
+            Translations component = Component<Translations>(addIn);
+            component.UpdateExistingTranslations(updateMode);
+            uint rc = component.StoreTranslation(source, translation, SourceLanguage, language, 0, token);
             if (!string.IsNullOrEmpty(source))
                 WaitForStatus(from);
             return rc;

@@ -26,8 +26,9 @@ namespace PassHost
   rules <add-in>
   translate <add-in> pretranslate|fuzzy|concordance|terms|terms-async|search|lookup <language> <text>
   translate <add-in> pretranslate-strings|fuzzy-strings <language> <strings.tsv>
-  translate <add-in> store|store-term <language> <source text> <translation> [<attribute>=<value> ...]
+  translate <add-in> store|store-term <language> <source text> <translation> [--update] [<attribute>=<value> ...]   (--update: replace a unit of the same source)
   translate <add-in> connections
+  translate <add-in> activate <connection id> pretranslate|fuzzy|concordance|terms on|off   (then lists the connections)
   glossary-index <add-in> <glossary file>
   glossary-translate <add-in> <glossary file> <language> <min match> <text>
   project-index <add-in> <project folder> <project name> <language> <strings.tsv>
@@ -170,6 +171,13 @@ namespace PassHost
                     foreach (CPAITranslation t in host.Translate(host.Find(args[1]), args[2], Host.Language(args[3]), args[4]))
                         o.WriteLine("{0}\t{1}\t{2}\t{3}\t{4}\t{5}", t.Match, t.From, t.Length, t.Source, t.Translation, t.Origin);
                     return 0;
+                case "translate/6" when args[2] == "activate":
+                    {
+                        TranslationType type = args[4] == "pretranslate" ? TranslationType.PreTranslation : args[4] == "fuzzy" ? TranslationType.FuzzyMatch
+                            : args[4] == "concordance" ? TranslationType.Concordance : args[4] == "terms" ? TranslationType.Terminology : throw new HostException("No lookup " + args[4]);
+                        host.ActivateTransConnection(host.Find(args[1]), args[3], type, args[5] == "on" ? true : args[5] == "off" ? false : throw new HostException("on or off, not " + args[5]));
+                        goto case "translate/3";
+                    }
                 case "translate/6":
                     {
                         uint rc = host.Store(host.Find(args[1]), args[2] == "store-term", Host.Language(args[3]), args[4], args[5]);
@@ -258,8 +266,8 @@ namespace PassHost
             int language = Host.Language(args[3]);
             if (args[2] == "store")
             {
-                var properties = args.Skip(6).Select(a => a.Split(new[] { '=' }, 2)).Select(a => new System.Collections.Generic.KeyValuePair<string, string>(a[0], a.Length > 1 ? a[1] : ""));
-                uint rc = host.TmStore(addIn, language, args[4], args[5], properties);
+                var properties = args.Skip(6).Where(a => a != "--update").Select(a => a.Split(new[] { '=' }, 2)).Select(a => new System.Collections.Generic.KeyValuePair<string, string>(a[0], a.Length > 1 ? a[1] : ""));
+                uint rc = host.TmStore(addIn, language, args[4], args[5], properties, args.Skip(6).Contains("--update") ? 1 : 0);
                 o.WriteLine("store: {0}", rc == 0 ? "OK" : "0x" + rc.ToString("X"));
                 return rc == 0 ? 0 : 1;
             }

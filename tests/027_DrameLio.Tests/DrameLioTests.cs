@@ -185,12 +185,11 @@ namespace DrameLio.Tests
         public void ActivateTransConnection_FuzzyOff_TMNoLongerAnswersFuzzy()
         {
             Assert.Equal(0, SetupResult.Value);
-            Translations component = Host.Component<Translations>(AddIn);
             string id = TMPath + "?English (United States)->German (Germany)";
             List<CPAITranslation> off;
             lock (Lock)
             {
-                component.ActivateTransConnection(id, TranslationType.FuzzyMatch, false);
+                Host.ActivateTransConnection(AddIn, id, TranslationType.FuzzyMatch, false);
                 try
                 {
                     off = Host.TmLookup(AddIn, TranslationType.FuzzyMatch, German, new[] { "Open the files" }, 50).Single();
@@ -198,7 +197,7 @@ namespace DrameLio.Tests
                 }
                 finally
                 {
-                    component.ActivateTransConnection(id, TranslationType.FuzzyMatch, true);
+                    Host.ActivateTransConnection(AddIn, id, TranslationType.FuzzyMatch, true);
                 }
             }
 
@@ -275,20 +274,11 @@ namespace DrameLio.Tests
         public void StoreTranslation_UpdateExistingTranslations_OverwritesTheUnitOfTheSameSource()
         {
             Assert.Equal(0, SetupResult.Value);
-            Translations component = Host.Component<Translations>(AddIn);
             lock (Lock)
             {
                 Host.TmStore(AddIn, German, "Open the window", "Fenster aufmachen", new KeyValuePair<string, string>[0]);
                 Host.TmStore(AddIn, German, "Open the window", "Fenster auf", new KeyValuePair<string, string>[0]);
-                component.UpdateExistingTranslations(1);
-                try
-                {
-                    Host.TmStore(AddIn, German, "Open the window", "Fenster öffnen", new KeyValuePair<string, string>[0]);
-                }
-                finally
-                {
-                    component.UpdateExistingTranslations(0);
-                }
+                Host.TmStore(AddIn, German, "Open the window", "Fenster öffnen", new KeyValuePair<string, string>[0], 1);
             }
 
             List<string> targets = XDocument.Load(TMPath).Root.Elements("tu").Where(u => u.Element("source").Value == "Open the window")
