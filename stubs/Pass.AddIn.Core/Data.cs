@@ -32,6 +32,14 @@ namespace Pass.AddIn.Core
         {
             Properties[property] = value;
         }
+
+        /// <summary>Host side: the properties set by name.</summary>
+        public IEnumerable<KeyValuePair<string, object>> GetNamedProperties()
+        {
+            foreach (KeyValuePair<object, object> property in Properties)
+                if (property.Key is string)
+                    yield return new KeyValuePair<string, object>((string)property.Key, property.Value);
+        }
     }
 
     /// <summary>One string of a resource: source values, and the translation the host holds for it.</summary>
@@ -538,14 +546,6 @@ namespace Pass.AddIn.Core
         public void RemoveProperty(string property)
         {
             Properties.Remove(property);
-        }
-
-        /// <summary>Host side: the properties set by name.</summary>
-        public IEnumerable<KeyValuePair<string, object>> GetNamedProperties()
-        {
-            foreach (KeyValuePair<object, object> property in Properties)
-                if (property.Key is string)
-                    yield return new KeyValuePair<string, object>((string)property.Key, property.Value);
         }
 
         public bool IsAborted()

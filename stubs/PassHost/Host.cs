@@ -376,6 +376,56 @@ namespace PassHost
             File.WriteAllLines(source + ".options", lines, new UTF8Encoding(false));
         }
 
+        /// <summary>Hands a resource's data to the add-in's custom resource component as the host does while it scans a
+        /// binary (the bytes of a file stand in for the resource the host reads out of it): RscCheckType must accept the
+        /// type (a name such as HTML, or a number such as 23), then RscScan puts the strings into the resource of the
+        /// source list; given a target, into the resource of the target list in the language, each string translated
+        /// from the translations, and the data the add-in puts in place of the resource's is written to the target.</summary>
+        public CPAIResource ScanResource(LoadedAddIn addIn, object type, string data, string target, int language, Dictionary<string, string> translations)
+        {
+            CustomResource component = Component<CustomResource>(addIn);
+            byte[] bytes = File.ReadAllBytes(data);
+            CPAIResData resData = new CPAIResData(bytes, bytes.Length);
+            long rc = component.RscCheckType(type, resData);
+            if (rc != 0)
+                throw new HostException(string.Format("{0} is not a {1} resource of {2} (0x{3:X8}) {4}", data, type, addIn.Name, rc, ErrorText(addIn, rc)));
+            CPAICustomFile file = NewFile(Path.GetFullPath(data), language, target == null ? null : Path.GetFullPath(target));
+            if (translations != null)
+                file.Translate = (r, token) => Translation(translations, token);
+            CPAIResource resource = NewResource(file, type);
+            resource.IsTargetList = target != null;
+            rc = component.RscScan(type, resource, resData, (int)(target == null ? enmParsingTypes.PARSING_TYPE_SCAN_FILE : enmParsingTypes.PARSING_TYPE_WRITE));
+            if (rc != 0)
+                throw new HostException(string.Format("Error 0x{0:X8} scanning the resource {1}: {2}", rc, data, ErrorText(addIn, rc)));
+            if (target != null)
+                File.WriteAllBytes(target, resData.GetMem());
+            return resource;
+        }
+
+        /// <summary>Opens the parser's options dialog for custom resources (EditCustomRscOptions) on the resource of the
+        /// data file, and keeps the options it sets with the data file (as its source options), from where ScanResource
+        /// hands them to the resource.</summary>
+        public int EditResourceOptions(LoadedAddIn addIn, string data)
+        {
+            data = Path.GetFullPath(data);
+            CPAIResource resource = NewResource(NewFile(data, 0, null), null);
+            int rc = Component<Parser>(addIn).EditCustomRscOptions(new[] { resource });
+            CPAIFileOptions[] options = ReadFileOptions(data);
+            foreach (KeyValuePair<string, object> value in resource.GetNamedProperties())
+                options[0].SetProperty(value.Key, value.Value);
+            WriteFileOptions(data, options);
+            return rc;
+        }
+
+        /// <summary>The resource of a data file in a list of the file, with the options kept for it.</summary>
+        static CPAIResource NewResource(CPAICustomFile file, object type)
+        {
+            CPAIResource resource = file.HandleResource(System.Convert.ToString(type), Path.GetFileName((string)file.GetProperty(CustFileProperty.FileName)));
+            foreach (KeyValuePair<string, object> value in file.SourceOptions.Values)
+                resource.SetProperty(value.Key, value.Value);
+            return resource;
+        }
+
         /// <summary>The parser's file types and its target path rules (name, description, path), by index until it returns non-zero.</summary>
         public List<string[]> TargetPathRules(LoadedAddIn addIn, out CPAICustomParserData data)
         {

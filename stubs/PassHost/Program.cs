@@ -22,6 +22,8 @@ namespace PassHost
   target <add-in> <source file> <language>      (the target file the parser's target path rule gives)
   export <add-in> <out file> <parser add-in> <source file> <language> <translations.tsv>
   options <add-in> <source file> source|target|all
+  options <add-in> <data file> resource          (the options of custom resources, kept with the data file)
+  resource <add-in> <HTML|23> <data file> [<language> <translations.tsv> <out file>]   (a file's bytes as a resource of a binary)
   convert <add-in> <source file>
   rules <add-in>
   translate <add-in> pretranslate|fuzzy|concordance|terms|terms-async|search|lookup <language> <text>
@@ -135,6 +137,28 @@ namespace PassHost
                 case "target/4":
                     o.WriteLine(host.TargetPath(host.Find(args[1]), args[2], Host.Language(args[3])));
                     return 0;
+                case "options/4" when args[3] == "resource":
+                    {
+                        int rc = host.EditResourceOptions(host.Find(args[1]), args[2]);
+                        o.WriteLine("options: 0x{0:X8} {1}.options", rc, args[2]);
+                        return rc == 0 ? 0 : 1;
+                    }
+                case "resource/4":
+                case "resource/7":
+                    {
+                        bool target = args.Length == 7;
+                        CPAIResource resource = host.ScanResource(host.Find(args[1]), int.TryParse(args[2], out int number) ? (object)number : args[2], args[3],
+                            target ? args[6] : null, target ? Host.Language(args[4]) : 0, target ? Host.ReadTranslations(args[5]) : null);
+                        o.WriteLine("resource\t{0}\t{1}", resource.Type, resource.ID);
+                        foreach (CPAIToken token in resource.Tokens)
+                        {
+                            o.WriteLine("\t{0}\t{1}", token.GetProperty(enmTokenProperties.tkpTokenStringRef, PropSelectionType.PROP_ORIGINAL),
+                                token.GetProperty(enmTokenProperties.tkpDefaultString, PropSelectionType.PROP_ORIGINAL));
+                        }
+                        if (target)
+                            o.WriteLine("translated {0} ({1} strings)", args[6], resource.Tokens.Count);
+                        return 0;
+                    }
                 case "options/4":
                     {
                         int rc = host.EditFileOptions(host.Find(args[1]), args[2], args[3] == "target" ? 2 : args[3] == "source" ? 1 : 0);

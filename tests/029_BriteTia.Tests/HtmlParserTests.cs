@@ -144,6 +144,23 @@ namespace BriteTia.Tests
         }
 
         [Fact]
+        public void Resource_HtmlData_StringsScannedTranslatedPageWritten_PngRefused()
+        {
+            string data = Write("page.bin", "<html><head><title>Hello page</title></head><body><p>Click <b>here</b>.</p></body></html>", Cp1252);
+            Assert.Equal(new[] { "Hello page", "Click <b>here</b>." }, Host.ScanResource(AddIn, "HTML", data, null, 0, null).Tokens
+                .Select(t => (string)t.GetProperty(enmTokenProperties.tkpDefaultString)));
+
+            string target = Path.Combine(_dir, "page_de.bin");
+            Host.ScanResource(AddIn, 23, data, target, 1031, new Dictionary<string, string> { { "Hello page", "Hallo Seite" }, { "Click <b>here</b>.", "Klicke <b>hier</b>." } });
+            Assert.Equal("<html><head><title>Hallo Seite</title></head><body><p>Klicke <b>hier</b>.</p></body></html>", File.ReadAllText(target, Cp1252));
+
+            string png = Path.Combine(_dir, "pic.png");
+            File.WriteAllBytes(png, new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A });
+            HostException e = Assert.Throws<HostException>(() => Host.ScanResource(AddIn, "HTML", png, null, 0, null));
+            Assert.Contains("0x800400A0", e.Message);
+        }
+
+        [Fact]
         public void Parse_HtmExtensionWithoutHtml_IsNotDetected()
         {
             HostException e = Assert.Throws<HostException>(() => Host.Parse(AddIn, Write("plain.htm", "just text", Cp1252)));
