@@ -71,9 +71,11 @@ namespace Pass.AddIn.Core
             UpdatedFlags = flags;
         }
 
+        /// <summary>A defined property is one of the string's custom properties (017: 1 = the control's type).</summary>
         public int DefineProperty(int property, object value, PropertyFlags flags)
         {
             Properties[property] = value;
+            CustomProperties.SetProperty(property, value);
             return 0;
         }
 
@@ -136,7 +138,8 @@ namespace Pass.AddIn.Core
                 return value;
             if (Properties.TryGetValue(key, out value))
                 return value;
-            return key is enmTokenProperties && IsText((enmTokenProperties)key) ? (object)string.Empty : 0;
+            // A property by name that the string lacks is null (015, 017 read that as "none").
+            return key is string ? null : key is enmTokenProperties && IsText((enmTokenProperties)key) ? (object)string.Empty : 0;
         }
 
         static bool IsText(enmTokenProperties property)
@@ -159,7 +162,7 @@ namespace Pass.AddIn.Core
 
         public void DefineProperty(string name, object value, int flags)
         {
-            Properties[name] = value;
+            SetProperty(name, value);
         }
 
         /// <summary>A property by its numeric id (for ids the enumeration does not name).</summary>
@@ -176,7 +179,7 @@ namespace Pass.AddIn.Core
 
         public void DefineProperty(string name, object value, PropertyFlags flags)
         {
-            Properties[name] = value;
+            SetProperty(name, value);
         }
 
         public void SetText(string text)

@@ -673,11 +673,12 @@ namespace Pass.AddIn.Core
         dteDisplayXliffInXliff = 0x100,
     }
 
+    /// <summary>How the host shows a custom property: the values of PropertyFlagsDefinitions (030: 1 read-only, 2 hidden).</summary>
     [System.Flags]
     public enum PropertyDisplayFlags : uint
     {
-        pdfHide = 1,
-        pdfPreLocalize = 2,
+        pdfPreLocalize = 1,
+        pdfHide = 2,
     }
 
     [System.Flags]

@@ -236,6 +236,49 @@ namespace PassHost
             return custom;
         }
 
+        /// <summary>The custom properties the host shows for a string: each (by name or number) under the prompt the
+        /// custom properties component gives it (GetPropertyDefinitions; its name if none), with its value and whether it
+        /// is read-only; hidden ones are left out.</summary>
+        public List<Tuple<string, object, bool>> ShownProperties(LoadedAddIn addIn, CPAIToken token)
+        {
+            List<object> names = new List<object>();
+            object name = null, value = null;
+            while (token.CustomProperties.EnumProperties(names.Count, ref name, ref value) == 0)
+                names.Add(name);
+            CPAIPropertyDefinitions definitions = new CPAIPropertyDefinitions { CustomProperties = token.CustomProperties };
+            Component<CustomProperties>(addIn).GetPropertyDefinitions(names.ToArray(), definitions);
+            List<Tuple<string, object, bool>> shown = new List<Tuple<string, object, bool>>();
+            for (int i = 0; i < names.Count; i++)
+            {
+                int flags;
+                string prompt;
+                definitions.Flags.TryGetValue(i, out flags);
+                if ((flags & (int)PropertyFlagsDefinitions.HIDDEN) == 0)
+                    shown.Add(Tuple.Create(definitions.Prompts.TryGetValue(i, out prompt) && prompt != "" ? prompt : names[i].ToString(),
+                        token.CustomProperties.GetProperty(names[i]), (flags & (int)PropertyFlagsDefinitions.READONLY) != 0));
+            }
+            return shown;
+        }
+
+        /// <summary>The display windows the resource displays component offers for a parsed resource (GetResourceDisplays),
+        /// each with its standard resource info (GetStandardResourceInfo) and the file that gives to show (GetData; null if
+        /// none). The parser add-in is the resource's provider ("AddIn:" and its ident), as the host names it.</summary>
+        public List<Tuple<CPAIResourceDisplay, IPAINetStandardResourceInfo, string>> ResourceDisplays(LoadedAddIn addIn, CPAIResource resource)
+        {
+            resource.SetProperty(enmDefaultResourceProperties.DEF_RESPROP_PROVIDER_NAME, "AddIn:" + addIn.Init.Ident);
+            resource.SetProperty(enmDefaultResourceProperties.DEF_RESPROP_ORG_PROVIDER_NAME, "AddIn:" + addIn.Init.Ident);
+            ResourceDisplays component = Component<ResourceDisplays>(addIn);
+            List<CPAIResourceDisplay> displays = new List<CPAIResourceDisplay>();
+            component.GetResourceDisplays(resource, ref displays);
+            return displays.Select(display =>
+            {
+                IPAINetStandardResourceInfo info = component.GetStandardResourceInfo(resource, display.ID);
+                string path = null;
+                bool temporary = false;
+                return Tuple.Create(display, info, info != null && info.GetData(ref path, ref temporary) == 0 ? path : null);
+            }).ToList();
+        }
+
         /// <summary>Tells each add-in with an events component of a project event (e.g. targets generated).</summary>
         public void ProjectEvent(PassoloEvent ev)
         {

@@ -36,7 +36,8 @@ namespace PassHost
   tool-export <add-in> <format> <project folder> <parser add-in> <source file> <language> <translations.tsv> [<export info: recipient>]
   tool-sync <add-in> <mode> <silent|interactive> <project folder> <parser add-in> <source file> <language> <translations.tsv>
   macro <add-in> <command> <text> [<command> <text> ...]   (played in order until one fails)
-  edit <add-in> <source file> <resource index>   (the add-in's custom editor on a parsed resource, in a window)";
+  edit <add-in> <source file> <resource index>   (the add-in's custom editor on a parsed resource, in a window)
+  properties <add-in> <source file>   (each resource's display windows and files; each string's place there and shown custom properties)";
 
         public static int Main(string[] args)
         {
@@ -230,6 +231,8 @@ namespace PassHost
                         }
                         return view.Destroy() == 0 ? 0 : 1;
                     }
+                case "properties/3":
+                    return RunProperties(host, args);
                 case string _ when args[0] == "macro" && args.Length >= 4 && args.Length % 2 == 0:
                     {
                         int rc = 0;
@@ -247,6 +250,39 @@ namespace PassHost
                 return RunTranslations(host, args);
             Console.Error.WriteLine(Usage);
             return 2;
+        }
+
+        /// <summary>The properties command: for each resource of the parsed file the display windows the add-in offers and
+        /// the file each shows; for each string its line, column and length in the first display that shows a file, and
+        /// the custom properties shown under their prompts (read-only ones marked). An add-in gets only the part whose
+        /// component it has.</summary>
+        static int RunProperties(Host host, string[] args)
+        {
+            TextWriter o = host.Out;
+            LoadedAddIn addIn = host.Find(args[1]);
+            List<string> components = host.ComponentNames(addIn).ToList();
+            foreach (CPAIResource resource in host.Parse(addIn, args[2]).Resources)
+            {
+                o.WriteLine("resource\t{0}\t{1}", resource.Type, resource.ID);
+                var displays = components.Contains("ResourceDisplays") ? host.ResourceDisplays(addIn, resource)
+                    : new List<Tuple<CPAIResourceDisplay, IPAINetStandardResourceInfo, string>>();
+                foreach (var display in displays)
+                    o.WriteLine("\tdisplay\t{0}\t{1}", display.Item1.Name, display.Item3 ?? "(no file)");
+                IPAINetStandardResourceInfo source = displays.Where(d => d.Item3 != null).Select(d => d.Item2).FirstOrDefault();
+                foreach (CPAIToken token in resource.Tokens)
+                {
+                    o.WriteLine("\t{0}\t{1}", token.GetProperty(enmTokenProperties.tkpTokenStringRef), token.GetProperty(enmTokenProperties.tkpDefaultString));
+                    int line = -1, column = -1, length = -1;
+                    if (source != null && source.GetTokenTextPosition(token, ref line, ref column, ref length) == 0 && line >= 0)
+                        o.WriteLine("\t\tline {0}, column {1}, length {2}", line, column, length);
+                    if (components.Contains("CustomProperties"))
+                        foreach (var property in host.ShownProperties(addIn, token))
+                            o.WriteLine("\t\t{0}: {1}{2}", property.Item1, property.Item2, property.Item3 ? " (read-only)" : "");
+                }
+                foreach (var display in displays)
+                    display.Item2?.Destroy();
+            }
+            return 0;
         }
 
         /// <summary>The translations commands: TM connections, lookups (one text, or each string of a strings file,

@@ -221,6 +221,22 @@ namespace PeldeZo.Tests
         }
 
         [Fact]
+        public void Properties_ArbDescriptionShownUnderItsPromptPositionsHiddenAndPlacedInTheSourceDisplay()
+        {
+            CPAIResource resource = Host.Parse(AddIn, Write("app.arb", Arb)).Resources.Single();
+            CPAIToken title = resource.Tokens.Single(t => Id(t) == "title");
+
+            List<Tuple<string, object, bool>> shown = Host.ShownProperties(AddIn, title);
+            var display = Host.ResourceDisplays(AddIn, resource).Single();
+
+            Assert.Equal(new[] { Tuple.Create("description", (object)"The title", true) }, shown);
+            Assert.Equal(Arb, File.ReadAllText(display.Item3));
+            int line = -1, col = -1, len = -1;
+            display.Item2.GetTokenTextPosition(title, ref line, ref col, ref len);
+            Assert.Equal("  \"title\": \"My app\",", Arb.Split('\n')[line]);
+        }
+
+        [Fact]
         public void CustomPropertiesAndResourceDisplay_HidePositionsAndGiveThemToTheSourceView()
         {
             CPAIPropertyDefinitions definitions = new CPAIPropertyDefinitions();
