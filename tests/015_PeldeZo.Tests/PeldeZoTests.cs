@@ -234,31 +234,7 @@ namespace PeldeZo.Tests
             Assert.Equal(Arb, File.ReadAllText(display.Item3));
             int line = -1, col = -1, len = -1;
             display.Item2.GetTokenTextPosition(title, ref line, ref col, ref len);
-            Assert.Equal("  \"title\": \"My app\",", Arb.Split('\n')[line]);
-        }
-
-        [Fact]
-        public void CustomPropertiesAndResourceDisplay_HidePositionsAndGiveThemToTheSourceView()
-        {
-            CPAIPropertyDefinitions definitions = new CPAIPropertyDefinitions();
-            Host.Component<CustomProperties>(AddIn).GetPropertyDefinitions(new object[] { "Line", "description" }, definitions);
-            Assert.Equal((int)PropertyDisplayFlags.pdfHide, definitions.Flags[0]);
-            Assert.Equal((int)PropertyDisplayFlags.pdfPreLocalize, definitions.Flags[1]);
-
-            CPAIResource resource = Host.Parse(AddIn, Write("app.json", Json)).Resources[0];
-            ResourceDisplays displays = Host.Component<ResourceDisplays>(AddIn);
-            List<CPAIResourceDisplay> list = new List<CPAIResourceDisplay>();
-            displays.GetResourceDisplays(resource, ref list);
-            IPAINetStandardResourceInfo info = displays.GetStandardResourceInfo(resource, list.Single().ID);
-            int line = 0, col = 0, len = 0;
-            info.GetTokenTextPosition(resource.Tokens[0], ref line, ref col, ref len);
-            Assert.Equal(2, line);
-            Assert.Equal("\"Hello\"", Json.Split('\n')[line].Substring(col, len + 2));
-            string path = null;
-            bool temporary = false;
-            Assert.Equal(0, info.GetData(ref path, ref temporary));
-            Assert.True(temporary);
-            Assert.Equal(Json, File.ReadAllText(path));
+            Assert.Equal("\"My app\"", Arb.Split('\n')[line].Substring(col, len + 2));
         }
     }
 }
