@@ -860,7 +860,9 @@ namespace DnDotNet.WFControlModel
         /// </summary>
         private Object PopAssignmentArg(WFControl control)
         {
-            Object result = PopInnerObject();
+            Object result = PopStackObject();
+            if (!(result is MemberFieldDescriptor) && !(result is FieldDescriptor fdt && fdt.Name.Equals("$this")))
+                result = GetInnerObject(result);
             if (result == null)
                 return null;
             if (result is IDotNetObject && ((IDotNetObject)result).IsNull())
