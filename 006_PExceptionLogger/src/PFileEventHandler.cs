@@ -62,13 +62,13 @@ namespace PExceptionLogger
                 {		// This allows the application to exit while generationg a log.
                     log((PLoggerMessage)q.Dequeue());
                 }
-                // Count is rechecked under the lock so a pulse sent between the outer check and
-                // Wait is not lost.
+                // Count and alive are rechecked under the lock so a pulse sent between the outer
+                // check and Wait is not lost.
                 if (alive && q.Count == 0)
                 {
                     System.Threading.Monitor.Enter(q);
 
-                    if (q.Count == 0)
+                    if (alive && q.Count == 0)
                     {
                         System.Threading.Monitor.Wait(q);
                     }
