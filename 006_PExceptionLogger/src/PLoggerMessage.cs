@@ -90,7 +90,7 @@ namespace PExceptionLogger
                     delimeter = ":Zeile";
                     break;
                 case 1033:
-                    delimeter = ":Line";
+                    delimeter = ":line";
                     break;
                 default:
                     break;
