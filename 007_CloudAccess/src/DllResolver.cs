@@ -17,6 +17,11 @@ namespace CloudAccess {
         private static HashSet<string> Assemblies;
 
         /// <summary>
+        /// Libraries already supplied by the handler, by simple name, so each is loaded only once.
+        /// </summary>
+        private static readonly Dictionary<string, Assembly> Loaded = new Dictionary<string, Assembly>();
+
+        /// <summary>
         /// Must run before any type from these libraries is used, because the handler only fires
         /// after a failed load. Repeat calls return early without adding the handler twice.
         /// </summary>
@@ -69,9 +74,15 @@ namespace CloudAccess {
             if (Assemblies.Contains(args.Name) || Assemblies.Contains(GetName(args.Name))) {
                 string name = GetName(args.Name);
                 string dllName = "CloudAccess.Resources." + name + ".dll";
-                Assembly assembly = Load(dllName);
+                lock (Loaded) {
+                    Assembly assembly;
+                    if (!Loaded.TryGetValue(name, out assembly)) {
+                        assembly = Load(dllName);
+                        Loaded[name] = assembly;
+                    }
 
-                return assembly;
+                    return assembly;
+                }
             }
             return null;
         }
