@@ -128,7 +128,9 @@ namespace CloudAccess {
 
             await LanguageCloud.Logout();
 
+            this.IgnoreAccountSelection = true;
             this.cbAccounts.DataSource = null;
+            this.IgnoreAccountSelection = false;
             IsLoggedIn = false;
             ValidatedAccount = null;
             updateStatus();
