@@ -137,6 +137,10 @@ namespace CloudAccess
             {
                 Config.Token = token;
                 Config.Save();
+                if (ReuseClient)
+                {
+                    Client = null;
+                }
             }
         }
 
@@ -247,7 +251,7 @@ namespace CloudAccess
         /// <summary>
         /// Sets a tenant override that GetCurrentLCAccountId prefers over the stored account,
         /// without saving it. Passing null clears the override. Nothing happens when there is no
-        /// override to clear, or when the id already equals the stored account.
+        /// override to clear, or when the id already equals the stored account and no override is set.
         /// </summary>
         public void SwitchAccountTemporary(string accountID = null)
         {
@@ -256,7 +260,7 @@ namespace CloudAccess
                 return;
             }
 
-            if (accountID != null && accountID.Equals(Config.Account.LCAccountId))
+            if (accountID != null && Config.ForcedLCAccountID == null && accountID.Equals(Config.Account.LCAccountId))
             {
                 return;
             }
