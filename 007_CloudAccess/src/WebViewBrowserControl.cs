@@ -40,6 +40,11 @@ namespace CloudAccess
         {
             var tcs = new TaskCompletionSource<BrowserResult>();
 
+            if (RedirectUri == null)
+            {
+                RedirectUri = options.EndUrl;
+            }
+
             var window = _formFactory();
 
             var webView = new WebView2 { Dock = DockStyle.Fill };
@@ -121,8 +126,8 @@ namespace CloudAccess
 
         /// <summary>
         /// This is a prefix match, so query parameters after the redirect URI still match.
-        /// RedirectUri is null when the form-factory constructor is used, and StartsWith then
-        /// throws.
+        /// When the form-factory constructor is used, RedirectUri is taken from the end URL of
+        /// the browser options.
         /// </summary>
         private bool IsEndUri(string uri)
         {
