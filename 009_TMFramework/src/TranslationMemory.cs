@@ -268,7 +268,8 @@ namespace TMFramework
                 hashMapping.Clear();
                 targetLanguages.Clear();
                 transItems.Clear();
-                tm.TranslationStorage.CloseConnection();
+                if (null != tm.TranslationStorage)
+                    tm.TranslationStorage.CloseConnection();
                 //Memory optimization
                 Thread t1 = new Thread(delegate() { CallGC(); });
                 t1.Start();
