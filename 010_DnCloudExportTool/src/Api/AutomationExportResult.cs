@@ -32,7 +32,7 @@ namespace DnCloudExportTool.Api
         {
             if (err_code != CloudAutomationErrorCode.Ok)
             {
-                AddInComponent.AppTools.WriteLog(err_msg, ATLogType.Error);
+                AddInComponent.AppTools.WriteLog(err_msg, ATLogType.enmATLogError);
             }
             ErrorMessage = err_msg;
             ErrorCode = err_code;
