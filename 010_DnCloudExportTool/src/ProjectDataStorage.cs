@@ -111,8 +111,8 @@ namespace DnCloudExportTool
 			// same objects.
 			if(Files == null) {
 				Files = new List<ExportedFileSync>();
-				string[] stringListIds = StringListIDs.Split(',');
-				string[] exportedIds = ExportedIDs.Split(',');
+				string[] stringListIds = StringListIDs?.Split(',') ?? new string[0];
+				string[] exportedIds = ExportedIDs?.Split(',') ?? new string[0];
 
 				for(int i = 0; i < stringListIds.Length; ++i) {
 					ExportedFileSync sync = new ExportedFileSync() {
@@ -181,10 +181,11 @@ namespace DnCloudExportTool
 		{
 			string data = PAIProject.GetProperty(PropertyName) as string;
 			if(!String.IsNullOrEmpty(data)) {
-				// Empty pieces between separators are dropped. With no stored data, Projects stays
-				// as it was.
-				var splitted_projects = data.Split(new string[] { ProjectSeparator }, StringSplitOptions.RemoveEmptyEntries);
-				Projects = splitted_projects.Select(item => new LanguageCloudExportedProject(item)).ToList();
+				// Each record is seven fields and the separator adds one empty field after it, so records
+				// are cut by field count: an empty value also stands between two tabs. With no stored
+				// data, Projects stays as it was.
+				var fields = data.Split(ProjectSeparator[0]);
+				Projects = Enumerable.Range(0, (fields.Length + 1) / 8).Select(i => new LanguageCloudExportedProject(string.Join(ProjectSeparator[0].ToString(), fields, i * 8, 7))).ToList();
 			}
 
 			return Projects;
