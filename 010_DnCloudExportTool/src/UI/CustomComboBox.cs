@@ -18,13 +18,17 @@ namespace DnCloudExportTool.UI
 
             this.SelectedIndexChanged += CustomComboBox_SelectedIndexChanged;
             this.DropDownClosed += CustomComboBox_DropDownClosed;
+            this.DropDown += (s, e) => selectedCommand = null;
         }
+
+        private CustomComboCommand selectedCommand;
 
         private void CustomComboBox_DropDownClosed(object sender, EventArgs e)
         {
-            // Runs after selection handling, so the command is only found here if SelectedIndex
-            // still points at it when the list closes.
-            var command = GetItem(SelectedIndex) as CustomComboCommand;
+            // Runs after selection handling, which clears SelectedIndex, so the command picked
+            // there is remembered in selectedCommand.
+            var command = selectedCommand ?? GetItem(SelectedIndex) as CustomComboCommand;
+            selectedCommand = null;
             if (command != null)
             {
                 Process.Start(command.URL);
@@ -39,6 +43,7 @@ namespace DnCloudExportTool.UI
                 // Clearing the selection keeps separators and commands from ever staying selected;
                 // this fires SelectedIndexChanged again, which stops because GetItem(-1) returns
                 // null.
+                selectedCommand = GetItem(SelectedIndex) as CustomComboCommand;
                 this.SelectedIndex = -1;
             }
         }
