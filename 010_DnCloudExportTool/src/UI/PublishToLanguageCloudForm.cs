@@ -229,12 +229,13 @@ namespace DnCloudExportTool.UI
 
         async Task<bool> LoadTemplates()
         {
-            var items = CheckResult(await LanguageCloud.GetTemplates(CurrentLocation));
+            var location = CurrentLocation;
+            var items = CheckResult(await LanguageCloud.GetTemplates(location));
             if (items == null)
             {
                 return false;
             }
-            if (!SetDataSource(cbTemplate, items, CurrentLocation, "/resources/project-templates/new", Resources.NewTemplate))
+            if (!SetDataSource(cbTemplate, items, location, "/resources/project-templates/new", Resources.NewTemplate))
             {
                 return false;
             }
@@ -243,8 +244,9 @@ namespace DnCloudExportTool.UI
 
         async Task<bool> LoadFileProcessingConfigurations()
         {
-            var items = CheckResult(await LanguageCloud.GetFileProcessingConfigurations(CurrentLocation));
-            if (!SetDataSource(cbFileType, items, CurrentLocation, "/resources/file-type-settings/new", Resources.NewFileProcessingConfiguration))
+            var location = CurrentLocation;
+            var items = CheckResult(await LanguageCloud.GetFileProcessingConfigurations(location));
+            if (!SetDataSource(cbFileType, items, location, "/resources/file-type-settings/new", Resources.NewFileProcessingConfiguration))
             {
                 return false;
             }
@@ -255,8 +257,9 @@ namespace DnCloudExportTool.UI
 
         async Task<bool> LoadTranslationEngines()
         {
-            List<LCTranslationEngine> items = CheckResult(await LanguageCloud.GetTranslationEngines(CurrentLocation));
-            if (!SetDataSource(cbTranslationEngine, items, CurrentLocation, "/resources/translation-engines/new", Resources.NewTranslationEngine))
+            var location = CurrentLocation;
+            List<LCTranslationEngine> items = CheckResult(await LanguageCloud.GetTranslationEngines(location));
+            if (!SetDataSource(cbTranslationEngine, items, location, "/resources/translation-engines/new", Resources.NewTranslationEngine))
             {
                 return false;
             }
@@ -270,14 +273,15 @@ namespace DnCloudExportTool.UI
             ShowPricingModelsNotAvailable(false);
             // A null result here is shown as the orange "!" button and tooltip, not through the
             // error label, because CheckResult runs only after this check.
-            var items = await LanguageCloud.GetPricingModels(CurrentLocation);
+            var location = CurrentLocation;
+            var items = await LanguageCloud.GetPricingModels(location);
             if (items == null)
             {
                 ShowPricingModelsNotAvailable(true);
                 return false;
             }
             var data = CheckResult(items);
-            if (!SetDataSource(cbPricingModel, data, CurrentLocation, "/resources/pricing/new", Resources.NewPricingModel))
+            if (!SetDataSource(cbPricingModel, data, location, "/resources/pricing/new", Resources.NewPricingModel))
             {
                 return false;
             }
@@ -306,12 +310,13 @@ namespace DnCloudExportTool.UI
 
         async Task<bool> LoadWorkflows()
         {
-            var items = CheckResult(await LanguageCloud.GetWorkflows(CurrentLocation));
+            var location = CurrentLocation;
+            var items = CheckResult(await LanguageCloud.GetWorkflows(location));
             if (items == null)
             {
                 return false;
             }
-            if (!SetDataSource(cbWorkflow, items, CurrentLocation, "/resources/workflows/new", Resources.NewWorkflow))
+            if (!SetDataSource(cbWorkflow, items, location, "/resources/workflows/new", Resources.NewWorkflow))
             {
                 return false;
             }
