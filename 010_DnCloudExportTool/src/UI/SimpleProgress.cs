@@ -45,12 +45,14 @@ namespace DnCloudExportTool.UI
         public int GetPercent()
         {
             int p = Current * 100;
+            if (Count == 0)
+                return 100;
             return p / Count;
         }
 
         public bool IsDone()
         {
-            return !Timer.Enabled;
+            return !Timer.Enabled || Current >= Count;
         }
     }
 }
