@@ -253,7 +253,11 @@ namespace DnGroupShareExportTool
             bool to_import = (selected != null) && (selected.Count == 1);
             if (!item.IsCompleted || to_import)
             {
-                synchronize_project(project, item, server, null, selected);
+                AutomationImportResult result = synchronize_project(project, item, server, null, selected);
+                if (result.ErrorCode != AutomationImportError.ImportOk)
+                {
+                    AddInComponent.AppTools.WriteLog(result.ErrorMessage, ATLogType.atltError);
+                }
                 // IsCompleted has just been refreshed from the server by the synchronization.
                 if (item.IsCompleted)
                 {
