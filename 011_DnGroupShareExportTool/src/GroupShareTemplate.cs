@@ -47,13 +47,13 @@ namespace DnGroupShareExportTool
 
         public void setSourceLanguages(string sourceLanguageCode)
         {
-            XElement language_elmt = templateFile.Element("LanguageDirection");
+            XElement language_elmt = templateFile.Descendants("LanguageDirection").First();
             language_elmt.Attribute("SourceLanguageCode").Value = sourceLanguageCode;
         }
 
         public void setTargetLanguage(string targetLanguageCode)
         {
-            XElement language_elmt = templateFile.Element("LanguageDirection");
+            XElement language_elmt = templateFile.Descendants("LanguageDirection").First();
             language_elmt.Attribute("TargetLanguageCode").Value = targetLanguageCode;
         }
 
