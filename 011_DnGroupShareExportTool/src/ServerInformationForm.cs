@@ -103,7 +103,7 @@ namespace DnGroupShareExportTool
 						base.DialogResult = DialogResult.Cancel;
 						return;
 					}
-					if (serverByAddress != null && (this.addressChanged || this.userChanged) && AddInComponent.GroupShareSettings.ServerList.Count > 1)
+					if (serverByAddress != null && serverByAddress != server && (this.addressChanged || this.userChanged) && AddInComponent.GroupShareSettings.ServerList.Count > 1)
 					{
 						if (MessageBox.Show(string.Format(GroupShareExportToolResources.SwitchToOtherUserWarning, serverByAddress.User.Name, userName, userName), GroupShareExportToolResources.WaringMessagBoxTitle, MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) != DialogResult.OK)
 						{
@@ -139,6 +139,7 @@ namespace DnGroupShareExportTool
 						serverByAddress.Address = serverAddress;
 						serverByAddress.User = new User(this.userNameTextBox.Text);
 						serverByAddress.Password = this.passwordTextBox.Text;
+						server = serverByAddress;
 					}
 					else
 					{
