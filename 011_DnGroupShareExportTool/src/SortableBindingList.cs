@@ -101,7 +101,7 @@ namespace DnGroupShareExportTool
 				int i = 0;
 				while (i < this.unsortedItems.Count)
 				{
-					int num = this.Find("LastName", this.unsortedItems[i].GetType().GetProperty("LastName").GetValue(this.unsortedItems[i], null));
+					int num = this.Find(this.sortPropertyValue.Name, this.sortPropertyValue.GetValue(this.unsortedItems[i]));
 					if (num > 0 && num != i)
 					{
 						T value = base[i];
@@ -148,13 +148,13 @@ namespace DnGroupShareExportTool
 		protected override int FindCore(PropertyDescriptor prop, object key)
 		{
 			PropertyInfo property = typeof(T).GetProperty(prop.Name);
-			if (key != null)
+			if (property != null)
 			{
 				T val;
 				for (int i = 0; i < this.Count; i++)
 				{
 					val = this.Items[i];
-					if (property.GetValue(val, null).Equals(key))
+					if (object.Equals(property.GetValue(val, null), key))
 					{
 						return i;
 					}
