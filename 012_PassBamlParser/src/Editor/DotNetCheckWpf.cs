@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Collections.Generic;
 using DotNetCoreSupport.Common;
@@ -114,13 +115,10 @@ namespace Pass.BamlParser.Editor
       bool isTabItem = (control is TabItem);
       TabItem previousTabItem = null;
 
-      // The current TabItem is saved and restored around this element, so CurrentTabItem is only
-      // set while that TabItem itself is checked.
-      if (isTabItem)
-      {
-        previousTabItem = CurrentTabItem;
-        CurrentTabItem = (TabItem)control;
-      }
+      // The current TabItem is saved and restored around this element; while it is checked,
+      // CurrentTabItem is the nearest TabItem enclosing it, if any.
+      previousTabItem = CurrentTabItem;
+      CurrentTabItem = FindParentTabItem(control);
 
       CheckIssues checkIssues = new CheckIssues();
 
@@ -137,7 +135,14 @@ namespace Pass.BamlParser.Editor
       if (Options.CheckMnemonic) { CheckFrameworkElementMnemonic(control, checkIssues); }
       if (checkIssues.Count > 0) { AddIssues(control, TrgWPFEditor, checkIssues); }
 
-      if (isTabItem) { CurrentTabItem = previousTabItem; }
+      CurrentTabItem = previousTabItem;
+    }
+
+    private TabItem FindParentTabItem(FrameworkElement control)
+    {
+      DependencyObject parent = LogicalTreeHelper.GetParent(control);
+      while (parent != null && !(parent is TabItem)) { parent = LogicalTreeHelper.GetParent(parent); }
+      return parent as TabItem;
     }
 
     private void AddIssues(FrameworkElement control, WpfEditor editor, CheckIssues checkIssues)
@@ -215,6 +220,7 @@ namespace Pass.BamlParser.Editor
       double previousHeight = control.Height;
       Thickness previousMargin  = control.Margin;
       Size previousDesiredSize  = control.DesiredSize;
+      Rect previousLayoutSlot   = LayoutInformation.GetLayoutSlot(control);
 
       // Clearing the explicit size and the margin and measuring unbounded gives the natural size
       // the text needs.
@@ -232,8 +238,8 @@ namespace Pass.BamlParser.Editor
         if ((control is TextBlock) &&
             ((TextWrapping)control.GetValue(TextBlock.TextWrappingProperty) != TextWrapping.NoWrap) )
         {
-          // A wrapping TextBlock whose natural height already reaches the current height is
-          // reported as fitting, because retVal keeps its initial value.
+          // A wrapping TextBlock whose natural height already reaches the current height cannot
+          // grow taller to fit, so it is reported as not fitting.
           if (currentHeight > control.ActualHeight)
           {
             control.Measure(new Size(currentWidth, double.PositiveInfinity));
@@ -249,6 +255,10 @@ namespace Pass.BamlParser.Editor
               retVal = false; 
             }
           }
+          else
+          {
+            retVal = false;
+          }
         }
         else 
         { 
@@ -262,7 +272,7 @@ namespace Pass.BamlParser.Editor
       control.Height  = previousHeight;
       control.Margin  = previousMargin;
       control.Measure(previousDesiredSize);
-      control.Arrange(new Rect(control.DesiredSize));
+      control.Arrange(previousLayoutSlot);
 
       return retVal;
     }
