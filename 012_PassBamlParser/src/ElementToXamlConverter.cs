@@ -37,7 +37,11 @@ namespace Pass.BamlParser
 				switch (prop.PropertyType)
 				{
 					case PropertyType.Normal:
+						writer.Write(Space);
+						WritePropertyName(prop.PropertyDeclaration, writer);
+						writer.Write("=\"");
 						WritePropertyValue(prop.Value, writer);
+						writer.Write("\"");
 						break;
 
 					case PropertyType.Single:
@@ -48,6 +52,30 @@ namespace Pass.BamlParser
 						break;
 				}
 			}
+
+			if (attribs.Count == 0)
+			{
+				writer.Write("/>");
+				return;
+			}
+			writer.Write(">");
+			foreach (var prop in attribs)
+			{
+				writer.Write("<");
+				WriteTypeName(element.TypeDeclaration, writer);
+				writer.Write(".");
+				WritePropertyName(prop.PropertyDeclaration, writer);
+				writer.Write(">");
+				WritePropertyValue(prop.Value, writer);
+				writer.Write("</");
+				WriteTypeName(element.TypeDeclaration, writer);
+				writer.Write(".");
+				WritePropertyName(prop.PropertyDeclaration, writer);
+				writer.Write(">");
+			}
+			writer.Write("</");
+			WriteTypeName(element.TypeDeclaration, writer);
+			writer.Write(">");
 		}
 
 
