@@ -80,9 +80,10 @@ namespace Pass.BamlParser.Localizibility
             property = RedirectToDependendProperty(parent, property);
 
             // value is a dependend property or simple CLR propety 
-            if (property.PropertyDeclaration.DeclaringType == null)
+            if (property.PropertyDeclaration == null || property.PropertyDeclaration.DeclaringType == null)
             {
-                // Leaves both flags as they were from the previous request.
+                // Unknown declaration: treated as neither localizable nor textual.
+                _isLocalizable = _isTextual = false;
                 return;
             }
 
