@@ -25,7 +25,9 @@ namespace Pass.BamlParser.Localizibility
         #region ILocalizabilityResolver Members
         public void InitializeRequest(Element parent, Property property)
         {
-            // Without a declaration _hasEntry keeps its previous value.
+            // Without a declaration _hasEntry stays false.
+            _hasEntry = false;
+            _isLocalizable = false;
             if (property.PropertyDeclaration == null)
             {
                 return;
