@@ -42,13 +42,11 @@ namespace Pass.BamlParser
             int i = 0;
             StringBuilder builder = new StringBuilder();
             Boolean propertySetted = false;
-            // A token is only handled when whitespace follows it, so the last token needs trailing
-            // whitespace or it is dropped, e.g. "Text Unmodifiable" keeps Modifiable while "Text
-            // Unmodifiable " does not. The whitespace itself starts the next token, so one leading
-            // blank is part of every later token.
-            while (i < attribute.Length)
+            // A token is handled when whitespace or the end of the entry follows it. The whitespace
+            // itself is not part of any token.
+            while (i <= attribute.Length)
             {
-                if (Char.IsWhiteSpace(attribute[i]))
+                if (i == attribute.Length || Char.IsWhiteSpace(attribute[i]))
                 {
                     String tokenInner = builder.ToString();
 
@@ -78,7 +76,8 @@ namespace Pass.BamlParser
                     builder = new StringBuilder();
                 }
 
-                builder.Append(attribute[i]);
+                if (i < attribute.Length && !Char.IsWhiteSpace(attribute[i]))
+                    builder.Append(attribute[i]);
                 i++;
             }
 
