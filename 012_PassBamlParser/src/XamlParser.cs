@@ -389,6 +389,8 @@ namespace Pass.BamlParser
 				// Plain attribute names are looked up as CLR properties on the current element's
 				// type.
 				var pi = parentType.GetProperty(name);
+				if (pi == null)
+					return;
 				property = CreateProperty(pi);
 			}
 			property.Value = value;
