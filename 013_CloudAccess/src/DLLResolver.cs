@@ -15,6 +15,7 @@ namespace CloudAccess
     {
 		static HashSet<string> Assemblies;
         static string CommonPath;
+        static readonly Dictionary<string, Assembly> Loaded = new Dictionary<string, Assembly>();
 
         /// <summary>
         /// Only the first call builds the set and hooks the resolve handler; later calls return at
@@ -77,7 +78,19 @@ namespace CloudAccess
             var name = GetName(args.Name);
 
 			if (Assemblies.Contains(args.Name) || Assemblies.Contains(name))
-				return Load("CloudAccess.Resources." + name + ".dll");
+			{
+				lock (Loaded)
+				{
+					Assembly loaded;
+					if (!Loaded.TryGetValue(name, out loaded))
+					{
+						loaded = Load("CloudAccess.Resources." + name + ".dll");
+						if (loaded != null)
+							Loaded[name] = loaded;
+					}
+					return loaded;
+				}
+			}
 			
 
             // Names not in the set are matched in the common folder by simple name only, with no
