@@ -232,8 +232,8 @@ namespace CloudAccess
 
         /// <summary>
         /// Sets an override tenant used by later requests without changing the saved account.
-        /// Passing null clears an existing override; it returns early when there is nothing to
-        /// clear or the id already matches the saved account.
+        /// Passing null, or the saved account's id, clears an existing override; it returns early
+        /// when there is nothing to clear.
         /// </summary>
         public void SwitchAccountTemporary(string accountID = null)
         {
@@ -246,7 +246,11 @@ namespace CloudAccess
             }
             else if (accountID.Equals(Config.Account.LCAccountId))
             {
-                return;
+                if (Config.ForcedLCAccountID == null)
+                {
+                    return;
+                }
+                accountID = null;
             }
 
             if (ReuseClient)
