@@ -89,6 +89,7 @@ namespace Garletor.Lc.Connector.Common.Contract.ConnectedInfo
               // with separators as Path.GetDirectoryName returns them.
               return Path.GetDirectoryName(FullName);
             }
+            return Path.GetFileName(FullName);
           }
         }
         catch (System.Exception)
