@@ -39,7 +39,7 @@ namespace Garletor.Lc.Connector.Common
 				return dateTime.ToFormattedString();
 			}
 			TimeSpan timeSpan = TimeSpan.FromSeconds(double.Parse(seconds));
-			// Seconds count from the Unix epoch, so "86400" gives 1970 01 02 12:00:00 in the
+			// Seconds count from the Unix epoch, so "86400" gives 1970 01 02 00:00:00 in the
 			// format below.
 			dateTime = new DateTime(1970, 1, 1) + timeSpan;
 
@@ -85,9 +85,9 @@ namespace Garletor.Lc.Connector.Common
     /// <returns>Formatted DateTime string</returns>
 	  public static string ToFormattedString(this DateTime dateTime)
 	  {
-	    // Uses a 12-hour clock with no AM/PM marker, so morning and evening times of one day
-	    // format the same.
-	    return dateTime.ToString("yyyy MM dd hh:mm:ss");
+	    // Uses a 24-hour clock, so morning and evening times of one day
+	    // format differently.
+	    return dateTime.ToString("yyyy MM dd HH:mm:ss");
 	  }
 	}
 }
