@@ -447,18 +447,18 @@ namespace PeldeZo.Parsers
         }
 
         /// <summary>
-        /// Adds only text that is non-empty and made of whitespace alone; any other prefix or
-        /// suffix is dropped.
+        /// Adds non-empty text with each non-whitespace character turned into a space, so line and
+        /// column positions stay those of the original file.
         /// </summary>
         private static void AddWhiteSpaceText(string whiteSpaceText, ref string text, bool isAppend = true)
         {
             if (string.IsNullOrEmpty(whiteSpaceText)) return;
-            if (!string.IsNullOrWhiteSpace(whiteSpaceText)) return;
+            var blankedText = new string(whiteSpaceText.Select(c => char.IsWhiteSpace(c) ? c : ' ').ToArray());
 
             if (isAppend)
-                text += whiteSpaceText;
+                text += blankedText;
             else
-                text = whiteSpaceText + text;
+                text = blankedText + text;
         }
         /// <summary>
         /// Copies each translated value into the original text, line by line, at the position JSON
