@@ -592,7 +592,10 @@ namespace DotNetCoreSupport.Common.Editor
             {
                 DetachEditorEvents();
                 RemoveCustomServices();
+                if (Container != null)
+                    Container.Dispose();
             }
+            base.Dispose(disposing);
         }
         //-----------------------------------------------------------------
         public string GetErrors()
@@ -1925,14 +1928,14 @@ namespace DotNetCoreSupport.Common.Editor
             {
                 AnchorStyles anchorStyle = (AnchorStyles)prop.GetValue(ctl);
                 AnchorStyles anchor = anchorStyle;
-                // Only one side is swapped: Left takes precedence, so Left|Right stays Left|Right
-                // (Left is cleared, Right is already set) and Top/Bottom bits are kept.
-                if ((anchorStyle & AnchorStyles.Left) != 0)
+                // Only a single horizontal side is swapped, so Left|Right stays Left|Right and
+                // Top/Bottom bits are kept.
+                if ((anchorStyle & (AnchorStyles.Left | AnchorStyles.Right)) == AnchorStyles.Left)
                 {
                     anchor &= ~AnchorStyles.Left;
                     anchor |= AnchorStyles.Right;
                 }
-                else if ((anchorStyle & AnchorStyles.Right) != 0)
+                else if ((anchorStyle & (AnchorStyles.Left | AnchorStyles.Right)) == AnchorStyles.Right)
                 {
                     anchor &= ~AnchorStyles.Right;
                     anchor |= AnchorStyles.Left;
