@@ -87,7 +87,7 @@ namespace DotNetCoreSupport.Common.Editor
                 try
                 {
                     object value = propInfo.GetValue(_Obj, null);
-                    listCount = (int)propInfo.PropertyType.InvokeMember("Count", BindingFlags.GetProperty, null, value, null);
+                    listCount = ((IList)value).Count;
                 }
                 catch
                 {
@@ -113,7 +113,7 @@ namespace DotNetCoreSupport.Common.Editor
                     object value = propInfo.GetValue(_Obj, null);
                     object[] args = new object[1];
                     args[0] = j;
-                    object obj = propInfo.PropertyType.InvokeMember("get_Item", BindingFlags.InvokeMethod, null, value, args);
+                    object obj = ((IList)value)[j];
                     if (obj == null)
                     {
                         return false;
