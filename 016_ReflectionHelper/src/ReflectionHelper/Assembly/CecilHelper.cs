@@ -24,7 +24,7 @@ namespace ReflectionHelper.Assembly
          }
 
          // Returns null when the base type is missing from the module.
-         return baseModule.GetType(type.BaseType.FullName);
+         return baseModule.GetType(type.BaseType.GetElementType().FullName);
       }
    }
 }
