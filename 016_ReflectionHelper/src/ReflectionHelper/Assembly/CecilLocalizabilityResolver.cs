@@ -76,6 +76,7 @@ namespace ReflectionHelper.Assembly
          ITypeDeclaration declaration = property.GetPropertyDeclaration.GetTypeDeclaration;
          if (declaration == null)
          {
+            _isLocalizable = _isTextual = false;
             return;
          }
 
