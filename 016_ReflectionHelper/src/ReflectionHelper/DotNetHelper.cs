@@ -50,6 +50,8 @@ namespace ReflectionHelper
 
       DotNetCoreManager.Server?.Reset();
       DotNetComponent.ResetStatic();
+      TypeCache.Clear();
+      TypeProbeCache.Clear();
 
       // IsCore goes back to classic until a Prepare method detects the target again.
       IsCore = false;
@@ -251,8 +253,7 @@ namespace ReflectionHelper
 
     /// <summary>
     /// The result is cached per fully qualified name, including null when the type cannot be found.
-    /// A failed lookup is therefore not retried until the process restarts, because Reset does not
-    /// clear this cache.
+    /// A failed lookup is therefore not retried until Reset clears this cache.
     /// </summary>
     public static bool? TypeProbe(string fullqualifiedname)
       {
@@ -273,8 +274,8 @@ namespace ReflectionHelper
       }
 
     /// <summary>
-    /// Found and missing types are both cached by name, and Reset does not clear this cache.
-    /// Entries stay across targets, even when IsCore changes.
+    /// Found and missing types are both cached by name until Reset clears this cache.
+    /// Entries do not stay across targets.
     /// </summary>
     static Dictionary<string, IDotNetType> TypeCache = new Dictionary<string, IDotNetType>();
 
@@ -428,7 +429,7 @@ namespace ReflectionHelper
       bool info = tp.IsLocalizable();
 
       _PropertyLocalizableInfo[typename] = info;
-      return false;
+      return info;
       }
 
     public static bool? IsLocalizableProperty(IDotNetType tp, string propertyname)
@@ -487,12 +488,12 @@ namespace ReflectionHelper
           {
           string cfullname = ca.Constructor.DeclaringType.FullName;
 
-          if (cfullname.Equals("System.ComponentModel.DesignerSerializationVisibility"))
+          if (cfullname.Equals("System.ComponentModel.DesignerSerializationVisibilityAttribute"))
             {
-            string v = GetCustomAttributeConstructorArgumentsValue(ca).ToString();
+            object v = GetCustomAttributeConstructorArgumentsValue(ca);
             // Hidden or Content serialization visibility rules the property out even if a
             // Localizable attribute comes later in the list.
-            if (v.Equals("DesignerSerializationVisibility.Hidden") || v.Equals("DesignerSerializationVisibility.Content"))
+            if (v.Equals((int)DesignerSerializationVisibility.Hidden) || v.Equals((int)DesignerSerializationVisibility.Content))
               {
               return 0;
               }
@@ -1175,9 +1176,10 @@ namespace ReflectionHelper
 
     public static DriveType CheckFileLocation(string filename)
       {
-      // GetDriveType needs a root path with a trailing backslash. The directory of the file is
+      // GetDriveType needs a root path with a trailing backslash. The root of the file's path is
       // used, so the result reflects the drive that holds it.
-      return (DriveType)GetDriveType(Path.GetDirectoryName(filename) + "\\");
+      string root = Path.GetPathRoot(Path.GetFullPath(filename));
+      return (DriveType)GetDriveType(root.EndsWith("\\") ? root : root + "\\");
       }
 
     public static IBamlParserApp CreateBamlApp()
