@@ -147,9 +147,12 @@ namespace ReflectionHelper
     {
       foreach (Resource er in asm.MainModule.Resources)
       {
-        // The direct cast throws for a linked resource outside the try below, which stops the
-        // whole scan.
-        EmbeddedResource schema = (EmbeddedResource)er;
+        // A linked resource carries no data in the module and is skipped.
+        EmbeddedResource schema = er as EmbeddedResource;
+        if (schema == null)
+        {
+          continue;
+        }
         //Framework version discovery relies now uppon case of native customized Microsoft Visual Studio 2010 applications.
         //These applications don't have any netstandard etc. depndencies (uppon assmblies) - but anyway have dependencies inside the manifest.
         try
@@ -186,9 +189,9 @@ namespace ReflectionHelper
       }
       while (id.MoveNext())
       {
-        if (id.Value != null)
+        rs.GetResourceData((string)id.Key, out string name, out byte[] resourceData);
+        if (name != null)
         {
-          string name = id.Value.GetType().AssemblyQualifiedName;
           string string0 = "Version=";
           if (name.StartsWith("System.Drawing") || name.StartsWith("System.Windows.Forms"))
           {
