@@ -271,7 +271,7 @@ namespace TelneRo.ReflectionHelper
 
             // The recursion ends at System.Object, which is pre-seeded in the cache.
             bool baselocallizable = HasLocalizableProperties(td.BaseType, level + 1, ref ex);
-            if (level == 0)
+            if (level == 0 && ex == null)
                 _PropertyLocalizableInfo[fullname] = baselocallizable;
 
             return baselocallizable;
@@ -463,12 +463,14 @@ namespace TelneRo.ReflectionHelper
             foreach (CustomAttribute ca in pd.CustomAttributes)
             {
                 
-                if (ca.Constructor.DeclaringType.FullName.Equals("System.ComponentModel.DefaultValueAttribute") && ca.ConstructorArguments.Count == 1)
+                if (ca.Constructor.DeclaringType.FullName.Equals("System.ComponentModel.DefaultValueAttribute") && (ca.ConstructorArguments.Count == 1 || ca.ConstructorArguments.Count == 2))
                 {
                     object o=null;
                     if (ca.ConstructorArguments.Count == 2)
                     {
-                        o = TypeDescriptor.GetConverter(System.Type.GetType(ca.ConstructorArguments[0].Value.ToString())).ConvertFromString(null, new CultureInfo("en-US"), ca.ConstructorArguments[1].Value.ToString()); 
+                        Type valueType = System.Type.GetType(ResNameMapper.SafeTypeReferenceToFullQualfiedAssemblyName((TypeReference)ca.ConstructorArguments[0].Value));
+                        if (valueType != null)
+                            o = TypeDescriptor.GetConverter(valueType).ConvertFromString(null, new CultureInfo("en-US"), ca.ConstructorArguments[1].Value.ToString());
                     }
                     else
                         o = ca.ConstructorArguments[0].Value;
