@@ -107,7 +107,7 @@ namespace TelneRo.ReflectionHelper
             try
             {
                 var instance = Activator.CreateInstance(assemblyName, typeFullName);
-                return instance;
+                return instance.Unwrap();
             }
             catch (Exception e)
             {
