@@ -393,6 +393,7 @@ namespace DnDotNet.Checks.WFChecks
             }
             finally
             {
+                SelectObject(hdc, hDCOld);                      //switch back to original DC
                 DeleteObject(hDC);
                 DeleteObject(hDCOld);
                 g.ReleaseHdc(hdc);
