@@ -321,6 +321,8 @@ namespace DnDotNet.Checks.WPFChecks
         private int UpdateTokenProperties(IWpfEditor editor, CPAIToken token)
         {
             var custProps = token.GetCustomProperties(default(PropSelectionType));
+            if (custProps == null)
+                return 0;
             var resName = IdHandler.GetUidById(token.GetProperty(enmTokenProperties.TOKEN_UID_STR, PropSelectionType.PST_ORIGINAL) as string);
             object propName = null, propValue = null;
             var i = 0;
