@@ -70,15 +70,21 @@ namespace DnDotNet.Components
 										// For RightToLeftLayout on a ToolStrip-derived control the
 										// type is swapped to Label before the value strings are
 										// built, so the list comes from Label's definition.
+										IDotNetType swappedFromType = null;
 										if (myName.Equals("RightToLeftLayout"))
 										{
 											IDotNetType currentType = controlPropList.GetType();
 											if (global::ReflectionHelper.DotNetHelper.GetDotNetType(DotNetCoreSupportSpecialType.TOOLSTRIP).IsAssignableFrom(currentType))
 											{
+												swappedFromType = currentType;
 												controlPropList.OverwriteType(global::ReflectionHelper.DotNetHelper.GetDotNetType(DotNetCoreSupportSpecialType.LABEL));
 											}
 										}
 										controlPropList.EnumStringsToPassolo(myName, i, propType, propdefs);
+										if (swappedFromType != null)
+										{
+											controlPropList.OverwriteType(swappedFromType);
+										}
 									}
 									else if (propType == global::DotNetCoreSupport.Common.PropertyAttrType.STRING)
 									{
