@@ -271,14 +271,14 @@ namespace DnDotNet.Editor.WFEditor
                 AnchorStyles av = (AnchorStyles)pi.GetValue(ctl);
                 AnchorStyles v = av;
 
-                // Left is checked first, so the Right branch runs only when Left is absent. Top
-                // and Bottom bits are kept.
-                if ((av & AnchorStyles.Left) != 0)
+                // Only a single horizontal anchor is swapped; Left together with Right stays as it
+                // is. Top and Bottom bits are kept.
+                if ((av & (AnchorStyles.Left | AnchorStyles.Right)) == AnchorStyles.Left)
                 {
                     v = v & ~AnchorStyles.Left;
                     v |= AnchorStyles.Right;
                 }
-                else if ((av & AnchorStyles.Right) != 0)
+                else if ((av & (AnchorStyles.Left | AnchorStyles.Right)) == AnchorStyles.Right)
                 {
                     v = v & ~AnchorStyles.Right;
                     v |= AnchorStyles.Left;
