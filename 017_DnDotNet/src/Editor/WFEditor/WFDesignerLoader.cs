@@ -79,8 +79,14 @@ namespace DnDotNet.Editor.WFEditor
                 _editorControler = baseControler;
                 // Base levels always load with baseClassHandling left at true; only the outermost
                 // call passes its own value.
-                RecursivePerformLoad();
-                _editorControler = dnEditorControlerOri;
+                try
+                {
+                    RecursivePerformLoad();
+                }
+                finally
+                {
+                    _editorControler = dnEditorControlerOri;
+                }
             }
 
             // The string list is a fallback used only when no code container is available; a code
