@@ -76,8 +76,8 @@ namespace DnDotNet.Editor.WFEditor
 
             if (formDesignSize.Value.Width < 0 || formDesignSize.Value.Height < 0)
                 return;
-            // Equal width and height in the stored size are treated as unusable and skip scaling.
-            if (formDesignSize.Value.Width == formDesignSize.Value.Height)
+            // A zero width or height in the stored size is treated as unusable and skips scaling.
+            if (formDesignSize.Value.Width == 0 || formDesignSize.Value.Height == 0)
                 return;
             if (formASD.Width <= 0 || formASD.Height <= 0)
                 return;
