@@ -187,7 +187,7 @@ namespace DnDotNet.Editor.WFEditor
                 WFSimpleProperty ctrlZOrder = WfControls[entry.Key].GetSimpleProperty("ZOrder");
                 if (ctrlZOrder != null)
                 {
-                    if (controls.ContainsKey(WfControls[entry.Key].Parent))
+                    if (WfControls[entry.Key].Parent != null && controls.ContainsKey(WfControls[entry.Key].Parent))
                     {
                         int zOrder = DotNetHelper.GetObjectToInt(ctrlZOrder.Obj);
                         controls[WfControls[entry.Key].Parent].SetControlChildIndex(controls[entry.Key], zOrder);
@@ -247,7 +247,7 @@ namespace DnDotNet.Editor.WFEditor
             }
             // Past this point WfControls must contain "$this"; the indexer below throws
             // KeyNotFoundException otherwise.
-            if (WfControls.Count == 0)
+            if (WfControls.Count == 0 || !WfControls.ContainsKey("$this"))
             {
                 return true;
             }
