@@ -50,7 +50,7 @@ namespace DnDotNet.Parser.Resources
 			{
 				string name = resourceEnum.Key.ToString();
 				// The test ignores case here, but the keys are stored with their original case;
-				// UpdateResourceData looks them up lowercased.
+				// UpdateResourceData looks them up with their original case too.
 				if (name.ToLower().EndsWith(".baml"))
 				{
 					// The resource name is used as the BAML name and as the path of a pack-style
@@ -106,10 +106,10 @@ namespace DnDotNet.Parser.Resources
 			System.Collections.IDictionaryEnumerator resourceEnum = ((SatelliteResource)satellite).ResReader.GetResourceEnumerator();
 			while(resourceEnum.MoveNext())
 			{
-				// Keys are lowercased before lookup, so a satellite entry only replaces a stored
-				// entry whose name was already all lowercase; otherwise it falls to the assert
+				// Keys are looked up with their original case, so a satellite entry replaces the
+				// stored entry of the same name; otherwise it falls to the assert
 				// branch.
-				string name = resourceEnum.Key.ToString().ToLower();
+				string name = resourceEnum.Key.ToString();
 				if (this._BamlStreams.ContainsKey(name)) 
 				{
 					string blasename = name;
