@@ -105,6 +105,7 @@ namespace DnDotNet.Parser.Resources
 			}
 			catch
 			{
+				throw;
 			}
 			finally
 			{
