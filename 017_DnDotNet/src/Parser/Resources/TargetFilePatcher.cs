@@ -102,6 +102,8 @@ namespace DnDotNet.Parser.Resources
                 sw.WriteLine( targetcontent.Replace( ", Version=4.0.0.0, ", ResXHeaders.Net20Version ) );
             }
           }
+          else
+            sw.WriteLine( targetcontent );
         }
         else
         {
