@@ -560,9 +560,17 @@ namespace DnDotNet.Parser.WFParser
 
         public void Invoke()
         {
-            long res = Parse(_FileName, _Action, _CustomFile, _Addin, _AppTools);
-
             GlobalParseData gp = GlobalParseData.Singleton();
+
+            long res;
+            try
+            {
+                res = Parse(_FileName, _Action, _CustomFile, _Addin, _AppTools);
+            }
+            catch (Exception ex)
+            {
+                res = gp.LogError(string.Format(Messages.ParseErrorPrefix, DotNetLog.GetExceptionMessage(ex)));
+            }
  
             SetResults(gp, res);
         }
