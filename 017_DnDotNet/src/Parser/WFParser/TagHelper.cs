@@ -112,7 +112,7 @@ namespace DnDotNet.Parser.WFParser
             }
 
             //copy capital string next to normal(header) part
-            capital_str = capital_str + '\t' + middle_str.Substring(0, nMidPos); ;
+            capital_str = capital_str + (nBeginPos > 0 ? "\t" : "") + middle_str.Substring(0, nMidPos); ;
 
             return capital_str;
         }
