@@ -39,11 +39,14 @@ namespace DnDotNet.Parser.WPFParser.Localizibility
         #region ILocalizabilityResolver Implementation
 
         /// <summary>
-        /// Leaves HasEntry and IsLocalizable unchanged when either name is null, so values from an
-        /// earlier request can remain.
+        /// Clears HasEntry and IsLocalizable first, so a request where either name is null
+        /// reports no entry.
         /// </summary>
         public void InitializeRequest( IBamlElement parent, IBamlProperty property )
         {
+            _hasEntry = false;
+            _isLocalizable = false;
+
             string propName = property.PropertyDeclarationName;
             string fullName = property.CreateFullQualifiedName();
 
