@@ -283,7 +283,7 @@ namespace DnDotNet.WFControlModel
 			}
 			if (typeString.StartsWith("System.Int32, ") || typeString.Equals("AsInt"))
 			{
-				res.Set((int)obj, 0, DotNetObjectValue.EType.Int32);
+				res.Set(System.Convert.ToInt32(obj), 0, DotNetObjectValue.EType.Int32);
 				return;
 			}
 			if (typeString.StartsWith("System.SByte, "))
