@@ -10,6 +10,7 @@ namespace DnDotNet.WFControlModel
     public class PAIResourceE
     {
         Dictionary<string, int> _NameToIndexMapping;
+        int _RawTokenCount;
 
         CPAIResource _Inner;
         public PAIResourceE(CPAIResource resource)
@@ -26,10 +27,12 @@ namespace DnDotNet.WFControlModel
                 if (_Inner == null) return;
                 
                 _NameToIndexMapping = new Dictionary<string, int>();
+                _RawTokenCount = 0;
                 // Token count may come back as something other than an int, and then the mapping
                 // stays empty, so TokenCount reads 0.
                 int? tokenCount = Inner.GetProperty(enmDefaultResourceProperties.rpcTokenCount) as int?;
                 if (tokenCount == null) return;
+                _RawTokenCount = tokenCount.Value;
 
                 for (int i = 0; i < tokenCount; i++)
                 {
@@ -73,8 +76,8 @@ namespace DnDotNet.WFControlModel
 
         public int TokenCount
         {
-            // This counts unique names, not raw tokens, so index bounds below can be stricter than
-            // the resource's real token count.
+            // This counts unique names, not raw tokens; index bounds below use the resource's real
+            // token count.
             get { return _NameToIndexMapping == null ? 0 : _NameToIndexMapping.Count; }
         }
 
@@ -82,7 +85,7 @@ namespace DnDotNet.WFControlModel
         {
             get
             {
-                if (index < 0 || index >= TokenCount) return null;
+                if (index < 0 || index >= _RawTokenCount) return null;
 
                 // Passing true here asks for a writable token, whereas GetReadOnlyToken passes
                 // false.
@@ -136,7 +139,7 @@ namespace DnDotNet.WFControlModel
 
         public CPAIToken2 GetReadOnlyToken(int index)
         {
-            if (index < 0 || index >= TokenCount) return null;
+            if (index < 0 || index >= _RawTokenCount) return null;
 
             CPAIToken token = _Inner.GetToken(index, false);
             if (token == null) return null;
