@@ -176,7 +176,7 @@ namespace Pass.Silverlight
                         // For example, "App.g.resources" with culture de-DE becomes
                         // "App.g.de-DE.resources".
                         var newName = GetTargetResourceName(embeddedResource.Name, ti);
-                        if (String.IsNullOrEmpty(newFilename) == false)
+                        if (newResWriter != null && String.IsNullOrEmpty(newFilename) == false)
                         {
                             byte[] bytes = File.ReadAllBytes(newFilename);
                             newEmbeddedResource = new EmbeddedResource(newName, embeddedResource.Attributes, bytes);
@@ -200,6 +200,8 @@ namespace Pass.Silverlight
                     {
                         for (int i = 0; i < module.Resources.Count; i++)
                         {
+                            if (!File.Exists(targetFileNonSilverlightAssemblies + "_" + i.ToString()))
+                                continue;
                             var input = File.OpenRead(targetFileNonSilverlightAssemblies + "_" + i.ToString());
                             input.CopyTo(output);
                         }
@@ -372,9 +374,9 @@ namespace Pass.Silverlight
                 return resname;
             }
 
-            // This cuts the name at the last occurrence of the tag. For example,
+            // This cuts the name at the language segment. For example,
             // "Strings.de-DE.resources" becomes "Strings.resources".
-            var soIdx = resname.LastIndexOf(lang.IetfLanguageTag);
+            var soIdx = resname.LastIndexOf('.', resname.LastIndexOf('.') - 1) + 1;
 
             return string.Format("{0}resources", resname.Substring(0, soIdx));
         }
