@@ -152,6 +152,11 @@ namespace DnExcelParser
                 MaxLenCol.Focus();
                 return;
             }
+            if (!_Dx.IsIndeterminate(MaxLineCol) && !Tools.IsValidExcelColumn(MaxLineCol.Text, true, false))
+            {
+                MaxLineCol.Focus();
+                return;
+            }
             if (!_Dx.IsIndeterminate(MaxHeightCol) && !Tools.IsValidExcelColumn(MaxHeightCol.Text, true, false))
             {
                 MaxHeightCol.Focus();
