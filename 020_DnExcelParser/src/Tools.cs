@@ -123,6 +123,10 @@ namespace DnExcelParser
                 // cannot tell it from an empty cell.
                 StaticApplicationTools.WriteLog((string.Format(Resources.InvalidNumberInCell, str, cell)), ATLogType.error);
             }
+            catch (OverflowException)
+            {
+                StaticApplicationTools.WriteLog((string.Format(Resources.InvalidNumberInCell, str, cell)), ATLogType.error);
+            }
             return ret;
         }
 
