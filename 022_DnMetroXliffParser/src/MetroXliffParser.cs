@@ -121,7 +121,7 @@ namespace DnMetroXliffParser
             // Only in case of export for translation
             if (action == enmParsingTypes.parExportForVarStatistic && IsTokenTranslated(resToken))
             {
-                var targetLangId = (int)_customFile.GetProperty(CustFileProperty.cpaiTargetLanguage, PropSelectionType.cpaiTypeLocalized);
+                var targetLangId = (int)_customFile.GetProperty(CustFileProperty.cpaiTargetLanguage, PropSelectionType.cpaiTypeNumber);
                 var targetString = resToken.GetProperty(enmTokenProperties.tkpDefaultString) as string;
                 _xliffParser.SetTargetText(tuNode, targetString, targetLangId);
             }
