@@ -96,11 +96,20 @@ namespace DnMetroXliffParser
                     // The last underscore part is replaced only when it does not already name the
                     // target language, so a file that already carries the target code keeps its
                     // name.
-                    if (langid != AddInComponent.AppTools.GetLangID(lastComponent, LanguageCodeTypes.locIsoWindows))
+                    int lastLangId = AddInComponent.AppTools.GetLangID(lastComponent, LanguageCodeTypes.locIsoWindows);
+                    if (langid != lastLangId)
                     {
-                        // replaces last name element with target lang
-                        fileNameComponents[fileNameComponents.Length - 1] = langIso;
-                        filename = String.Join("_", fileNameComponents);
+                        if (string.Equals(AddInComponent.AppTools.GetLangCode(lastLangId, LanguageCodeTypes.locIsoWindows), lastComponent, StringComparison.OrdinalIgnoreCase))
+                        {
+                            // replaces last name element with target lang
+                            fileNameComponents[fileNameComponents.Length - 1] = langIso;
+                            filename = String.Join("_", fileNameComponents);
+                        }
+                        else
+                        {
+                            // last name element is no language code, so the target lang is appended
+                            filename = filename + "_" + langIso;
+                        }
                     }
                 }
                 else
