@@ -10,11 +10,16 @@ namespace HtmlHelpProject
              stringsfile.BaseStream.Seek(offset, SeekOrigin.Begin);
              System.Text.StringBuilder sb = new System.Text.StringBuilder();             
              
+             MemoryStream bytes = new MemoryStream();
              while (true)
              {
-                 char ch= stringsfile.ReadChar();
-                 if (ch == '\0')
+                 byte b = stringsfile.ReadByte();
+                 if (b == 0)
                      break;
+                 bytes.WriteByte(b);
+             }
+             foreach (char ch in System.Text.Encoding.GetEncoding(1252).GetString(bytes.ToArray()))
+             {
                  sb.Append(ch);                 
              }
              return sb.ToString(); 
