@@ -35,7 +35,7 @@ namespace HtmlHelpProject
 
         private string[] _Fields = new string[21];
 
-        public string WindowType { get { return GetField((int)WindowField.fWIN_WINDOW_TYPE); } set { SetQuotedString((int)WindowField.fWIN_WINDOW_TYPE, value); } }
+        public string WindowType { get { return GetField((int)WindowField.fWIN_WINDOW_TYPE); } set { SetField((int)WindowField.fWIN_WINDOW_TYPE, value); } }
         public string Caption { get { return GetField((int)WindowField.fWIN_CAPTION); } set { SetQuotedString((int)WindowField.fWIN_CAPTION, value); } }
         public string Jump1Caption { get { return GetField((int)WindowField.fWIN_JUMP_1_CAPTION); } set { SetQuotedString((int)WindowField.fWIN_JUMP_1_CAPTION, value); } }
         public string Jump2Caption { get { return GetField((int)WindowField.fWIN_JUMP_2_CAPTION); } set { SetQuotedString((int)WindowField.fWIN_JUMP_2_CAPTION, value); } }
