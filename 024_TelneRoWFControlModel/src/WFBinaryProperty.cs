@@ -154,8 +154,10 @@ namespace DnDotNet.WFControlModel
                 Stream stream = _Obj as Stream;
                 if (stream == null)
                     return null;
-                // Reads from the current position with a single Read call, so it assumes the
-                // stream is at 0 and that Read fills the whole buffer.
+                // Rewinds a seekable stream to 0 and reads with a single Read call, so it assumes
+                // that Read fills the whole buffer.
+                if (stream.CanSeek)
+                    stream.Position = 0;
                 byte[] rv = new byte[stream.Length];
                 stream.Read(rv, 0, (int)stream.Length);
 
