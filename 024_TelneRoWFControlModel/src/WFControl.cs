@@ -101,6 +101,8 @@ namespace DnDotNet.WFControlModel
             : base(copy,deepCopy)
         {
             CopyControl(copy);
+            if (deepCopy)
+                Children = copy.Children.ConvertAll(child => new WFControl(child, true));
         }
 
         public WFControl(WFControl copy)
@@ -119,7 +121,7 @@ namespace DnDotNet.WFControlModel
             Issue = copy.Issue;
             RealId = copy.RealId;
             // A new list is made, but the child controls in it are the same instances as in the
-            // source, even when deepCopy is requested.
+            // source; the deep copy constructor replaces them with copies.
             Children = new System.Collections.Generic.List<WFControl>();
             foreach (WFControl child in copy.Children)
             {
