@@ -22,6 +22,10 @@ namespace TelmeTo.Setup
       /// completion.
       /// </summary>
       private bool _CloseFormOnRunWorkerCompleted = false;
+      /// <summary>
+      /// Account selected while a load was running. Its load starts once the running one completes.
+      /// </summary>
+      private AccountSettings _PendingAccount = null;
 
       public AddForm()
       {
@@ -95,13 +99,13 @@ namespace TelmeTo.Setup
             return;
          }
 
-         // A running load is asked to stop. If it is still busy after the wait, this selection
-         // starts no load and the list stays empty.
+         // A running load is asked to stop. The load for this selection starts once it reports
+         // completion.
          if (backgroundWorker.IsBusy)
          {
+            _PendingAccount = _Accounts[i];
             backgroundWorker.CancelAsync();
-            Thread.Sleep(300);
-            if (backgroundWorker.IsBusy) return;
+            return;
          }
 
          imageWait.Visible = true;
@@ -123,6 +127,10 @@ namespace TelmeTo.Setup
             }
 
             e.Result = CollectItems(account, worker);
+            if (worker.CancellationPending)
+            {
+               e.Cancel = true;
+            }
          }
          catch (Exception exc)
          {
@@ -151,6 +159,15 @@ namespace TelmeTo.Setup
          if (_CloseFormOnRunWorkerCompleted)
          {
             DialogResult = DialogResult.Cancel;
+            return;
+         }
+
+         if (_PendingAccount != null)
+         {
+            AccountSettings next = _PendingAccount;
+            _PendingAccount = null;
+            imageWait.Visible = true;
+            backgroundWorker.RunWorkerAsync(next);
             return;
          }
 
