@@ -156,7 +156,7 @@ namespace TelmeTo.Setup
             {
                return;
             }
-            e.Item.SubItems[e.ColumnIndex].Text = e.Data.ToString();
+            e.Item.SubItems[e.ColumnIndex].Tag = e.Data;
          }
       }
       public delegate void SetCellDataHandler(object sender, CellDataEventArgs e);
@@ -183,7 +183,7 @@ namespace TelmeTo.Setup
          }
          else
          {
-            Enabled = true;
+            e.Enabled = true;
          }
       }
       public delegate void GetCellStateHandler(object sender, CellStateEventArgs e);
@@ -304,6 +304,10 @@ namespace TelmeTo.Setup
 
          // Get Definition
          ControlListViewDefinition def = GetCellDefinition(row, col);
+         if (def == null)
+         {
+            return;
+         }
          // Check box and radio cells flip on a single click. Only the clicked cell changes; other
          // cells in the row or column are left as they are.
          if (def.ControlType == ControlListViewType.CheckBox || def.ControlType == ControlListViewType.RadioButton)
@@ -332,9 +336,9 @@ namespace TelmeTo.Setup
             {
                number = (int)data;
             }
-            num.Value = number;
             num.Minimum = def.MinValue;
             num.Maximum = def.MaxValue;
+            num.Value = number;
          }
       }
       /// <summary>
@@ -363,9 +367,10 @@ namespace TelmeTo.Setup
             DoSetCellData(_CurrentEditRow, _CurrentEditCol, (int)num.Value);
          }
 
-         Controls.Remove(_CurrentEditControl);
-
+         Control editControl = _CurrentEditControl;
          _CurrentEditControl = null;
+         Controls.Remove(editControl);
+
          _CurrentEditRow = -1;
          _CurrentEditCol = -1;
       }
