@@ -53,7 +53,8 @@ namespace TelmeTo.Setup
 				DialogResult res = MessageBox.Show(text, caption, MessageBoxButtons.YesNoCancel);
 				if (res == DialogResult.Yes)
 				{
-					DialogResult = DialogResult.OK;
+					DialogResult = DialogResult.None;
+					btnOK_Click(sender, e);
 					return;
 				}
 				if (res != DialogResult.No)
