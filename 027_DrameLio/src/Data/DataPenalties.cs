@@ -427,10 +427,9 @@ namespace DrameLio.Data
                 return false;
             for (int i = 0; i < a.Count; i++)
             {
-                // This uses interface references, so != is reference inequality and not value
-                // comparison: two lists built from separate but identical penalties compare
-                // unequal.
-                if (a[i] != b[i])
+                // Items are compared with their own Equals, so two lists built from separate but
+                // identical penalties compare equal.
+                if (!object.Equals(a[i], b[i]))
                     return false;
             }
             return true;
