@@ -26,7 +26,7 @@ namespace DrameLio.Forms
         {
             InitializeComponent();
             this.dateTimePickerValue.Format = DateTimePickerFormat.Custom;
-            this.dateTimePickerValue.CustomFormat = "dd.MM.yyyy  hh:mm";
+            this.dateTimePickerValue.CustomFormat = "dd.MM.yyyy  HH:mm";
             this.dateTimePickerValue.Value = DateTime.Now;
             
 			this.comboBoxUpdateUser.Items.Add(TSStringTable.STR_PASSOLO_USER);
@@ -192,6 +192,11 @@ namespace DrameLio.Forms
                         rectangle.X += this.listViewUpdate.Left + 2;
                         rectangle.Y += this.listViewUpdate.Top + 1;
                         this.dateTimePickerValue.Bounds = rectangle;
+                        DateTime storedDate;
+                        if (DateTime.TryParseExact(setupUpdateFieldValue.Value, this.dateTimePickerValue.CustomFormat, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out storedDate))
+                        {
+                            this.dateTimePickerValue.Value = storedDate;
+                        }
                         this.dateTimePickerValue.Visible = true;
                         this.dateTimePickerValue.BringToFront();
                         this.dateTimePickerValue.Focus();
@@ -333,8 +338,8 @@ namespace DrameLio.Forms
         {
             if (_SelectedItem != null)
             {
-                // The stored value is the picker text in the custom "dd.MM.yyyy  hh:mm" format,
-                // which uses a 12-hour clock with no AM/PM marker.
+                // The stored value is the picker text in the custom "dd.MM.yyyy  HH:mm" format,
+                // which uses a 24-hour clock.
                 _SelectedItem.SubItems[_ColumnNumber].Text = dateTimePickerValue.Text;
                 _SetupUpdate.GetFieldValue(_SelectedItem.Index).Value = dateTimePickerValue.Text;
             }
