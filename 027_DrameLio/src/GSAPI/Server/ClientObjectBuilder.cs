@@ -64,6 +64,6 @@ internal class ClientObjectKey
 
 	public override int GetHashCode()
 	{
-		return Id.GetHashCode() ^ EntityType.GetHashCode();
+		return EntityType.GetHashCode();
 	}
 }
