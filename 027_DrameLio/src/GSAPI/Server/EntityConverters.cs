@@ -875,9 +875,9 @@ namespace DrameLio.GSAPI.Server
         {
             var restFieldValue = new RestFieldValue();
             restFieldValue.FieldName = fieldValue.Name;
-            // Unlike the field-value list path, this formats the stored value as-is with no UTC
-            // conversion, so its Kind decides which clock the "Z"-suffixed text reflects.
-            restFieldValue.Values = new List<string>(new[] { fieldValue.Value.ToString("yyyy-MM-ddTHH:mm:ssZ") });
+            // A local-kind value is converted to UTC before formatting, so the "Z"-suffixed text
+            // reflects the UTC clock; other kinds are formatted as-is.
+            restFieldValue.Values = new List<string>(new[] { (fieldValue.Value.Kind == DateTimeKind.Local ? fieldValue.Value.ToUniversalTime() : fieldValue.Value).ToString("yyyy-MM-ddTHH:mm:ssZ") });
             return restFieldValue;
         }
 
