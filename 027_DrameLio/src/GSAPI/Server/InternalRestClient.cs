@@ -371,6 +371,7 @@ namespace DrameLio.GSAPI.Server
 					itm.Id = new ItemIdentity(item.Id);
 					itm.UniqueId = item.Id;
 					itm.Name = item.Name;
+					fe.PickListItems.Add(itm);
 				}
 				reply.Add(fe);
 			}
