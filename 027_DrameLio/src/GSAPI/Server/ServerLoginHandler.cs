@@ -26,8 +26,11 @@ public class ServerLoginHandler(TranslationMemoryServerInfo serverInfo) : Delega
 			{
 				var info = TranslationMemoryAdmin.PromptRenewCredentials(ServerInfo);
 				if (info.Credentials is { HasExpired: false })
+				{
+					Credentials = info.Credentials;
 					request.Headers.Authorization = new 
 					System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", info.Credentials.AuthToken);
+				}
 			}
 		return await base.SendAsync(request, cancellationToken).ConfigureAwait(false);
 	}
