@@ -35,7 +35,7 @@ internal static class TranslationMemoryAdmin
 		// server throws here on every call.
 		if (info.IsValid)
 		{
-			var client = TmServiceRestClientCreator.CreateRestClient(serverInfo);
+			var client = TmServiceRestClientCreator.CreateRestClient(info);
 			return new InternalRestClient(info.Version, client, new BcmTuConverters());
 		}
 		throw new NotSupportedException(TSStringTable.DrarovexServerVersionNoLongerSupported);
