@@ -415,9 +415,9 @@ namespace DrameLio.TMInternals
             {
                 // check for base language if only one match on the base languages is given
                 // if source
-                if (this.SourceLanguage.Equals(CultureInfoLcidConversion.ConvertLcidToCultureInfo(AddInComponent.StaticAppTools, retStoreData.SourceLanguage, null)))
+                if (!this.SourceLanguage.Equals(CultureInfoLcidConversion.ConvertLcidToCultureInfo(AddInComponent.StaticAppTools, retStoreData.SourceLanguage, null)))
                 {
-                    // The language is only rewritten when this pair's culture equals the request
+                    // The language is only rewritten when this pair's culture differs from the request
                     // culture and shares its neutral base; otherwise the request keeps its own
                     // language.
                     if (PTools.GetNeutralCulture(this.SourceLanguage).Equals(neutralSrcCulture))
@@ -426,7 +426,7 @@ namespace DrameLio.TMInternals
                     }
                 }
                 // if target
-                if (this.TargetLanguage.Equals(CultureInfoLcidConversion.ConvertLcidToCultureInfo(AddInComponent.StaticAppTools, retStoreData.TargetLanguage, null)))
+                if (!this.TargetLanguage.Equals(CultureInfoLcidConversion.ConvertLcidToCultureInfo(AddInComponent.StaticAppTools, retStoreData.TargetLanguage, null)))
                 {
                     if (PTools.GetNeutralCulture(this.TargetLanguage).Equals(neutralTrgCulture))
                     {
