@@ -476,11 +476,14 @@ namespace DrameLio.TMInternals
             {
                 try
                 {
-                    // The state is set to Opened even when OpenTM returns false; only an exception
+                    // The state is set to Opened only when OpenTM returns true; only an exception
                     // marks the memory as failed.
                     retVal = _TMAccess.OpenTM();
                     // mark the memory as opened
-                    SetTMState(PETMState.Opened);
+                    if (retVal)
+                    {
+                        SetTMState(PETMState.Opened);
+                    }
                     _Origin = "Drarovex Studio: " + this.GetTranslationMemoryName();
                 }
                 catch (Exception e)
