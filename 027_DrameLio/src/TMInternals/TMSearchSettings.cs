@@ -91,6 +91,7 @@ namespace DrameLio.TMInternals
         private FilterExpression PrepareExpression(ISetupFilterPenalty filterPenalty)
         {
             List<FilterExpression> filterList = new List<FilterExpression>(filterPenalty.Conditions.Count);
+            List<PELOperator> operatorList = new List<PELOperator>(filterPenalty.Conditions.Count);
 
             for (int i = 0; i < filterPenalty.Conditions.Count; i++)
             {
@@ -117,11 +118,15 @@ namespace DrameLio.TMInternals
                         }
                         break;
                     case PEFieldValueType.Integer:
-                        // Int32.Parse throws on non-numeric text, unlike the date branch which
-                        // skips bad input.
-                        expr = new AtomicExpression(
-                            new IntFieldValue(name, Int32.Parse(condition.Value)),
-                            op);
+                        // Non-numeric text is skipped, like bad input in the date branch.
+                        int intValue;
+
+                        if (Int32.TryParse(condition.Value, out intValue))
+                        {
+                            expr = new AtomicExpression(
+                                new IntFieldValue(name, intValue),
+                                op);
+                        }
                         break;
                     case PEFieldValueType.SingleString:
                         expr = new AtomicExpression(
@@ -160,7 +165,7 @@ namespace DrameLio.TMInternals
 
                 // Negation wraps whatever was built; for a value type not handled above expr is
                 // still null here.
-                if (true == condition.NotValue)
+                if (true == condition.NotValue && null != expr)
                 {
                     expr = new ComposedExpression(null, ComposedExpression.Operator.Not, expr);
                 }
@@ -168,6 +173,7 @@ namespace DrameLio.TMInternals
                 if (null != expr)
                 {
                     filterList.Add(expr);
+                    operatorList.Add(condition.AndOr);
                 }
             }
 
@@ -182,10 +188,9 @@ namespace DrameLio.TMInternals
 
                 for (int i = filterList.Count - 2; i >= 0; i--)
                 {
-                    // The operator is read by the index into the original conditions, while
-                    // filterList holds only the kept ones, so a skipped condition shifts which
-                    // operator joins each pair.
-                    switch (filterPenalty.Conditions[i].AndOr)
+                    // The operator is read from the kept condition at the same index as
+                    // filterList, so skipped conditions do not shift the operators.
+                    switch (operatorList[i])
                     {
                         case PELOperator.And:
                             fase = new ComposedExpression(filterList[i],
