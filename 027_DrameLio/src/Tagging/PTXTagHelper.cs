@@ -24,7 +24,7 @@ namespace DrameLio.Tagging
             // RemapTags compares StaticTagContent between source and target.
             SplitTag();
             // SplitTag makes sure segmentation is not empty. 
-            for (int i = 0; i < _segmentation.Count; i += 3)
+            for (int i = 0; i < _segmentation.Count; i += 2)
             {
                 _staticTagContent += _segmentation[i];
             }
