@@ -89,7 +89,7 @@ namespace DrameLio.Tagging
 		    break;
 		}
 	    }
-	    if (ch!='\0') {
+	    if (ch!='\0' && ch!=TagTools.EE_ENDTAG) {
 		int i=tagsiz+1;
 		int tagRecursionCnt=0;
 		for (tagsiz=i; tagsiz<str.Length; tagsiz++) {
