@@ -90,7 +90,7 @@ namespace DrameLio.Tagging
             PTXTagHelper retTag = null;
             // Only tag numbers present on both sides are paired. Fragments are added only when the
             // counts match, so itdSources[k] and itdTargets[k] stay aligned.
-            for (int i = 0; i < tmpRet.Count && i < tmp.Count; i++)
+            for (int i = 0; i < tmp.Count; i++)
             {
                 // find the corresponding tags and add all tagged fragments to the list
                 tmpTag = tmp[i] as PTXTagHelper;
