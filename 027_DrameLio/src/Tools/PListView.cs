@@ -378,6 +378,8 @@ namespace DrameLio.Tools
 
 					_UpDownPenalty.Location = controlPos;
 
+					_UpDownPenalty.Enabled = _ChkListEnable[currentRow];
+
 					int penalty = 0;
 					// If the cell text is not an integer, the editor keeps its previous value. A
 					// value outside 0..100 throws, the error is traced and the editor stays
@@ -460,9 +462,9 @@ namespace DrameLio.Tools
 				// check to see if mouse is on a checkbox or outside of it:
 				if (rcCheckBox.Contains(clickPoint))
 				{
-					// This relies on the click having selected the row. With no selection, or a
-					// click outside any sub-item, the exception is caught and traced.
-					int itemIndex = this.SelectedItems[0].Index;
+					// The row under the click is used. With a click outside any sub-item, the
+					// exception is caught and traced.
+					int itemIndex = this.HitTest(e.X, e.Y).Item.Index;
 
 					if(subItem.Name == "Enable")
 					{
@@ -573,12 +575,12 @@ namespace DrameLio.Tools
 			{
 				if( _ChkListEnable[e.ItemIndex] )
 				{
-					_UpDownPenalty.Enabled = true;
+					if( e.ItemIndex == currentRow ) _UpDownPenalty.Enabled = true;
 					e.DrawDefault = true;
 				}
 				else
 				{
-					_UpDownPenalty.Enabled = false;
+					if( e.ItemIndex == currentRow ) _UpDownPenalty.Enabled = false;
 					e.DrawDefault = true;
 				}
 			}
