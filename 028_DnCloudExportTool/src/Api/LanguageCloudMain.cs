@@ -249,7 +249,7 @@ namespace DnCloudExportTool.Api
             {
                 File = file;
                 Result = result;
-                FullPath = Path.Combine(tempFolder, file.sourceFile.id + ".sdlxliff");
+                FullPath = Path.Combine(tempFolder, file.sourceFile.id + "_" + file.id + ".sdlxliff");
             }
 
             public bool IsNative()
