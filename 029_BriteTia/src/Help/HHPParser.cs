@@ -39,9 +39,9 @@ namespace BriteTia.Help
 				// never overwrite the original files
 				string sourceDir = Path.GetDirectoryName(Path.GetFullPath(sourceFile));
 				string targetDir = Path.GetDirectoryName(Path.GetFullPath(targetFile));
-				// The comparison is ordinal and case sensitive, so folders that differ only in
-				// case are taken as different.
-				if (string.Compare(sourceDir, targetDir) == 0)
+				// The comparison is ordinal and ignores case, so folders that differ only in
+				// case are taken as the same.
+				if (string.Compare(sourceDir, targetDir, StringComparison.OrdinalIgnoreCase) == 0)
 					return -2147221201;
 			}
 
