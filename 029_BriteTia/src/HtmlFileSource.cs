@@ -259,8 +259,8 @@ namespace BriteTia
 
         /// <summary>
         /// Lines take the form "name[:flags]=handling", and the flag text only needs to contain
-        /// "recursive". A file name with ':' in it, such as a drive path, is split at its first
-        /// colon.
+        /// "recursive". The flags follow the last colon, unless that text holds a path separator,
+        /// so a drive path keeps its colon.
         /// </summary>
         public void ReadStorageString(string storage)
         {
@@ -275,8 +275,8 @@ namespace BriteTia
 
                     bool incSubFolders = false;
 
-                    int pos2 = fname.IndexOf(":");
-                    if (pos2 >= 0)
+                    int pos2 = fname.LastIndexOf(":");
+                    if (pos2 >= 0 && fname.IndexOfAny(new char[] { '\\', '/' }, pos2) < 0)
                     {
                         string flags = fname.Substring(pos2 + 1);
                         fname = fname.Substring(0, pos2);
