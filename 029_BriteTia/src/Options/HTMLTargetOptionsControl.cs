@@ -105,6 +105,10 @@ namespace BriteTia.Options
 					// branch selects when the encoding is unknown.
 					encodingComboBox.Items.Add(undefiend);
 				}
+				else if(targetOption != null)
+				{
+					sourceEncodingCheckbox.Checked = targetOption[0].HTMLOptions.UseSourceEncoding;
+				}
                 foreach (System.Text.EncodingInfo encoding in System.Text.Encoding.GetEncodings())
                 {
                     encodingComboBox.Items.Add(encoding.Name);
@@ -158,7 +162,7 @@ namespace BriteTia.Options
 			{
 				options.UseSourceEncoding = this.sourceEncodingCheckbox.Checked;
 			}
-			if((targetOption != null) && (UnknownEncoding == true))
+			if(targetOption != null)
 			{
 				foreach(TargetOptions options in targetOption)
 				{
