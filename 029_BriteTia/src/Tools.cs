@@ -67,7 +67,7 @@ namespace BriteTia
                     length = 2;
                     // A zero at an odd index means the text bytes sit at even offsets,
                     // little-endian; at an even index they sit at odd offsets, so Start is 1.
-                    if ((i % 2) != 0) Start = 1;
+                    if ((i % 2) == 0) Start = 1;
                     break;
                 }
             }
@@ -122,8 +122,8 @@ namespace BriteTia
         /// <returns>result</returns>
         public static bool IsEmptyString(String str)
         {
-            // The same builder collects tag names and entity names and is never cleared, so a
-            // second tag or entity is compared with both names joined.
+            // The same builder collects tag names and entity names and is cleared at the start
+            // of each tag or entity.
             StringBuilder sbEntity = new StringBuilder(str.Length);
             Int32 state = 1;            // remove whitespace
 
@@ -134,6 +134,7 @@ namespace BriteTia
                 {
                     if (!Char.IsWhiteSpace(str[i]))
                     {
+                        sbEntity.Length = 0;
                         if (str[i] == '<')
                             state = 2;  // tag state
                         else if (str[i] == '&')
@@ -230,7 +231,8 @@ namespace BriteTia
                         // A break and the whitespace after it become one space, unless the last
                         // kept character was already whitespace; e.g. "a\r\n  b" gives "a b".
                         if (!Char.IsWhiteSpace(lastchar)) sb.Append(' ');
-                        sb.Append(str[i]);
+                        lastchar = str[i];
+                        sb.Append(lastchar);
                         state = 0;
                     }
                 }
@@ -446,9 +448,9 @@ namespace BriteTia
             // A missing file counts as different.
             if (!File.Exists(file1) || !File.Exists(file2)) return false;
 
-            using (FileStream FS1 = new FileStream(file1, FileMode.Open))
+            using (FileStream FS1 = new FileStream(file1, FileMode.Open, FileAccess.Read))
             {
-                using (FileStream FS2 = new FileStream(file2, FileMode.Open))
+                using (FileStream FS2 = new FileStream(file2, FileMode.Open, FileAccess.Read))
                 {
                     // Files of different length differ without being read further.
                     if (FS1.Length != FS2.Length) return false;
