@@ -195,7 +195,10 @@ namespace BelviVel.AndroidDesigner
                 while (_applet == null &&
                         DateTime.Now - startTime < TimeSpan.FromSeconds(5))
                 {
-                    _applet = _browser.Document.GetElementById("surface");
+                    if (_browser.Document != null)
+                    {
+                        _applet = _browser.Document.GetElementById("surface");
+                    }
                     Application.DoEvents();
                 }
             }
@@ -235,8 +238,15 @@ namespace BelviVel.AndroidDesigner
                 components.Dispose();
             }
 
-            // Removes the written page and .dat copies whether or not disposing is true.
-            _designerResourcesDirectory.Delete(true);
+            // Removes the written page and .dat copies whether or not disposing is true,
+            // unless they are already gone or still in use.
+            try
+            {
+                _designerResourcesDirectory.Delete(true);
+            }
+            catch (IOException)
+            {
+            }
 
             base.Dispose(disposing);
         }
