@@ -120,10 +120,7 @@ namespace BelviVel.AndroidDesigner
                 default:
                     break;
             }
-            if (_webBrowser.Document != null)
-            {
-                _webBrowser.Document.Write(msg);
-            }
+            _webBrowser.DocumentText = msg;
         }
 
         private void ClearMessages()
@@ -164,16 +161,26 @@ namespace BelviVel.AndroidDesigner
 
             ThreadPool.QueueUserWorkItem((arg) =>
             {
+                string tempUnpackedAPKFolder = "";
+                try
+                {
                 this.Invoke(new Action(() =>
                 {
                     StaticApplicationTools.WriteLog(BelviVel.Resources.strUnpacking, ATLogType.Informational);
                 }));
-                string tempUnpackedAPKFolder = "";
                 this.Invoke(new Action(() =>
                 {
                     // Runs on the UI thread because EnsureApkSources changes the cursor.
                     tempUnpackedAPKFolder = EnsureApkSources();
                 }));
+                if (String.IsNullOrEmpty(tempUnpackedAPKFolder))
+                {
+                    this.Invoke(new Action(() =>
+                    {
+                        imageWait.Visible = false;
+                    }));
+                    return;
+                }
                 string localizableXml = Path.Combine(tempUnpackedAPKFolder, "res", APKTools.GetLanguageFolderName(0), "strings.xml");
                 _resource.GetListInfo(ref bLocTranslating, ref oListInfo);
                 this.Invoke(new Action(() =>
@@ -206,6 +213,24 @@ namespace BelviVel.AndroidDesigner
                 {
                     StartArcWelder();
                 }));
+                }
+                catch (Exception ex)
+                {
+                    try
+                    {
+                        this.Invoke(new Action(() =>
+                        {
+                            imageWait.Visible = false;
+                            ShowMessage(ex.Message, SEVERITY.ERROR);
+                        }));
+                    }
+                    catch { }
+                    try
+                    {
+                        DeleteTempFiles(tempUnpackedAPKFolder);
+                    }
+                    catch { }
+                }
             });
         }
 
