@@ -1034,6 +1034,7 @@ namespace BelviVel
                         var pluralChildren = xElement.ChildNodes.Cast<XmlNode>().AsQueryable().Where(x => (x is XmlElementEx) &&
                             (x.Name == "item") &&
                             (x.Attributes["quantity"] != null) &&
+                            (x.Attributes["quantity"].Value == pluralForm) &&
                             (x.Attributes.Count == 1)).ToList();
                         if (pluralChildren.Count >= 1)
                             pluralChildren.First().InnerText = xmlItemNode.InnerText;
