@@ -53,7 +53,7 @@ namespace BelviVel.Components
                         _customFile.HandleResource
                         (
                             "Android Layouts", // added to parent node
-                            "Strings", // resource have to be compatible with Strings node kind
+                            Path.GetFileNameWithoutExtension(fileInfo.Name), // one resource a layout file
                             0,
                             0
                         );
