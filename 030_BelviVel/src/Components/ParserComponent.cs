@@ -3,6 +3,7 @@ using Pass.AddIn.Core;
 using Pass.AddIn.Framework;
 using PassLib;
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 
@@ -23,6 +24,7 @@ namespace BelviVel.Components
         private string m_packName = string.Empty;
         private string m_targetResourcesPath = string.Empty;
         private string m_destPack;
+        private readonly List<string> m_destPacks = new List<string>();
 
 
         /// <summary>
@@ -125,11 +127,13 @@ namespace BelviVel.Components
             // imported.
             bool editImport = filename != source;
             // Paths are set and the archive unpacked only when a temporary project folder exists;
-            // otherwise m_packPath keeps its previous value.
+            // otherwise m_packPath is cleared.
             if (AddInComponent.StaticApplicationTools.GetTempProjectFolder() != null) {
                 //For imports, re-run parsing because the import file is an new archive and needs to be unpacked!
                 //Edit targets must also be re-packed because they are already an updated version of previously unpacked targets...
                 EnsureSource(filenameInput, editImport || action == enmParsingTypes.ParseTargetExport || action == enmParsingTypes.ParseTargetCopy, editImport);
+            } else {
+                m_packPath = string.Empty;
             }
             //put source apk file to resource
             if (action == enmParsingTypes.ParseMediaProcess) {
@@ -195,6 +199,9 @@ namespace BelviVel.Components
                             if (!CheckJava()) break;
                             //pack android source target
                             APKTools.PackAPK(m_packPath, m_destPack, customFile);
+                            if (!m_destPacks.Contains(m_destPack)) {
+                                m_destPacks.Add(m_destPack);
+                            }
 
                             //register for PO10 event handling
                             EventsComponent.Register(customFile.GetProject());
@@ -279,18 +286,21 @@ namespace BelviVel.Components
         }
 
         /// <summary>
-        /// Runs on the target-generated event after an export. Signs the repacked package, or logs
-        /// an error if that file does not exist.
+        /// Runs on the target-generated event after an export. Signs each repacked package, or logs
+        /// an error if a file does not exist.
         /// </summary>
         private void OnTargetsGenerated(CPAIProject project) {
             ProjectSettings settings = new ProjectSettings();
             settings.Load(AddInComponent.StaticAddin, project);
-            if (File.Exists(m_destPack)) {
-                APKTools.SignApk(project, m_destPack);
+            foreach (string destPack in m_destPacks) {
+                if (File.Exists(destPack)) {
+                    APKTools.SignApk(project, destPack);
+                }
+                else {
+                    ApplicationTools.WriteLog(Resources.errSigning, ATLogType.error);
+                }
             }
-            else {
-                ApplicationTools.WriteLog(Resources.errSigning, ATLogType.error);
-            }
+            m_destPacks.Clear();
         }
 
         /// <summary>
