@@ -21,6 +21,7 @@ namespace BelviVel.Components
         private static string GetTaggedString(string native) {
             try {
                 XmlDocument root = new XmlDocument();
+                root.PreserveWhitespace = true;
                 StringBuilder result = new StringBuilder();
 
                 // The root declares the xliff prefix so fragments like <xliff:g> parse. Any parse
@@ -33,9 +34,8 @@ namespace BelviVel.Components
                 // Only top-level nodes are visited. Markup nested inside an element is copied as
                 // raw inner XML.
                 foreach (XmlNode node in root.DocumentElement.ChildNodes) {
-                    if (node is XmlText) {
-                        XmlText textElem = node as XmlText;
-                        result.Append(textElem.InnerText);
+                    if (node is XmlText || node is XmlWhitespace || node is XmlSignificantWhitespace) {
+                        result.Append(node.OuterXml);
                     }
                     else if (node is XmlElement) {
                         result.Append(TagElement(node as XmlElement, runtag, tag));
