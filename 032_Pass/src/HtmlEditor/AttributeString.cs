@@ -145,12 +145,18 @@ namespace Pass.HtmlEditor
         public bool TryParse(string element, string str)
         {
             Reset();
-            int pos = str.ToLower().IndexOf("<"+element);
+            string lower = str.ToLower();
+            int pos = lower.IndexOf("<"+element);
             if (pos < 0)
                 return false;
             int p = pos + 1 + element.Length;
-            if (p >= str.Length || !(char.IsWhiteSpace(str[p]) || str[p] == '>'))
-                return false;
+            while (p >= str.Length || !(char.IsWhiteSpace(str[p]) || str[p] == '>'))
+            {
+                pos = lower.IndexOf("<"+element, pos + 1);
+                if (pos < 0)
+                    return false;
+                p = pos + 1 + element.Length;
+            }
             _Prefix = str.Substring(0, pos);
             // The element name is copied from the source, so its original case is kept when the
             // tag is rebuilt.
