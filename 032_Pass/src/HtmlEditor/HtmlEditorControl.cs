@@ -172,6 +172,9 @@ namespace Pass.HtmlEditor
         /// </summary>
         private void DetectElements()
         {
+            _htmlElements.Clear();
+            _segmentCount = 0;
+            _selectedIndex = -1;
             HtmlElementCollection htmlElements = _webBrowser.Document.GetElementsByTagName("div");
             foreach (HtmlElement htmlEle in htmlElements)
             {
