@@ -331,7 +331,17 @@ namespace DnBoxExportTarget.BoxUI
         {
             RemoveToolStripButton.Enabled = false;
             var boxCollaborationService = AddInComponent.BoxCollaborationService;
-            var currentUser = await AddInComponent.BoxService.GetUserCurrentData(AddInComponent.BoxAddinSettings.createBoxSettingsFromAccountData());
+            BoxUser currentUser;
+            try
+            {
+                currentUser = await AddInComponent.BoxService.GetUserCurrentData(AddInComponent.BoxAddinSettings.createBoxSettingsFromAccountData());
+            }
+            catch (Exception exception)
+            {
+                AddInComponent.AppTools.WriteLog(exception.Message, Pass.AddIn.Core.ATLogType.Error);
+                RemoveToolStripButton.Enabled = true;
+                return;
+            }
             var login = currentUser.Login;
             foreach (DataGridViewRow row in ProjectsGridView.SelectedRows)
             {
