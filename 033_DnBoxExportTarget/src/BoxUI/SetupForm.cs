@@ -19,6 +19,7 @@ namespace DnBoxExportTarget.BoxUI
         public SetupForm()
         {
             this.InitializeComponent();
+            IntPtr formHandle = this.Handle;
             refreshExpiredToken();
         }
 
