@@ -131,7 +131,6 @@ namespace DnBoxExportTarget.BoxUI
         {
             if (e.RowIndex == UsersGridView.RowCount - 1)
             {
-                Icon icon = System.Drawing.Icon.FromHandle(BoxResources.pencil16.GetHicon());
                 Graphics g = e.Graphics;
                 int iconWidth = 16;
                 int iconHeight = 16;
@@ -144,7 +143,7 @@ namespace DnBoxExportTarget.BoxUI
                 // borders.
                 g.FillRectangle(bgBrush, e.RowBounds.X + 1, e.RowBounds.Y + 1, UsersGridView.RowHeadersWidth - 2, UsersGridView.Rows[e.RowIndex].Height - 2);
                 Rectangle iconRectangle = new Rectangle(iconX, iconY, iconWidth, iconHeight);
-                g.DrawIcon(icon, iconRectangle);
+                g.DrawImage(BoxResources.pencil16, iconRectangle);
             }
         }
 
