@@ -97,7 +97,7 @@ namespace DnBoxExportTarget
         /// </summary>
         private string getUpdateFileName()
         {
-            if (this.ExportedBundle.Name.Contains('.'))
+            if (this.ExportedBundle.Name != null && this.ExportedBundle.Name.Contains('.'))
             {
                 return this.ExportedBundle.Name.Split('.').First() + ".tbupd";
             }
@@ -106,7 +106,7 @@ namespace DnBoxExportTarget
 
         private string getTranslationName()
         {
-            if (this.ExportedBundle.Name.Contains('.'))
+            if (this.ExportedBundle.Name != null && this.ExportedBundle.Name.Contains('.'))
             {
                 return this.ExportedBundle.Name.Split('.').First() + ".tbtrans";
             }
@@ -130,6 +130,10 @@ namespace DnBoxExportTarget
 
         public Project(int bundleId)
         {
+            if (ExportedBundle == null)
+            {
+                ExportedBundle = new Bundle();
+            }
             ExportedBundle.Id = bundleId;
             
             if (TransBundle == null)
