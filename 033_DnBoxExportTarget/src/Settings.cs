@@ -164,15 +164,15 @@ namespace DnBoxExportTarget
         }
 
         /// <summary>
-        /// Matching is by substring: "C:\x\Proj.tbtrans" gives "Proj", which also matches
-        /// "Project2.tbu". The first project in list order wins.
+        /// Matching is by name before the first dot: "C:\x\Proj.tbtrans" gives "Proj", which
+        /// matches "Proj.tbu" but not "Project2.tbu". The first project in list order wins.
         /// </summary>
         public Project getProjectForTranslationBundle(string transBundlePath)
         {
             string projectName = transBundlePath.Split('\\').Last().Split('.').First();
             foreach (Project project in Projects)
             {
-                if (project.ExportedBundle.Name.Contains(projectName))
+                if (project.ExportedBundle.Name.Split('.').First().Equals(projectName))
                 {
                     return project;
                 }
