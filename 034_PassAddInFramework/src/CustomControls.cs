@@ -33,7 +33,7 @@ namespace Pass.AddIn.Framework
         /// default leaves cancel as passed.
         /// </summary>
         public virtual int OnWindowMessage(int msg, IntPtr lparam, IntPtr wparam, ref bool cancel) { return PAIExitCode.PAI_OK; }
-        public int UpdateCtrl(int inx, UpdateCtrlFlags flags) { return PAIExitCode.PAI_OK; }
+        public virtual int UpdateCtrl(int inx, UpdateCtrlFlags flags) { return PAIExitCode.PAI_OK; }
         public virtual int UpdateVisibility() { return PAIExitCode.PAI_OK; }
         /// <summary>
         /// The default leaves display as passed, so this filter hides no token.
