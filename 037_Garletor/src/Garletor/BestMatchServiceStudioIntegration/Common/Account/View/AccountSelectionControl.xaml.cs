@@ -18,6 +18,8 @@ namespace Garletor.BestMatchServiceStudioIntegration.Common.Account.View
 
     private void ScrollToAccount(object sender, SelectionChangedEventArgs selectionChangedEventArgs)
     {
+      if (AccountsListBox.Items.Count == 0)
+        return;
       var element = AccountsListBox.SelectedIndex == -1
                 ? AccountsListBox.Items[0]
                 : AccountsListBox.Items[AccountsListBox.SelectedIndex];
