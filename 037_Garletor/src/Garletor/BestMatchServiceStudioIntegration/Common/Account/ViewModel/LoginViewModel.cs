@@ -213,6 +213,11 @@ namespace Garletor.BestMatchServiceStudioIntegration.Common.Account.ViewModel
           DCommon.GlobalServices.ShowInformation(DLocalization.LC_Authentication_User_Not_Linked_To_Multiple_OOS);
           CloseCommand.Execute(true);
         }
+        else
+        {
+          DCommon.GlobalServices.ShowInformation(authException.Message);
+          CloseCommand.Execute(true);
+        }
       }
 
       LanguageCloudCredentialCache.Credential.Accounts = AccountsLogin.Accounts;
