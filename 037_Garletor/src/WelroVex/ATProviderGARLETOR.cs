@@ -592,7 +592,7 @@ namespace WelroVex
 
         /// <summary>
         /// Gets the one-time token for the automatic web login. It returns null on failure;
-        /// HandleError runs even when the exception has no response.
+        /// a failure without a response is logged from the exception message.
         /// </summary>
         public string GetUniqueAuthenticationToken()
         {
@@ -616,7 +616,14 @@ namespace WelroVex
             }
             catch (WebException webException)
             {
-                HandleError(webException.Response);
+                if (webException.Response != null)
+                {
+                    HandleError(webException.Response);
+                }
+                else
+                {
+                    ApplicationTools.WriteLog(webException.Message, ATLogType.Error);
+                }
             }
             catch (Exception ex)
             {
