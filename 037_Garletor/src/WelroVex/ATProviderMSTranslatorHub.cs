@@ -62,7 +62,7 @@ namespace WelroVex
 
         public override void Translate(TranslationTask task)
         {
-            // The token is fetched once and reused; nothing here refreshes it once it expires.
+            // The token is fetched once and reused; a failed request clears it so the next call fetches a new one.
             if (string.IsNullOrEmpty(_requestToken))
             {
                 RefreshRequestToken();
@@ -114,6 +114,7 @@ namespace WelroVex
             }
             catch (Exception e)
             {
+                _requestToken = null;
                 ApplicationTools.WriteLog(e.Message, ATLogType.Error);
             }
         }
