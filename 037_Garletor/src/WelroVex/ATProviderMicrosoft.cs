@@ -68,6 +68,7 @@ namespace WelroVex
             catch (Exception exception)
             {
                 // On failure the container stays null, so the next call retries the connection.
+                _TranslatorContainer = null;
                 ReportFatalError(exception.Message);
                 return false;
             }
