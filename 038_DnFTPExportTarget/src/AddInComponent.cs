@@ -54,8 +54,10 @@ namespace DnFTPExportTarget
                 cons.Load(appliedProjectDataFolder + "\\connections.dat", true);
                 options.Load();
             }
-            catch (System.Xml.XmlException)
+            catch (System.Xml.XmlException ex)
             {
+                MessageBox.Show(ex.Message);
+                return;
             }
             catch (Exception ex)
             {
@@ -155,14 +157,17 @@ namespace DnFTPExportTarget
                 dataFolder = PAIAddIn.GetDataFolder();
             }
 
+            bool loadFailed = false;
             try
             {
                 cons.Load(dataFolder + "\\connections.dat", true);
                 users.Load(dataFolder + "\\users.dat", true);
                 options.Load();
             }
-            catch (System.Xml.XmlException)
+            catch (System.Xml.XmlException ex)
             {
+                MessageBox.Show(ex.Message);
+                loadFailed = true;
             }
             catch (Exception ex)
             {
@@ -185,7 +190,7 @@ namespace DnFTPExportTarget
 
             using (FormSetup form = new FormSetup(users, cons, options))
             {
-                if (form.ShowDialog() == DialogResult.OK)
+                if (!loadFailed && form.ShowDialog() == DialogResult.OK)
                 {
                     // Imported settings are always saved into the current project, never back to
                     // their source; with no project open they go to the local data folder.
@@ -291,15 +296,15 @@ namespace DnFTPExportTarget
         }
 
         /// <summary>
-        /// strPar must be "exportInfo:path", split on every ':'. A path with a drive letter, such
-        /// as "x:C:\a.xlf", yields three parts and is rejected.
+        /// strPar must be "exportInfo:path", split on the first ':' only. A path with a drive
+        /// letter, such as "x:C:\a.xlf", keeps its colon in the path part.
         /// </summary>
         private int OnDownloadMessage(string strPar)
         {
             List<CPAIExportTargetFile> uploadFileList = new List<CPAIExportTargetFile>();
 
             char split = ':';
-            string[] values = strPar.Split(split);
+            string[] values = strPar.Split(new char[] { split }, 2);
             if (values.GetLength(0) != 2)
             {
                 AppTools.WriteLog(String.Format(Properties.Resources.strInvalidCommand, strPar), ATLogType.ERROR);
