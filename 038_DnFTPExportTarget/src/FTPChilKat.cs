@@ -172,7 +172,7 @@ namespace DnFTPExportTarget
             }
             else            
             {
-                bw_RunWorkerDownloadCompleted.BeginInvoke(
+                bw_RunWorkerUploadCompleted.BeginInvoke(
                     null,
                     new RunWorkerCompletedEventArgs(false, new Exception(Properties.Resources.strError), false),
                     null,
