@@ -215,7 +215,9 @@ namespace DnFTPExportTarget
                 {
                     if (_bAbortThread)
                     {
-                        break;
+                        ftpStream.Close();
+                        response.Close();
+                        throw new Exception("Download aborted.");
                     }
 
                     outputFileStream.Write(buffer, 0, readCount);
@@ -321,7 +323,9 @@ namespace DnFTPExportTarget
                 {
                     if (_bAbortThread)
                     {
-                        break;
+                        ftpRequest.Abort();
+                        fs.Close();
+                        throw new Exception("Upload aborted.");
                     }
 
                     strm.Write(buffer, 0, readCount);
