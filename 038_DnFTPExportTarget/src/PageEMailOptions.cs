@@ -66,8 +66,8 @@ namespace DnFTPExportTarget
       }
 
       /// <summary>
-      /// Returns false and writes nothing when the sender is blank. A non-numeric port makes
-      /// Convert.ToInt32 throw FormatException after the earlier fields were already written.
+      /// Returns false and writes nothing when the sender is blank or the port is not
+      /// a valid whole number.
       /// </summary>
       internal bool GetData()
       {
@@ -75,6 +75,15 @@ namespace DnFTPExportTarget
          {
              MessageBox.Show("Please enter a sender address.");
              this.txtFrom.Focus();
+             return false;
+         }
+
+         int port = 0;
+         if (string.IsNullOrWhiteSpace(this.txtSMTPPort.Text) == false
+             && int.TryParse(this.txtSMTPPort.Text, out port) == false)
+         {
+             MessageBox.Show("Please enter a valid SMTP port.");
+             this.txtSMTPPort.Focus();
              return false;
          }
 
@@ -104,7 +113,7 @@ namespace DnFTPExportTarget
 
          if (string.IsNullOrWhiteSpace(this.txtSMTPPort.Text) == false)
          {
-            this._Options.SMTPPort = Convert.ToInt32(this.txtSMTPPort.Text);
+            this._Options.SMTPPort = port;
          }
          else
          {
