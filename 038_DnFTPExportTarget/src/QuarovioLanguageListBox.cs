@@ -141,7 +141,15 @@ namespace DnFTPExportTarget
 
             // The background is painted first and the flag is then drawn over it through the
             // device context.
-            _AppTools.DrawLanguageFlag(e.Graphics.GetHdc(), e.Bounds, lang.LangID, true);
+            IntPtr hdc = e.Graphics.GetHdc();
+            try
+            {
+                _AppTools.DrawLanguageFlag(hdc, e.Bounds, lang.LangID, true);
+            }
+            finally
+            {
+                e.Graphics.ReleaseHdc(hdc);
+            }
         }
     }
 
