@@ -227,8 +227,8 @@ namespace DnFTPExportTarget
         {
             // Get the BackgroundWorker that raised this event.
             BackgroundWorker worker = sender as BackgroundWorker;
-            // Busy is set on the worker thread, but only the start-failure path resets it; after a
-            // finished or cancelled transfer it stays true.
+            // Busy is set on the worker thread and reset once the transfer fails to start,
+            // finishes or is cancelled.
             Busy = true;
 
             Task task = _sftp.UploadFileByNameAsync(((FTPArgument)e.Argument).RemotePath, ((FTPArgument)e.Argument).LocalPath);
@@ -261,6 +261,7 @@ namespace DnFTPExportTarget
                 // Sleep 1 second.
                 task.SleepMs(1000);
             }
+            Busy = false;
             // Status 7 alone does not mean success: a connection dropped mid-transfer is reported
             // through DisconnectCode, so the result is true only when both agree; otherwise Result
             // carries LastErrorText instead of a bool.
@@ -307,6 +308,7 @@ namespace DnFTPExportTarget
                 // Sleep 1 second.
                 task.SleepMs(1000);
             }
+            Busy = false;
             // Same rule as the upload: Result is true only for status 7 with DisconnectCode zero,
             // otherwise it holds LastErrorText, so completion handlers must accept either type.
             if (task.StatusInt == 7)
