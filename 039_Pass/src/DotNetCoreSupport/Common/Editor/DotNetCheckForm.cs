@@ -366,7 +366,7 @@ namespace DotNetCoreSupport.Common.Editor
 
             // Parent client origin is (0,0), so a control at X = -2 or with Right 310 in a
             // 300-wide parent counts as outside.
-            Rectangle containingRect = new Rectangle(0, 0, control.Parent.Width, control.Parent.Height);
+            Rectangle containingRect = new Rectangle(0, 0, control.Parent.ClientSize.Width, control.Parent.ClientSize.Height);
 
             if(!containingRect.Contains(ctrlRect))
             {
