@@ -735,7 +735,9 @@ namespace DotNetCoreSupport.Common.Editor
 
             // Iterates over a snapshot, because adding a control to another parent removes it from
             // fromForm.Controls.
-            foreach (Control control in fromForm.Controls)
+            Control[] snapshot = new Control[fromForm.Controls.Count];
+            fromForm.Controls.CopyTo(snapshot, 0);
+            foreach (Control control in snapshot)
             {
                 thisForm.Controls.Add(control);
             }
