@@ -704,6 +704,13 @@ namespace DotNetCoreSupport.Common.Editor
                 DetachEditorEvents();
                 RemoveCustomServices();
             }
+
+            base.Dispose(disposing);
+
+            if (disposing && Container != null)
+            {
+                Container.Dispose();
+            }
         }
 
         public string GetErrors()
