@@ -96,8 +96,8 @@ namespace DotNetCoreSupport.Common.Editor
         comp = (IComponent)Host.CreateComponent(typeof(UserControl));
 
       IDotNetComponent root = DotNetComponent.WrapComponent(comp);
-      // The Location read-only flag is cleared before services are added, so the root's Location
-      // can be edited once loading is done.
+      // The Location read-only flag is cleared, unless its attribute is a shared instance, before
+      // services are added, so the root's Location can be edited once loading is done.
       SetFormReadonlyAttrToFalse(comp);
       // Registers the root under the name "$this" and replaces the inheritance service; it needs
       // the mapping service obtained in Init.
@@ -147,11 +147,11 @@ namespace DotNetCoreSupport.Common.Editor
       if (pd != null)
       {
         ReadOnlyAttribute ros = pd.Attributes[typeof(ReadOnlyAttribute)] as ReadOnlyAttribute;
-        if (ros != null)
+        if (ros != null && !ReferenceEquals(ros, ReadOnlyAttribute.Yes) && !ReferenceEquals(ros, ReadOnlyAttribute.No) && !ReferenceEquals(ros, ReadOnlyAttribute.Default))
         {
           ros.GetType().GetFields();
-          // The ReadOnlyAttribute instance may be shared by other properties, so clearing its
-          // private flag can change more than this one property.
+          // The shared static ReadOnlyAttribute instances are left untouched, so clearing the
+          // private flag changes only this property's own attribute.
           FieldInfo fieldSet = ros.GetType().GetField("isReadOnly", BindingFlags.NonPublic | BindingFlags.Instance);
           if (fieldSet != null)
           {
