@@ -65,7 +65,7 @@ namespace DotNetCoreSupport.Common.Editor
                     object val = info.GetValue(_Obj, null);
 
                     // A null list throws here, which gives a count of 0.
-                    listCount = (int)info.PropertyType.InvokeMember("Count", BindingFlags.GetProperty, null, val, null);
+                    listCount = ((IList)val).Count;
                 }
                 catch
                 {
@@ -88,8 +88,8 @@ namespace DotNetCoreSupport.Common.Editor
                 {
                     var list = prop.GetValue(_Obj, null);
 
-                    // Reads item j through the indexer getter of the declared property type.
-                    var val = prop.PropertyType.InvokeMember("get_Item", BindingFlags.InvokeMethod, null, list, new object[] { j });
+                    // Reads item j through the list indexer.
+                    var val = ((IList)list)[j];
 
                     if (val == null)
                     {
