@@ -123,7 +123,7 @@ internal static class PreserializedResourceWriterEncoder
 
         WriteByte(writer, 0);
         WriteInt32(writer, 1);
-        WriteInt32(writer, 1);
+        WriteInt32(writer, -1);
         WriteInt32(writer, 1);
         WriteInt32(writer, 0);
         WriteByte(writer, 12);
