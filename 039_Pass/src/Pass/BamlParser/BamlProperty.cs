@@ -133,7 +133,7 @@ namespace Pass.BamlParser
 				// A declaration without a DeclaringType throws here.
 				writer.Write(this.PropertyDeclaration.DeclaringType.Assembly.FullName);
 				writer.Write(this.PropertyDeclaration.DeclaringType.Name);
-				writer.Write(this.PropertyDeclaration.DeclaringType.Namespace);
+				writer.Write(this.PropertyDeclaration.DeclaringType.Namespace ?? String.Empty);
 				writer.Write(this.PropertyDeclaration.Name);
 			}
 			writer.Write(this.PropertyId);
