@@ -91,6 +91,8 @@ namespace Pass.BamlParser
 				string text =  _uid!=null? _uid: MakeTextFromVisual(visualInstance);
 				Endpoint.OpenVisualScope(text, visualInstance);
 			}
+			try
+			{
 			
 			// The instance is attached to its parent before its own properties are set, so those
 			// properties are applied to an object that is already in the tree.
@@ -138,9 +140,13 @@ namespace Pass.BamlParser
 
 			BuildFinished(context);
 			
-			if (Endpoint!=null && _isVisual)
+			}
+			finally
 			{
-				Endpoint.CloseVisualScope();
+				if (Endpoint!=null && _isVisual)
+				{
+					Endpoint.CloseVisualScope();
+				}
 			}
 
 		}
@@ -313,7 +319,7 @@ namespace Pass.BamlParser
 			// The child is built with a ComplexProperty context, so it attaches itself through the
 			// property and not as content.
 			BuildingContext context = new BuildingContext(BuildingContextType.ComplexProperty, complexProperty);
-			builder.InternalBuildObject(context);
+			builder.BuildObject(context);
 
 		}
 
@@ -356,6 +362,8 @@ namespace Pass.BamlParser
 					if (builder != null)
 					{
 						object obj = builder.BuildObject(new BuildingContext(BuildingContextType.List, property));
+						if (obj == null)
+							continue;
 						// A built object whose type matches the whole collection replaces the
 						// collection instead of being added to it.
 						if (obj.GetType().Equals(listEntry.GetType()))
