@@ -355,6 +355,8 @@ namespace Pass.BamlParser.Editor
 						}else{
 							isFits = false;
 						}
+					}else{
+						isFits = false;
 					}
 				}else{
 					isFits = false;
