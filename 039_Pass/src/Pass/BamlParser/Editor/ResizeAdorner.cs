@@ -297,9 +297,13 @@ namespace Pass.BamlParser.Editor
 
             EnforceWidth(element);
 
-            // The left line is not negated like the top one, so both vertical lines grow the
-            // element when dragged right.
-            double newWidth = e.HorizontalChange + element.Width;
+            double hChange = e.HorizontalChange;
+            // Dragging the left edge right makes the element smaller, so its change is negated
+            // like the top one; the right edge uses it as is.
+            if (sender == vrlLeft)
+                hChange = -hChange;
+
+            double newWidth = hChange + element.Width;
             SetElementSize(element, newWidth, element.Height);
 
         }
@@ -631,8 +635,8 @@ namespace Pass.BamlParser.Editor
                 p.X = p.X - _adornedElement.RenderSize.Width;
             }
 
-            // The horizontal offset uses the designer margin's Right value, not its Left.
-            Canvas.SetLeft(this, p.X + _host.Surface.DesignerMargin.Right);
+            // The horizontal offset uses the designer margin's Left value.
+            Canvas.SetLeft(this, p.X + _host.Surface.DesignerMargin.Left);
             Canvas.SetTop(this, p.Y + _host.Surface.DesignerMargin.Top);
 
             double height = (_adornedElement.Height.Equals(Double.NaN)) ? _adornedElement.ActualHeight : _adornedElement.Height;
