@@ -38,6 +38,7 @@ namespace Pass.BamlParser.Editor
 
         protected override void OnInitialized(EventArgs e)
         {
+            base.OnInitialized(e);
             if (IsAdornerReadOnly)
             {
                 Cursor = Cursors.Arrow;
