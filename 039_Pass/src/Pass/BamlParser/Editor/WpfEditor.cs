@@ -280,7 +280,7 @@ namespace Pass.BamlParser.Editor
             {
                 this._hitTestManager.FoundVisual(temp);
             }
-            return HitTestFilterBehavior.ContinueSkipChildren;
+            return HitTestFilterBehavior.Continue;
         }
 
         private HitTestResultBehavior TestResult(HitTestResult result)
