@@ -41,7 +41,11 @@ namespace Pass.BamlParser
                 switch (p.PropertyType)
                 {
                     case PropertyType.Value:
+                        writer.Write(Space);
+                        WritePropertyName(p.PropertyDeclaration, writer);
+                        writer.Write("=\"");
                         WritePropertyValue(p.Value, writer);
+                        writer.Write("\"");
                         break;
                     case PropertyType.Content:
                     case PropertyType.List:
@@ -51,6 +55,50 @@ namespace Pass.BamlParser
                         break;
                 }
             }
+
+            if (contents.Count == 0)
+            {
+                writer.Write("/>");
+                return;
+            }
+            writer.Write(">");
+
+            foreach (var p in contents)
+            {
+                if (p.PropertyType == PropertyType.Content)
+                {
+                    WritePropertyValue(p.Value, writer);
+                    continue;
+                }
+
+                writer.Write("<");
+                WriteTypeName(element.TypeDeclaration, writer);
+                writer.Write(".");
+                WritePropertyName(p.PropertyDeclaration, writer);
+                writer.Write(">");
+                WriteContentValue(p.Value, writer);
+                writer.Write("</");
+                WriteTypeName(element.TypeDeclaration, writer);
+                writer.Write(".");
+                WritePropertyName(p.PropertyDeclaration, writer);
+                writer.Write(">");
+            }
+
+            writer.Write("</");
+            WriteTypeName(element.TypeDeclaration, writer);
+            writer.Write(">");
+        }
+
+        private static void WriteContentValue(Object value, TextWriter writer)
+        {
+            var items = value as System.Collections.IEnumerable;
+            if (items == null || value is string)
+            {
+                WritePropertyValue(value, writer);
+                return;
+            }
+            foreach (var item in items)
+                WritePropertyValue(item, writer);
         }
 
         static void WriteTypeName(TypeDeclaration decl, TextWriter writer)
