@@ -56,7 +56,7 @@ namespace Pass.BamlParser
 
                             // A manifest resource name has dots in place of folders, so it is
                             // matched by its ending, as in "App.images.a.png" for "images.a.png".
-                            if (resName.EndsWith("." + sourceName))
+                            if (resName.ToLower().EndsWith("." + sourceName.Replace('/', '.')))
                             {
                                 LoadImage(resMemStream, img);
                             }
