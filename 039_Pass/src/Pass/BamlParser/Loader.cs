@@ -178,12 +178,12 @@ namespace Pass.BamlParser
 
 				// default value that returned in case of EmdedDocContainer
 				if (windowType == null)				
-					GetRootType(_tree);
+					windowType = GetRootType(_tree);
 				
 				outerContainer.Children.Add(innerContainer);
 				
-				// windowType may still be null here, because the result of GetRootType is
-				// discarded.
+				// windowType may still be null here, when GetRootType cannot resolve the
+				// type.
 				ClrObjectBuilder container = RootContainerFactory.CreateByType(windowType, _tree);
 
 				if (container != null)
