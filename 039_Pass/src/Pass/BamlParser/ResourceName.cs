@@ -115,6 +115,7 @@ namespace Pass.BamlParser
 			var writer = new BinaryWriter(memoryStream);
 			// Layout: the string "null" or four strings (assembly full name, type name, type
 			// namespace, property name), then Int32 id. The id is written in both cases.
+			// After a "null" marker and the id, the name string follows.
 			if (_propertyDeclaration == null)
 				writer.Write("null");
 			else
@@ -125,6 +126,8 @@ namespace Pass.BamlParser
 				writer.Write(this._propertyDeclaration.Name);
 			}
 			writer.Write(_id);
+			if (_propertyDeclaration == null)
+				writer.Write(_name ?? String.Empty);
             writer.Flush();
             return memoryStream.ToArray();
         }
@@ -139,8 +142,7 @@ namespace Pass.BamlParser
             ResourceName retVal = null;
             BinaryReader reader = new BinaryReader(new MemoryStream(data));
             String propDecl = reader.ReadString();                                                        // 1. assembly name or "null"
-            // For the "null" marker, this returns null without reading the id, so a name-only
-            // resource and its id cannot be restored from these bytes.
+            // For the "null" marker, the id and the name follow; data without a name gives null.
             if( propDecl != "null" )
             { 
                 string declDeclName = reader.ReadString();                                              // 2. declDeclName
@@ -150,7 +152,12 @@ namespace Pass.BamlParser
                 TypeDeclaration declDeclType = new TypeDeclaration(declDeclName, declDeclNamespace, assmRef);
                 retVal = new ResourceName(new PropertyDeclaration(realPropDecl, declDeclType));
             }                
-            if (retVal != null)
+            else if (reader.BaseStream.Length - reader.BaseStream.Position > 4)
+            {
+                int id = reader.ReadInt32();
+                retVal = new ResourceName(reader.ReadString(), id);
+            }
+            if (retVal != null && retVal._propertyDeclaration != null)
                 retVal._id = reader.ReadInt32();                                                      // 5. Id
             return retVal;
         }
