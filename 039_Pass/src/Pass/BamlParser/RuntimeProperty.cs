@@ -144,9 +144,6 @@ namespace Pass.BamlParser
                     return;
                 }
 
-                if (_typeConverter == null)
-                    _typeConverter = TypeConverterHelper.GetConverterFromPropertyInfo(_propInf);
-
                 if (_parent == null)
                     return;
 
@@ -160,6 +157,9 @@ namespace Pass.BamlParser
                 _propInf = t.GetProperty(property.PropertyDeclaration.Name);
                 if (_propInf == null)
                     return;
+
+                if (_typeConverter == null)
+                    _typeConverter = TypeConverterHelper.GetConverterFromPropertyInfo(_propInf);
 				ObtainIList();
                 _name = _propInf.Name;
             }
