@@ -141,6 +141,7 @@ namespace Pass.BamlParser
                 }
                 catch
                 {
+                    Instance = null;
                     return;
                 }
             }
