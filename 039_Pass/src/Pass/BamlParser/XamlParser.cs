@@ -521,7 +521,7 @@ namespace Pass.BamlParser
             else
             {
                 PropertyInfo TestProperty = elementType.GetProperty(name);
-                newProperty = CreateProperty(TestProperty);
+                newProperty = TestProperty != null ? CreateProperty(TestProperty) : CreateProperty(elementType, name);
 
             }
 
