@@ -77,10 +77,10 @@ public struct DotNetCoreSupportResult
         Data = data;
     }
     /// <summary>
-    /// With the default code None, this constructor builds a result that IsError reports as success
-    /// even though it carries a message.
+    /// With the default code Exception, this constructor builds a result that IsError reports as an
+    /// error.
     /// </summary>
-    public DotNetCoreSupportResult(string error, DotNetCoreExceptionCode code = DotNetCoreExceptionCode.None)
+    public DotNetCoreSupportResult(string error, DotNetCoreExceptionCode code = DotNetCoreExceptionCode.Exception)
     {
         Error = DotNetCoreSupportError.GetError(error, code);
         Data = (null);
