@@ -161,7 +161,7 @@ namespace AlvoTec
 				}
 
 				int end = tag_end;
-				if (delim != -1)
+				if (delim != -1 && delim < tag_end)
 				{
 					// the tag contents are before the first delimiter
 					end = delim;
@@ -176,7 +176,7 @@ namespace AlvoTec
 				string tag_display = tag.Substring(6).TrimStart('<');
 				tag_display = tag_display.TrimEnd('>');
 
-				string[] attr = str.Substring(end, tag_end - end).Split(TAG_DELIM);
+				string[] attr = end <= tag_end ? str.Substring(end, tag_end - end).Split(TAG_DELIM) : new string[0];
 				// The first attribute starts after the tag and its delimiter, so a 9-character tag
 				// puts it at offset 10.
 				int ofs = tag.Length + 1;
