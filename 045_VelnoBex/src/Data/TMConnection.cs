@@ -224,7 +224,7 @@ namespace VelnoBex.Data
 
         private void LogErrorMessage(string source, Exception ex)
         {
-            AddinLogger.Singleton().LogMessage(source, ex, PExceptionLogger.eLogLevel.error);
+            AddinLogger.Singleton().LogMessage(source, ex, PExceptionLogger.eLogLevel.eError);
         }
 
         /// <summary>
