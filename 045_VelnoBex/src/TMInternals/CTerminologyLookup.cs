@@ -241,7 +241,7 @@ namespace VelnoBex.TMInternals
                     int rate = Levenshtein.CalculateMatchRate(
                         _Segment.Substring(_WordStarts[extra], 
                             _WordStarts[extra + wlen - 1] - _WordStarts[extra] - 1 + len),
-                        cleantermstring);
+                        term);
                     if (rate > minimumMatch)
                     {
                         _Matches.Add(_WordStarts[i],
@@ -265,7 +265,7 @@ namespace VelnoBex.TMInternals
         public CTermMatch GetMatch(int inx)
         {
             CTermMatch match = _Matches._Matches[inx];
-            match._TermLength = _IndexMap[match._TermStart + match._TermLength] - _IndexMap[match._TermStart];
+            match._TermLength = _IndexMap[match._TermStart + match._TermLength - 1] + 1 - _IndexMap[match._TermStart];
             match._TermStart = _IndexMap[match._TermStart];
             return match;
         }
