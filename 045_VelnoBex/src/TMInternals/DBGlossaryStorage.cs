@@ -114,7 +114,7 @@ namespace VelnoBex.TMInternals
         {            
             lock (m_Lock)
             {
-                if (m_Connection.State != ConnectionState.Open)
+                if (m_Connection == null || m_Connection.State != ConnectionState.Open)
                 {
                     CreateConnection(m_DBFilePath);
                 }
@@ -174,7 +174,7 @@ namespace VelnoBex.TMInternals
         {
             lock (m_Lock)
             {
-                if (m_Connection.State != ConnectionState.Open)
+                if (m_Connection == null || m_Connection.State != ConnectionState.Open)
                 {
                     CreateConnection(m_DBFilePath);
                 }
@@ -217,7 +217,13 @@ namespace VelnoBex.TMInternals
         private bool CreateDBTables(PLanguage srcLang, List<PLanguage> trgLangs)
         {
             CreateConnection(m_DBFilePath);
-            return CreateSourceTable(srcLang) && CreateTranslationTables(trgLangs);
+            if (CreateSourceTable(srcLang) && CreateTranslationTables(trgLangs))
+            {
+                return true;
+            }
+            CloseGlossaryStorage();
+            System.IO.File.Delete(m_DBFilePath);
+            return false;
         }
 
         /// <summary>
