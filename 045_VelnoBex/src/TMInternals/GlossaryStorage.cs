@@ -100,7 +100,7 @@ namespace VelnoBex.TMInternals
                     ITMCandidate candidate = new TMCandidate();
                     candidate.SrcString = srcString;
                     // The target is read by position i, the same record ID as the source.
-                    candidate.TrgString = m_DataStorage.GetSourceString(i, trgLang);
+                    candidate.TrgString = m_DataStorage.GetTranslationString(i, trgLang);
                     candidate.MatchRate = resVal;
                     candidates.Add(candidate);
                 }                
