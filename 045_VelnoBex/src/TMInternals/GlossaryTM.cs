@@ -184,6 +184,7 @@ namespace VelnoBex.TMInternals
 						_storageState = TMState.Opened;
 						return success;
 					}
+					success = false;
 				}
 				catch (Exception)
 				{
