@@ -192,9 +192,8 @@ namespace VelnoBex.TMInternals
     /// <returns>The unescaped string</returns>
     private string GetStringFromLine(int lineNo, int columnNo)
     {
-      // Convert unsupported escape sequences to supported one (i.e. "\par" will be converted to "\n" and so on...)
-      // Undo the ConvertToEscSeq!
-      return EscapeString.ConvertFromEscSeq(m_LineItems[lineNo].Strings[columnNo]);
+      // Loaded lines are unescaped by the parser and stored items are kept unescaped.
+      return m_LineItems[lineNo].Strings[columnNo];
     }
 
     /// <summary>
@@ -224,9 +223,10 @@ namespace VelnoBex.TMInternals
       // Hash lookup only narrows the search; the string comparison below decides 100 versus 99,
       // because different strings can share a hash.
       int searchHash = searchString.GetHashCode();
-      // If targetLang is not registered, targetIdx is -1 and column 0 (the source) is read as the
-      // target.
+      // If targetLang is not registered, targetIdx is -1 and no candidates are returned.
       int targetIdx = m_TrgLangs.FindIndex(obj => obj.LCID == targetLang);
+      if (targetIdx < 0)
+        return candidates;
 
       int offset = 0;
 
@@ -262,9 +262,8 @@ namespace VelnoBex.TMInternals
 
     private void WriteTranslationItem(TranslationItem item)
     {
-      // The source column is written unescaped, while target columns go through ConvertToEscSeq,
-      // which GetStringFromLine reverses on read.
-      string line = item.Strings[0];
+      // Every column goes through ConvertToEscSeq, which the glossary parser reverses on read.
+      string line = EscapeString.ConvertToEscSeq(item.Strings[0]);
 
       for (int i = 1; i < item.Strings.Count; i++)
       {
