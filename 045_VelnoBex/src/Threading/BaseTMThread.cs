@@ -62,12 +62,12 @@ namespace VelnoBex.Threading
 		{
 			if (m_Thread != null && m_Thread.IsAlive)
 			{
-				// Stop sets the flag, empties pending jobs and wakes the worker, then waits one
-				// second; a job still running after that second is not waited for.
+				// Stop sets the flag, empties pending jobs and wakes the worker, then waits until
+				// the worker thread has finished its current job and exited.
 				m_Stop = true;
 				m_TMJobs.Clear();
 				m_WaitHandler.Set();
-				Thread.Sleep(1000);
+				m_Thread.Join();
 				if (m_Thread != null)
 				{
 					m_Thread = null;
