@@ -58,6 +58,10 @@ namespace VelnoBex
             {
                 AddinLogger.Singleton().LogMessage("TokenCheckComponent.GetRuntimeProjectId", e, PExceptionLogger.eLogLevel.eError);
             }
+            catch (InvalidCastException e)
+            {
+                AddinLogger.Singleton().LogMessage("TokenCheckComponent.GetRuntimeProjectId", e, PExceptionLogger.eLogLevel.eError);
+            }
             return 0;
         }
         #endregion
