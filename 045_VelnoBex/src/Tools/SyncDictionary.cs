@@ -118,14 +118,17 @@ namespace VelnoBex.Tools
         }
 
         /// <summary>
-        /// The getter reads without the lock, while the setter locks; a missing key throws
+        /// The getter and the setter both take the lock; a missing key throws
         /// KeyNotFoundException.
         /// </summary>
         public TValue this[TKey key]
         {
             get
             {
-                return dict[key];
+                lock (syncRoot)
+                {
+                    return dict[key];
+                }
             }
 
             set
@@ -158,11 +161,14 @@ namespace VelnoBex.Tools
         }
 
         /// <summary>
-        /// Checks without the lock.
+        /// Checks under the lock.
         /// </summary>
         public bool Contains(KeyValuePair<TKey, TValue> item)
         {
-            return ((IDictionary<TKey, TValue>)dict).Contains(item);
+            lock (syncRoot)
+            {
+                return ((IDictionary<TKey, TValue>)dict).Contains(item);
+            }
         }
 
         public void CopyTo(KeyValuePair<TKey, TValue>[] array, int arrayIndex)
