@@ -28,8 +28,7 @@ namespace DnCloudExportTool.UI
         }
 
         /// <summary>
-        /// IsDone stays false from here until Stop, because it only reports whether the timer is
-        /// still enabled.
+        /// IsDone stays false from here until every step is done or Stop is called.
         /// </summary>
         public void Start(int stepCount)
         {
@@ -44,17 +43,18 @@ namespace DnCloudExportTool.UI
         }
 
         /// <summary>
-        /// Integer percent, e.g. 3 of 8 steps gives 300 / 8 = 37; a Count of zero throws
-        /// DivideByZeroException.
+        /// Integer percent, e.g. 3 of 8 steps gives 300 / 8 = 37; a Count of zero gives 100.
         /// </summary>
         public int GetPercent()
         {
+            if (Count == 0)
+                return 100;
             return Current * 100 / Count;
         }
 
         public bool IsDone()
         {
-            return !Timer.Enabled;
+            return !Timer.Enabled || Current >= Count;
         }
     }
 }
