@@ -166,6 +166,15 @@ namespace DnBoxExportTarget.Tests
         }
 
         [Fact]
+        public void TranslationsFindTheBundleOfTheirOwnNameNotOneItPrefixes()
+        {
+            SignIn("ann@example.com");
+            foreach (string name in new[] { "Project2.tbu", "Proj.tbu" })
+                Tool.ToolHandleExport("Translation bundle", new CPAIProject(), new List<CPAIExportTargetFile> { new CPAIExportTargetFile { Path = Write("ann@example.com", name, "v1"), ExportInfo = "bob@example.com" } });
+            Assert.Equal("Proj.tbu", (string)Settings.getProjectForTranslationBundle(Win(Path.Combine(Folder("ann@example.com"), "Proj.tbtrans"))).ExportedBundle.Name);
+        }
+
+        [Fact]
         public void OwnerRemovesASharedBundle()
         {
             SignIn("ann@example.com");
