@@ -395,9 +395,9 @@ namespace DnFTPExportTarget.Tests
         }
 
         [Fact]
-        public void DownloadMessage_WithoutExactlyOneColon_IsRefused()
+        public void DownloadMessage_WithoutAColon_IsRefused()
         {
-            Assert.Equal(1, Host.MacroMessage(AddIn, "Download", 0, "anna:c:/x.xlf"));
+            Assert.Equal(1, Host.MacroMessage(AddIn, "Download", 0, "anna"));
             Assert.Equal(1, Host.MacroMessage(AddIn, "Connection", 0, "<connection><name>broken"));
         }
     }
