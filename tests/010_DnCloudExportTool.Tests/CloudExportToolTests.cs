@@ -224,6 +224,26 @@ namespace DnCloudExportTool.Tests
         }
 
         [Fact]
+        public void StoredProjectsKeepTheirFieldsWhenOneIsEmpty()
+        {
+            Assembly tool = Tool.GetType().Assembly;
+            Type helper = tool.GetType("DnCloudExportTool.ExportHelper");
+            object files = helper.GetMethod("GetExportedFiles").Invoke(null, new object[] { ExportedFiles() });
+            var project = new CPAIProject();
+            foreach (string account in new[] { "", "acc1" })
+            {
+                dynamic exported = Activator.CreateInstance(tool.GetType("DnCloudExportTool.Api.LCProject"));
+                exported.id = "p" + account;
+                exported.name = "Demo";
+                exported.LCAccountId = account;
+                helper.GetMethod("AddExportedProjectToPassolo", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { project, exported, files });
+            }
+            object storage = Activator.CreateInstance(tool.GetType("DnCloudExportTool.ProjectDataStorage"), project);
+            var loaded = ((IEnumerable<dynamic>)storage.GetType().GetMethod("LoadProjectsFromPassolo", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(storage, null)).ToList();
+            Assert.Equal(new[] { "p/", "pacc1/acc1" }, loaded.Select(p => (string)p.ProjectID + "/" + (string)p.LCAccountID));
+        }
+
+        [Fact]
         public void SetupShowsTheSignInDialogWithTheAccounts()
         {
             SignedIn("acc2");
