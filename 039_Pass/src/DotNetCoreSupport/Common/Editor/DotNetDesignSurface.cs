@@ -2380,14 +2380,14 @@ namespace DotNetCoreSupport.Common.Editor
                 AnchorStyles anchor = (AnchorStyles) prop.GetValue(ctl);
                 AnchorStyles anVal = anchor;
 
-                // A control anchored both left and right has only Left swapped, so it ends
-                // anchored right only.
-                if ((anchor & AnchorStyles.Left) != 0)
+                // Only a single horizontal side is swapped, so a control anchored both left and
+                // right keeps both.
+                if ((anchor & (AnchorStyles.Left | AnchorStyles.Right)) == AnchorStyles.Left)
                 {
                     anVal &= ~AnchorStyles.Left;
                     anVal |= AnchorStyles.Right;
                 }
-                else if ((anchor & AnchorStyles.Right) != 0)
+                else if ((anchor & (AnchorStyles.Left | AnchorStyles.Right)) == AnchorStyles.Right)
                 {
                     anVal &= ~AnchorStyles.Right;
                     anVal |= AnchorStyles.Left;
