@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Collections.Generic;
 using DotNetCoreSupport.Common;
 using DotNetCoreSupport.Common.Editor;
@@ -149,12 +150,10 @@ namespace Pass.BamlParser.Editor
 			// タブアイテムの場合は、前回チェックしたタブアイテムを記憶しておく
 			bool isTabItem = control is TabItem;
 			TabItem previousTabItem = null;
-			if(isTabItem){
-				// CurrentTabItem is set only while this TabItem's own checks run and is restored
-				// at the end, so the mnemonic check can tell which tab it is in.
-				previousTabItem = CurrentTabItem;
-				CurrentTabItem = (TabItem)control;
-			}
+			// CurrentTabItem is the nearest TabItem enclosing this element while its checks run
+			// and is restored at the end, so the mnemonic check can tell which tab it is in.
+			previousTabItem = CurrentTabItem;
+			CurrentTabItem = FindParentTabItem(control);
 
 			// まずはインスタンス作成
 			CheckIssues checkIssues = new CheckIssues();
@@ -184,9 +183,14 @@ namespace Pass.BamlParser.Editor
 				AddIssues(control,TrgWPFEditor,checkIssues);
 			}
 
-			if(isTabItem){
-				CurrentTabItem = previousTabItem;
-			}
+			CurrentTabItem = previousTabItem;
+		}
+
+		private TabItem FindParentTabItem(FrameworkElement control)
+		{
+			DependencyObject parent = LogicalTreeHelper.GetParent(control);
+			while(parent != null && !(parent is TabItem)){ parent = LogicalTreeHelper.GetParent(parent); }
+			return parent as TabItem;
 		}
 
 		/// <summary>
@@ -322,6 +326,7 @@ namespace Pass.BamlParser.Editor
 			double currentH = control.Height;
 			Thickness currentT = control.Margin;
 			Size currentS = control.DesiredSize;
+			Rect currentSlot = LayoutInformation.GetLayoutSlot(control);
 
 			// サイズを取得するために自由なサイズに再設定
 			control.Width = double.NaN;
@@ -367,10 +372,10 @@ namespace Pass.BamlParser.Editor
 			control.Width = currentW;
 			control.Height = currentH;
 			control.Margin = currentT;
-			// Restores the saved values and lays the control out again at its previous desired
-			// size; a Grid parent may still override the restored size.
+			// Restores the saved values and lays the control out again in its previous layout
+			// slot; a Grid parent may still override the restored size.
 			control.Measure(currentS);  
-			control.Arrange(new System.Windows.Rect(control.DesiredSize));  
+			control.Arrange(currentSlot);  
 
 			return isFits;
 		}
