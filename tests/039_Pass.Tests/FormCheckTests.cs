@@ -86,12 +86,15 @@ namespace Pass.Tests
                 Add(form, "save", "&Save", 10, 60);
                 Add(form, "send", "&Send", 20, 65);
                 Add(form, "exit", "Exit", 280, 150);
+                // inside the form's outer size, but below its client area
+                Add(form, "help", "Help", 100, 170);
             });
 
             Assert.Equal(new[] { EIssueType.TextFitsSize }, issues["longText"].ToArray());
             Assert.Contains(EIssueType.Overlapped, issues["save"]);
             Assert.Contains(EIssueType.Mnemonic, issues["send"]);
             Assert.Equal(new[] { EIssueType.OutsideParent }, issues["exit"].ToArray());
+            Assert.Equal(new[] { EIssueType.OutsideParent }, issues["help"].ToArray());
         }
 
         [Fact]
