@@ -332,9 +332,9 @@ namespace TelneRo.ReflectionHelper
                 {
                     string s = ca.Constructor.DeclaringType.FullName;
                     {
-                        if (s.Equals("System.ComponentModel.DesignerSerializationVisibility"))
+                        if (s.Equals("System.ComponentModel.DesignerSerializationVisibilityAttribute"))
                         {
-                            if (ca.ConstructorArguments[0].Value.ToString().Equals("DesignerSerializationVisibility.Hidden") || ca.ConstructorArguments[0].Value.ToString().Equals("DesignerSerializationVisibility.Content"))
+                            if (ca.ConstructorArguments[0].Value.Equals((int)DesignerSerializationVisibility.Hidden) || ca.ConstructorArguments[0].Value.Equals((int)DesignerSerializationVisibility.Content))
                             {
                                 _PropertyLocalizableInfo[fullname] = false;
                                 return false;
