@@ -605,7 +605,7 @@ namespace Pass.Silverlight
 				module = asmdef.MainModule;
 			}
 
-			return module.GetType(type.BaseType.FullName);
+			return module.GetType(type.BaseType.GetElementType().FullName);
 		}
 
 		private string ClearWhitespaces(string str)
