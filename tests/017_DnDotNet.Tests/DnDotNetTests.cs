@@ -158,6 +158,8 @@ namespace DnDotNet.Tests
             string tagged = Host.Tag(Parser, "&Open&nbsp;file\tCtrl+O", enmTagReasons.InAScriptingContext, enmTagMode.fullcontextmode);
             Assert.NotEqual("&Open\u00A0file\tCtrl+O", tagged);
             Assert.Equal("&Open&nbsp;file\tCtrl+O", Host.Untag(Parser, tagged, enmTagReasons.InAScriptingContext, enmTagMode.fullcontextmode));
+            // A shortcut alone is tagged with no tab before it and comes back without one.
+            Assert.Equal("Ctrl+S", Host.Untag(Parser, Host.Tag(Parser, "Ctrl+S", enmTagReasons.InAScriptingContext, enmTagMode.fullcontextmode), enmTagReasons.InAScriptingContext, enmTagMode.fullcontextmode));
             // Outside a scripting context, full-context mode leaves the string as it is.
             Assert.Equal("a\tb", Host.Tag(Parser, "a\tb", enmTagReasons.TAGFORPREVIEW, enmTagMode.fullcontextmode));
         }
