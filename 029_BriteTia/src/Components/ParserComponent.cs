@@ -65,8 +65,8 @@ namespace BriteTia.Components
                     return 1;
                 }
                 // Comparing full paths also catches relative paths that point to the same file, so
-                // a write never overwrites its own source. The comparison is case-sensitive.
-                if (string.Compare(Path.GetFullPath(filename), Path.GetFullPath(targetFile)) == 0)
+                // a write never overwrites its own source. The comparison ignores case.
+                if (string.Compare(Path.GetFullPath(filename), Path.GetFullPath(targetFile), true) == 0)
                 {
                     return (long) ParserErrorCode.NotSameTargetFile;
                 }
