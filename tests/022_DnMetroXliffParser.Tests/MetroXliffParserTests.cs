@@ -100,6 +100,8 @@ namespace DnMetroXliffParser.Tests
             Assert.Equal("Resources_" + code, result);
             parser.QueryTargetPath("", "", "Resources_" + code + ".xlf", 1031, ref result);
             Assert.Equal("Resources_" + code, result);
+            parser.QueryTargetPath("", "", "My_Strings.xlf", 1031, ref result);
+            Assert.Equal("My_Strings_" + code, result);
         }
     }
 }
