@@ -57,6 +57,14 @@ namespace BriteTia.Tests
         }
 
         [Fact]
+        public void Parse_Html_NbspOnlyTextIsNoString_AndEachLineBreakIsOneSpace()
+        {
+            CPAICustomFile file = Host.Parse(AddIn, Write("page.htm", "<html><body>\n<p>&nbsp;&nbsp;</p>\n<p>Step \n1\nof 2</p>\n</body></html>\n", Cp1252));
+
+            Assert.Equal(new[] { "Step 1 of 2" }, Strings(file, "Html.Document"));
+        }
+
+        [Fact]
         public void Generate_Html_WritesTranslationsAndKeepsPhpAndAspBlocks()
         {
             string source = Write("page.htm", Page, Cp1252);
