@@ -203,6 +203,8 @@ namespace BelviVel.Tests
             Assert.Equal("Hello \u0002s0101nb>\u0004x:=<b>\u0003World\u0002e0101n<b\u0004x:=</b>\u0003, \u0002p0000n<br>\u0004x:=<br/>\u0003!", tagged);
             Assert.Equal(text, Host.Untag(AddIn, tagged, enmTagReasons.TAGFORREVIEW, enmTagMode.NetRCDLDesigner));
             Assert.Equal("a < b", Host.Tag(AddIn, "a < b", enmTagReasons.TAGFORREVIEW, enmTagMode.NetRCDLDesigner));
+            const string escaped = "Tom &amp; <b>Jerry</b> <i>&lt;3</i>";
+            Assert.Equal(escaped, Host.Untag(AddIn, Host.Tag(AddIn, escaped, enmTagReasons.TAGFORREVIEW, enmTagMode.NetRCDLDesigner), enmTagReasons.TAGFORREVIEW, enmTagMode.NetRCDLDesigner));
         }
 
         [Fact]
