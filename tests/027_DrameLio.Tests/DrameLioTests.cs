@@ -271,6 +271,20 @@ namespace DrameLio.Tests
         }
 
         [Fact]
+        public void StoreTranslation_TagWhoseEditablePartsAreTranslated_StaysInTheTarget()
+        {
+            Assert.Equal(0, SetupResult.Value);
+            const string tag = "\u0002s0101img\u0004ealt={0}\u0004etitle={1}\u0003";
+            lock (Lock)
+                Host.TmStore(AddIn, German, "Show " + string.Format(tag, "Help", "Tip") + " icon", "Symbol " + string.Format(tag, "Hilfe", "Tipp") + " zeigen", new KeyValuePair<string, string>[0]);
+
+            XElement unit = XDocument.Load(TMPath).Root.Elements("tu").Single(u => u.Element("source").Value == "Show  icon");
+            Assert.Equal("Symbol  zeigen", unit.Element("target").Value);
+            Assert.Equal(unit.Element("source").Elements("tag").Select(t => t.ToString()), unit.Element("target").Elements("tag").Select(t => t.ToString()));
+            Assert.Single(unit.Element("target").Elements("tag"));
+        }
+
+        [Fact]
         public void StoreTranslation_UpdateExistingTranslations_OverwritesTheUnitOfTheSameSource()
         {
             Assert.Equal(0, SetupResult.Value);
