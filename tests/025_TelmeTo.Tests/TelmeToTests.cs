@@ -158,6 +158,39 @@ namespace TelmeTo.Tests
         }
 
         [Fact]
+        public void Setup_TermDatabaseAddedThenCancelAnsweredYes_IsSavedAsWithOK()
+        {
+            Assert.Equal(0, SetupResult.Value);
+            File.WriteAllText(Path.Combine(Store, "td", "Names.txt"), "Product names\n1033=Viewer\t1031=Betrachter\n");
+            Func<Form, ListView> terms = f => Field<ListView>(Field<Panel>(f, "panelData").Controls[0], "listTD");
+            OnDialogs(
+                Step("SetupForm", f =>
+                {
+                    Field<ToolStripMenuItem>(Field<Panel>(f, "panelData").Controls[0], "btnAddTD").PerformClick();
+                    Click(f, "btnCancel");
+                }),
+                Step("AddTDForm", f => ((ComboBox)f.Controls.Find("cmbAccounts", true)[0]).SelectedIndex = 0),
+                Step("AddTDForm", f =>
+                {
+                    Field<ListView>(f, "listTranslationMemories").Items.Cast<ListViewItem>().First(i => i.Text == "Names").Selected = true;
+                    Click(f, "btnOK");
+                }, f => Field<ListView>(f, "listTranslationMemories").Items.Cast<ListViewItem>().Any(i => i.Text == "Names")),
+                Step("MessageBoxForm", f => f.DialogResult = DialogResult.Yes));
+            Host.Setup(AddIn);
+            List<string> saved = Host.TransConnections(AddIn).Select(c => c.ID).ToList();
+
+            // back to the settings the other tests use
+            OnDialogs(Step("SetupForm", f =>
+            {
+                terms(f).Items.Cast<ListViewItem>().Where(i => i.Text == "Names").ToList().ForEach(i => i.Remove());
+                Click(f, "btnOK");
+            }));
+            Host.Setup(AddIn);
+            Assert.Equal(new[] { "Software", "Glossary", "Names" }, saved);
+            Assert.Equal(new[] { "Software", "Glossary" }, Host.TransConnections(AddIn).Select(c => c.ID));
+        }
+
+        [Fact]
         public void Translate_ExactMatchPreTranslatesFuzzyAndConcordanceComeThroughTheHost()
         {
             CPAITranslation exact = Assert.Single(Translate("pretranslate", German, "Open the file"));
