@@ -129,7 +129,10 @@ namespace VelnoBex.Threading
 						ITMSearchJob job = null;
 						lock (m_Lock)
 						{
-							job = (ITMSearchJob)m_TMJobs.Dequeue();
+							if (m_TMJobs.Count > 0)
+							{
+								job = (ITMSearchJob)m_TMJobs.Dequeue();
+							}
 						}
 						if (job != null)
 						{
@@ -190,7 +193,10 @@ namespace VelnoBex.Threading
 		public override void Abort()
 		{
 			m_Stop = true;
-			m_TMJobs.Clear();
+			lock (m_Lock)
+			{
+				m_TMJobs.Clear();
+			}
 			m_WaitHandler.Set();
 			// wait a second for terminating the thread
 			if (this.Status == ThreadStatus.Running)
