@@ -33,7 +33,10 @@ namespace VelnoBex.Threading
 						ITMSearchJob job = null;
 						lock (m_Lock)
 						{
-							job = (ITMSearchJob)m_TMJobs.Dequeue();
+							if (m_TMJobs.Count > 0)
+							{
+								job = (ITMSearchJob)m_TMJobs.Dequeue();
+							}
 						}
 						if (job != null)
 						{
