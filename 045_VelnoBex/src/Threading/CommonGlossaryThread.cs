@@ -59,7 +59,10 @@ namespace VelnoBex.Threading
                     {
                         // Only the dequeue is under the lock; the job itself runs outside it so
                         // new jobs can be queued meanwhile.
-                        job = (ITMSearchJob)m_TMJobs.Dequeue();
+                        if (m_TMJobs.Count > 0)
+                        {
+                            job = (ITMSearchJob)m_TMJobs.Dequeue();
+                        }
                     }
 
                     if (job != null)
