@@ -20,7 +20,7 @@ namespace VelnoBex.Threading
 		protected static readonly object m_Lock = new object();
 		private Thread m_Thread = null;
 		/// <summary>
-		/// The queue is wrapped synchronized so Count and Clear can be called without m_Lock from
+		/// The queue is wrapped synchronized so Count can be called without m_Lock from
 		/// other threads.
 		/// </summary>
 		protected Queue m_TMJobs;
@@ -65,7 +65,10 @@ namespace VelnoBex.Threading
 				// Stop sets the flag, empties pending jobs and wakes the worker, then waits until
 				// the worker thread has finished its current job and exited.
 				m_Stop = true;
-				m_TMJobs.Clear();
+				lock (m_Lock)
+				{
+					m_TMJobs.Clear();
+				}
 				m_WaitHandler.Set();
 				m_Thread.Join();
 				if (m_Thread != null)
