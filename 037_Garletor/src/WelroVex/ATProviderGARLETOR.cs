@@ -331,9 +331,14 @@ namespace WelroVex
             }
             catch (WebException webException)
             {
-                // The response can be null on connection-level failures, and HandleError would
-                // then throw from inside this catch. Login checks for this; this method does not.
-                HandleError(webException.Response);
+                if (webException.Response != null)
+                {
+                    HandleError(webException.Response);
+                }
+                else
+                {
+                    ApplicationTools.WriteLog(webException.Message, ATLogType.Error);
+                }
                 return false;
             }
             catch (Exception ex)
@@ -655,7 +660,14 @@ namespace WelroVex
             }
             catch (WebException webException)
             {
-                HandleError(webException.Response);
+                if (webException.Response != null)
+                {
+                    HandleError(webException.Response);
+                }
+                else
+                {
+                    ApplicationTools.WriteLog(webException.Message, ATLogType.Error);
+                }
             }
             catch (Exception ex)
             {
@@ -687,7 +699,14 @@ namespace WelroVex
             }
             catch (WebException webException)
             {
-                HandleError(webException.Response);
+                if (webException.Response != null)
+                {
+                    HandleError(webException.Response);
+                }
+                else
+                {
+                    ApplicationTools.WriteLog(webException.Message, ATLogType.Error);
+                }
             }
             catch (Exception ex)
             {
@@ -719,7 +738,14 @@ namespace WelroVex
             }
             catch (WebException webException)
             {
-                HandleError(webException.Response);
+                if (webException.Response != null)
+                {
+                    HandleError(webException.Response);
+                }
+                else
+                {
+                    ApplicationTools.WriteLog(webException.Message, ATLogType.Error);
+                }
             }
             catch (Exception ex)
             {
@@ -751,7 +777,14 @@ namespace WelroVex
             }
             catch (WebException webException)
             {
-                HandleError(webException.Response);
+                if (webException.Response != null)
+                {
+                    HandleError(webException.Response);
+                }
+                else
+                {
+                    ApplicationTools.WriteLog(webException.Message, ATLogType.Error);
+                }
             }
             catch (Exception ex)
             {
