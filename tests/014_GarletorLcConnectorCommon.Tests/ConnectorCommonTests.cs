@@ -69,7 +69,7 @@ public class ConnectorCommonTests
     [Fact]
     public void ConvertorRoundTripsStringsAndFormatsEpochSeconds()
     {
-        Assert.Equal("1970 01 02 12:00:00", SystemConvertor.SecondsToDateTime("86400"));
+        Assert.Equal("1970 01 02 00:00:00", SystemConvertor.SecondsToDateTime("86400"));
         Assert.Equal("h\u00e9", Encoding.UTF8.GetString(SystemConvertor.StreamToBytes(SystemConvertor.StringToStream("h\u00e9"))));
     }
 }
