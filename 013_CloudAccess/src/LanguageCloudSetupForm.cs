@@ -120,7 +120,9 @@ namespace CloudAccess
 		{
 			btLogout.Enabled = false;
 			await LanguageCloud.Logout();
+			IgnoreAccountSelection = true;
 			cbAccounts.DataSource = null;
+			IgnoreAccountSelection = false;
 			IsLoggedIn = false;
 			ValidatedAccount = null;
 			updateStatus();
