@@ -138,6 +138,8 @@ namespace CloudAccess
             {
                 Config.Token = token;
                 Config.Save();
+                if (ReuseClient)
+                    Client = null;
             }
         }
 
