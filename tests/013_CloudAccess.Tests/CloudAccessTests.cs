@@ -151,6 +151,20 @@ namespace CloudAccess.Tests
         }
 
         [Fact]
+        public async Task TemporarySwitchToTheSavedAccountEndsTheOverride()
+        {
+            WriteSettings("tok-valid", DateTime.Now.AddHours(2), "acc1");
+            var client = new CloudClient(ConfigDir);
+            client.LoadConfig();
+
+            client.SwitchAccountTemporary("acc2");
+            client.SwitchAccountTemporary("acc1");
+            var own = await client.List("/translation-engines");
+            Assert.False(own.IsError, own.Error);
+            Assert.Equal(3, own.Data.Count);
+        }
+
+        [Fact]
         public async Task ReadErrorsAreReported()
         {
             WriteSettings("tok-valid", DateTime.Now.AddHours(2), "acc1");
