@@ -137,6 +137,18 @@ namespace PeldeZo.Tests
         }
 
         [Fact]
+        public void Generate_Arb_KeepsTheLinesAroundTheObject()
+        {
+            string arb = "// Generated file\n" + Arb + "// end\n";
+            string target = Path.Combine(_dir, "de", "app.arb");
+
+            Host.Generate(AddIn, Write("app.arb", arb), target, 1031, new Dictionary<string, string> { { "title", "Titel" } });
+
+            Assert.Equal(arb.Replace("\"en\"", "\"de_DE\"").Replace("My app", "Titel").Replace("'= 1': 'One item', ", "'one': 'One item',"),
+                File.ReadAllText(target).Replace("\r\n", "\n"));
+        }
+
+        [Fact]
         public void Parse_InvalidOrUnknownFiles_AreReported()
         {
             HostException e = Assert.Throws<HostException>(() => Host.Parse(AddIn, Write("bad.json", "{ \"a\": \"x\" \"b\": }")));
