@@ -331,9 +331,14 @@ namespace WelroVex
             }
             catch (WebException webException)
             {
-                // The response can be null on connection-level failures, and HandleError would
-                // then throw from inside this catch. Login checks for this; this method does not.
-                HandleError(webException.Response);
+                if (webException.Response != null)
+                {
+                    HandleError(webException.Response);
+                }
+                else
+                {
+                    ApplicationTools.WriteLog(webException.Message, ATLogType.Error);
+                }
                 return false;
             }
             catch (Exception ex)
@@ -592,7 +597,7 @@ namespace WelroVex
 
         /// <summary>
         /// Gets the one-time token for the automatic web login. It returns null on failure;
-        /// HandleError runs even when the exception has no response.
+        /// a failure without a response is logged from the exception message.
         /// </summary>
         public string GetUniqueAuthenticationToken()
         {
@@ -616,7 +621,14 @@ namespace WelroVex
             }
             catch (WebException webException)
             {
-                HandleError(webException.Response);
+                if (webException.Response != null)
+                {
+                    HandleError(webException.Response);
+                }
+                else
+                {
+                    ApplicationTools.WriteLog(webException.Message, ATLogType.Error);
+                }
             }
             catch (Exception ex)
             {
@@ -648,7 +660,14 @@ namespace WelroVex
             }
             catch (WebException webException)
             {
-                HandleError(webException.Response);
+                if (webException.Response != null)
+                {
+                    HandleError(webException.Response);
+                }
+                else
+                {
+                    ApplicationTools.WriteLog(webException.Message, ATLogType.Error);
+                }
             }
             catch (Exception ex)
             {
@@ -680,7 +699,14 @@ namespace WelroVex
             }
             catch (WebException webException)
             {
-                HandleError(webException.Response);
+                if (webException.Response != null)
+                {
+                    HandleError(webException.Response);
+                }
+                else
+                {
+                    ApplicationTools.WriteLog(webException.Message, ATLogType.Error);
+                }
             }
             catch (Exception ex)
             {
@@ -712,7 +738,14 @@ namespace WelroVex
             }
             catch (WebException webException)
             {
-                HandleError(webException.Response);
+                if (webException.Response != null)
+                {
+                    HandleError(webException.Response);
+                }
+                else
+                {
+                    ApplicationTools.WriteLog(webException.Message, ATLogType.Error);
+                }
             }
             catch (Exception ex)
             {
@@ -744,7 +777,14 @@ namespace WelroVex
             }
             catch (WebException webException)
             {
-                HandleError(webException.Response);
+                if (webException.Response != null)
+                {
+                    HandleError(webException.Response);
+                }
+                else
+                {
+                    ApplicationTools.WriteLog(webException.Message, ATLogType.Error);
+                }
             }
             catch (Exception ex)
             {
