@@ -54,14 +54,14 @@ namespace Builder
                 return null;
             }
 
-            string aname1 = args.Name.Substring(0, i) + ".dll";
-            string aname2 = args.Name.Substring(0, i) + ".exe";
+            string dllFileName = args.Name.Substring(0, i) + ".dll";
+            string exeFileName = args.Name.Substring(0, i) + ".exe";
 
             // Every folder is tried for the .dll before any folder is tried for the .exe, so a
             // .dll in a later folder beats an .exe in an earlier one.
             for (int n = 0; n < AssemblyPaths.Count; n++)
             {
-                assemblyName.CodeBase = AssemblyPaths[n] + "\\" + aname1;
+                assemblyName.CodeBase = AssemblyPaths[n] + "\\" + dllFileName;
                 if ((asmRet = AssemblyLoad(assemblyName)) != null)
                 {
                     return asmRet;
@@ -69,7 +69,7 @@ namespace Builder
             }
             for (int n = 0; n < AssemblyPaths.Count; n++)
             {
-                assemblyName.CodeBase = AssemblyPaths[n] + "\\" + aname2;
+                assemblyName.CodeBase = AssemblyPaths[n] + "\\" + exeFileName;
                 if ((asmRet = AssemblyLoad(assemblyName)) != null)
                 {
                     return asmRet;
