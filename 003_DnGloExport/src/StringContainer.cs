@@ -77,7 +77,6 @@ namespace DnGloExport
         {
             int col = GetCol(targetCi);
 
-            string oldtxt = m_Strings[col][index];
             if (target != string.Empty)
             {
                 m_Strings[col][index] = target;
