@@ -19,7 +19,7 @@ namespace WelroVex.Configuration
     public ConfigurationSection ServiceSettingConfig { get; }
         public ConfigurationSection UrlsConfig { get; }
 
-        private static BestMatchConfigurationSections _Zis;
+        private static BestMatchConfigurationSections _instance;
 
         /// <summary>
         /// Builds the instance on the first call and returns that same instance afterwards, so the
@@ -27,11 +27,11 @@ namespace WelroVex.Configuration
         /// </summary>
         public static BestMatchConfigurationSections GetBestMatchConfigurationSections()
         {
-            if (_Zis == null)
+            if (_instance == null)
             {
-                _Zis = new BestMatchConfigurationSections();
+                _instance = new BestMatchConfigurationSections();
             }
-            return _Zis;
+            return _instance;
 
          }
 
