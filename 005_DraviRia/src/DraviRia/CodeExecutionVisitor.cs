@@ -542,10 +542,10 @@ namespace DraviRia
             IDotNetObject array = obj as IDotNetObject;
             if (array != null)
             {
-                IDotNetObject index = value as IDotNetObject;
-                if (index != null)
+                IDotNetObject dotNetValue = value as IDotNetObject;
+                if (dotNetValue != null)
                 {
-                    var error = DotNetHelper.SetArrayValueEx(array, index, aid.Index);
+                    var error = DotNetHelper.SetArrayValueEx(array, dotNetValue, aid.Index);
                     
                     if (!String.IsNullOrEmpty(error)) {
                         throw new NonEvaluatableExpressionException(error,true);

@@ -542,11 +542,11 @@ namespace DraviRia
         private void Ldelema(Instruction instr)
         {
             // The index is on top and the array is below it, so the index is popped first.
-            Expression arrExpr2 = PopExpression(true);
-            Expression arrExpr1 = PopExpression(true);
+            Expression indexExpr = PopExpression(true);
+            Expression arrayExpr = PopExpression(true);
             ExpressionList indices = new ExpressionList();
-            indices.Add(arrExpr2);
-            Push(new ArrayIndexExpression(arrExpr1, indices), true);
+            indices.Add(indexExpr);
+            Push(new ArrayIndexExpression(arrayExpr, indices), true);
         }
 
         private void Stobj()

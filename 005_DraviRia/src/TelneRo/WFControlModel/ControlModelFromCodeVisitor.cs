@@ -1179,10 +1179,10 @@ namespace DnDotNet.WFControlModel
             string childid = null;
             if (args is FieldDescriptor)
             {
-                var ttt = (((args as MemberDescriptor)?.Value) as WFControl);
-                if (ttt == null)
+                var childControl = (((args as MemberDescriptor)?.Value) as WFControl);
+                if (childControl == null)
                     System.Windows.Forms.MessageBox.Show("Achtung");
-                childid = ttt.ID;
+                childid = childControl.ID;
             }
             else if (args is MemberFieldDescriptor)
             {
