@@ -569,7 +569,7 @@ namespace DraviRia
         protected override void Visit( ArrayIndexExpression expression )
         {
             base.Visit( expression );//Only 1-dim arrays for now.
-            int index  = (int)DotNetHelper.GetObjectToInt(Stack.Pop());
+            int index  = DotNetHelper.GetObjectToInt(Stack.Pop());
             Object arr = Stack.Pop();
             PushDeprec( new ArrayIndexDescriptor( arr, index ) );
         }

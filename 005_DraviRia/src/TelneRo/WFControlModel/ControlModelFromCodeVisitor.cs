@@ -325,17 +325,17 @@ namespace DnDotNet.WFControlModel
             if (!_Controls.ContainsKey(expression.Name))
             {
                 var td = _MetadataTokenContainer.GetData(expression.FieldToken) as TypeMetadata;
-                var type = DotNetHelper.GetDotNetType((td as TypeMetadata).AssemblyFullName, (td as TypeMetadata).DeclaringType);
+                var type = DotNetHelper.GetDotNetType(td.AssemblyFullName, td.DeclaringType);
                 WFControl wfc;
                 if (type == null)
                 {
-                    wfc = new WFControl(expression.Name, (td as TypeMetadata).DeclaringType + ", " + (td as TypeMetadata).AssemblyFullName);
-                    var fullname = (td as TypeMetadata).DeclaringType + ", " + (td as TypeMetadata).AssemblyFullName;
+                    wfc = new WFControl(expression.Name, td.DeclaringType + ", " + td.AssemblyFullName);
+                    var fullname = td.DeclaringType + ", " + td.AssemblyFullName;
                     GlobalParseData.Singleton().ParseInfos.AddMissingReference(fullname, ResolvingFlags.Unresolved);
                 }
                 else
                 {
-                    wfc = new WFControl(expression.Name, (td as TypeMetadata).DeclaringType + ", " + (td as TypeMetadata).AssemblyFullName, true);
+                    wfc = new WFControl(expression.Name, td.DeclaringType + ", " + td.AssemblyFullName, true);
                 }
                 // Being on the left side of an assignment means the field is being created now, so
                 // it is not treated as uninstantiated.
