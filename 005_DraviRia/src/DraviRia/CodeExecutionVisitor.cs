@@ -419,9 +419,7 @@ namespace DraviRia
                 args[x] = obj;
             }
 
-            var rettype = type;
-
-            DotNetObjectCallResult dnretobj = rettype.CallMethod(io, typename, methodname, types, args);
+            DotNetObjectCallResult dnretobj = type.CallMethod(io, typename, methodname, types, args);
 
             //if the call is ok but have no return value then 
             //Result member IDotNetObject contain a DotNetCoreSupport.ErrorObject
