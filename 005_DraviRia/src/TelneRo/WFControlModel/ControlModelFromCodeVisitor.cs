@@ -797,9 +797,7 @@ namespace DnDotNet.WFControlModel
             if ((control != null) && (control.ID.Equals("$this")) && fieldname.Equals("AutoScaleMode") && (expression.Arguments.Count == 1))
             {
                 LiteralExpression le = expression.Arguments[0] as LiteralExpression;
-                // The literal 1 is compared directly against the AutoScaleMode argument, and that
-                // is what sets the flag.
-                if ((le != null) && (le.Value is int) && (((int)le.Value) == 1))
+                if ((le != null) && (le.Value is int) && (((int)le.Value) == (int)AutoScaleMode.Font))
                 {
                     IsAutoScaleModeEqualsFontFound = true;
                 }
