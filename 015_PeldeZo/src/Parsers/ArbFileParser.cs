@@ -370,7 +370,7 @@ namespace PeldeZo.Parsers
             var innerJdom = JObject.Parse(innerJdomText);
             // Running count of extra characters that escaping adds to earlier forms, so later
             // columns still line up with the escaped text in the file.
-            var ignore = 0;//quickfix for "\r" ignore
+            var columnShift = 0;//quickfix for "\r" ignore
             foreach (var x in Constants.AllPluralForms)
             {
                 var translation = "";
@@ -410,14 +410,14 @@ namespace PeldeZo.Parsers
 
                 var pluralValuePl = new PrimitiveLocator(x, translation);
                 // The column is shifted left by the accumulated escape growth of earlier forms.
-                pluralValuePl.SetLineInfo(innerJdom, pl.StartLine, pl.StartColumn + 1 - ignore);
+                pluralValuePl.SetLineInfo(innerJdom, pl.StartLine, pl.StartColumn + 1 - columnShift);
 
                 var escaped = translation.Escape();
                 if (escaped != translation)
                 {
                     // quickfix for "\r"
-                    var ignore2 = escaped.Length - translation.Length;
-                    ignore += ignore2;
+                    var shift = escaped.Length - translation.Length;
+                    columnShift += shift;
                 }
 
                 if (_dict.ContainsKey("@" + pl.Key))

@@ -86,10 +86,10 @@ namespace PeldeZo.Parsers
                 {
                     if (Action != Pass.AddIn.Core.enmParsingTypes.pptSRCSQ)
                     {
-                        string tmp = string.Format(Resources.Strings.errInvalidResjson, SourceFile);
-                        string tmp2 = string.Format(Resources.Strings.msgDetails, e.Message);
-                        Tools.WriteErrorLog(tmp);
-                        Tools.WriteMessageLog(tmp2);
+                        string error = string.Format(Resources.Strings.errInvalidResjson, SourceFile);
+                        string details = string.Format(Resources.Strings.msgDetails, e.Message);
+                        Tools.WriteErrorLog(error);
+                        Tools.WriteMessageLog(details);
                     }
                     return false;
                 }
@@ -97,11 +97,11 @@ namespace PeldeZo.Parsers
                 {
                     if (Action != Pass.AddIn.Core.enmParsingTypes.pptSRCSQ)
                     {
-                        string tmp = string.Format(Resources.Strings.errCannotParse, SourceFile);
-                        string tmp2 = string.Format(Resources.Strings.msgDetails, e.Message);
+                        string error = string.Format(Resources.Strings.errCannotParse, SourceFile);
+                        string details = string.Format(Resources.Strings.msgDetails, e.Message);
 
-                        Tools.WriteErrorLog(tmp);
-                        Tools.WriteMessageLog(tmp2);
+                        Tools.WriteErrorLog(error);
+                        Tools.WriteMessageLog(details);
                     }
                     return false;
                 }
@@ -337,14 +337,14 @@ namespace PeldeZo.Parsers
             resource.HandleToken();
 
             if (!IsGeneratingTarget) return;
-            var tmp = (string)token.GetProperty(Pass.AddIn.Core.enmTokenProperties.pplOriginalData,
+            var translation = (string)token.GetProperty(Pass.AddIn.Core.enmTokenProperties.pplOriginalData,
                 Pass.AddIn.Core.PropSelectionType.pstSelectForce);
             // Bare newlines are widened to the platform newline before being stored.
             // AddJSONEscapes later turns "\r\n" back into \n.
-            if (tmp.Contains("\n"))
-                tmp = tmp.Replace("\n", Environment.NewLine);
+            if (translation.Contains("\n"))
+                translation = translation.Replace("\n", Environment.NewLine);
 
-            DictionaryOperations.AddValueOrUpdateExisting(_dict, pl.Key, tmp);
+            DictionaryOperations.AddValueOrUpdateExisting(_dict, pl.Key, translation);
         }
 
         private void HandlePluralResource(Pass.AddIn.Core.CPAIResource resource,
@@ -381,11 +381,11 @@ namespace PeldeZo.Parsers
 
             // Holds the extra characters that escaping has added so far. It shifts the column of
             // each later form.
-            var line = 0;
+            var columnShift = 0;
             foreach (var pform in Constants.AllPluralForms)
             {
-                var tmpStr = "";
-                var tmpStr2 = tmpStr;
+                var formValue = "";
+                var tokenText = formValue;
 
                 // For a target, only the forms the target language uses are emitted. Forms missing
                 // from the source get empty tokens.
@@ -406,35 +406,35 @@ namespace PeldeZo.Parsers
                 // Otherwise the token text stays empty.
                 if (pluralFormsList.Contains(pform) && pluralsDictionary.ContainsKey(pform))
                 {
-                    tmpStr = pluralsDictionary[pform];
+                    formValue = pluralsDictionary[pform];
 
-                    tmpStr2 = tmpStr;
-                    Extensions.BarredToUnicode(ref tmpStr2, UnicodeCodesList);
-                    Extensions.BrackettedToUnescapedApostrophe(ref tmpStr2);
-                    Extensions.BrackettedToUnescapedSolidus(ref tmpStr2);
+                    tokenText = formValue;
+                    Extensions.BarredToUnicode(ref tokenText, UnicodeCodesList);
+                    Extensions.BrackettedToUnescapedApostrophe(ref tokenText);
+                    Extensions.BrackettedToUnescapedSolidus(ref tokenText);
                 }
 
                 var token = resource.GetToken(0, true);
 
                 token.SetProperty(Pass.AddIn.Core.enmTokenProperties.pplTokenID, key + "." + pform);
-                token.SetProperty(Pass.AddIn.Core.enmTokenProperties.pplOriginalData, tmpStr2);
+                token.SetProperty(Pass.AddIn.Core.enmTokenProperties.pplOriginalData, tokenText);
 
-                var pLoc = new PrimitiveLocator(pform, tmpStr);
-                Extensions.SetLineInfo(pLoc, innerJdom, pl.StartLine, pl.StartColumn + 1 - line);
+                var pLoc = new PrimitiveLocator(pform, formValue);
+                Extensions.SetLineInfo(pLoc, innerJdom, pl.StartLine, pl.StartColumn + 1 - columnShift);
 
                 if (_commentsDictionary.ContainsKey(pl.Key))
                 {
                     token.SetProperty(Pass.AddIn.Core.enmTokenProperties.pplToolTip, _commentsDictionary[pl.Key]);
                 }
 
-                var escapedTxt = Extensions.Escape(tmpStr);
+                var escapedTxt = Extensions.Escape(formValue);
 
-                if (tmpStr != escapedTxt)
+                if (formValue != escapedTxt)
                 {
                     // For example, "a\"b" is 3 characters unescaped and 4 escaped, so the column
                     // shifts by 1.
-                    var incLine = escapedTxt.Length - tmpStr.Length;
-                    line += incLine;
+                    var shift = escapedTxt.Length - formValue.Length;
+                    columnShift += shift;
                 }
 
                 Extensions.VolatileHighlightInfo(token, pLoc);
@@ -506,16 +506,16 @@ namespace PeldeZo.Parsers
                     {
                         // This assumes the value is the last quoted string on its line, so the
                         // text between the final quote and the quote before it is replaced.
-                        var buguu = line1.LastIndexOf('"');
-                        var resu = FindPreviousQuote(line1, buguu);
+                        var valueEnd = line1.LastIndexOf('"');
+                        var valueStart = FindPreviousQuote(line1, valueEnd);
                         string finalStr = AddJSONEscapes(kvp.Value);
                         Extensions.BrackettedToUnescapedSolidus(ref finalStr);
                         Extensions.BrackettedToUnescapedApostrophe(ref finalStr);
-                        InjectStringInLine(ref line1, finalStr, buguu, resu);
+                        InjectStringInLine(ref line1, finalStr, valueEnd, valueStart);
 
-                        buguu = line2.LastIndexOf('"');
-                        resu = FindPreviousQuote(line2, buguu);
-                        InjectStringInLine(ref line2, finalStr, buguu, resu);
+                        valueEnd = line2.LastIndexOf('"');
+                        valueStart = FindPreviousQuote(line2, valueEnd);
+                        InjectStringInLine(ref line2, finalStr, valueEnd, valueStart);
                     }
 
                     result1.AppendLine(line1);
