@@ -156,16 +156,16 @@ namespace DnDotNet.ReflectionHelper
             ProjectSettings ps = GlobalParseData.Singleton().ProjectSettings;
 
             // Check if we should skip extracting this according to the settings
-            enmBinaryType enashowType = BinaryResourceHelper.GetBinaryTypeClass(bintype);
+            enmBinaryType typeClass = BinaryResourceHelper.GetBinaryTypeClass(bintype);
             bool skip = false;
-            if (enashowType == enmBinaryType.Bitmap)
+            if (typeClass == enmBinaryType.Bitmap)
             {
                 if (!ps.IsExtractBitmaps)
                 {
                     skip = true;
                 }
             }
-            else if (enashowType == enmBinaryType.Icon)
+            else if (typeClass == enmBinaryType.Icon)
             {
                 if (!ps.IsExtractIconsCursors)
                 {
