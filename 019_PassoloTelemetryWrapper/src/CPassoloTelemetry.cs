@@ -26,16 +26,16 @@ namespace PassoloTelemetryWrapper
 
 		public unsafe void RegisterExportEvent(sbyte* exportFormat, sbyte* exportTarget, sbyte* languagePairs, int numberOfExportedFiles)
 		{
-			string text;
-			string text1;
+			string languagePairsText;
+			string targetText;
 			// Each pointer is read as a null-terminated ANSI string, so native callers must
 			// terminate their buffers.
-			string text2 = new string(exportFormat);
-			text1 = new string(exportTarget);
-			text = new string(languagePairs);
+			string formatText = new string(exportFormat);
+			targetText = new string(exportTarget);
+			languagePairsText = new string(languagePairs);
 			// The service takes the file count before the language pairs, unlike this method's
 			// order.
-			this.serviceStartUp.RegisterExportEvent(text2, text1, numberOfExportedFiles, text);
+			this.serviceStartUp.RegisterExportEvent(formatText, targetText, numberOfExportedFiles, languagePairsText);
 			return;
 		}
 
