@@ -61,7 +61,7 @@ namespace DnDotNet.WFControlModel
 			}
 			// The prefix is saved here and restored at the end, so siblings keep the parent's
 			// prefix while children get "ID." appended.
-			string str1 = this._prefix;
+			string savedPrefix = this._prefix;
 			this._prefix = string.Concat(this._prefix, ((WFSimpleProperty)wfc).ID, ".");
 			// Simple properties must be visited before the loops below, because those loops
 			// overwrite _Token and VisitWFSimpleProperty writes to whatever _Token holds.
@@ -80,10 +80,10 @@ namespace DnDotNet.WFControlModel
 				}
 				if (this._Reading)
 				{
-					string str2 = this._Token.GetProperty(enmTokenProperties.PAI_TP_TextData, PropSelectionType.ptEdit) as string;
+					string tokenText = this._Token.GetProperty(enmTokenProperties.PAI_TP_TextData, PropSelectionType.ptEdit) as string;
 					// Newlines are converted between the string list encoding and the .NET
 					// encoding, in both directions.
-					wFSimpleProperty.SetData(str2.NewlineEncodingPassoloToDotNet());
+					wFSimpleProperty.SetData(tokenText.NewlineEncodingPassoloToDotNet());
 				}
 				else
 				{
@@ -96,7 +96,7 @@ namespace DnDotNet.WFControlModel
 			{
 				complexProperty.Accept(this);
 			}
-			this._prefix = str1;
+			this._prefix = savedPrefix;
 		}
 
 		public void VisitUnlinkedStringsList(WFPropertyList wpl)
@@ -133,12 +133,12 @@ namespace DnDotNet.WFControlModel
 				if (propertyValue.HasValue)
 				{
 					IDotNetObject dotNetObject = DotNetHelper.CreateObjectFromValue(propertyValue.Value);
-					IDotNetObject dotNetObject1 = this._Controler.AutoResolveProperty(dotNetObject);
+					IDotNetObject resolvedObject = this._Controler.AutoResolveProperty(dotNetObject);
 					// The resolved object replaces the created one only when the controller
 					// returns a different, non-null object.
-					if (dotNetObject1 != null && dotNetObject1 != dotNetObject)
+					if (resolvedObject != null && resolvedObject != dotNetObject)
 					{
-						dotNetObject = dotNetObject1;
+						dotNetObject = resolvedObject;
 					}
 					wfs.SetData(dotNetObject);
 					return;

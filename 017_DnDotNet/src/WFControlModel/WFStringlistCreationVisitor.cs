@@ -134,9 +134,9 @@ namespace DnDotNet.WFControlModel
                 text += "Alt+";
             // clear any set modifiers (ctrl, shift or alt)
             shortcutcode &= 0xFFFF;
-            var foo = CheckResource.MenuShortCutKeys.FirstOrDefault(n => n.Value == shortcutcode);
-            if (null != foo)
-                text += foo.Name;
+            var shortcutKey = CheckResource.MenuShortCutKeys.FirstOrDefault(n => n.Value == shortcutcode);
+            if (null != shortcutKey)
+                text += shortcutKey.Name;
 
             return text;
         }
@@ -153,9 +153,9 @@ namespace DnDotNet.WFControlModel
             if (null == text)
                 return;
 
-            string foo = text.ToUpper();
+            string upperText = text.ToUpper();
             int pos = text.LastIndexOf('\t');         // will be -1 if not present
-            if (pos < 0 && !foo.StartsWith("SHIFT+") && !foo.StartsWith("ALT+") && !foo.StartsWith("CTRL+"))
+            if (pos < 0 && !upperText.StartsWith("SHIFT+") && !upperText.StartsWith("ALT+") && !upperText.StartsWith("CTRL+"))
                 return;
 
             // A tab at index 0 also yields an empty caption, since only a positive pos keeps any

@@ -114,7 +114,7 @@ namespace DnDotNet.Editor.WFEditor
                 }
             }
             StringlistUpdateVisitor visitor = new StringlistUpdateVisitor(resourceE, controler);
-            FoldComplexPropertyVisitor visitor1 = new FoldComplexPropertyVisitor();
+            FoldComplexPropertyVisitor foldVisitor = new FoldComplexPropertyVisitor();
             // Complex properties go through both visitors before any ApplyResourceData call, so
             // components receive the processed values.
             foreach (KeyValuePair<string, WFControl> entry in WfControls)
@@ -123,7 +123,7 @@ namespace DnDotNet.Editor.WFEditor
                 {
                     WFSimpleProperty simpleProp = prop as WFComplexProperty;
                     simpleProp.Accept(visitor);
-                    simpleProp.Accept(visitor1);
+                    simpleProp.Accept(foldVisitor);
                 }
             }
 
@@ -253,14 +253,14 @@ namespace DnDotNet.Editor.WFEditor
             }
 
             StringlistUpdateVisitor visitor = new StringlistUpdateVisitor(resourceE, controler);
-            FoldComplexPropertyVisitor visitor1 = new FoldComplexPropertyVisitor();
+            FoldComplexPropertyVisitor foldVisitor = new FoldComplexPropertyVisitor();
             foreach (KeyValuePair<string, WFControl> entry in WfControls)
             {
                 foreach (IWFProperty prop in entry.Value.ComplexProperties.Properties)
                 {
                     WFSimpleProperty simpleProp = prop as WFComplexProperty;
                     simpleProp.Accept(visitor);
-                    simpleProp.Accept(visitor1);
+                    simpleProp.Accept(foldVisitor);
                 }
             }
 
