@@ -182,11 +182,11 @@ namespace DnDotNet.WFControlModel
         /// <param name="obj">data</param>
         public virtual void SetData(object obj)
         {
-            bool flag = false;
+            bool changed = false;
             // DotNetHelper decides whether the value changed; changedFlag is overwritten each
             // call, not accumulated.
-            _Obj = DotNetHelper.SetObjectData(_Obj, obj, ref flag);
-            changedFlag = flag;
+            _Obj = DotNetHelper.SetObjectData(_Obj, obj, ref changed);
+            changedFlag = changed;
         }
         /// <summary>
         /// This method implements visitor pattern, accepts a ICMVisitor to 
