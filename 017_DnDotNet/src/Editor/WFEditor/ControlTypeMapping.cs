@@ -25,7 +25,7 @@ namespace DnDotNet.Editor.WFEditor
             // Read failures are swallowed, keeping the entries loaded before the failure.
             try
             {
-                string mappingFile = (project.GetProperty(ProjectProperties.ProjectDir) as string) + "\\" + (object)project.GetProperty(ProjectProperties.ProjectName) + ".mapping";
+                string mappingFile = (project.GetProperty(ProjectProperties.ProjectDir) as string) + "\\" + project.GetProperty(ProjectProperties.ProjectName) + ".mapping";
 
                 if (!File.Exists(mappingFile))
                 {
