@@ -287,10 +287,10 @@ namespace DnExcelParser
                      catch (Exception)
                      {
                      }
-                     bool doConvertEscape = false;
+                     bool dontConvertEscape = false;
                      try
                      {
-                        doConvertEscape = ((customFile.GetProperty("DontConvertEscape", PropSelectionType.PST_CUSTOMUI) == null) || ((int)customFile.GetProperty("DontConvertEscape", PropSelectionType.PST_CUSTOMUI) == 0)) ? false : true;
+                        dontConvertEscape = ((customFile.GetProperty("DontConvertEscape", PropSelectionType.PST_CUSTOMUI) == null) || ((int)customFile.GetProperty("DontConvertEscape", PropSelectionType.PST_CUSTOMUI) == 0)) ? false : true;
                      }
                      catch (Exception)
                      {
@@ -505,7 +505,7 @@ namespace DnExcelParser
                            // the segment do-not-translate property.
                            token.SetProperty(enmTokenProperties.ATTRPROP_TOKEN_SEGMENT_DNT, 1);
                         }
-                        if (doConvertEscape == false)
+                        if (dontConvertEscape == false)
                         {
                            text_str = Tools.MapLineBreaks(text_str);
                         }
@@ -647,7 +647,7 @@ namespace DnExcelParser
                            {
                               valToInsert = "";
                            }
-                           if (doConvertEscape == false)
+                           if (dontConvertEscape == false)
                            {
                               if (has_line_breaks == true)
                               {
