@@ -612,7 +612,7 @@ namespace TelmeTo
       trans.GetLanguages(ref lcid1, ref lcid2);
 
       // The long cookie is cast to int, which matches the int cookie the task stores.
-      _WorldServerTranslation.GetTerminology((string)str, (int)cookie, lcid1, lcid2);
+      _WorldServerTranslation.GetTerminology(str, (int)cookie, lcid1, lcid2);
       return (uint)PA_RC.OK;
     }
 
@@ -621,7 +621,7 @@ namespace TelmeTo
       if (_WorldServerTranslation == null)
         _WorldServerTranslation = new WorldServerTranslation(ApplicationTools, PAIAddIn);
 
-      _WorldServerTranslation.LookupTerminology((string)str, lang1, lang2);
+      _WorldServerTranslation.LookupTerminology(str, lang1, lang2);
       return (uint)PA_RC.OK;
     }
 
@@ -649,7 +649,7 @@ namespace TelmeTo
       int lcid2 = 0;
       trans.GetLanguages(ref lcid1, ref lcid2);
 
-      _WorldServerTranslation.GetSyncTerminology((string)str, trans, lcid1, lcid2);
+      _WorldServerTranslation.GetSyncTerminology(str, trans, lcid1, lcid2);
       return (uint)PA_RC.OK;
     }
 

@@ -319,11 +319,11 @@ namespace DrameLio.Tagging
             PTXTagHelper trgHelper = null;
             for (int i = 0; i < Count; i++)
             {
-                trgHelper = this[i] as PTXTagHelper;
+                trgHelper = this[i];
                 bool mapped = false;
                 for (int j = 0; j < pthaSource.Count; j++)
                 {
-                    srcHelper = pthaSource[j] as PTXTagHelper;
+                    srcHelper = pthaSource[j];
                     if (trgHelper.StaticTagContent == srcHelper.StaticTagContent && !srcHelper.MappedToTarget)
                     {
                         trgHelper.ITDTag = srcHelper.ITDTag;

@@ -93,8 +93,8 @@ namespace DrameLio.Tagging
             for (int i = 0; i < tmp.Count; i++)
             {
                 // find the corresponding tags and add all tagged fragments to the list
-                tmpTag = tmp[i] as PTXTagHelper;
-                retTag = tmpRet.FindTag(tmpTag) as PTXTagHelper;
+                tmpTag = tmp[i];
+                retTag = tmpRet.FindTag(tmpTag);
                 if (tmpTag != null && retTag != null
                     && tmpTag.GetSubSegmentCount() == retTag.GetSubSegmentCount())
                 {

@@ -126,7 +126,7 @@ namespace DrameLio.Threading
                                         TMStoreTranslationJob storeJob = (job as TMStoreTranslationJob);
                                         TranslationStoreData std = 
                                             (storeJob.RequiredData as TranslationStoreData);
-                                        bool tuUpdateMode = (storeJob as TMStoreTranslationJob).TUUpdateMode;
+                                        bool tuUpdateMode = storeJob.TUUpdateMode;
                                         _DrarovexLanguagePairs.StoreTranslation(std, tuUpdateMode);
                                         break;
                                 }

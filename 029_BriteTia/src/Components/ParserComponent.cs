@@ -46,13 +46,13 @@ namespace BriteTia.Components
             if (filename.ToLower().EndsWith(".hhp"))
             {
                 var hhpParser = new HHPParser(ApplicationTools);
-                return (long) hhpParser.Parse(filename, action, customFile, null);
+                return hhpParser.Parse(filename, action, customFile, null);
             }
 
             if (filename.ToLower().EndsWith(".chm"))
             {
                 var chmParser = new CHMParser(ApplicationTools);
-                return (long) chmParser.Parse(filename, action, customFile);
+                return chmParser.Parse(filename, action, customFile);
             }
 
             // On writing, ensure that source and target are not equal.

@@ -202,7 +202,7 @@ namespace Pass.HtmlEditor
         /// </summary>
         public HtmlSegment GetSegment(int index)
         {
-            return new HtmlSegment((string)_preceedingTags[index], (string)_targets[index]);
+            return new HtmlSegment(_preceedingTags[index], _targets[index]);
         }
         
         /// <summary>
@@ -630,7 +630,7 @@ namespace Pass.HtmlEditor
             //The rest of tag
             while (reader.Peek() >= 0 && ch != '>')
             {
-                _sb.Append((char)(ch = (char)reader.Read()));
+                _sb.Append(ch = (char)reader.Read());
             }
             _currentTag.FullTag = _sb.ToString();
             // Input ended before '>', so the partial tag, or "", becomes a nameless Empty tag.
