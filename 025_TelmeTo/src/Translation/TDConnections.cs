@@ -69,8 +69,6 @@ namespace TelmeTo.Translation
                 _CurrentTrnLang = trnLang;
                 _CurrentSettingsHash = hashcode;
 
-                LanguagePair lp = new LanguagePair(srcLang, trnLang);
-
                 foreach (TDSettings tddef in settings.TDs)
                 {
                     // Databases used for neither lookup nor update are never connected.
