@@ -74,34 +74,34 @@ namespace DrameLio.Tagging
         {
             itdSources.Clear();
             itdTargets.Clear();
-            PTXTagHelperArray tmp = new PTXTagHelperArray(source);
-            PTXTagHelperArray tmpRet = new PTXTagHelperArray(target);
+            PTXTagHelperArray srcTags = new PTXTagHelperArray(source);
+            PTXTagHelperArray trgTags = new PTXTagHelperArray(target);
             /// first save the valuable information in the source tags
-            tmp.CalcualteITDTags();
+            srcTags.CalcualteITDTags();
             /// now target tags may be saved sparingly and so be adjusted to the source tags
-            tmpRet.RemapTags(tmp);
+            trgTags.RemapTags(srcTags);
 
             // Target markers use the remapped numbers, and dangling target tags give empty
             // markers, so they drop out of the string.
-            itdSources.Add(source.GetITDString(tmp));
-            itdTargets.Add(target.GetITDString(tmpRet));
+            itdSources.Add(source.GetITDString(srcTags));
+            itdTargets.Add(target.GetITDString(trgTags));
 
-            PTXTagHelper tmpTag = null;
-            PTXTagHelper retTag = null;
+            PTXTagHelper srcTag = null;
+            PTXTagHelper trgTag = null;
             // Only tag numbers present on both sides are paired. Fragments are added only when the
             // counts match, so itdSources[k] and itdTargets[k] stay aligned.
-            for (int i = 0; i < tmp.Count; i++)
+            for (int i = 0; i < srcTags.Count; i++)
             {
                 // find the corresponding tags and add all tagged fragments to the list
-                tmpTag = tmp[i];
-                retTag = tmpRet.FindTag(tmpTag);
-                if (tmpTag != null && retTag != null
-                    && tmpTag.GetSubSegmentCount() == retTag.GetSubSegmentCount())
+                srcTag = srcTags[i];
+                trgTag = trgTags.FindTag(srcTag);
+                if (srcTag != null && trgTag != null
+                    && srcTag.GetSubSegmentCount() == trgTag.GetSubSegmentCount())
                 {
-                    for (int j = 0; j < tmpTag.GetSubSegmentCount(); j++)
+                    for (int j = 0; j < srcTag.GetSubSegmentCount(); j++)
                     {
-                        itdSources.Add(tmpTag.GetSubSegment(j));
-                        itdTargets.Add(retTag.GetSubSegment(j));
+                        itdSources.Add(srcTag.GetSubSegment(j));
+                        itdTargets.Add(trgTag.GetSubSegment(j));
                     }
                 }
             }
@@ -128,7 +128,7 @@ namespace DrameLio.Tagging
             // First pass: collects the stored tag for each "<...>" in the source, in order, and
             // skips markers not in the container. If the tags come in the same order,
             // CalcualteITDTags gives them the numbers the forward pass gave.
-            PTXTagArray tmp = new PTXTagArray();
+            PTXTagArray srcTags = new PTXTagArray();
             // Index 0 must exist in both lists. It holds the whole string, and the fragments
             // follow from index 1.
             String src = String.Copy(itdSources[0]);
@@ -156,13 +156,13 @@ namespace DrameLio.Tagging
                     if (tagstr.Length > 0)
                     {
                         PTXTag ptxtag = new PTXTag(tagstr);
-                        tmp.Add(ptxtag);
+                        srcTags.Add(ptxtag);
                     }
                 }
                 sourcestring = sourcestring.Substring(end + 1);
             }
 
-            PTXTagHelperArray thas = new PTXTagHelperArray(tmp);
+            PTXTagHelperArray thas = new PTXTagHelperArray(srcTags);
             thas.CalcualteITDTags();
             // translate the tagged fragments
             int j = 1;
