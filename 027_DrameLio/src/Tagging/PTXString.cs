@@ -66,29 +66,29 @@ namespace DrameLio.Tagging
             StringBuilder builder = new StringBuilder();
             while (true)
             {
-                int num = text.IndexOf(TagTools.EE_BEGINTAG);
-                if (num == -1)
+                int tagStart = text.IndexOf(TagTools.EE_BEGINTAG);
+                if (tagStart == -1)
                 {
                     builder.Append(text);
                     AddPTXInfo(text, PTXInfoType.Text);
                     break;
                 }
-                if (num > 0)
+                if (tagStart > 0)
                 {
-                    builder.Append(text.Substring(0, num));
-                    AddPTXInfo(text.Substring(0, num), PTXInfoType.Text);
+                    builder.Append(text.Substring(0, tagStart));
+                    AddPTXInfo(text.Substring(0, tagStart), PTXInfoType.Text);
                     // Drops the begin character so that the text now starts at the tag head.
-                    text = text.Substring(num + 1);
+                    text = text.Substring(tagStart + 1);
                 }
                 else
                 {
                     text = text.Substring(1);
                 }
                 TagInfo tagInfo = new TagInfo();
-                // Parse returns the index of the tag's end character, so num2 + 1 skips that
+                // Parse returns the index of the tag's end character, so tagEnd + 1 skips that
                 // character.
-                int num2 = tagInfo.Parse(text, StoreFlag.storeContent);
-                if (num2 == 0)
+                int tagEnd = tagInfo.Parse(text, StoreFlag.storeContent);
+                if (tagEnd == 0)
                 {
                     return false;
                 }
@@ -114,7 +114,7 @@ namespace DrameLio.Tagging
                 tagPosArray.Add(item);
                 AddPTXInfo(item.TagString, PTXInfoType.Tag);
                 builder.Append(str);
-                text = text.Substring(num2 + 1);
+                text = text.Substring(tagEnd + 1);
             }
             _strippedString = builder.ToString();
             return true;
