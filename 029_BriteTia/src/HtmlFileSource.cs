@@ -36,42 +36,42 @@ namespace BriteTia
         public bool ReadStorageString(string storage)
 
         {
-            string s1, s2;
+            string modePart, resPart;
             int pos =storage.IndexOf(':');
             if (pos < 0)
             {
-                s1 = storage;
-                s2 = "";
+                modePart = storage;
+                resPart = "";
             }
             else
             {
-                s1 = storage.Substring(0, pos);
-                s2 = storage.Substring(pos + 1);
+                modePart = storage.Substring(0, pos);
+                resPart = storage.Substring(pos + 1);
             }
 
-            int temp;
+            int modeNumber;
 
-            if (int.TryParse(s1, out temp) == false)
+            if (int.TryParse(modePart, out modeNumber) == false)
             { 
                 return false;
             }
 
-            Mode = (FileHandlingMode)temp;
+            Mode = (FileHandlingMode)modeNumber;
 
             if (Mode == FileHandlingMode.Embed)
             {
                 // A lone "#" or a non-numeric "#x" leaves ResType unchanged.
-                if (s2.Length > 1 && s2[0] == '#')
+                if (resPart.Length > 1 && resPart[0] == '#')
                 {
-                    int temp2;
-                    if (int.TryParse(s2.Substring(1), out temp2))
+                    int resNumber;
+                    if (int.TryParse(resPart.Substring(1), out resNumber))
                     {
-                        ResType.Name = temp2;
+                        ResType.Name = resNumber;
                     }
                 }
                 else
                 {
-                    ResType.Name = s2;
+                    ResType.Name = resPart;
                 }
             }
 
