@@ -6,7 +6,7 @@ namespace ResourceReaderWriter;
 
 public class BaseResourceReader : IBaseResourceReader
 {
-    protected IDictionaryEnumerator EN;
+    protected IDictionaryEnumerator _Enumerator;
     protected Hashtable _ReadingIssues;
     protected Hashtable _BlobData;
     protected DotNetVersion DependentFramework;
@@ -22,7 +22,7 @@ public class BaseResourceReader : IBaseResourceReader
 
     protected virtual void InitData()
     {
-        EN = null;
+        _Enumerator = null;
         _ReadingIssues = new Hashtable();
         _BlobData = new Hashtable();
     }
@@ -51,8 +51,8 @@ public class BaseResourceReader : IBaseResourceReader
 
     public virtual IDictionaryEnumerator GetResourceEnumerator()
     {
-        EN.Reset();
-        return EN;
+        _Enumerator.Reset();
+        return _Enumerator;
     }
 
     public Hashtable GetReadingIssues()

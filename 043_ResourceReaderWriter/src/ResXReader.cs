@@ -112,7 +112,7 @@ public class ResXReader : BaseResourceReader
 
     protected void InitSource(Stream source)
     {
-        EN = null;
+        _Enumerator = null;
         if (source == null)
         {
             return;
@@ -157,13 +157,13 @@ public class ResXReader : BaseResourceReader
                         }
                     }
 
-                    EN = _BaseResourceData.GetEnumerator();
+                    _Enumerator = _BaseResourceData.GetEnumerator();
                     return;
                 }
             }
         }
 
-        EN = _ResourceData.GetEnumerator();
+        _Enumerator = _ResourceData.GetEnumerator();
     }
 
     private void AddReadingIssue(string key, ReadingIssue issue)

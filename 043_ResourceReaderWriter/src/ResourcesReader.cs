@@ -24,7 +24,7 @@ public class ResourcesReader : BaseResourceReader
 
         source.Seek(0, SeekOrigin.Begin);
         var rr = new QUAROVIOResourceReader(source, ref _ReadingIssues, ref _BlobData, dotNetVersion);
-        EN = rr.GetEnumerator();
+        _Enumerator = rr.GetEnumerator();
         DependentFramework = rr.GetDependentFramework();
     }
 
