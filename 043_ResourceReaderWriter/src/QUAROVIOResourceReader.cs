@@ -307,7 +307,7 @@ internal class QUAROVIOResourceReader
                 break;
             }
             default:
-                originaltype = resourceTypeNames[typeIndex - 0x40];
+                originaltype = resourceTypeNames[typeIndex - (int)ResourceTypeCode.StartOfUserTypes];
                 value = Deserialize(id, reader.BaseStream, originaltype);
                 break;
         }
