@@ -118,7 +118,7 @@ namespace AlvoTec
                 string s = null;
                 if (unit.Properties.Contexts != null)
                 {
-                    s = ((IMetaDataContainer)unit.Properties.Contexts.Contexts[0]).
+                    s = unit.Properties.Contexts.Contexts[0].
                         GetMetaData("passoloListID");
                 }
                 if (s != null)
@@ -332,8 +332,8 @@ namespace AlvoTec
                 ImportedItemData attr_imported = new ImportedItemData(item_id, null);
                 import_attr_data(unit, attr_imported);
                 IContextInfo cont = unit.Properties.Contexts.Contexts[0];
-                var s = ((IMetaDataContainer)cont).GetMetaData("tagNo");
-                var s_expr = ((IMetaDataContainer)cont).GetMetaData("textPos");
+                var s = cont.GetMetaData("tagNo");
+                var s_expr = cont.GetMetaData("textPos");
                 if (s == null || s_expr == null)
                 {
                     log_error("missing attr metadata");
@@ -576,8 +576,8 @@ namespace AlvoTec
         private string re_tag(IAbstractBasicTagProperties prop)
         {
             // convert an SDLXLIFF tag into a native tag string
-            string txt_orig = ((IMetaDataContainer)prop).GetMetaData("origText");
-            string tagno_s = ((IMetaDataContainer)prop).GetMetaData("tagNo");
+            string txt_orig = prop.GetMetaData("origText");
+            string tagno_s = prop.GetMetaData("tagNo");
             if (txt_orig == null || tagno_s == null)
             {
                 log_error("tag metadata missing");
