@@ -381,8 +381,7 @@ namespace AlvoTec
             // the index is -1 and the list access throws.
             int last = tag.Tags.Count;
             last--;
-            Tag tstart, tend;
-            tstart = tend = tag.Tags[last];
+            Tag tend = tag.Tags[last];
 
             ITagPair res = create_tag_pair(tag.Tags[0], tend);
             for (int i = 1; i < last; i++)
