@@ -200,7 +200,7 @@ namespace AlvoTec
             // combine into item id string
             string itemId = token.GetProperty(enmTokenProperties.tpItemID,
                 PropSelectionType.psFirstInstance).ToString();
-            int list_id = Convert.ToInt32(itemId);
+            int item_no = Convert.ToInt32(itemId);
             // Instance 0 maps to the plain item ID. A nonzero instance becomes "id-idx", so item
             // 12 with instance 2 is looked up as "12-2".
             int instanceIdx = Convert.ToInt32(token.GetProperty(enmTokenProperties.tpsTargetInstanceIdx,
@@ -224,7 +224,7 @@ namespace AlvoTec
                 string localized = token.TransformTags(imported.text, 0, 4);
                 // translate
                 int alt_list_id =
-                    _import.Translate(list_id, instanceIdx, 65536, localized);
+                    _import.Translate(item_no, instanceIdx, 65536, localized);
                 // state attribute
                 string targetBeforeTranslate = token.GetProperty(enmTokenProperties.tpTRText, PropSelectionType.psFirstInstance).ToString();
                 // The state flag is set to 1 only when the token's current target text differs
@@ -315,7 +315,7 @@ namespace AlvoTec
                 // alternative list ID that the first Translate call returned.
                 if (alt_list_id != 0 && alt_list_id != -1)
                 {
-                    _import.Translate(list_id, instanceIdx,
+                    _import.Translate(item_no, instanceIdx,
                         131072, null, alt_list_id);
                 }
             }
