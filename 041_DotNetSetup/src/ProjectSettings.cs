@@ -192,9 +192,9 @@ namespace DotNetSetup
 
                 ExternalReferencesPaths = CommonSettings.ReadExternalReferences(xdoc, "/ProjectSettings/ExternalReferences/Path/@value");
 
-                XmlNodeList nl2 = xdoc.SelectNodes("/ProjectSettings/CustomProperties/Property");
+                XmlNodeList nlCustomProperties = xdoc.SelectNodes("/ProjectSettings/CustomProperties/Property");
 
-                foreach (XmlNode node in nl2)
+                foreach (XmlNode node in nlCustomProperties)
                 {
                     CustomProperty prop = ReadCustomProperty(node);
                     if (prop != null)

@@ -72,13 +72,13 @@ namespace DotNetSetup
             {
                 ListViewItem item = lstviewctmproperties.Items[i];
 
-                ExcludedProperty item1 = new ExcludedProperty();
+                ExcludedProperty prop = new ExcludedProperty();
 
-                item1.Property = item.Text;
+                prop.Property = item.Text;
                 // SubItems[1] is the control type column. Every row gets one added sub-item in
                 // SetData and btnAdd_Click, so index 1 exists.
-                item1.Controltype = item.SubItems[1].Text;
-                Settings.ExcludedProperties.Add(item1);
+                prop.Controltype = item.SubItems[1].Text;
+                Settings.ExcludedProperties.Add(prop);
             }
 
             return true;
