@@ -433,7 +433,7 @@ namespace VelnoBex
             const ProjectProperties Pe_UniqueGuid = unchecked((ProjectProperties)(-10));
             // The property value is cast straight to int; a value of another type throws
             // InvalidCastException.
-            return (int)(project.GetProperty(Pe_UniqueGuid) as System.Object);
+            return (int)project.GetProperty(Pe_UniqueGuid);
         }
         #endregion
 

@@ -52,7 +52,7 @@ namespace VelnoBex
             {
                 // A resource with no project throws NullReferenceException; that is logged and 0
                 // is returned, which makes the check skip project sources.
-                return (int)(resource.GetProject().GetProperty(Pe_UniqueGuid) as System.Object);
+                return (int)resource.GetProject().GetProperty(Pe_UniqueGuid);
             }
             catch (NullReferenceException e)
             {
@@ -91,7 +91,7 @@ namespace VelnoBex
             }
 
             // no empty strings allowed
-            if (((int)(token.GetProperty(enmTokenProperties.Pe_intNumCharacters, PropSelectionType.Pe_selNone) as System.Object)) == 0)
+            if (((int)token.GetProperty(enmTokenProperties.Pe_intNumCharacters, PropSelectionType.Pe_selNone)) == 0)
             {
                 return TCO_NO_ERROR;
             }
