@@ -170,8 +170,8 @@ namespace VelnoBex.Threading
 									case TMJobType.StoreTrans:
                                     {
                                         {
-											TMStoreJob movJob = job as TMStoreJob;
-											TranslationStoreData reqData = movJob.ReqData as TranslationStoreData;
+											TMStoreJob storeJob = job as TMStoreJob;
+											TranslationStoreData reqData = storeJob.ReqData as TranslationStoreData;
 											m_TMList.StoreTranslation(reqData);
 											break;
                                         }
