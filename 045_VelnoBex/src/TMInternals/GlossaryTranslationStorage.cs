@@ -41,7 +41,7 @@ namespace VelnoBex.TMInternals
 		/// Declaration of the mapping object holding the status whether a translation is a duplicate
 		/// </summary>
 		private PersistentMapping _duplicateFlags;
-		private object SR = new object();
+		private object m_Lock = new object();
 		/// <summary>
 		/// Initializes a new instance of the GlossaryTranslationStorage class.
 		/// </summary>
@@ -301,7 +301,7 @@ namespace VelnoBex.TMInternals
 		/// <returns>The translation or null if no translation is available.</returns>
 		public string DetermineTranslation(int index, int lcid)
 		{
-			lock (SR)
+			lock (m_Lock)
 			{
 				string translation = null;
 
@@ -337,7 +337,7 @@ namespace VelnoBex.TMInternals
 		/// <returns>The maintained language count for a TM</returns>
 		public List<CultureInfo> GetLanguages()
 		{
-			lock (SR)
+			lock (m_Lock)
 			{
 				// Returns null, not an empty list, when neither Create nor Load has run.
 				if(m_Connection == null)
