@@ -96,10 +96,10 @@ namespace Garletor.Passolo.Telemetry
         private string GetPhysicalMemory(string memory)
         {
             ComputerInfo ci = new ComputerInfo();
-            var totalPhysicalMemory = memory == Total ? ci.TotalPhysicalMemory : ci.AvailablePhysicalMemory;
+            var physicalMemory = memory == Total ? ci.TotalPhysicalMemory : ci.AvailablePhysicalMemory;
             // Integer division by 1048576 gives whole mebibytes, e.g. 17179869184 bytes becomes
             // "16384 MB".
-            return (totalPhysicalMemory / 1048576) + " MB";
+            return (physicalMemory / 1048576) + " MB";
         }
 
         /// <summary>
