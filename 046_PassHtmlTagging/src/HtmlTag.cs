@@ -94,7 +94,7 @@ namespace Pass.HtmlTagging
         {
             HtmlTag cloneableHtmlTag = new HtmlTag();
             cloneableHtmlTag.isPlaceholder = IsTagPlacehodler(str);
-            int MIN_PARSE_STATE = 0;
+            int parseState = 0;
             int iCursor = 0;
             string tagQuotation = " ", attrName = null, attrValue = null;
 
@@ -109,9 +109,9 @@ namespace Pass.HtmlTagging
                     for (int j = 0; j < str.Length; j++)
                     {
                         string ch = str[j].ToString();
-                        if (MIN_PARSE_STATE == 0 && ch == " ")
+                        if (parseState == 0 && ch == " ")
                         {
-                            MIN_PARSE_STATE = 1;
+                            parseState = 1;
                             cloneableHtmlTag.TagName = str.Substring(0, j);
                             // A trailing '/' or a void tag such as br or img makes this a
                             // placeholder rather than a start tag.
@@ -125,7 +125,7 @@ namespace Pass.HtmlTagging
                                 cloneableHtmlTag.DisplayName = "<" + cloneableHtmlTag.TagName + ">";
                             }
                         }
-                        else if (MIN_PARSE_STATE == 1)
+                        else if (parseState == 1)
                         {
                             // An iCursor of 0 means "not yet set". This works because index 0
                             // always holds the tag name, never an attribute.
@@ -135,7 +135,7 @@ namespace Pass.HtmlTagging
                             {
                                 attrName = str.Substring(iCursor, j - iCursor);
                                 iCursor = 0;
-                                MIN_PARSE_STATE = 2;
+                                parseState = 2;
                             }
                             else if ((char.IsWhiteSpace(ch, 0) || j == str.Length - 1)
                                 && str.Substring(iCursor, j - iCursor + 1).Trim().TrimEnd('/').Length > 0
@@ -149,7 +149,7 @@ namespace Pass.HtmlTagging
                                 attrName = null;
                             }
                         }
-                        else if (MIN_PARSE_STATE == 2)
+                        else if (parseState == 2)
                         {
                             if (iCursor == 0)
                             {
@@ -186,7 +186,7 @@ namespace Pass.HtmlTagging
                                 bool editable = TagHelper.IsEditable(cloneableHtmlTag.TagName, attrName);
                                 cloneableHtmlTag.AddHtmlAttribute(attrName, attrValue, editable, quotationMark);
 
-                                MIN_PARSE_STATE = 1;
+                                parseState = 1;
                                 iCursor = 0;
                                 attrName = null;
                                 attrValue = null;
