@@ -91,7 +91,7 @@ namespace TargetBuildLib
 				memstream.Flush();
 				byte[] bytes = memstream.GetBuffer();
 				FileStream fs = File.Open(path, FileMode.Create, FileAccess.Write);
-				fs.Write(bytes, (int)0, bytes.Length);
+				fs.Write(bytes, 0, bytes.Length);
 				fs.Close();
 				return path;
 			}

@@ -34,7 +34,7 @@ namespace CrtImplementationDetails
                 Monitor.Enter(@lock, ref lockTaken);
                 // Prepared ahead of time so the handler can run during unload without being
                 // compiled then.
-                RuntimeHelpers.PrepareDelegate((Delegate)handler);
+                RuntimeHelpers.PrepareDelegate(handler);
                 Push(handler);
             }
             finally

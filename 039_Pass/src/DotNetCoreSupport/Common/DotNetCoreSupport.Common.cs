@@ -53,7 +53,7 @@ namespace DotNetCoreSupport.Common
 
         public string GetToString()
         {
-			return (string) Object.ToString();
+			return Object.ToString();
         }
         
         public int GetToInt()
@@ -651,7 +651,7 @@ namespace DotNetCoreSupport.Common
                 if (d != null)
                     res[i] = GetObject(d);
                 else
-                    res[i] = (object)args[i];
+                    res[i] = args[i];
             }
             return res;
         }
@@ -664,7 +664,7 @@ namespace DotNetCoreSupport.Common
             Type[] res = new System.Type[args.Length];
             for (int i = 0; i < args.Length; i++)
             {
-                IDotNetType o = args[i] as IDotNetType;
+                IDotNetType o = args[i];
                 if (o is DotNetType)
                 {
                     DotNetType v = o as DotNetType;

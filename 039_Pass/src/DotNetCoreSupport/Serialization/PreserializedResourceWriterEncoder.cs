@@ -133,7 +133,7 @@ internal static class PreserializedResourceWriterEncoder
         WriteByte(writer, 5);
 
         WriteInt32(writer, 1);
-        var fullName = ((object)imageListStreamer).GetType()
+        var fullName = imageListStreamer.GetType()
             .FullName;
 
         WriteString(writer, fullName!);

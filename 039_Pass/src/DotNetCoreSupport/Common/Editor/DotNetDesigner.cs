@@ -91,9 +91,9 @@ namespace DotNetCoreSupport.Common.Editor
     {
       IComponent comp;
       if (isForm)
-        comp = (IComponent)Host.CreateComponent(typeof(QUAROVIOForm));
+        comp = Host.CreateComponent(typeof(QUAROVIOForm));
       else
-        comp = (IComponent)Host.CreateComponent(typeof(UserControl));
+        comp = Host.CreateComponent(typeof(UserControl));
 
       IDotNetComponent root = DotNetComponent.WrapComponent(comp);
       // The Location read-only flag is cleared, unless its attribute is a shared instance, before
@@ -117,7 +117,7 @@ namespace DotNetCoreSupport.Common.Editor
         // The cast fails unless itype is a DotNetType; that failure, a null itype and creation
         // errors are all logged and give null.
         Type type = ((DotNetType)itype).GetTypeValue();
-        IComponent component = (IComponent)Host.CreateComponent(type);
+        IComponent component = Host.CreateComponent(type);
         return DotNetComponent.WrapComponent(component);
       }
       catch (Exception ex)
@@ -131,7 +131,7 @@ namespace DotNetCoreSupport.Common.Editor
     {
         // The error text is stored on the placeholder panel so it can show why the real panel
         // could not be loaded.
-        IComponent component = (IComponent)Host.CreateComponent(typeof(__QUAROVIOPanel));
+        IComponent component = Host.CreateComponent(typeof(__QUAROVIOPanel));
         //exception hints, when QUAROVIOPanel could not load
         (component as __QUAROVIOPanel).ExceptionMessage=err;
         return DotNetComponent.WrapComponent(component);
@@ -171,20 +171,20 @@ namespace DotNetCoreSupport.Common.Editor
       //
       if (Host.GetService(typeof(IInheritanceService)) != null)
       {
-        ((IServiceContainer)Host).RemoveService(typeof(IInheritanceService));
+        Host.RemoveService(typeof(IInheritanceService));
       }
 
       // Any inheritance service the host already has is removed first, because a service container
       // accepts only one entry per service type.
       InheritanceService = new DotNetInheritanceServiceImpl();
-      ((IServiceContainer)Host).AddService(typeof(IInheritanceService), InheritanceService);
+      Host.AddService(typeof(IInheritanceService), InheritanceService);
     }
 
     private void RemoveServices()
     {
       if (InheritanceService != null)
       {
-        ((IServiceContainer)Host).RemoveService(typeof(IInheritanceService));
+        Host.RemoveService(typeof(IInheritanceService));
       }
     }
   }

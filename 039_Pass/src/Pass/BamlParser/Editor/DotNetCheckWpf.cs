@@ -399,7 +399,7 @@ namespace Pass.BamlParser.Editor
 				// such a control is treated as not outside.
 				try{
 					// 論理親と相対位置から初期サイズを求める
-					Rect controlRect = ((Visual)control).TransformToAncestor((Visual)parent).TransformBounds(new Rect(control.RenderSize));
+					Rect controlRect = control.TransformToAncestor(parent).TransformBounds(new Rect(control.RenderSize));
 
 					// ParentのサイズがControlのサイズを含んでいなければ、Parentからはみだしていることになる
 					if(!parentRect.Contains(controlRect)){
@@ -515,7 +515,7 @@ namespace Pass.BamlParser.Editor
 				// エディター内の位置取得
 				Rect rect;
 				try{
-					rect = ((Visual)ctrl).TransformToAncestor((Visual)editor.DesignerVisual).TransformBounds((new Rect(ctrl.RenderSize)));
+					rect = ctrl.TransformToAncestor(editor.DesignerVisual).TransformBounds((new Rect(ctrl.RenderSize)));
 				}catch(Exception){
 					continue;
 				}
@@ -535,7 +535,7 @@ namespace Pass.BamlParser.Editor
 					// エディター内の位置取得
 					Rect otherRect;
 					try{
-						otherRect = ((Visual)other).TransformToAncestor((Visual)editor.DesignerVisual).TransformBounds((new Rect(other.RenderSize)));
+						otherRect = other.TransformToAncestor(editor.DesignerVisual).TransformBounds((new Rect(other.RenderSize)));
 					}catch(Exception){
 						continue;
 					}
@@ -652,7 +652,7 @@ namespace Pass.BamlParser.Editor
 				// エディター内の位置取得
 				Rect rect;
 				try{
-					rect = ((Visual)ctrl).TransformToAncestor((Visual)editor.DesignerVisual).TransformBounds((new Rect(ctrl.RenderSize)));
+					rect = ctrl.TransformToAncestor(editor.DesignerVisual).TransformBounds((new Rect(ctrl.RenderSize)));
 				}catch(Exception){
 					continue;
 				}
@@ -668,7 +668,7 @@ namespace Pass.BamlParser.Editor
 
 					Rect otherRect;
 					try{
-						otherRect = ((Visual)other).TransformToAncestor((Visual)editor.DesignerVisual).TransformBounds((new Rect(other.RenderSize)));
+						otherRect = other.TransformToAncestor(editor.DesignerVisual).TransformBounds((new Rect(other.RenderSize)));
 					}catch(Exception){
 						continue;
 					}

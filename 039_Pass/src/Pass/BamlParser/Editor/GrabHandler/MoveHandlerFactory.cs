@@ -20,7 +20,7 @@ namespace Pass.BamlParser.Editor.GrabHandler
             }
             else
             {
-                return new MarginMoveHandler(element, parent as FrameworkElement);
+                return new MarginMoveHandler(element, parent);
             }
         }
     }
