@@ -401,7 +401,7 @@ namespace DotNetCoreSupport.Common.Editor
               if (property.IsReadOnly)
                 continue;
               //
-              // Issue #5147:No AutoSize property can use Resize event, 
+              // No AutoSize property can use Resize event, 
               // autosize properties cannot change always trigger O event
               //
               if (isAutoSizeProperty && (propertyName.Equals("Size") || propertyName.Equals("Width") || propertyName.Equals("Height")))
