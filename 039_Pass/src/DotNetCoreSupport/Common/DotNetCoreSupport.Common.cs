@@ -150,10 +150,10 @@ namespace DotNetCoreSupport.Common
         /// Only strings are converted. The target type comes from the named component type's
         /// property, and string-typed properties keep the text as it is.
         /// </summary>
-        private object ConvertFromInvariantString(object rts, string componentTypeName, string property)
+        private object ConvertFromInvariantString(object value, string componentTypeName, string property)
         {
-            if (!(rts is string))
-                return rts;
+            if (!(value is string))
+                return value;
 
 
             Type compType = null;
@@ -170,13 +170,13 @@ namespace DotNetCoreSupport.Common
             try
             {
                 if (propInfo != null && !(propInfo.PropertyType == typeof(string)))
-                    rts = TypeDescriptor.GetConverter(propInfo.PropertyType).ConvertFromInvariantString(rts as string);
+                    value = TypeDescriptor.GetConverter(propInfo.PropertyType).ConvertFromInvariantString(value as string);
             }
             catch (Exception)
             {
             }
 
-            return rts;
+            return value;
         }
 
         public IDotNetObject GetStringObjectPairValueIfAny()

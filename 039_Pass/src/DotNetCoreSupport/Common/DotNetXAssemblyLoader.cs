@@ -384,9 +384,9 @@ namespace DotNetCoreSupport.Common
             }
 
             //"System.Windows.Forms, Version=4.??.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089"
-            Assembly xt = LoadAssemblyByName(assemblyName).Assembly!;
+            Assembly assembly = LoadAssemblyByName(assemblyName).Assembly!;
 
-            type = xt?.GetType(typeName);
+            type = assembly?.GetType(typeName);
             if (type != null)
             {
                 return type;

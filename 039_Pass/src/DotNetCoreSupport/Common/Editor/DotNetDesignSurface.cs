@@ -2003,10 +2003,10 @@ namespace DotNetCoreSupport.Common.Editor
                 return;
             }
 
-            List<IComponent> planets = new List<IComponent>(1);
-            planets.Add(component);
+            List<IComponent> selection = new List<IComponent>(1);
+            selection.Add(component);
 
-            SelectionService.SetSelectedComponents(planets, SelectionTypes.Click);
+            SelectionService.SetSelectedComponents(selection, SelectionTypes.Click);
         }
 
         /// <summary>
@@ -2118,9 +2118,9 @@ namespace DotNetCoreSupport.Common.Editor
 
 		        while (parent != null)
 		        {
-			        List<IComponent> planets = new List<IComponent>();
-			        planets.Add(parent);
-			        SelectionService.SetSelectedComponents(planets, SelectionTypes.Replace);
+			        List<IComponent> selection = new List<IComponent>();
+			        selection.Add(parent);
+			        SelectionService.SetSelectedComponents(selection, SelectionTypes.Replace);
 
 			        if (IsRootComponent(parent))
 			        {
