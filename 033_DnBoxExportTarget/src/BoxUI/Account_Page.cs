@@ -193,10 +193,10 @@ namespace DnBoxExportTarget.BoxUI
 
                 if (AddInComponent.BoxAddinSettings.containsProject(collaboration.Id))
                 {
-                    var tmp = AddInComponent.BoxAddinSettings.getProject(collaboration.Id);
-                    if (!File.Exists(tmp.ExportedBundle.LocalPath + "\\" + tmp.ExportedBundle.Name) && !collaboration.CreatedBy.Login.Equals(currentUser.Login))
+                    var existingProject = AddInComponent.BoxAddinSettings.getProject(collaboration.Id);
+                    if (!File.Exists(existingProject.ExportedBundle.LocalPath + "\\" + existingProject.ExportedBundle.Name) && !collaboration.CreatedBy.Login.Equals(currentUser.Login))
                     {
-                        downLoadProject(tmp);
+                        downLoadProject(existingProject);
                     }
                     return;
                     
