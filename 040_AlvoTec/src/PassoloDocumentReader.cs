@@ -118,7 +118,7 @@ namespace AlvoTec
                 string s = null;
                 if (unit.Properties.Contexts != null)
                 {
-                    s = ((IMetaDataContainer)unit.Properties.Contexts.Contexts[0]).
+                    s = unit.Properties.Contexts.Contexts[0].
                         GetMetaData("passoloListID");
                 }
                 if (s != null)
@@ -200,7 +200,7 @@ namespace AlvoTec
             // combine into item id string
             string itemId = token.GetProperty(enmTokenProperties.tpItemID,
                 PropSelectionType.psFirstInstance).ToString();
-            int list_id = Convert.ToInt32(itemId);
+            int item_no = Convert.ToInt32(itemId);
             // Instance 0 maps to the plain item ID. A nonzero instance becomes "id-idx", so item
             // 12 with instance 2 is looked up as "12-2".
             int instanceIdx = Convert.ToInt32(token.GetProperty(enmTokenProperties.tpsTargetInstanceIdx,
@@ -224,7 +224,7 @@ namespace AlvoTec
                 string localized = token.TransformTags(imported.text, 0, 4);
                 // translate
                 int alt_list_id =
-                    _import.Translate(list_id, instanceIdx, 65536, localized);
+                    _import.Translate(item_no, instanceIdx, 65536, localized);
                 // state attribute
                 string targetBeforeTranslate = token.GetProperty(enmTokenProperties.tpTRText, PropSelectionType.psFirstInstance).ToString();
                 // The state flag is set to 1 only when the token's current target text differs
@@ -315,7 +315,7 @@ namespace AlvoTec
                 // alternative list ID that the first Translate call returned.
                 if (alt_list_id != 0 && alt_list_id != -1)
                 {
-                    _import.Translate(list_id, instanceIdx,
+                    _import.Translate(item_no, instanceIdx,
                         131072, null, alt_list_id);
                 }
             }
@@ -332,8 +332,8 @@ namespace AlvoTec
                 ImportedItemData attr_imported = new ImportedItemData(item_id, null);
                 import_attr_data(unit, attr_imported);
                 IContextInfo cont = unit.Properties.Contexts.Contexts[0];
-                var s = ((IMetaDataContainer)cont).GetMetaData("tagNo");
-                var s_expr = ((IMetaDataContainer)cont).GetMetaData("textPos");
+                var s = cont.GetMetaData("tagNo");
+                var s_expr = cont.GetMetaData("textPos");
                 if (s == null || s_expr == null)
                 {
                     log_error("missing attr metadata");
@@ -576,8 +576,8 @@ namespace AlvoTec
         private string re_tag(IAbstractBasicTagProperties prop)
         {
             // convert an SDLXLIFF tag into a native tag string
-            string txt_orig = ((IMetaDataContainer)prop).GetMetaData("origText");
-            string tagno_s = ((IMetaDataContainer)prop).GetMetaData("tagNo");
+            string txt_orig = prop.GetMetaData("origText");
+            string tagno_s = prop.GetMetaData("tagNo");
             if (txt_orig == null || tagno_s == null)
             {
                 log_error("tag metadata missing");

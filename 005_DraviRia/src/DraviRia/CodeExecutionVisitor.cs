@@ -419,9 +419,7 @@ namespace DraviRia
                 args[x] = obj;
             }
 
-            var rettype = type;
-
-            DotNetObjectCallResult dnretobj = rettype.CallMethod(io, typename, methodname, types, args);
+            DotNetObjectCallResult dnretobj = type.CallMethod(io, typename, methodname, types, args);
 
             //if the call is ok but have no return value then 
             //Result member IDotNetObject contain a DotNetCoreSupport.ErrorObject
@@ -542,10 +540,10 @@ namespace DraviRia
             IDotNetObject array = obj as IDotNetObject;
             if (array != null)
             {
-                IDotNetObject index = value as IDotNetObject;
-                if (index != null)
+                IDotNetObject dotNetValue = value as IDotNetObject;
+                if (dotNetValue != null)
                 {
-                    var error = DotNetHelper.SetArrayValueEx(array, index, aid.Index);
+                    var error = DotNetHelper.SetArrayValueEx(array, dotNetValue, aid.Index);
                     
                     if (!String.IsNullOrEmpty(error)) {
                         throw new NonEvaluatableExpressionException(error,true);
@@ -569,7 +567,7 @@ namespace DraviRia
         protected override void Visit( ArrayIndexExpression expression )
         {
             base.Visit( expression );//Only 1-dim arrays for now.
-            int index  = (int)DotNetHelper.GetObjectToInt(Stack.Pop());
+            int index  = DotNetHelper.GetObjectToInt(Stack.Pop());
             Object arr = Stack.Pop();
             PushDeprec( new ArrayIndexDescriptor( arr, index ) );
         }

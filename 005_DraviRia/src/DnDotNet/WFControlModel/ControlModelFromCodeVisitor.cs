@@ -325,17 +325,17 @@ namespace DnDotNet.WFControlModel
             if (!_Controls.ContainsKey(expression.Name))
             {
                 var td = _MetadataTokenContainer.GetData(expression.FieldToken) as TypeMetadata;
-                var type = DotNetHelper.GetDotNetType((td as TypeMetadata).AssemblyFullName, (td as TypeMetadata).DeclaringType);
+                var type = DotNetHelper.GetDotNetType(td.AssemblyFullName, td.DeclaringType);
                 WFControl wfc;
                 if (type == null)
                 {
-                    wfc = new WFControl(expression.Name, (td as TypeMetadata).DeclaringType + ", " + (td as TypeMetadata).AssemblyFullName);
-                    var fullname = (td as TypeMetadata).DeclaringType + ", " + (td as TypeMetadata).AssemblyFullName;
+                    wfc = new WFControl(expression.Name, td.DeclaringType + ", " + td.AssemblyFullName);
+                    var fullname = td.DeclaringType + ", " + td.AssemblyFullName;
                     GlobalParseData.Singleton().ParseInfos.AddMissingReference(fullname, ResolvingFlags.Unresolved);
                 }
                 else
                 {
-                    wfc = new WFControl(expression.Name, (td as TypeMetadata).DeclaringType + ", " + (td as TypeMetadata).AssemblyFullName, true);
+                    wfc = new WFControl(expression.Name, td.DeclaringType + ", " + td.AssemblyFullName, true);
                 }
                 // Being on the left side of an assignment means the field is being created now, so
                 // it is not treated as uninstantiated.
@@ -797,9 +797,7 @@ namespace DnDotNet.WFControlModel
             if ((control != null) && (control.ID.Equals("$this")) && fieldname.Equals("AutoScaleMode") && (expression.Arguments.Count == 1))
             {
                 LiteralExpression le = expression.Arguments[0] as LiteralExpression;
-                // The literal 1 is compared directly against the AutoScaleMode argument, and that
-                // is what sets the flag.
-                if ((le != null) && (le.Value is int) && (((int)le.Value) == 1))
+                if ((le != null) && (le.Value is int) && (((int)le.Value) == (int)AutoScaleMode.Font))
                 {
                     IsAutoScaleModeEqualsFontFound = true;
                 }
@@ -1179,10 +1177,10 @@ namespace DnDotNet.WFControlModel
             string childid = null;
             if (args is FieldDescriptor)
             {
-                var ttt = (((args as MemberDescriptor)?.Value) as WFControl);
-                if (ttt == null)
+                var childControl = (((args as MemberDescriptor)?.Value) as WFControl);
+                if (childControl == null)
                     System.Windows.Forms.MessageBox.Show("Achtung");
-                childid = ttt.ID;
+                childid = childControl.ID;
             }
             else if (args is MemberFieldDescriptor)
             {
