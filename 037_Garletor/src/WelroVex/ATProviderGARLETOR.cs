@@ -331,14 +331,7 @@ namespace WelroVex
             }
             catch (WebException webException)
             {
-                if (webException.Response != null)
-                {
-                    HandleError(webException.Response);
-                }
-                else
-                {
-                    ApplicationTools.WriteLog(webException.Message, ATLogType.Error);
-                }
+                HandleError(webException);
                 return false;
             }
             catch (Exception ex)
@@ -577,14 +570,7 @@ namespace WelroVex
             }
             catch (WebException webException)
             {
-                if (webException.Response != null)
-                {
-                    HandleError(webException.Response);
-                }
-                else
-                {
-                    ApplicationTools.WriteLog(webException.Message, ATLogType.Error);
-                }
+                HandleError(webException);
 
                 return false;
             }
@@ -621,14 +607,7 @@ namespace WelroVex
             }
             catch (WebException webException)
             {
-                if (webException.Response != null)
-                {
-                    HandleError(webException.Response);
-                }
-                else
-                {
-                    ApplicationTools.WriteLog(webException.Message, ATLogType.Error);
-                }
+                HandleError(webException);
             }
             catch (Exception ex)
             {
@@ -660,14 +639,7 @@ namespace WelroVex
             }
             catch (WebException webException)
             {
-                if (webException.Response != null)
-                {
-                    HandleError(webException.Response);
-                }
-                else
-                {
-                    ApplicationTools.WriteLog(webException.Message, ATLogType.Error);
-                }
+                HandleError(webException);
             }
             catch (Exception ex)
             {
@@ -699,14 +671,7 @@ namespace WelroVex
             }
             catch (WebException webException)
             {
-                if (webException.Response != null)
-                {
-                    HandleError(webException.Response);
-                }
-                else
-                {
-                    ApplicationTools.WriteLog(webException.Message, ATLogType.Error);
-                }
+                HandleError(webException);
             }
             catch (Exception ex)
             {
@@ -738,14 +703,7 @@ namespace WelroVex
             }
             catch (WebException webException)
             {
-                if (webException.Response != null)
-                {
-                    HandleError(webException.Response);
-                }
-                else
-                {
-                    ApplicationTools.WriteLog(webException.Message, ATLogType.Error);
-                }
+                HandleError(webException);
             }
             catch (Exception ex)
             {
@@ -777,14 +735,7 @@ namespace WelroVex
             }
             catch (WebException webException)
             {
-                if (webException.Response != null)
-                {
-                    HandleError(webException.Response);
-                }
-                else
-                {
-                    ApplicationTools.WriteLog(webException.Message, ATLogType.Error);
-                }
+                HandleError(webException);
             }
             catch (Exception ex)
             {
@@ -815,6 +766,22 @@ namespace WelroVex
         /// Logs the message from the service's JSON error body. A body that is not in that shape is
         /// logged as the parse exception instead.
         /// </summary>
+        /// <summary>
+        /// Logs the service's error from the exception's response, or the exception message when
+        /// a connection-level failure left no response.
+        /// </summary>
+        protected void HandleError(WebException webException)
+        {
+            if (webException.Response != null)
+            {
+                HandleError(webException.Response);
+            }
+            else
+            {
+                ApplicationTools.WriteLog(webException.Message, ATLogType.Error);
+            }
+        }
+
         protected void HandleError(WebResponse response)
         {
             using (StreamReader reader = new StreamReader(response.GetResponseStream()))
