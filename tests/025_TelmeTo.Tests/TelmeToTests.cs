@@ -26,7 +26,8 @@ namespace TelmeTo.Tests
             Directory.CreateDirectory(Path.Combine(dir, "td"));
             File.WriteAllText(Path.Combine(dir, "users.txt"), "translator\tsecret\n");
             File.WriteAllText(Path.Combine(dir, "tm", "Software.txt"), "Software strings\n1033>1031 1033>1036\n"
-                + "1033\t1031\tOpen the file\tDatei öffnen\n1033\t1031\tSave the file\tDatei speichern\n1033\t1036\tOpen the file\tOuvrir le fichier\n");
+                + "1033\t1031\tOpen the file\tDatei öffnen\n1033\t1031\tSave the file\tDatei speichern\n1033\t1036\tOpen the file\tOuvrir le fichier\n"
+                + "1033\t1031\tPress {1}{Enter}{2} to go on\t{1}{Enter}{2} drücken\n1033\t1031\tUse { to open\tMit { öffnen\n");
             File.WriteAllText(Path.Combine(dir, "td", "Glossary.txt"), "Product terms\n1033=file\t1031=Datei\t1036=fichier\n1033=folder\t1031=Ordner\n");
             return dir;
         }
@@ -205,6 +206,14 @@ namespace TelmeTo.Tests
             List<string> concordance = Translate("concordance", German, "the file").Select(t => t.Translation).ToList();
             Assert.Contains("Datei öffnen", concordance);
             Assert.Contains("Datei speichern", concordance);
+        }
+
+        [Fact]
+        public void Translate_HostTagsMappedBackAndOtherBracesKept()
+        {
+            CPAITranslation tagged = Assert.Single(Translate("pretranslate", German, "Press \x02<b>\x03{Enter}\x02</b>\x03 to go on"));
+            Assert.Equal("\x02<b>\x03{Enter}\x02</b>\x03 drücken", tagged.Translation);
+            Assert.Equal("Mit { öffnen", Assert.Single(Translate("pretranslate", German, "Use { to open")).Translation);
         }
 
         [Fact]

@@ -125,7 +125,10 @@ namespace TelmeTo.Translation
                 }
                 int indexCloseBrace = wsString.IndexOf('}', indexOpenBrace);
                 if (indexCloseBrace < 0)
-                    break;                // something wrong; don't know what to do
+                {
+                    ptxString.Append(wsString, beginScan, wsString.Length - beginScan);     // no tag: copy the rest out
+                    break;
+                }
 
                 // Copy the string to the start of the tag replacement string
                 ptxString.Append(wsString, beginScan, indexOpenBrace - beginScan);
@@ -134,6 +137,12 @@ namespace TelmeTo.Translation
                 int index;
                 if (int.TryParse(wsString.Substring(indexOpenBrace + 1, indexCloseBrace - indexOpenBrace - 1), out index) && index >= 1 && index <= _Tags.Count)
                     ptxString.Append(_Tags[index-1]);
+                else
+                {
+                    ptxString.Append('{');          // no tag: keep the brace and scan on after it
+                    beginScan = indexOpenBrace + 1;
+                    continue;
+                }
             
 
                 // Start next scan (the character after the close brace)
