@@ -168,7 +168,7 @@ namespace Garletor.Lc.Connector.BoxCollaborationService
         /// Remove a collaboration
         /// </summary>
         /// <param name="collaborationId">Collaboration Id</param>
-        public async void RemoveCollaboration(string collaborationId)
+        public async Task RemoveCollaboration(string collaborationId)
         {
             try
             {

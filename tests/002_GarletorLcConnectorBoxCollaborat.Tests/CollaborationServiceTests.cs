@@ -58,7 +58,7 @@ public class CollaborationServiceTests : IDisposable
         Assert.Equal("project.tbulic", shared.Entries.Single().Item.Name);
         Assert.Equal(created.Id, (await annService.GetCollaborations("0")).Entries.Single().Id);
 
-        annService.RemoveCollaboration(created.Id);
+        await annService.RemoveCollaboration(created.Id);
         Assert.Empty((await bobService.GetCollaborations("0")).Entries);
         var gone = await Assert.ThrowsAsync<ConnectorException>(() => annService.GetCollaboration(created.Id));
         Assert.Equal("GetCollaboration failed: Not Found", gone.Message);
@@ -76,6 +76,8 @@ public class CollaborationServiceTests : IDisposable
         var created = await service.CreateCollaboration(file.Id, BoxType.file, "bob@example.com");
         var notInvited = await Assert.ThrowsAsync<ConnectorException>(() => service.UpdateCollaboration(created.Id, "accepted"));
         Assert.NotNull(notInvited.InnerException);
+        var notRemoved = await Assert.ThrowsAsync<ConnectorException>(() => service.RemoveCollaboration("999"));
+        Assert.Equal("RemoveCollaboration failed: ", notRemoved.Message);
     }
 
     [Fact]

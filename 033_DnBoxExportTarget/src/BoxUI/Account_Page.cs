@@ -375,7 +375,7 @@ namespace DnBoxExportTarget.BoxUI
             if (!string.IsNullOrEmpty(projectToRemove.Update.BoxCollaborationId))
             {
                 var updateCollaboration = await boxCollaborationService.GetCollaboration(projectToRemove.Update.BoxCollaborationId);
-                boxCollaborationService.RemoveCollaboration(updateCollaboration.Id);
+                await boxCollaborationService.RemoveCollaboration(updateCollaboration.Id);
 
                 await AddInComponent.BoxService.DeleteFile(updateCollaboration.Item.Id, AddInComponent.BoxAddinSettings.createBoxSettingsFromAccountData());
             }
@@ -384,7 +384,7 @@ namespace DnBoxExportTarget.BoxUI
         private static async Task RemoveBundleFile(CollaborationService boxCollaborationService, Project projectToRemove)
         {
             var collaboration = await boxCollaborationService.GetCollaboration(projectToRemove.ExportedBundle.BoxCollaborationId);
-            boxCollaborationService.RemoveCollaboration(collaboration.Id);
+            await boxCollaborationService.RemoveCollaboration(collaboration.Id);
 
             await AddInComponent.BoxService.DeleteFile(collaboration.Item.Id, AddInComponent.BoxAddinSettings.createBoxSettingsFromAccountData());
         }
