@@ -76,6 +76,8 @@ namespace HtmlHelpProject
             while (enumstatstg.Next(1, out element, out elementsFetched) == 0)
             {
                 string elementName = element.pwcsName;
+                if (!System.IO.Path.GetFullPath(_path + "\\" + elementName).StartsWith(System.IO.Path.GetFullPath(_path).TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar, StringComparison.Ordinal))
+                    throw new InvalidDataException("Element name leaves its folder: " + elementName);
                 if ((STGTY)element.type == STGTY.STGTY_STORAGE)
                     _storages.Add(new CompoundStorage(elementName, _path + "\\" + elementName, _storage.OpenStorage(elementName, IntPtr.Zero, (uint)STGM.STGM_READ | (uint)STGM.STGM_SHARE_EXCLUSIVE, IntPtr.Zero, 0)));
                 else
