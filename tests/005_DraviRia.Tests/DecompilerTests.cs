@@ -169,6 +169,19 @@ namespace Demo
         }
 
         [Fact]
+        public void Comparison_IsOneValueForTheCallOrStoreThatTakesIt()
+        {
+            Decompiler decompiler = new Decompiler(CompileForm(FormCode.Replace("this.ResumeLayout(false);",
+                "this.okButton.Visible = this.okButton.TabIndex == 0; bool first = this.greeting.TabIndex == 1; this.greeting.Visible = first; this.ResumeLayout(false);")));
+            BlockStatement block = decompiler.Decompile();
+
+            MethodCallExpression visible = block.Expressions.OfType<MethodCallExpression>().Single(c => c.Arguments.FirstOrDefault() is BinaryOperationExpression);
+            Assert.Equal("okButton", ((FieldReferenceExpression)visible.TargetObject).Name);
+            Assert.Equal("ceq", ((BinaryOperationExpression)visible.Arguments[0]).Instruction);
+            Assert.IsType<BinaryOperationExpression>(block.Expressions.OfType<AssignExpression>().Single(a => a.Target is LocalVariableExpression).Value);
+        }
+
+        [Fact]
         public void CodeDataContainer_KeepsTreeAndTokensThroughSerialization()
         {
             Decompiler decompiler = new Decompiler(CompileForm());

@@ -58,8 +58,7 @@ namespace DraviRia
 
                 switch (code.Code) {
                     // These opcodes are passed through without touching either stack, so the value
-                    // under them stays as it was. Ceq is on this list, so a comparison leaves both
-                    // operands on the stacks unreduced.
+                    // under them stays as it was.
                     case Code.Nop: // Do nothing
                     case Code.Ldind_I1:
                     case Code.Ldind_U1:
@@ -71,7 +70,6 @@ namespace DraviRia
                     case Code.Unbox:
                     case Code.Box:
                     case Code.Unbox_Any:
-                    case Code.Ceq:
                         break;
                     case Code.Ldarg_0:
                         Ldarg_0();
@@ -337,6 +335,7 @@ namespace DraviRia
                     case Code.Sub_Ovf_Un:
                     case Code.Mul_Ovf:
                     case Code.Mul_Ovf_Un:
+                    case Code.Ceq:
                         BinaryOperation(instr);
                         break;
                     case Code.Dup:
