@@ -83,7 +83,7 @@ namespace TMFramework.Tests
         }
 
         [Fact]
-        public void CsvParser_DecodesEscapesAndPadsMissingFields()
+        public void CsvParser_DecodesEscapesPadsMissingFieldsAndRefusesAnsi()
         {
             CSVSourceFileParser parser = new CSVSourceFileParser(WriteFile("a.csv", "ID\t1033\t1031\t1036\nx\ta\\tb\\n\\q\n", Encoding.UTF8));
 
@@ -92,6 +92,10 @@ namespace TMFramework.Tests
             Assert.Equal("x", parser.Current.ID);
             Assert.Equal(new[] { "a\tb\n\\q", "", "" }, parser.Current.Strings);
             Assert.False(parser.MoveNext());
+
+            string ansi = Path.Combine(_dir, "ansi.csv");
+            File.WriteAllBytes(ansi, Encoding.GetEncoding(1252).GetBytes("ID\t1033\t1031\nx\tMenu\tMenü\n"));
+            Assert.Equal("Requires Unicode encoding", Assert.Throws<Exception>(() => new CSVSourceFileParser(ansi)).Message);
         }
 
         [Fact]

@@ -39,7 +39,7 @@ namespace TMFramework.Parser
 				using (StreamReader reader = new StreamReader(fs, true))
 				{
 					// Throws before the header is parsed when the encoding check fails.
-					if (!IsUnicodeEncoding(reader.CurrentEncoding))
+					if (!IsUnicodeEncoding(GetFileEncoding(fs)))
 						throw new Exception("Requires Unicode encoding");
                     
 					line = reader.ReadLine();
