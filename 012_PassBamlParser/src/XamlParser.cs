@@ -28,6 +28,10 @@ namespace Pass.BamlParser
 		public XamlParser(IDotNetStream xamlStream)
 		{
 			DotNetLog.Check("XamlParser");
+			byte[] xaml = new byte[xamlStream.Length];
+			xamlStream.SetPosition(0);
+			xamlStream.Read(ref xaml, 0, xaml.Length);
+			Parse(XmlReader.Create(new System.IO.MemoryStream(xaml)));
 			var type = default(Type);
 			_stack.Pop(out _rootElement, out type);
 		}
