@@ -179,11 +179,15 @@ namespace Pass.BamlParser
         private BamlElement _rootElement;
 
         /// <summary>
-        /// The stream argument is not read here; the root is taken by popping the element stack.
+        /// The stream is parsed from its start; the root is then taken by popping the element stack.
         /// </summary>
         public XamlParser(IDotNetStream xamlStream)
         {
             DotNetLog.Check("XamlParser");
+            byte[] xaml = new byte[xamlStream.Length];
+            xamlStream.SetPosition(0);
+            xamlStream.Read(ref xaml, 0, xaml.Length);
+            Parse(XmlReader.Create(new MemoryStream(xaml)));
             Type rootType = null;
             _stack.Pop(out _rootElement, out rootType);
         }
