@@ -142,6 +142,11 @@ namespace ReflectionHelper.Tests
             DnDotNet.ReportStreamWriter report = new DnDotNet.ReportStreamWriter(path, false);
             infos.GenerateReport("MainForm", report);
             infos.GenerateReport("OtherForm", report);
+            // A collapsible section inside another: each header toggles its own block.
+            report.WriteCollapsableSectionStart("Outer");
+            report.WriteCollapsableSectionStart("Inner");
+            report.WriteCollapsableSectionEnd();
+            report.WriteCollapsableSectionEnd();
             report.Close();
 
             string html = File.ReadAllText(path);
@@ -149,6 +154,8 @@ namespace ReflectionHelper.Tests
             Assert.Contains("Resource Reader Scheme: Framework2X", html);
             Assert.Contains("Nowhere.Gauge (Unresolved)", html);
             Assert.Contains("gauge1", html);
+            Assert.Contains("openClose('a1')\" style=\"cursor:hand; cursor:pointer\"><b><u>Outer", html);
+            Assert.Contains("openClose('a2')\" style=\"cursor:hand; cursor:pointer\"><b><u>    Inner", html);
         }
 
         [Fact]

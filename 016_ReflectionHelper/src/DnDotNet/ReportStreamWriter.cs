@@ -58,11 +58,11 @@ namespace DnDotNet
 
         /// <summary>
         /// Each section gets a unique id "a&lt;n&gt;" that the click handler toggles. The counter
-        /// advances only in WriteCollapsableSectionEnd, so start and end calls must pair.
+        /// advances at each start, so a section started inside another gets its own id.
         /// </summary>
         public void WriteCollapsableSectionStart(string sectiontext)
         {
-            this.Write(string.Format("<div onClick=\"openClose('a{0}')\" style=\"cursor:hand; cursor:pointer\"><b><u>{1}</u></b></div><div id=\"a{0}\" class=\"texter\"><pre>", this._sectionCount, this._spaces + sectiontext));
+            this.Write(string.Format("<div onClick=\"openClose('a{0}')\" style=\"cursor:hand; cursor:pointer\"><b><u>{1}</u></b></div><div id=\"a{0}\" class=\"texter\"><pre>", this._sectionCount++, this._spaces + sectiontext));
             this.Indent();
         }
 
@@ -70,7 +70,6 @@ namespace DnDotNet
         {
             this.Undent();
             this.WriteLineWithoutSpaces("</pre></div>");
-            this._sectionCount++;
         }
 
         public void WriteSectionStart(string sectiontext)
