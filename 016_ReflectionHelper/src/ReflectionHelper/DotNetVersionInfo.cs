@@ -164,7 +164,7 @@ namespace ReflectionHelper
     /// <returns>Frameowrk version, as enum.</returns>
     public static DotNetCoreSupport.Common.DotNetVersion GetFrameworkType(string fwstring)
     {
-      //  System.Runtime.dll     4.2.2.0  net5.0 
+      //  System.Runtime.dll     4.2.2.0  netcoreapp3.1 (net5.0 references 5.0.0.0)
       //  System.Runtime.dll     4.2.1.0  netcoreapp3.0
       //netstandard.dll 2.0.0.0
       //System.Windows.Forms v3.1.3.0 - many .resources: 3.1.3.0, 3.1.0.0
