@@ -424,8 +424,9 @@ namespace DnDotNet.Parser.WPFParser
 
                         foreach ( string defaultProp in defaultPropOnToken )
                         {
-                            // tokenIndex is advanced for each extra token, so the element token
+                            // tokenIndex is advanced before each extra token, so the element token
                             // and its extra tokens take consecutive slots.
+                            tokenIndex++;
                             CPAIToken defaultToken = cpaiResource.GetToken( tokenIndex, true );
                             IBamlProperty bamlDefaultProp = FindProperty( resourceTreeElement, defaultProp );
                             defaultToken.SetProperty(
@@ -453,7 +454,6 @@ namespace DnDotNet.Parser.WPFParser
                                     enmTokenProperties.eptSourceValue,
                                     PropSelectionType.Translation ) as string );
                             }
-                            tokenIndex++;
                         }
 
                         if ( enmTypeOfParsing == enmParsingTypes.Translating )
