@@ -169,6 +169,24 @@ namespace VelnoBex.Tests
             Assert.True(File.Exists(Path.Combine(_dir, "Demo.qindex", "Project", "PassoloId.bin")));
         }
 
+        [Fact]
+        public void ProjectIndex_ThatFails_IsReportedAndNotUsed()
+        {
+            CPAIProject project = Host.NewProject(_dir, "Broken", true);
+            WithTranslator(translator =>
+            {
+                _host.ProjectEvent(AddIn, PassoloEvent.PEVT_OPENPROJECT, project);
+                // A string line without its source field: reading the project's strings fails.
+                _host.IndexProject(translator, project, German, new List<string[]> { new[] { "IDS_NO_SOURCE" } });
+
+                CPAIGlossary index = new CPAIGlossary { Path = string.Empty };
+                translator.GetIndexState(DateTime.Now, index, project);
+                Assert.False(string.IsNullOrEmpty(index.StateMessage));
+                Assert.Equal(unchecked((int)0x80040118), translator.TranslateFromProject(project, "Open the file", 50, new CPAITranslations()));
+                _host.ProjectEvent(AddIn, PassoloEvent.PEVT_CLOSEPROJECT, project);
+            });
+        }
+
         List<string> Check(int uses, string glossaryName, string source, string translation, params string[] entries)
         {
             CPAIGlossary glossary = _host.AddGlossary(Glossary(glossaryName, entries), uses);

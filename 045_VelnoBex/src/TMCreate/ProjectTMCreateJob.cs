@@ -49,6 +49,7 @@ namespace VelnoBex.TMCreate
             catch (Exception e)
             {
                 success = false;
+                m_Connection.LastError = e.Message;
                 LogErrorMessage("ProjectTMCreateJob.Execute", e);
             }
             finally
@@ -65,8 +66,8 @@ namespace VelnoBex.TMCreate
                     {
                         File.Delete(m_Connection.FilePath);
                     }
-                    // On failure the partial index is removed; the exception thrown here is
-                    // swallowed by the catch below, so the caller sees only a false return.
+                    // On failure the partial index is removed and an exception reaches the
+                    // worker, which then reports Error; cleanup errors after success are ignored.
                     if (!success)
                     {
                         ResetTM();
@@ -75,6 +76,8 @@ namespace VelnoBex.TMCreate
                 }
                 catch (Exception)
                 {
+                    if (!success)
+                        throw;
                 }
             }
 
