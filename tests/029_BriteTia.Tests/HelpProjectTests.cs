@@ -113,6 +113,20 @@ namespace BriteTia.Tests
         }
 
         [Fact]
+        public void Generate_Hhp_Again_CopiesAnUnreadGlossaryOverTheLastTarget()
+        {
+            string source = Project("terms.glo\r\n");
+            string glo = "<?xml version=\"1.0\"?><glossary><glossentry><glossterm>term one</glossterm><glossdef/></glossentry></glossary>";
+            File.WriteAllText(Path.Combine(_dir, "terms.glo"), glo);
+            string target = Path.Combine(_dir, "de", "help.hhp");
+
+            Host.Generate(AddIn, source, target, 1031, German);
+            Host.Generate(AddIn, source, target, 1031, German);
+
+            Assert.Equal(glo, File.ReadAllText(Path.Combine(_dir, "de", "terms.glo")));
+        }
+
+        [Fact]
         public void Generate_Hhp_TargetInSourceFolder_IsRefused()
         {
             string source = Project("");

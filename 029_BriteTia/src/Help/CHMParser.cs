@@ -454,7 +454,7 @@ namespace BriteTia.Help
 			{
 				// copy the source file because it isn't changed
 				if(_Parser.Action == enmParsingTypes.eptFinishTranslation)
-				    File.Copy(srcfile, dstfile);
+				    File.Copy(srcfile, dstfile, true);
 				return;
 			}
 
@@ -486,7 +486,7 @@ namespace BriteTia.Help
 			{
 				// copy the source file because it isn't changed
 				if(_Parser.Action == enmParsingTypes.eptFinishTranslation)
-				    File.Copy(srcfile, dstfile);
+				    File.Copy(srcfile, dstfile, true);
 			}
 
 		}
@@ -545,7 +545,7 @@ namespace BriteTia.Help
 			{
 				// copy the source file because it isn't changed
 				if(parser.Action == enmParsingTypes.eptFinishTranslation)
-				    File.Copy(srcfile, dstfile);
+				    File.Copy(srcfile, dstfile, true);
 				return;
 			}
 
@@ -599,7 +599,7 @@ namespace BriteTia.Help
 			{
 				// copy the source file because it isn't changed
 				if(parser.Action == enmParsingTypes.eptFinishTranslation)
-				    File.Copy(srcfile, dstfile);
+				    File.Copy(srcfile, dstfile, true);
 			}
 		}
 
@@ -688,7 +688,7 @@ namespace BriteTia.Help
 			{
 				// copy the source file because it isn't changed
 				if(parser.Action == enmParsingTypes.eptFinishTranslation)
-				    File.Copy(srcfile, dstfile);
+				    File.Copy(srcfile, dstfile, true);
 				return;
 			}
 
@@ -738,7 +738,7 @@ namespace BriteTia.Help
 			{
 				// copy the source file because it isn't changed
 				if(parser.Action == enmParsingTypes.eptFinishTranslation)
-				    File.Copy(srcfile, dstfile);
+				    File.Copy(srcfile, dstfile, true);
 			}
 		}
 
@@ -884,7 +884,7 @@ namespace BriteTia.Help
 			{
 				// copy the source file because it isn't changed
 				if(_Parser.Action == enmParsingTypes.eptFinishTranslation)
-				    File.Copy(srcfile, dstfile);
+				    File.Copy(srcfile, dstfile, true);
 				return;
 			}
 
@@ -923,7 +923,7 @@ namespace BriteTia.Help
 			{
 				// copy the source file because it isn't changed
 				if(_Parser.Action == enmParsingTypes.eptFinishTranslation)
-				    File.Copy(srcfile, dstfile);
+				    File.Copy(srcfile, dstfile, true);
 			}
 		}
 
