@@ -113,6 +113,24 @@ namespace BriteTia.Tests
         }
 
         [Fact]
+        public void Generate_Hhp_XmlListsWithAComment_AreCopiedToTheTarget()
+        {
+            string source = Project("terms.glo\r\nwords.ign\r\n");
+            CPAIFileOptions[] options = PassHost.Host.ReadFileOptions(source);
+            options[0].SetProperty("FileHandling", "*.ign=0\n");
+            PassHost.Host.WriteFileOptions(source, options);
+            string[] names = { "terms.glo", "words.ign" };
+            string[] lists = { "<?xml version=\"1.0\"?>\n<!-- terms -->\n<glossary><glossentry><glossterm>term one</glossterm></glossentry></glossary>",
+                "<?xml version=\"1.0\"?>\n<!-- words -->\n<ignorewordlist><word>ignored</word></ignorewordlist>" };
+            for (int i = 0; i < names.Length; i++)
+                File.WriteAllText(Path.Combine(_dir, names[i]), lists[i]);
+
+            Host.Generate(AddIn, source, Path.Combine(_dir, "de", "help.hhp"), 1031, German);
+
+            Assert.Equal(lists, names.Select(n => File.ReadAllText(Path.Combine(_dir, "de", n))));
+        }
+
+        [Fact]
         public void Generate_Hhp_Again_CopiesAnUnreadGlossaryOverTheLastTarget()
         {
             string source = Project("terms.glo\r\n");

@@ -555,11 +555,13 @@ namespace BriteTia.Help
 				System.Xml.XmlDocument xmldoc = new System.Xml.XmlDocument();
 				xmldoc.Load(srcfile);
 				// Only a document with exactly two top-level nodes, the second being <glossary>,
-				// is processed. Anything else returns without tokens.
-				if(xmldoc.ChildNodes.Count != 2)
-				    return;
-				if(xmldoc.ChildNodes[1].Name != "glossary")
-				    return;
+				// is processed. Anything else has no tokens and is copied unchanged.
+				if(xmldoc.ChildNodes.Count != 2 || xmldoc.ChildNodes[1].Name != "glossary")
+				{
+					if(parser.Action == enmParsingTypes.eptFinishTranslation)
+					    File.Copy(srcfile, dstfile, true);
+					return;
+				}
 
 				int nLine = 0;
 				foreach(System.Xml.XmlNode node in xmldoc.ChildNodes[1].ChildNodes)
@@ -894,10 +896,12 @@ namespace BriteTia.Help
 				System.Xml.XmlDocument xmldoc = new System.Xml.XmlDocument();
 				xmldoc.Load(srcfile);
 				// Same shape check as the glossary parser: exactly two top-level nodes.
-				if(xmldoc.ChildNodes.Count != 2)
-				    return;
-				if(xmldoc.ChildNodes[1].Name != _BlockName)
-				    return;
+				if(xmldoc.ChildNodes.Count != 2 || xmldoc.ChildNodes[1].Name != _BlockName)
+				{
+					if(_Parser.Action == enmParsingTypes.eptFinishTranslation)
+					    File.Copy(srcfile, dstfile, true);
+					return;
+				}
 
 				int nLine = 0;
 				foreach(System.Xml.XmlNode node in xmldoc.ChildNodes[1].ChildNodes)
