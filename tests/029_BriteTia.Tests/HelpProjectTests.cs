@@ -113,15 +113,16 @@ namespace BriteTia.Tests
         }
 
         [Fact]
-        public void Generate_Hhp_XmlListsWithAComment_AreCopiedToTheTarget()
+        public void Generate_Hhp_XmlListsAndLanguageFilesWithAComment_AreCopiedToTheTarget()
         {
-            string source = Project("terms.glo\r\nwords.ign\r\n");
+            string source = Project("terms.glo\r\nwords.ign\r\nui.lng\r\n");
             CPAIFileOptions[] options = PassHost.Host.ReadFileOptions(source);
             options[0].SetProperty("FileHandling", "*.ign=0\n");
             PassHost.Host.WriteFileOptions(source, options);
-            string[] names = { "terms.glo", "words.ign" };
+            string[] names = { "terms.glo", "words.ign", "ui.lng" };
             string[] lists = { "<?xml version=\"1.0\"?>\n<!-- terms -->\n<glossary><glossentry><glossterm>term one</glossterm></glossentry></glossary>",
-                "<?xml version=\"1.0\"?>\n<!-- words -->\n<ignorewordlist><word>ignored</word></ignorewordlist>" };
+                "<?xml version=\"1.0\"?>\n<!-- words -->\n<ignorewordlist><word>ignored</word></ignorewordlist>",
+                "<?xml version=\"1.0\"?>\n<!-- buttons -->\n<configuration><section name=\"Buttons\"><add name=\"OK\" value=\"Okay\"/></section></configuration>" };
             for (int i = 0; i < names.Length; i++)
                 File.WriteAllText(Path.Combine(_dir, names[i]), lists[i]);
 

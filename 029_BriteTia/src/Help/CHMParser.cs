@@ -699,10 +699,12 @@ namespace BriteTia.Help
 			{
 				System.Xml.XmlDocument xmldoc = new System.Xml.XmlDocument();
 				xmldoc.Load(srcfile);
-				if(xmldoc.ChildNodes.Count != 2)
-				    return;
-				if(xmldoc.ChildNodes[1].Name != "configuration")
-				    return;
+				if(xmldoc.ChildNodes.Count != 2 || xmldoc.ChildNodes[1].Name != "configuration")
+				{
+					if(parser.Action == enmParsingTypes.eptFinishTranslation)
+					    File.Copy(srcfile, dstfile, true);
+					return;
+				}
 
 				foreach(System.Xml.XmlNode node in xmldoc.ChildNodes[1].ChildNodes)
 				{
