@@ -132,10 +132,24 @@ namespace BriteTia.Tests
         }
 
         [Fact]
+        public void Generate_Hhp_GlossaryEntryWithoutDefinition_LeavesTheOtherEntriesTranslated()
+        {
+            string source = Project("terms.glo\r\n");
+            File.WriteAllText(Path.Combine(_dir, "terms.glo"), "<?xml version=\"1.0\"?><glossary><glossentry><glossterm>Glossary</glossterm><glossdef/></glossentry>"
+                + "<glossentry><glossterm>term one</glossterm></glossentry></glossary>");
+
+            Host.Generate(AddIn, source, Path.Combine(_dir, "de", "help.hhp"), 1031, German);
+
+            System.Xml.XmlDocument target = new System.Xml.XmlDocument();
+            target.Load(Path.Combine(_dir, "de", "terms.glo"));
+            Assert.Equal(new[] { "Glossar", "", "Begriff eins" }, target.SelectNodes("//glossterm|//glossdef").Cast<System.Xml.XmlNode>().Select(n => n.InnerText));
+        }
+
+        [Fact]
         public void Generate_Hhp_Again_CopiesAnUnreadGlossaryOverTheLastTarget()
         {
             string source = Project("terms.glo\r\n");
-            string glo = "<?xml version=\"1.0\"?><glossary><glossentry><glossterm>term one</glossterm><glossdef/></glossentry></glossary>";
+            string glo = "<?xml version=\"1.0\"?><!-- terms --><glossary><glossentry><glossterm>term one</glossterm></glossentry></glossary>";
             File.WriteAllText(Path.Combine(_dir, "terms.glo"), glo);
             string target = Path.Combine(_dir, "de", "help.hhp");
 

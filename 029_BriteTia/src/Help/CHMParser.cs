@@ -572,7 +572,7 @@ namespace BriteTia.Help
 
 					foreach(System.Xml.XmlNode chld in node.ChildNodes)
 					{
-						if(chld.Name != "glossterm" && chld.Name != "glossdef")
+						if((chld.Name != "glossterm" && chld.Name != "glossdef") || chld.FirstChild == null)
 						    continue;
 
 						CPAIToken token = resource.GetToken(0, true);
@@ -911,6 +911,8 @@ namespace BriteTia.Help
 					if(node.Name != _EntryName)
 					    continue;
 					nLine++;
+					if(node.FirstChild == null)
+					    continue;
 
 					CPAIToken token = resource.GetToken(0, true);
 					token.SetProperty(enmTokenProperties.tpLocalizable, 1);
