@@ -48,12 +48,6 @@ namespace DnMetroXliffParser
 
         internal long CheckFile()
         {
-            // Any file with the .xlf extension, in any case, is accepted here without loading the
-            // XML or checking the tool element.
-            if (string.Equals(Path.GetExtension(_filename), ".xlf", System.StringComparison.InvariantCultureIgnoreCase))
-            {
-                return CheckFileOk;
-            }
             try
             {
                 _xliffParser = new XliffParser(_filename);

@@ -23,7 +23,7 @@ namespace DnGloExport.Tests
         {
             string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
             string source = Path.Combine(dir, "app.xlf");
-            File.WriteAllText(source, "<xliff version=\"1.2\" xmlns=\"urn:oasis:names:tc:xliff:document:1.2\"><file source-language=\"en-US\" tool-id=\"MAT\"><header/><body>"
+            File.WriteAllText(source, "<xliff version=\"1.2\" xmlns=\"urn:oasis:names:tc:xliff:document:1.2\"><file source-language=\"en-US\" tool-id=\"MAT\"><header><tool tool-id=\"MAT\" tool-company=\"Microsoft\"/></header><body>"
                 + "<trans-unit id=\"A\"><source>Open\tfile</source></trans-unit>"
                 + "<trans-unit id=\"B\"><source>Close</source></trans-unit>"
                 + "<trans-unit id=\"C\"><source>Not translated</source></trans-unit></body></file></xliff>");

@@ -37,7 +37,7 @@ public class HostTelemetryTests
             string here = AppDomain.CurrentDomain.BaseDirectory, dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             File.WriteAllText(Path.Combine(dir, "app.xlf"), "<xliff version=\"1.2\" xmlns=\"urn:oasis:names:tc:xliff:document:1.2\"><file source-language=\"en-US\" tool-id=\"MAT\">"
-                + "<header/><body><trans-unit id=\"A\"><source>Open</source></trans-unit></body></file></xliff>");
+                + "<header><tool tool-id=\"MAT\" tool-company=\"Microsoft\"/></header><body><trans-unit id=\"A\"><source>Open</source></trans-unit></body></file></xliff>");
             File.WriteAllText(Path.Combine(dir, "fr.tsv"), "");
             string config = Path.Combine(here, "PassHost.exe.config");
             File.WriteAllText(config, File.ReadAllText(config).Replace("\"EnableTelemetrics\" value=\"false\"", "\"EnableTelemetrics\" value=\"true\""));

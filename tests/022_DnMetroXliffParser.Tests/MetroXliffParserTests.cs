@@ -76,7 +76,7 @@ namespace DnMetroXliffParser.Tests
         }
 
         [Fact]
-        public void Check_AcceptsXlfByExtensionAndOtherFilesByTheirTool()
+        public void Check_AcceptsFilesByTheirTool_XlfToo()
         {
             Parser parser = Host.Component<Parser>(Parser);
             CPAICustomFile file = new CPAICustomFile();
@@ -85,6 +85,8 @@ namespace DnMetroXliffParser.Tests
             Assert.Equal(0, parser.ParseFile(Xliff("b.xml", Units, "OtherTool"), enmParsingTypes.parCheckFile, file));
             File.WriteAllText(Path.Combine(_dir, "c.xml"), "not xml");
             Assert.Equal(1, parser.ParseFile(Path.Combine(_dir, "c.xml"), enmParsingTypes.parCheckFile, file));
+            Assert.Equal(0x800400AA, parser.ParseFile(Xliff("d.xlf", Units), enmParsingTypes.parCheckFile, file));
+            Assert.Equal(0, parser.ParseFile(Xliff("e.XLF", Units, "OtherTool"), enmParsingTypes.parCheckFile, file));
         }
 
         [Fact]
