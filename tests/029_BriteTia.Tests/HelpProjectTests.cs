@@ -132,6 +132,18 @@ namespace BriteTia.Tests
         }
 
         [Fact]
+        public void Generate_Hhp_LanguageXmlSectionWithAComment_IsTranslated()
+        {
+            string source = Project("ui.lng\r\n");
+            File.WriteAllText(Path.Combine(_dir, "ui.lng"), "<?xml version=\"1.0\"?><configuration><section name=\"Buttons\">"
+                + "<!-- the OK button --><add name=\"OK\" value=\"Okay\"/></section></configuration>");
+
+            Host.Generate(AddIn, source, Path.Combine(_dir, "de", "help.hhp"), 1031, German);
+
+            Assert.Contains("<add name=\"OK\" value=\"OK\" />", File.ReadAllText(Path.Combine(_dir, "de", "ui.lng")));
+        }
+
+        [Fact]
         public void Generate_Hhp_GlossaryEntryWithoutDefinition_LeavesTheOtherEntriesTranslated()
         {
             string source = Project("terms.glo\r\n");

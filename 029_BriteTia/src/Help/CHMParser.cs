@@ -720,8 +720,8 @@ namespace BriteTia.Help
 					{
 						// Entries need both name and value attributes. The line id is
 						// "section.name", or just the name when the section has no name attribute.
-						System.Xml.XmlAttribute attrname  = chld.Attributes["name"];
-						System.Xml.XmlAttribute attrvalue = chld.Attributes["value"];
+						System.Xml.XmlAttribute attrname  = chld.Attributes?["name"];
+						System.Xml.XmlAttribute attrvalue = chld.Attributes?["value"];
 						if(attrname == null || attrvalue == null)
 						    continue;
 
