@@ -787,7 +787,12 @@ namespace BriteTia.Help
 			ModTargetFile fileHandler = new ModTargetFile(dstfile);
 			_Resource = _Parser.CustomFile.HandleResource("Data", relpath, 0, 0);
 			if(_Resource == null)
-			    return;
+			{
+				// copy the source file because it isn't changed
+				if(_Parser.Action == enmParsingTypes.eptFinishTranslation)
+				    File.Copy(srcfile, dstfile, true);
+				return;
+			}
 
 			using(System.IO.StreamReader   reader = new System.IO.StreamReader(srcfile, _Parser.SourceEncoding))
 			using(System.IO.StreamWriter   writer = 
