@@ -147,9 +147,9 @@ namespace BriteTia
                         if (action == enmParsingTypes.ptExport)
                         {
                             string tkText = tk.GetProperty(enmTokenProperties.tpText, PropSelectionType.pstEdited) as string;
-                            // Unicode sources keep the edited text as it is. Other sources pass
-                            // through the converter built for savingEncoding.
-                            if (_parser.SourceFileEncoding != Encoding.Unicode && _parser.SourceFileEncoding != Encoding.UTF8 && _parser.SourceFileEncoding != Encoding.BigEndianUnicode)
+                            // Text saved in a Unicode encoding is kept as it is. Other saving
+                            // encodings pass through the converter built for savingEncoding.
+                            if (savingEncoding != Encoding.Unicode && savingEncoding != Encoding.UTF8 && savingEncoding != Encoding.BigEndianUnicode)
                             {
                                 cnv.ConvertText(ref tkText);
                             }

@@ -110,6 +110,20 @@ namespace BriteTia.Tests
         }
 
         [Fact]
+        public void Generate_Utf8Source_TargetOptionCodePage_EntitiesForTheRest()
+        {
+            string source = Write("utf.htm", "<html><body><p>Café</p></body></html>", new UTF8Encoding(true));
+            string target = Path.Combine(_dir, "de", "utf.htm");
+            CPAIFileOptions[] options = PassHost.Host.ReadFileOptions(source);
+            options[1].SetProperty("HTMLOptions", "Encoding=windows-1252\n");
+            PassHost.Host.WriteFileOptions(source, options);
+
+            Host.Generate(AddIn, source, target, 1031, new Dictionary<string, string> { { "Café", "Grüße П" } });
+
+            Assert.Contains("<p>Grüße &#1055;</p>", File.ReadAllText(target, Cp1252));
+        }
+
+        [Fact]
         public void Generate_WithMetaDataOption_TranslatesNamedMetaContent()
         {
             string source = Write("meta.htm", "<html><head><meta name=\"description\" content=\"A page\" />\n"
