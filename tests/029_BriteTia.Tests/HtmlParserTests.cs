@@ -65,6 +65,14 @@ namespace BriteTia.Tests
         }
 
         [Fact]
+        public void Parse_UnquotedMetaCharset_ReadInThatEncoding()
+        {
+            CPAICustomFile file = Host.Parse(AddIn, Write("utf.htm", "<html><head><meta charset=utf-8></head><body><p>Café</p></body></html>", new UTF8Encoding(false)));
+
+            Assert.Equal(new[] { "Café" }, Strings(file, "Html.Document"));
+        }
+
+        [Fact]
         public void Generate_Html_WritesTranslationsAndKeepsPhpAndAspBlocks()
         {
             string source = Write("page.htm", Page, Cp1252);

@@ -892,7 +892,7 @@ namespace Pass.HtmlEditor
                     string charset_value = null;
                     int q = 0;
                     int ch = 0;
-                    while (charset[q] != ' ' && charset[q] != '\'' && charset[q] != '"' && charset[q] != '\r' && charset[q] != '\n')
+                    while (charset[q] != ' ' && charset[q] != '\'' && charset[q] != '"' && charset[q] != '\r' && charset[q] != '\n' && charset[q] != '>')
                     {
                         ch++;
                         q++;
@@ -903,7 +903,7 @@ namespace Pass.HtmlEditor
                         charset = str.Substring(offset + 9, str.Length - (offset + 9));
                         q = 0;
                         ch = 0;
-                        while (charset[q] != ' ' && charset[q] != '\'' && charset[q] != '"' && charset[q] != '\r' && charset[q] != '\n')
+                        while (charset[q] != ' ' && charset[q] != '\'' && charset[q] != '"' && charset[q] != '\r' && charset[q] != '\n' && charset[q] != '>')
                         {
                             ch++;
                             q++;
