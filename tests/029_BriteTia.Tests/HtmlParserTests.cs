@@ -150,6 +150,17 @@ namespace BriteTia.Tests
         }
 
         [Fact]
+        public void Generate_ContentLanguageMetaWithContentFirst_GetsTargetLanguage()
+        {
+            string source = Write("lang.htm", "<html><head><meta content=\"en\" http-equiv=\"content-language\"></head><body><p>Text</p></body></html>", Cp1252);
+            string target = Path.Combine(_dir, "de", "lang.htm");
+
+            Host.Generate(AddIn, source, target, 1031, new Dictionary<string, string> { { "Text", "Text" } });
+
+            Assert.Contains("<meta content=\"de\" http-equiv=\"content-language\">", File.ReadAllText(target, Cp1252));
+        }
+
+        [Fact]
         public void Generate_TargetIsSource_IsRefused()
         {
             string source = Write("page.htm", Page, Cp1252);

@@ -340,8 +340,9 @@ namespace Pass.HtmlEditor
 			offset = 0;
 			if ((offset = precCode.ToLower().IndexOf(@"http-equiv=""content-language""")) != -1)
 			{
-				int htmlDividend = offset;
-				string precSub = precCode.Substring(offset, precCode.Length - offset);
+				// The search starts at the tag's '<', so content= is found before or after http-equiv.
+				int htmlDividend = precCode.LastIndexOf('<', offset);
+				string precSub = precCode.Substring(htmlDividend, precCode.Length - htmlDividend);
 				precSub = precSub.ToLower();
 				// Example: for content="en" the value starts 9 characters after the match, 8 for
 				// content= and 1 for the quote.
