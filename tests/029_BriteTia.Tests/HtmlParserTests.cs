@@ -106,6 +106,16 @@ namespace BriteTia.Tests
         }
 
         [Fact]
+        public void Generate_UnquotedMetaCharset_NamesTheTargetCodePage()
+        {
+            string source = Write("ru.htm", "<html><head><meta charset=windows-1251></head><body><p>Привет</p></body></html>", Cp1251);
+            string target = Path.Combine(_dir, "de", "ru.htm");
+            Host.Generate(AddIn, source, target, 1031, new Dictionary<string, string> { { "Привет", "Grüße" } });
+
+            Assert.Contains("<meta charset=windows-1252>", File.ReadAllText(target, Cp1252).ToLowerInvariant());
+        }
+
+        [Fact]
         public void Generate_Utf8BomSource_StaysUtf8()
         {
             string source = Write("utf.htm", "<html><body><p>Café</p></body></html>", new UTF8Encoding(true));

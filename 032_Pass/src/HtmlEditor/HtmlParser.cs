@@ -328,7 +328,7 @@ namespace Pass.HtmlEditor
 			//<meta charset="windows-1251"> FORMAT 2 HTML5
 			string pattern = @"http-equiv=""?content-type""?";
 			// Format 1 has the charset inside content="text/html; charset=..." with no quote
-			// before the value. Format 2 has the value quoted right after charset=.
+			// before the value. Format 2 has the value right after charset=, quoted or not.
 			if (Regex.IsMatch(precLow, pattern)) //different meta-tag formats
 			{
 				offset = ChangeCharsetAttribute(ref precCode, encoding, @"charset=");
@@ -336,6 +336,8 @@ namespace Pass.HtmlEditor
 			else
 			{
 				offset = ChangeCharsetAttribute(ref precCode, encoding, @"charset=""");
+				if (offset < 0)
+					offset = ChangeCharsetAttribute(ref precCode, encoding, @"charset=");
 			}
 			offset = 0;
 			if ((offset = precCode.ToLower().IndexOf(@"http-equiv=""content-language""")) != -1)
