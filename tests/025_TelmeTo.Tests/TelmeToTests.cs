@@ -192,6 +192,36 @@ namespace TelmeTo.Tests
         }
 
         [Fact]
+        public void Setup_AccountEditedFromTheAddDialogThenCancel_AsksToSave()
+        {
+            Assert.Equal(0, SetupResult.Value);
+            bool asked = false;
+            OnDialogs(
+                Step("SetupForm", f =>
+                {
+                    Field<ToolStripMenuItem>(Field<Panel>(f, "panelData").Controls[0], "btnAddTM").PerformClick();
+                    Click(f, "btnCancel");
+                }),
+                Step("AddTMForm", f => Click(f, "btnAccounts")),
+                Step("AccountsForm", f =>
+                {
+                    ((ListView)f.Controls.Find("listAccounts", true)[0]).Items[0].Selected = true;
+                    Click(f, "btnEdit");
+                    Click(f, "btnOK");
+                }),
+                Step("AccountForm", f =>
+                {
+                    f.Controls.Find("txtLogin", true)[0].Text = "reviewer";
+                    Click(f, "btnOK");
+                }),
+                Step("AddTMForm", f => Click(f, "btnCancel")),
+                Step("MessageBoxForm", f => { asked = true; f.DialogResult = DialogResult.No; }));
+            Host.Setup(AddIn);
+            Assert.True(asked);
+            Assert.Contains("user=\"translator\"", File.ReadAllText(Settings));
+        }
+
+        [Fact]
         public void Translate_ExactMatchPreTranslatesFuzzyAndConcordanceComeThroughTheHost()
         {
             CPAITranslation exact = Assert.Single(Translate("pretranslate", German, "Open the file"));

@@ -23,7 +23,7 @@ namespace TelmeTo.Data
 			int hashCode = base.GetHashCode();
 			foreach (AccountSettings account in this)
 			{
-				hashCode += account.GetHashCode();
+				hashCode += account.GetHashCode() + (account.UserName + "\n" + account.Password + "\n" + account.ServerURI).GetHashCode();
 			}
 			return hashCode;
 		}
