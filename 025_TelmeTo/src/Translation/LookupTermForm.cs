@@ -603,7 +603,7 @@ namespace TelmeTo.Translation
         /// <param name="e"></param>
         private void txtLanguage_Paint(object sender, PaintEventArgs e)
         {
-            Rectangle r = this.ClientRectangle;
+            Rectangle r = txtLanguage.ClientRectangle;
             Graphics graphics = e.Graphics;
             if (_CurrentTerm == null)
             {
