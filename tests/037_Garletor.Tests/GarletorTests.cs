@@ -264,20 +264,24 @@ namespace Garletor.Tests
         }
 
         [Fact]
-        public void ConsentIsAskedUntilTheUserSaysNotAgain()
+        public void ConsentIsAskedUntilTheUserSaysYesAndNotAgain()
         {
             object google = Provider("Google Translate v2");
             FieldInfo noPrompt = google.GetType().GetField("_NoThirdPartyPrompt", BindingFlags.NonPublic | BindingFlags.Instance);
             MethodInfo canActivate = google.GetType().GetMethod("CanActivate");
             noPrompt.SetValue(google, false);
+            SetProfile("Google Translate v2", "NoThirdPartyPrompt", "No");
             bool answer = true;
-            UiThread.Modal("ThirdPartyPrompt", form =>
-            {
-                ((CheckBox)form.Controls.OfType<CheckBox>().Single()).Checked = true;
-                form.DialogResult = DialogResult.No;
-                return false;
-            }, () => answer = (bool)canActivate.Invoke(google, null));
-            Assert.False(answer);
+            var answers = new List<bool>();
+            foreach (DialogResult result in new[] { DialogResult.No, DialogResult.No, DialogResult.Yes })
+                UiThread.Modal("ThirdPartyPrompt", form =>
+                {
+                    ((CheckBox)form.Controls.OfType<CheckBox>().Single()).Checked = true;
+                    form.DialogResult = result;
+                    return false;
+                }, () => answers.Add((bool)canActivate.Invoke(google, null)));
+            // a refusal is not kept: asked again
+            Assert.Equal(new[] { false, false, true }, answers);
             Assert.Equal("Yes", GetProfile("Google Translate v2", "NoThirdPartyPrompt"));
             // not asked again
             UiThread.Run(() => answer = (bool)canActivate.Invoke(google, null));

@@ -50,7 +50,7 @@ namespace WelroVex
             {
                 dlg.Text += ProviderName;
                 DialogResult res = dlg.ShowDialog();
-                if (dlg.chkNotAgain.Checked)
+                if (res == DialogResult.Yes && dlg.chkNotAgain.Checked)
                 {
                     _NoThirdPartyPrompt = true;
                     SaveProviderSettings();

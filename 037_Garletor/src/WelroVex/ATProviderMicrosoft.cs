@@ -123,7 +123,7 @@ namespace WelroVex
 
         /// <summary>
         /// Shows the consent dialog unless the user chose not to be asked again; that choice is
-        /// saved even when the answer is No.
+        /// saved only when the answer is Yes.
         /// </summary>
         public override bool CanActivate()
         {
@@ -133,7 +133,7 @@ namespace WelroVex
             {
                 dlg.Text += ProviderName;
                 DialogResult res = dlg.ShowDialog();
-                if (dlg.chkNotAgain.Checked)
+                if (res == DialogResult.Yes && dlg.chkNotAgain.Checked)
                 {
                     _NoThirdPartyPrompt = true;
                     SaveProviderSettings();
