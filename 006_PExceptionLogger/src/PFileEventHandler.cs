@@ -177,37 +177,38 @@ namespace PExceptionLogger
             {
                 char[] buf = null;
                 long chunkSIZE = 1024;
-                // Keeps about 90% of the cap: with 4096, roughly 3774873 characters.
+                // Keeps about 90% of the cap: with 4096, roughly the last 3774873 bytes.
                 long maxsize = (long)(m_MaxSize * 1024 * 0.9);
                 long readcount = 0;
+                bool lineStart = false;
+                reader.BaseStream.Seek(filesize - maxsize, SeekOrigin.Begin);
                 while (reader.Peek() >= 0)
                 {
                     buf = new char[chunkSIZE];
-                    reader.Read(buf, 0, buf.Length);
+                    int len = reader.Read(buf, 0, buf.Length);
                     readcount += 1;
-                    // Copying stops once the kept size is passed; the last chunk is cut after its
-                    // first CRLF so the file ends on a whole line.
-                    if (readcount * chunkSIZE > maxsize)
+                    // Copying starts after the first CRLF past the skipped oldest part, so the
+                    // file starts on a whole line.
+                    if (!lineStart)
                     {
                         readcount = 0;
-                        for (; readcount < buf.Length - 1; readcount++)
+                        for (; readcount < len - 1; readcount++)
                         {
                             if (buf[readcount] == '\r' && buf[readcount + 1] == '\n')
                             {
-                                char[] complete = new char[readcount + 2];
-                                Array.Copy(buf, 0, complete, 0, readcount + 2);
-                                writer.Write(complete);
+                                writer.Write(buf, (int)readcount + 2, len - (int)readcount - 2);
+                                lineStart = true;
                                 break;
                             }
                         }
-                        break;
+                        continue;
                     }
-                    writer.Write(buf);
+                    writer.Write(buf, 0, len);
                 }
             }
             writer.Close();
-            // The trimmed copy replaces the original, keeping the oldest entries and dropping the
-            // newest tail.
+            // The trimmed copy replaces the original, keeping the newest entries and dropping the
+            // oldest.
             File.Delete(m_FileName);
             File.Move(filename, m_FileName);
         }

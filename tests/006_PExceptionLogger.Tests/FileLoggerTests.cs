@@ -27,5 +27,29 @@ namespace PExceptionLogger.Tests
             foreach (string file in Directory.GetFiles(Path.Combine(dir, "Log Files")))
                 Assert.DoesNotContain("details", File.ReadAllText(file));
         }
+
+        /// <summary>Writes through the handler's own log on the calling thread, so no read races the writer thread.</summary>
+        class DirectFileHandler : PFileEventHandler
+        {
+            public DirectFileHandler(string filename, int size) : base(filename, size) { }
+            public void Write(PLoggerMessage message) { log(message); }
+        }
+
+        [Fact]
+        public void Log_PastTheSizeCap_KeepsTheNewestEntries()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + ".psltmlog");
+            // A 1 KB cap with entries of about 60 bytes: the file is trimmed many times.
+            DirectFileHandler handler = new DirectFileHandler(path, 1);
+            for (int i = 0; i < 40; i++)
+                handler.Write(new PLoggerMessage { Message = "entry " + i.ToString("00"), LogLevel = eLogLevel.eError });
+            handler.shutdown();
+
+            string text = File.ReadAllText(path);
+            Assert.Contains("[entry 38 ]", text);
+            Assert.Contains("[entry 39 ]", text);
+            Assert.DoesNotContain("[entry 00 ]", text);
+            Assert.StartsWith("[", text);
+        }
     }
 }
