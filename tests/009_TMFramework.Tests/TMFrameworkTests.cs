@@ -102,7 +102,8 @@ namespace TMFramework.Tests
         public void GlossaryParser_ReadsCategoryColumnAndAnsiColumnsByTheirCodePage()
         {
             byte[] header = Encoding.ASCII.GetBytes("9 1\tCATEGORY\t7 1\r\n");
-            byte[] line = Encoding.GetEncoding(1252).GetBytes("Menu\tUI\tMenü\r\n");
+            // The second line has one column more than the header's languages, and a trailing tab.
+            byte[] line = Encoding.GetEncoding(1252).GetBytes("Menu\tUI\tMenü\r\nOpen\tUI\tÖffnen\tGröße\t\r\n");
             string path = Path.Combine(_dir, "ansi.glo");
             File.WriteAllBytes(path, header.Concat(line).ToArray());
 
@@ -112,6 +113,8 @@ namespace TMFramework.Tests
             Assert.True(parser.MoveNext());
             Assert.Equal(new[] { "Menu", "Menü" }, parser.Current.Strings);
             Assert.Equal("UI", parser.Current.Category);
+            Assert.True(parser.MoveNext());
+            Assert.Equal(new[] { "Open", "Öffnen", "Größe" }, parser.Current.Strings);
         }
 
         [Fact]

@@ -249,10 +249,11 @@ namespace TMFramework.Parser
 					{
 						int newindex = index;
 						// Columns to the right of the category sit one position past their
-						// language. With the category at 1, column 2 maps to language 1.
+						// language. With the category at 1, column 2 maps to language 1. Columns
+						// past the last language, as after a trailing tab, take its code page.
 						if ((_categorycolumn >= 0) && (newindex > _categorycolumn))
 							newindex -= 1;
-						enc = Encoding.GetEncoding(_languages[newindex].TextInfo.ANSICodePage);
+						enc = Encoding.GetEncoding(_languages[Math.Min(newindex, _languages.Count - 1)].TextInfo.ANSICodePage);
 					}
 					char[] cs = enc.GetChars(asciibytes, 0, j);
 				    sb.Append(cs);
