@@ -102,8 +102,9 @@ namespace TMFramework.Tests
         public void GlossaryParser_ReadsCategoryColumnAndAnsiColumnsByTheirCodePage()
         {
             byte[] header = Encoding.ASCII.GetBytes("9 1\tCATEGORY\t7 1\r\n");
-            // The second line has one column more than the header's languages, and a trailing tab.
-            byte[] line = Encoding.GetEncoding(1252).GetBytes("Menu\tUI\tMenü\r\nOpen\tUI\tÖffnen\tGröße\t\r\n");
+            // The second line has one column more than the header's languages, and a trailing tab;
+            // the last line ends with a tab and no line end.
+            byte[] line = Encoding.GetEncoding(1252).GetBytes("Menu\tUI\tMenü\r\nOpen\tUI\tÖffnen\tGröße\t\r\nSave\tUI\tSpeichern\t");
             string path = Path.Combine(_dir, "ansi.glo");
             File.WriteAllBytes(path, header.Concat(line).ToArray());
 
@@ -115,6 +116,8 @@ namespace TMFramework.Tests
             Assert.Equal("UI", parser.Current.Category);
             Assert.True(parser.MoveNext());
             Assert.Equal(new[] { "Open", "Öffnen", "Größe" }, parser.Current.Strings);
+            Assert.True(parser.MoveNext());
+            Assert.Equal(new[] { "Save", "Speichern" }, parser.Current.Strings);
         }
 
         [Fact]

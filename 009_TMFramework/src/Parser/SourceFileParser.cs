@@ -219,7 +219,7 @@ namespace TMFramework.Parser
 		/// <summary>
 		/// Decodes a column when a tab, newline or end of file ends it: the category column with
 		/// code page 1252, the others with their language's code page. Carriage returns are
-		/// dropped. Returns false only at end of file with no pending bytes.
+		/// dropped. Returns false only at end of file with nothing of a line read.
 		/// </summary>
 		bool ReadASCIILine(FileStream fs, out string retline)
 		{
@@ -231,7 +231,7 @@ namespace TMFramework.Parser
 			{
 				int i = fs.ReadByte();
 
-				if ((i == -1) && (j == 0))
+				if ((i == -1) && (j == 0) && (sb.Length == 0))
 				{
 					retline = "";
 					return false;
