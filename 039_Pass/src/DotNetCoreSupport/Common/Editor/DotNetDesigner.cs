@@ -303,11 +303,11 @@ namespace DotNetCoreSupport.Common.Editor
         // Get the component's name, and scan its properties.
         //
         string componentName = Surface.GetComponentNameFromService(component);
-        // Any failure while scanning one component is ignored, so that component simply
-        // contributes no saved values.
+        // A failure while scanning one component is passed on, so the save fails with it like any
+        // other save error instead of silently leaving that component's values unsaved.
         ScanProperties(component, componentName, props, value);
       }
-      catch { }
+      catch { throw; }
     }
 
     /// <summary>
@@ -386,8 +386,7 @@ namespace DotNetCoreSupport.Common.Editor
         {
           string propertyName = property.Name;
           object propertyComponent = null;
-          // Throws if the property lacks the visibility attribute; the caller catches this and
-          // drops the rest of the component.
+          // A property without the visibility attribute gets the attribute's default, Visible.
           DesignerSerializationVisibility visibility = ((DesignerSerializationVisibilityAttribute)property.Attributes[typeof(DesignerSerializationVisibilityAttribute)]).Visibility;
           switch (visibility)
           {
