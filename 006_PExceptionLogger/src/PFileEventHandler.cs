@@ -186,7 +186,6 @@ namespace PExceptionLogger
                 {
                     buf = new char[chunkSIZE];
                     int len = reader.Read(buf, 0, buf.Length);
-                    readcount += 1;
                     // Copying starts after the first CRLF past the skipped oldest part, so the
                     // file starts on a whole line.
                     if (!lineStart)
